@@ -1,0 +1,19 @@
+using UnityEngine;
+using XtraOps;
+
+
+
+[System.Flags]
+public enum GameConfigFlags
+{
+	None                					= 0,
+	StartFirstTime							= 1 << 0,
+	IsUsingSteamOS							= 1 << 1,
+	DevConsole								= 1 << 2,
+	Startup_SteamInviteChecked				= 1 << 3,
+	IsRunningOnSteamDeck					= 1 << 4,
+	
+	FlagF                 					= 1 << 5,
+	FlagG                 					= 1 << 6,
+	FlagH                 					= 1 << 7,
+}

@@ -1,0 +1,12 @@
+namespace BraleDor
+{
+	public enum AcreEvent : byte
+	{
+		Blank,
+		Redraw,
+		FoundUtility,
+		GameOver,
+		Victory,
+		Null,
+	}
+}

@@ -1,0 +1,9 @@
+namespace BraleDor
+{
+	public interface IForceInitialize
+	{
+		bool ForceInitialize { get; }
+		bool Initialized { get; set; }
+		void Init();
+	}
+}

@@ -1,0 +1,17 @@
+namespace BraleDor
+{
+	public enum UseState : byte
+	{
+		Ready,
+		Inactive
+	}
+
+	public interface IInteractable
+	{
+		UseState State { get; set; }
+		string Desc { get; }
+		bool ReportMissingTranslation { get; }
+		void Use();
+		string Inspect();
+	}
+}

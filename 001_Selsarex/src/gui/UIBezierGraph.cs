@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+[RequireComponent(typeof(CanvasRenderer))]
+public class UIBezierGraph : Graphic
+{
+}

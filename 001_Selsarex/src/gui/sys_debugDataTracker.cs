@@ -1,0 +1,7 @@
+using UnityEngine;
+using TMPro;
+using UnityEngine.InputSystem;
+
+public class sys_debugDataTracker : MonoBehaviour
+{
+}

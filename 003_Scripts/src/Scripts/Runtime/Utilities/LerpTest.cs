@@ -1,0 +1,7 @@
+using UnityEngine;
+using VInspector;
+
+
+public class LerpTest : MonoBehaviour
+{   
+}
