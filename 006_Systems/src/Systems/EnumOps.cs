@@ -12,7 +12,7 @@ namespace XtraOps {
             => Enum.GetValues(typeof(T)).Cast<T>().Max();
         
         [NonDef]
-        public static T GetNextValue<T>(T _currentValue) where T : struct, Enum
+        public static T GetNextValue<T>(this T _currentValue) where T : struct, Enum
         {
             T[] a = GetAllValues<T>();
             int b = MathOps.WrapIntValue_(CollectionOps.IndexOf(a, _currentValue) + 1, 0, a.Length - 1);

@@ -85,7 +85,7 @@ namespace XtraOps
             }
         }
 
-        public static void ThrowIfNotServer(string _methodName)
+        public static void ThrowIfNotServer([CallerMemberName] string _methodName = "")
         {
             if (IsNetworkActive(true) == false) return;
 

@@ -10,7 +10,7 @@ namespace XtraOps
     {
         public static Random Random = new Random();
 
-        public static int Clamp(int _value, int _min, int _max)
+        public static int Clamp(this int _value, int _min, int _max)
         {
             return Math.Max(_min, Math.Min(_max, _value));
         }
@@ -25,7 +25,7 @@ namespace XtraOps
             return Math.Max(_min, Math.Min(_max, _value));
         }
 
-        public static float Clamp01(float _value)
+        public static float Clamp01(this float _value)
         {
             return Clamp(_value, 0f, 1f);
         }
@@ -67,7 +67,7 @@ namespace XtraOps
         }
 
         [NonDef]
-        public static float WrapFloatValue(float _value, float _min, float _max)
+        public static float WrapFloatValue(this float _value, float _min, float _max)
         {
             float range = _max - _min;
 
@@ -88,7 +88,7 @@ namespace XtraOps
         }
 
         [NonDef]
-        public static int WrapIntValue_(int _value, int _min, int _max)
+        public static int WrapIntValue_(this int _value, int _min, int _max)
         {
             return (int)WrapFloatValue(_value, _min, _max + 1);
         }

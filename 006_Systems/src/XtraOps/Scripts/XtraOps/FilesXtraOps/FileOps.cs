@@ -183,7 +183,7 @@ namespace XtraOps
             return _dir;
         }
 
-        public static bool PathExistsLong(string _path) => IsFilePathOrDirectory(AsLongPath_INTERNAL(_path)) != PathType.Invalid;
+        public static bool PathExistsLong(this string _path) => IsFilePathOrDirectory(AsLongPath_INTERNAL(_path)) != PathType.Invalid;
 
         public static string AsDirPath(string _path) => _path.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
 
@@ -249,7 +249,7 @@ namespace XtraOps
         public static void Move(string sourceDirName, string destDirName) => Directory.Move(AsLongPath_INTERNAL(sourceDirName), AsLongPath_INTERNAL(destDirName));
 
 
-        public static string GetDirectoryName(string _path) => Path.GetDirectoryName(AsLongPath_INTERNAL(_path));
+        public static string GetDirectoryName(this string _path) => Path.GetDirectoryName(AsLongPath_INTERNAL(_path));
 
 
         #endregion

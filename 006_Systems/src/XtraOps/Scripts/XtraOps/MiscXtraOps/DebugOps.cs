@@ -69,6 +69,8 @@ namespace XtraOps
             return _strBuilder.ToString();
         }
 
+        public static string FormattedError(string _logType, string _message) => FormattedError(_logType, _message, Array.Empty<string>(), "");
+
         public static string FormattedError(string _logType, string _message, string[] _info, string _stacktrace)
         {
             StringBuilder _strBuilder = new();

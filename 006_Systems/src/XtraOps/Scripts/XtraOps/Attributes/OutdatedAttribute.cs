@@ -1,0 +1,11 @@
+using System;
+
+namespace XtraOps
+{
+    /// <summary>Marks a class kept only for older content (documentation only).</summary>
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
+    public sealed class OutdatedAttribute : Attribute
+    {
+        public OutdatedAttribute(string _reason = "") { }
+    }
+}

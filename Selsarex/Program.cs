@@ -1,0 +1,33 @@
+// The start: does what the Unity player does with this game's scenes. It starts the stand-in engine,
+// registers one builder per scene, loads the first scene and runs frames. Each line of standard input
+// is typed into the game, and the game runs on for "-lineframes N" frames (default 50, one second of
+// game time) after it; the program ends at the end of input or when the game quits.
+using System;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+namespace Selsarex
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            int lineFrames = 50;
+            int i = Array.IndexOf(args, "-lineframes");
+            if (i >= 0 && i + 1 < args.Length) lineFrames = int.Parse(args[i + 1]);
+
+            Engine.Start();
+            Engine.Frames(lineFrames);
+            string line;
+            while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+            {
+                TypeLine(line);
+                Engine.Frames(lineFrames);
+            }
+            if (!Engine.QuitRequested) Application.Quit();
+            return Environment.ExitCode;
+        }
+
+        static void TypeLine(string line) => Debug.Log($"> {line}");
+    }
+}

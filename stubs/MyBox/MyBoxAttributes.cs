@@ -1,0 +1,20 @@
+// Stand-in for the MyBox package's inspector attributes (the package is not available here): markers
+// only, as they change nothing at run time.
+using System;
+using UnityEngine;
+
+namespace MyBox
+{
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
+    public sealed class ReadOnlyAttribute : PropertyAttribute { public ReadOnlyAttribute(params object[] condition) { } }
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class MustBeAssignedAttribute : PropertyAttribute { }
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public sealed class ConditionalFieldAttribute : PropertyAttribute { public ConditionalFieldAttribute(params object[] condition) { } }
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class OverrideLabelAttribute : PropertyAttribute { public OverrideLabelAttribute(string label) { } }
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public sealed class SeparatorAttribute : PropertyAttribute { public SeparatorAttribute() { } public SeparatorAttribute(string title, bool withOffset = false) { } }
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class FoldoutAttribute : PropertyAttribute { public FoldoutAttribute(string name, bool foldEverything = false) { } }
+}

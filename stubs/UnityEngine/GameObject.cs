@@ -1,0 +1,124 @@
+// Stand-in for UnityEngine.GameObject (Unity is not available here): hierarchy, activation, tags and
+// components, with Unity's Awake/OnEnable/OnDisable order.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> components = new List<Component>();
+        internal bool isPrefabAsset;
+        bool activeSelfValue = true;
+        Scene sceneValue;
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name) : this(name, true) { }
+        public GameObject(string name, params Type[] components) : this(name, true)
+        {
+            foreach (var t in components) AddComponent(t);
+        }
+        internal GameObject(string name, bool active)
+        {
+            this.name = name;
+            activeSelfValue = active;
+            isPrefabAsset = Engine.BuildingPrefab;
+            sceneValue = isPrefabAsset ? default : SceneManager.GetActiveScene();
+            components.Add(new Transform { gameObjectValue = this });
+            Engine.Register(this);
+        }
+
+        public Transform transform => (Transform)components[0];
+        public GameObject gameObject => this;
+        public string tag { get; set; } = "Untagged";
+        public int layer { get; set; }
+        public bool isStatic { get; set; }
+        public bool activeSelf => activeSelfValue;
+        public bool activeInHierarchy => !destroyed && !isPrefabAsset && activeSelfValue && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        public Scene scene
+        {
+            get => transform.parent == null ? sceneValue : transform.root.gameObject.scene;
+            internal set => sceneValue = value;
+        }
+        public bool CompareTag(string tag) => this.tag == tag;
+
+        public void SetActive(bool value)
+        {
+            if (activeSelfValue == value) return;
+            bool was = activeInHierarchy;
+            activeSelfValue = value;
+            if (was != activeInHierarchy) Engine.HierarchyActivationChanged(this, !was);
+        }
+
+        #region Components
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+        public Component AddComponent(Type type)
+        {
+            var c = AddComponentUnawakened(type);
+            Engine.ComponentAdded(c);
+            return c;
+        }
+        internal Component AddComponentUnawakened(Type type)
+        {
+            if (type == typeof(Transform)) return transform;
+            var c = (Component)Activator.CreateInstance(type, true);
+            c.gameObjectValue = this;
+            components.Add(c);
+            foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (var r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                    if (r != null && GetComponent(r) == null) AddComponent(r);
+            return c;
+        }
+
+        internal IEnumerable<Component> Live(Type type) => components.Where(c => !c.destroyed && type.IsInstanceOfType(c));
+
+        public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
+        public Component GetComponent(Type type) => Live(type).FirstOrDefault();
+        public Component GetComponent(string type) => components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type);
+        public bool TryGetComponent<T>(out T component) => (component = GetComponent<T>()) != null;
+        public T[] GetComponents<T>() => Live(typeof(T)).Cast<T>().ToArray();
+        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
+        public Component[] GetComponents(Type type) => Live(type).ToArray();
+
+        internal IEnumerable<GameObject> SelfAndDescendants()
+        {
+            yield return this;
+            foreach (Transform child in transform)
+                foreach (var go in child.gameObject.SelfAndDescendants()) yield return go;
+        }
+        internal IEnumerable<GameObject> SelfAndAncestors()
+        {
+            for (var t = transform; t != null; t = t.parent) yield return t.gameObject;
+        }
+
+        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
+        public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
+        public Component GetComponentInChildren(Type type, bool includeInactive = false) => GetComponentsInChildren(type, includeInactive).FirstOrDefault();
+        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) =>
+            SelfAndDescendants().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.Live(type)).ToArray();
+        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
+        public T GetComponentInParent<T>(bool includeInactive) => GetComponentsInParent<T>(includeInactive).FirstOrDefault();
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) =>
+            SelfAndAncestors().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.Live(typeof(T))).Cast<T>().ToArray();
+        #endregion
+
+        public static GameObject Find(string name) => Engine.FindGameObject(name);
+        public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
+        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
+        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.LiveGameObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
+        public static GameObject CreatePrimitive(PrimitiveType type) => new GameObject(type.ToString());
+
+        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            foreach (var mb in GetComponents<MonoBehaviour>()) Engine.Message(mb, methodName, value);
+        }
+    }
+
+    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+}

@@ -1,0 +1,9 @@
+// Stand-in for the VInspector package's inspector attributes (the package is not available here):
+// markers only, as they change nothing at run time.
+using System;
+
+namespace VInspector
+{
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method)]
+    public sealed class ShowInInspectorAttribute : Attribute { }
+}
