@@ -16,6 +16,7 @@ namespace Selsarex
             int i = Array.IndexOf(args, "-lineframes");
             if (i >= 0 && i + 1 < args.Length) lineFrames = int.Parse(args[i + 1]);
 
+            Scenes.Register();
             Engine.Start();
             Engine.Frames(lineFrames);
             string line;
