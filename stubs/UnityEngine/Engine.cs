@@ -312,8 +312,9 @@ namespace UnityEngine.StandIn
         internal static MethodInfo FindMethod(Type type, string name)
         {
             if (methodCache.TryGetValue((type, name), out var m)) return m;
-            for (var t = type; t != null && m == null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
-                m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+            // A stand-in's own components (in this assembly) receive messages through their non-public methods, as Unity's do.
+            for (var t = type; t != null && m == null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object); t = t.BaseType)
+                m = t.GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly | (t.Assembly == typeof(Object).Assembly ? 0 : BindingFlags.Public))
                     .Where(x => x.Name == name && x.GetParameters().Length <= 1 && !x.ContainsGenericParameters)
                     .OrderBy(x => x.GetParameters().Length).FirstOrDefault();
             return methodCache[(type, name)] = m;

@@ -166,6 +166,7 @@ namespace MachineLearning {
         
         public void Backpropagate(float[] _inputs, float[] _correctAnswer, float _learningRate) {
             
+            GetDecision(_inputs);
             for (int i = 0; i < layers[layers.Length - 1].nodeArray.Length; i++)
             {
                 float a = layers[layers.Length - 1].nodeArray[i];

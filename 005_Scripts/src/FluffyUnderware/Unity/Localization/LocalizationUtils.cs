@@ -12,6 +12,7 @@ using Debug = UnityEngine.Debug;
 
 namespace LocalizationManagerRuntime
 {
+    using Locale = UnityEngine.Localization.Locale;
     public static class LocalizationUtils
     {
         public static Locale GetEnglishLocale() { return LocalizationSettings.AvailableLocales.Locales.Find(locale => locale.Identifier.Code == "en"); }

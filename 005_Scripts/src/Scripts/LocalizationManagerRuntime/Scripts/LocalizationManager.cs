@@ -54,6 +54,7 @@ namespace LocalizationManagerRuntime
         void     Awake()
         {
             TrySetSingleton();
+            if (Instance == this) StartCoroutine(Awake_Async(0));
         }
 
 
@@ -271,6 +272,11 @@ namespace LocalizationManagerRuntime
             
             _result = result;
             return true;
+        }
+        public static bool TryGetLocalizedString(string keyTable, string keyEntry, out string _translatedKeyEntry, bool _reportNotTranslatedKeyEntryError = true)
+        {
+            _translatedKeyEntry = keyEntry;
+            return TryGetLocalizedString(keyTable, keyEntry, ref _translatedKeyEntry, true, _reportNotTranslatedKeyEntryError);
         }
         public static bool TryGetLocalizedString(string _tableName, long _entryKeyId, ref string _result, bool _unescape = true,
                                                  bool _reportMissingTranslation = true)

@@ -14,10 +14,10 @@ namespace LocalizationManagerRuntime
         [ReadOnly]
         public long EntryKeyId;
         public bool KeyIdFallback = true;
-        public              string GetLocalizedString(string _default = "", bool _unescape = true,
+        public              string GetLocalizedString(string fallback = "", bool _unescape = true,
                                                       bool _reportMissingTranslation = true)
         {
-            string result = _default;
+            string result = fallback;
             if (LocalizationManager.TryGetLocalizedString(this.TableName, this.EntryKeyName, ref result, _unescape,
                                                         _reportMissingTranslation))
                 return result;
@@ -26,6 +26,9 @@ namespace LocalizationManagerRuntime
             
             return result;
         }
+
+        public              string GetLocalizedString(string fallback, bool replace_html_newline, bool glyphs, bool _reportMissingTranslation = true)
+            => GetLocalizedString(fallback, replace_html_newline, _reportMissingTranslation);
 
         bool TryEntryKeyIdFallback(ref string _result, bool _unescape, bool _reportMissingTranslation)
         {
