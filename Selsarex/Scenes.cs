@@ -1,7 +1,6 @@
 // The game's scenes, as the start builds them (no scene files): one builder per scene, in build order.
 // A builder creates the GameObjects and components the scene would hold and wires their serialized
 // fields; the project's own Awake/Start do the rest.
-using System.Reflection;
 using LocalizationManagerRuntime;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -19,11 +18,7 @@ namespace Selsarex
         static void BuildBoot()
         {
             var localization = new GameObject("LocalizationManager").AddComponent<LocalizationManager>();
-            Wire(localization, "localeCodeIndexMap", new[] { "en", "ru" });
+            localization.Set("localeCodeIndexMap", new[] { "en", "ru" });
         }
-
-        /// <summary>Sets a serialized field as the scene file would.</summary>
-        static void Wire(object target, string field, object value) =>
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
     }
 }

@@ -28,12 +28,11 @@ namespace Selsarex.Tests
         void OnLog(string text, string stack, LogType type) => logs.Add($"{type}: {text}");
 
         static Locale LocaleOf(string code) => LocalizationSettings.AvailableLocales.GetLocale(new LocaleIdentifier(code));
-        static void Wire(object target, string field, object value) =>
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         static LocalizationManager NewManager()
         {
-            var manager = new GameObject("LocalizationManager").AddComponent<LocalizationManager>();
-            Wire(manager, "localeCodeIndexMap", new[] { "en", "ru" });
+            LocalizationManager manager;
+            using (Engine.DeferAwake())
+                manager = new GameObject("LocalizationManager").AddComponent<LocalizationManager>().Set("localeCodeIndexMap", new[] { "en", "ru" });
             Engine.Frame();
             return manager;
         }
@@ -111,7 +110,7 @@ namespace Selsarex.Tests
             using (Engine.DeferAwake())
             {
                 localizeEvent = new GameObject("Sign").AddComponent<LocalizeEvent>();
-                Wire(localizeEvent, "localizationUnityEvents", new[] { For("en"), For("ru"), For("zz") });
+                localizeEvent.Set("localizationUnityEvents", new[] { For("en"), For("ru"), For("zz") });
             }
             Assert.Equal("Error: ERROR: Invalid locale code: zz", Assert.Single(logs));   // Awake checks the codes
 
