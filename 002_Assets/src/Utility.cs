@@ -368,8 +368,8 @@ public partial class Utility : NetworkBehaviour, IInteractable
         {
             if (GameLogic.Instance.Rule_AllowTeamUtilityShare)
             {
-                AI _authorPlyrInstance = GameLogic.Instance.GetPlayerNumberAIPlayer(_authorPlayerNumber);
-                AI _ownerPlyrInstance = GameLogic.Instance.GetPlayerNumberAIPlayer(__ownerPlayerNumber);
+                AIPlayer _authorPlyrInstance = GameLogic.Instance.GetPlayerNumberAIPlayer(_authorPlayerNumber);
+                AIPlayer _ownerPlyrInstance = GameLogic.Instance.GetPlayerNumberAIPlayer(__ownerPlayerNumber);
 
                 if (_authorPlyrInstance.TeamNumber != _ownerPlyrInstance.TeamNumber)
                 {
@@ -449,7 +449,7 @@ public partial class Utility : NetworkBehaviour, IInteractable
 
     /// <summary>   Validates a CLIENT REQUEST. Only allowed remotely (such as via NTCRPG/ServerRpc) or manually overriden with try-catch blocks.
     /// <para/> Initializes the attempt for the player to determine whether or not they can execute delayed commands.        </summary>
-    private bool ValidateRequest_Execute(MatrixCoordinates _matrixCoords, int _authorPlayerNumber, bool _log)
+    private bool ValidateRequest_Execute(MatrixCoordinates _matrixCoords, int _authorPlayerNumber, bool _log = false)
     {
         string funcName = $"P{_authorPlayerNumber}.Utility.{utilityType}.{nameof(ValidateRequest_Execute)}({_matrixCoords}): ";
 
@@ -516,8 +516,8 @@ public partial class Utility : NetworkBehaviour, IInteractable
         {
             if (GameLogic.Instance.Rule_AllowTeamUtilityShare)
             {
-                AI _authorPlyrInstance = GameLogic.Instance.GetPlayerNumberAIPlayer(_authorPlayerNumber);
-                AI _ownerPlyrInstance = GameLogic.Instance.GetPlayerNumberAIPlayer(__ownerPlayerNumber);
+                AIPlayer _authorPlyrInstance = GameLogic.Instance.GetPlayerNumberAIPlayer(_authorPlayerNumber);
+                AIPlayer _ownerPlyrInstance = GameLogic.Instance.GetPlayerNumberAIPlayer(__ownerPlayerNumber);
 
                 if (_authorPlyrInstance.TeamNumber != _ownerPlyrInstance.TeamNumber)
                 {
@@ -558,7 +558,7 @@ public partial class Utility : NetworkBehaviour, IInteractable
         switch (UtilityTypeSwitch)
         {
             //CARD
-            case UtilityType.BearTrap:
+            case UtilityType.X_BearTrap:
                 if (TryInterpretInputValuesAsAcreCard(_column, _row, out AcreCard __cardTargetBT)
                     && Validate_BearTrap(__cardTargetBT, _log)) return true;
 
@@ -621,7 +621,7 @@ public partial class Utility : NetworkBehaviour, IInteractable
         switch (UtilityTypeSwitch)
         {
             //CARD
-            case UtilityType.BearTrap: /*-------------------------------------------*/
+            case UtilityType.X_BearTrap: /*-------------------------------------------*/
 
                 if (TryInterpretInputValuesAsAcreCard(_column, _row, out AcreCard __cardTargetBT))
                 {

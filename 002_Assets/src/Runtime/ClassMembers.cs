@@ -213,27 +213,21 @@ namespace DalmeTia
 
             switch (_type)
             {
-                case AcreEvent.None:
+                case AcreEvent.Blank:
                     cardDeckCountByType = CardDeck.CardSuitCount.Blanks;
                     break;
                 case AcreEvent.Redraw:
                     cardDeckCountByType = CardDeck.CardSuitCount.Redraws;
                     break;
-                case AcreEvent.Utility:
+                case AcreEvent.FoundUtility:
                     cardDeckCountByType = CardDeck.CardSuitCount.Utilities;
                     break;
-                case AcreEvent.Assistance:
-                    throw new NotSupportedException();
-                case AcreEvent.Prevent:
-                    throw new NotSupportedException();
-                case AcreEvent.Advantage:
-                    throw new NotSupportedException();
                 default:
                     break;
             }
 
             foreach (AcreCard acreCard in CardDeck.AcreCards)
-                if (acreCard.AcreEvent == _type && acreCard.IsOnFire)
+                if ((AcreEvent)acreCard.AcreEvent == _type && acreCard.IsOnFire)
                     cardDeckCountByType--;
 
             return cardDeckCountByType;

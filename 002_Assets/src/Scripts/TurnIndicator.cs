@@ -1156,9 +1156,9 @@ public partial class TurnIndicator : NetworkBehaviour
     string GetCardCountString()
     {
         string color = "#" + UnityEngine.ColorUtility.ToHtmlStringRGB(defNameTagColor);
-        string str = $"{StrOps.RttSprite_("alpha_utility", color)}{GameLogic.Instance.RemainingCountCardOfType(AcreEvent.UTILITY)}";
-        str += $" {StrOps.RttSprite_("alpha_redraw", color)}{GameLogic.Instance.RemainingCountCardOfType(AcreEvent.REDRAW)}";
-        str += $" {StrOps.RttSprite_("alpha_flame", color)}{GameLogic.Instance.RemainingCountCardOfType(AcreEvent.FLAME)}";
+        string str = $"{StrOps.RttSprite_("alpha_utility", color)}{GameLogic.Instance.RemainingCountCardOfType(AcreEvent.FoundUtility)}";
+        str += $" {StrOps.RttSprite_("alpha_redraw", color)}{GameLogic.Instance.RemainingCountCardOfType(AcreEvent.Redraw)}";
+        str += $" {StrOps.RttSprite_("alpha_flame", color)}{GameLogic.Instance.RemainingCountCardOfType(AcreEvent.Blank)}";
         return RttFont(str, "repetition-scrolling TMP_RC");
     }
     #endregion

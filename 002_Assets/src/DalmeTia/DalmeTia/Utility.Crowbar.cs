@@ -50,7 +50,7 @@ namespace DalmeTia
                     shelfSlotStoredUtility = _shelfSlot.StoredUtility;
                 }
 
-                UtilityType l_stolenUtilityType = UtilityType.None;
+                UtilityType l_stolenUtilityType = (UtilityType)(-1);
                 try { l_stolenUtilityType = _shelfSlot.StoredUtility.utilityType; } catch { }
 
                 int CROWBAR_VISIBLE_FRAME = 54; // 55th frame shows the Crowbar.
@@ -486,7 +486,7 @@ namespace DalmeTia
                 }
 
                 if (GameLogic.Instance.OngoingDelivery
-                    || _stolenUtilityType == UtilityType.Shield)
+                    || _stolenUtilityType == UtilityType.Crowbar)
                 {
                     UtilityShelf l_utilityShelf = _refLocker.UtilityShelf;
 
@@ -509,7 +509,7 @@ namespace DalmeTia
 
         private void InitSpecialCrowbar()
         {
-            if (UtilityType != UtilityType.Shield)
+            if (UtilityType != UtilityType.Crowbar)
             {
                 return;
             }

@@ -103,7 +103,7 @@ namespace DalmeTia
             transform.position = l_aip.transform.position + l_aip.transform.TransformDirection(holdLocalPos);
         }
 
-        public void DropThisUtility(bool _enableCollision)
+        public void DropThisUtility(bool _enableCollision = true)
         {
             Utility l_workingRef = HeldUtility;
 

@@ -126,7 +126,7 @@ namespace DalmeTia
         #endregion
 
         #region IInteractable/Establish State events
-        void IInteractable.SetState(UseState _newState) => State = _newState;
+        void SetState(UseState _newState) => State = _newState;
         #endregion
         #region IInteractable events
 

@@ -96,25 +96,13 @@ namespace DalmeTia
         {
             switch (UtilityTypeSwitch)
             {
-                case UtilityType.FlatsPass:
-                    return CameraController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
-                
-                case UtilityType.SubdivisionPass:
-                    return CameraController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
-
-                case UtilityType.AirSupply:
-                    return CameraController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
-
-                case UtilityType.WaterCoolerJug:
+                case UtilityType.Water:
                     return CameraController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
                 
                 case UtilityType.Crowbar:
                     return ControllerNav_TryCPUAutoTarget_wCrowbar();
 
-                case UtilityType.QuarantineZone:
-                    return CameraController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
-                
-                case UtilityType.DecreeOfClitInc:
+                case UtilityType.Arson:
                     return CameraController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
                 
                 default:
@@ -126,10 +114,10 @@ namespace DalmeTia
         {
             switch (UtilityTypeSwitch)
             {
-                case UtilityType.WaterCoolerJug:
+                case UtilityType.Water:
                     return ControllerNav_TryAutoTarget_wWater();
                 
-                case UtilityType.DecreeOfClitInc:
+                case UtilityType.Arson:
                     return ControllerNav_TryAutoTarget_wArson();
                 
                 default:
@@ -149,7 +137,7 @@ namespace DalmeTia
         
         private bool ControllerNav_TryAutoTarget_wArson()
         {
-            Player leadingEnemy = GameLogic.Instance.LocalClientAIPlayer.GetLeadingEnemy();
+            AIPlayer leadingEnemy = GameLogic.Instance.LocalClientAIPlayer.GetLeadingEnemy();
             AcreCard[] availableCards = leadingEnemy.GetFieldCards();
 
             if (TryAutoTargetCards(availableCards)) return true;

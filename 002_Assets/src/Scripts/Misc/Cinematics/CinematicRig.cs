@@ -17,7 +17,7 @@ using static XtraOps.NetworkOps;
 using static XtraOps.UniTaskOps;
 using static XtraOps.OpsVector3;
 using static BraleDor.CommandManager;
-using LorvotiaSteamUtils;
+using static LorvotiaSteamUtils;
 using XtraOps;
 using static XtraOps.CollectionOps;
 using UnityEngine.Rendering.Universal;

@@ -17,6 +17,7 @@ public class UIMenuError : MonoBehaviour
     [System.Serializable]
     public enum DCReasons : byte
     {
+        None,
         Disbanded,
         Kicked,
         ClientLeftRoom,

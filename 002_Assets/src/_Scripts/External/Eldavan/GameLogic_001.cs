@@ -313,17 +313,17 @@ namespace DalmeTia
         #endregion
 
 
-        void Log(string _message)
+        void Log(string _message, bool ServerOnly = false, bool ClientOnly = false)
         {
-            if (!GameConfig.IsDevConsoleEnabled())
+            if (!GameConfig.IsDevConsoleEnabled() || (ServerOnly && !ClientOnly && !IsServer) || (ClientOnly && !ServerOnly && IsServer))
                 return;
 
             BraleDor.DebugConsole.Log(GetType(), _message, gameObject);
         }
 
-        void LogWarning(string _message)
+        void LogWarning(string _message, bool ServerOnly = false, bool ClientOnly = false)
         {
-            if (!GameConfig.IsDevConsoleEnabled())
+            if (!GameConfig.IsDevConsoleEnabled() || (ServerOnly && !ClientOnly && !IsServer) || (ClientOnly && !ServerOnly && IsServer))
                 return;
 
             BraleDor.DebugConsole.LogWarning(GetType(), _message, gameObject);

@@ -376,7 +376,7 @@ namespace DalmeTia
 
         // This AIPlayer's Domain + Unaligned Cards == GetFieldCards()
         // This AIPlayer's Domain - Unaligned Cards == GetAllyFieldCards()
-        public AcreCard[] GetFieldCards(bool _includeMutualCards)
+        public AcreCard[] GetFieldCards(bool _includeMutualCards = true)
         {
             if (_includeMutualCards) return GameLogic.Instance.GetFieldCardsWithinDomainOfPlayer(PlayerNumber);
             else                     return GameLogic.Instance.GetFieldCardsWithinDomainOfPlayer(PlayerNumber).Where(card => !card.IsMutualCard).ToArray();
@@ -394,7 +394,7 @@ namespace DalmeTia
             return ownFieldCards.ToArray();
         }
 
-        public AcreCard[] GetEnemyFieldCards(bool _includeMutualCards)
+        public AcreCard[] GetEnemyFieldCards(bool _includeMutualCards = true)
         {
             List<AcreCard> enemyFieldCards = new List<AcreCard>();
             for (int i = 0; i < GameLogic.Instance.FieldCards.Length; i++)
@@ -686,7 +686,7 @@ namespace DalmeTia
 
             switch (_utility.UtilityTypeSwitch)
             {
-                case UtilityType.BearTrap:
+                case UtilityType.X_BearTrap:
                 shouldUse       = ShouldUseBearTrap(out _acreCardIndex);
                 _targetCoords   = GameLogic.Instance.FieldCards.CoordsAtFlatIndex(_acreCardIndex);
                 break;
@@ -720,8 +720,6 @@ namespace DalmeTia
                 break;
 
                 // Land-Onkeep Utilities
-                case UtilityType.Fire:
-                break;
                 default: break;
             }
 
@@ -1649,7 +1647,7 @@ namespace DalmeTia
             // All remaining cards of given type
             int potentialTypedCardsInDeck   = CountRemainingCardsOfType(_acreEvent);
             if (potentialTypedCardsInDeck   < 1) return 0; // Skip all the fluff if no remaining cards of there type
-            int totalCardsInDeckButGiven    = CountRemainingCardsOfType(AcreEvent.Nothing, AcreEvent.Redraw, AcreEvent.FoundUtility);
+            int totalCardsInDeckButGiven    = CountRemainingCardsOfType(AcreEvent.Blank, AcreEvent.Redraw, AcreEvent.FoundUtility);
             if (totalCardsInDeckButGiven    < 1) return 0;
 
             // Subtract known cards by these parameters
@@ -1947,7 +1945,7 @@ namespace DalmeTia
             else ElabNewline();
 
             AddElab($"Confidence in finding a utility with the remaining number of spyglasses in the AI's inventory?");
-            int remainingDeckCount  = CountRemainingCardsOfType(AcreEvent.FoundUtility, AcreEvent.Nothing, AcreEvent.Redraw);
+            int remainingDeckCount  = CountRemainingCardsOfType(AcreEvent.FoundUtility, AcreEvent.Blank, AcreEvent.Redraw);
             int remainingVisions    = CountRemainingCardsOfType(AcreEvent.FoundUtility);
             int eliminatedSpyglasses = CountOfEliminatedCardsFromMemory(AcreEvent.FoundUtility, ac => true);
             remainingDeckCount -= eliminatedSpyglasses;

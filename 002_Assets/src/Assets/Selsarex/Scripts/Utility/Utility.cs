@@ -78,7 +78,6 @@ namespace DalmeTia {
             }
         }
 
-        bool goAhead = false;
         [ClientRpc]
         void GoAhead_ClientRpc(ClientRpcParams _clientRpcParams = default) { goAhead = true; }
         async UniTask AwaitServerGoAhead_Async() { while (!goAhead) { await UniTask.Yield(PlayerLoopTiming.FixedUpdate); } goAhead = false; }
@@ -88,7 +87,6 @@ namespace DalmeTia {
             get { return utilityType; }
         }
 
-        static UtilityType[] legalUtilityTypes_c = null;
         public static UtilityType[] LegalUtilityTypes {
             get { if (legalUtilityTypes_c != null) return legalUtilityTypes_c;
                 legalUtilityTypes_c = EnumOps.GetAllValues<UtilityType>()
@@ -117,11 +115,11 @@ namespace DalmeTia {
             if (!RaycastHitGameObject(out GameObject _gameObject)) return "";
             
             if (_gameObject.TryGetComponent(out AcreCard acreCard)) {
-                if (utilityType == UtilityType.X_Hatchet_Reclaimed) return ""; // Using an Axe already? Cannot inspect more!
+                if (utilityType == UtilityType.Crowbar) return ""; // Using an Axe already? Cannot inspect more!
                 MatrixCoordinates coords = GameLogic.Instance.MatrixCoordsOfAcreCard(acreCard);
                 ValidateRequest_Execute(coords, NetworkCustomUtilities.Instance.LocalClientPlayerNumber);
                 acreCard.ForceFocusState();
-                if (utilityType != UtilityType.X_Hatchet_Reclaimed && GameLogic.Instance.OngoingDelivery)
+                if (utilityType != UtilityType.Crowbar && GameLogic.Instance.OngoingDelivery)
                     return LK_InspectText_Utility_DeliveryBlock.GetLocalizedString("Cannot use this during delivery!");
                 return desc_acreCard;
             } 
@@ -129,7 +127,7 @@ namespace DalmeTia {
                 locker.Inspect();
                 if (locker.IsLocked) {
                     string desc = "LOCKER\n<color=#00000000>InputGlyph.Use</color> Break open";
-                    if (utilityType == UtilityType.X_Hatchet_Reclaimed) {
+                    if (utilityType == UtilityType.Crowbar) {
                         Validate_Crowbar(locker, ref desc);
                         return desc;
                     }
@@ -261,7 +259,7 @@ namespace DalmeTia {
         bool WasItALocker(GameObject _gameObject) {
             if (!_gameObject.TryGetComponent(out Locker locker)) return false;
             if (locker.IsLocked || !locker.IsAccessibleToPlayer(GameLogic.Instance.LocalClientPlayerNumber)) {
-                if (utilityType != UtilityType.X_Hatchet_Reclaimed) { // Not Using Crowbar
+                if (utilityType != UtilityType.Crowbar) { // Not Using Crowbar
                     CameraController.Instance.SFX_Deny();
                     return true; }
                 // Using Crowbar

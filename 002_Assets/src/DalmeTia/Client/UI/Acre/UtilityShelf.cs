@@ -576,7 +576,7 @@ namespace DalmeTia
 			GameObject netObj = null;
 			switch (_utilityType)
 			{
-				case UtilityType.BearTrap:
+				case UtilityType.X_BearTrap:
 					netObj = utilityPrefabNetObjs.BearTrap;
 					break;
 				case UtilityType.Hatchet:
@@ -594,16 +594,16 @@ namespace DalmeTia
 				case UtilityType.Crowbar:
 					netObj = utilityPrefabNetObjs.Crowbar;
 					break;
-				case UtilityType.Key:
+				case UtilityType.X_Key:
 					netObj = utilityPrefabNetObjs.Key;
 					break;
-				case UtilityType.Deck:
+				case UtilityType.X_Deck:
 					netObj = utilityPrefabNetObjs.Deck;
 					break;
-				case UtilityType.FiremanMask:
+				case UtilityType.X_FiremanMask:
 					netObj = utilityPrefabNetObjs.FiremanMask;
 					break;
-				case UtilityType.Padlock:
+				case UtilityType.X_Padlock:
 					netObj = utilityPrefabNetObjs.Padlock;
 					break;
 			}

@@ -112,7 +112,7 @@ namespace DalmeTia
             acreCards.Randomize();
         }
 
-        public bool TryDrawNextUnusedCard(out AcreCard _acreCard, bool _setActive)
+        public bool TryDrawNextUnusedCard(out AcreCard _acreCard, bool _setActive = true)
         {
             _acreCard = null;
             foreach (AcreCard c in GetUnusedCards())
@@ -186,7 +186,7 @@ namespace DalmeTia
             int cardsCount = AcreCards.Length;
             switch (_type)
             {
-                case BraleDor.AcreEvent.Nothing:
+                case BraleDor.AcreEvent.Blank:
                     return CardSuitCount.Blanks;
                 case BraleDor.AcreEvent.Redraw:
                     return CardSuitCount.Redraws;

@@ -16,7 +16,7 @@ namespace DalmeTia
 {
     public partial class Utility : NetworkBehaviour, IInteractable
     {
-        private async UniTaskVoid AI_UtilityFunction_Crowbar_RT(Locker _shelfSlot)
+        private async UniTaskVoid UtilityFunction_Crowbar_RT(Locker _shelfSlot)
         {
             try
             {
@@ -36,7 +36,7 @@ namespace DalmeTia
 
 
 
-        private async UniTaskVoid AI_UtilityFunction_Arson_RT(AcreCard _acreCard)
+        private async UniTaskVoid UtilityFunction_Arson_ThirdPerson_RT(AcreCard _acreCard)
         {
             try
             {
@@ -395,7 +395,7 @@ namespace DalmeTia
                 if (IsServer && GameLogic.Instance.IsCurrentPlayerAIPlayer())
                 {
                     AI_UtilityFunctionRoutineComplete(
-                            falseStatus: true
+                            _isTurnExpired: true
                         );
                 }
 
