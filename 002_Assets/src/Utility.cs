@@ -7,7 +7,6 @@ using UnityEngine;
 using BraleDor;
 using XtraOps;
 using XtraOps.Types;
-using static XtraOps.AsyncOps;
 
 namespace DalmeTia
 {

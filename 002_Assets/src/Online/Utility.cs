@@ -6,7 +6,6 @@ using Cysharp.Threading.Tasks;
 using BraleDor;
 using Unity.Netcode;
 using TransformOps = XtraOps.TransformOps;
-using static Unity.Collections.AllocatorManager;
 
 
 

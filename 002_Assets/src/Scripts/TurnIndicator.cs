@@ -5,7 +5,6 @@ using System.Collections;
 using DalmeTia;
 using MyBox;
 using XtraOps;
-using AssFist.Steamworks;
 using System.Linq;
 using System.Collections.Generic;
 using System;

@@ -16,10 +16,8 @@ using MyBox;
 using static XtraOps.Ops;
 using static XtraOps.OpsVector3;
 using static XtraOps.AnimatorOps;
-using static XtraOps.WaitOps;
 using static XtraOps.MathOps;
 using static XtraOps.CollectionOps;
-using static DalmeTia.Ops_Network;
 namespace DalmeTia
 {
     public partial class Utility : NetworkBehaviour, IInteractable
@@ -132,7 +130,7 @@ namespace DalmeTia
                 while (cinematicRig.Animator.GetCurrentFrame() < 68) //Extend top end to start early
                 {
                     lookT = GetProgress01(frameStart, 68, cinematicRig.Animator.GetCurrentFrame());
-                    CameraController.Instance.LookAtPoint(lookAtBone.transform.position, lookFromPosition, lookFOV, rigLerp: true);
+                    CameraController.Instance.LookAtPoint(lookAtBone.transform.position, lookFromPosition, lookFOV, true);
                     SFXSourcePool.Instance.SetAmgMusicLowpass(Mathf.Lerp(22000f, 250f, Mathf.Lerp(0, 1f, lookT)));
                     
                     float interpolant = ELerpN(0, 1f, lookT, 0.33333334f);
@@ -150,7 +148,7 @@ namespace DalmeTia
 
                 while (cinematicRig.Animator.GetCurrentFrame() < 87)
                 {
-                    CameraController.Instance.LookAtPoint(lookAtBone.transform.position, lookFromPosition, lookFOV, rigLerp: true);
+                    CameraController.Instance.LookAtPoint(lookAtBone.transform.position, lookFromPosition, lookFOV, true);
                     await UniTask.Yield(PlayerLoopTiming.Update); 
                 }
 
@@ -158,7 +156,7 @@ namespace DalmeTia
                 Time.timeScale *= 0.5f; //len88
                 while (cinematicRig.Animator.GetCurrentFrame() < 88)
                 {
-                    CameraController.Instance.LookAtPoint(lookAtBone.transform.position, lookFromPosition, lookFOV, rigLerp: true);
+                    CameraController.Instance.LookAtPoint(lookAtBone.transform.position, lookFromPosition, lookFOV, true);
                     await UniTask.Yield(PlayerLoopTiming.Update);
                 }
 
@@ -166,7 +164,7 @@ namespace DalmeTia
                 StartCoroutine(AI_Water_PinPull_RT(15));
                 while (cinematicRig.Animator.GetCurrentFrame() < 107)
                 {
-                    CameraController.Instance.LookAtPoint(lookAtBone.transform.position, lookFromPosition, lookFOV, rigLerp: true);
+                    CameraController.Instance.LookAtPoint(lookAtBone.transform.position, lookFromPosition, lookFOV, true);
                     await UniTask.Yield(PlayerLoopTiming.Update);
                 }
             
@@ -176,7 +174,7 @@ namespace DalmeTia
 
                 while (cinematicRig.Animator.GetCurrentFrame() < 121)
                 {
-                    CameraController.Instance.LookAtPoint(transform.position, lookFromPosition, lookFOV, rigLerp: true);
+                    CameraController.Instance.LookAtPoint(transform.position, lookFromPosition, lookFOV, true);
                     await UniTask.Yield(PlayerLoopTiming.Update);
                 }
                 cinematicRig.ClearParentConstraintSources(gameObject, true);
@@ -194,7 +192,7 @@ namespace DalmeTia
                     transform.position = ELerpVector3(iPosition, fPosition, lerpAlpha, 0.5f); // line (121-2)
                     transform.eulerAngles = LerpAngles(iRotation, fRotation.eulerAngles, Ops.ELerp(0, 1f, lerpAlpha, 0.5f)); // len2
                     
-                    CameraController.Instance.LookAtPoint(transform.position, lookFromPosition, lookFOV, rigLerp: true);
+                    CameraController.Instance.LookAtPoint(transform.position, lookFromPosition, lookFOV, true);
                     await UniTask.Yield(PlayerLoopTiming.Update); // Intentional (len 2)
                 }
                 transform.position = fPosition;
@@ -219,7 +217,7 @@ namespace DalmeTia
                 // Reorient camera to prepare for card burning:
                 Vector3 lookDirection = _acreCard.transform.TransformDirection(_acreCard.Flip_lookFromLocalPoint);
                 lookDirection = Quaternion.AngleAxis(180f, _acreCard.transform.forward) * _acreCard.transform.TransformDirection(_acreCard.Flip_lookFromLocalPoint);
-                CameraController.Instance.LookAtPoint(_acreCard.transform.position, _acreCard.transform.position + lookDirection, 70f, rigLerp: true);
+                CameraController.Instance.LookAtPoint(_acreCard.transform.position, _acreCard.transform.position + lookDirection, 70f, true);
                 await UniTask.Yield(PlayerLoopTiming.FixedUpdate);
                 for (int i = 0; i < 25; i++) //25tck
                 {
@@ -252,7 +250,7 @@ namespace DalmeTia
                     aiPlayer.SpyglassMemoryAdmit(_acreCard);
                 }
                 float replacementFinishTime = Time.fixedTime + 1f; //Max 1s wait for replace-on-field to complete
-                GameLogic.Instance.ReplaceCardOnField(_acreCard, ReplacementResolution: 50);
+                GameLogic.Instance.ReplaceCardOnField(_acreCard, 50);
                 
                 await UniTask.Yield(PlayerLoopTiming.FixedUpdate); //Wait 1 tick so the anim starts
                 

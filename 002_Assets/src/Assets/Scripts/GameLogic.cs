@@ -1,10 +1,8 @@
 #define DEBUGMODE
 
 using System;
-using QuickOutline;
 using UnityEngine;
 using XtraOps;
-using Arson.ChipScape.Gameboard;
 using Unity.Netcode;
 using System.Linq;
 
@@ -13,17 +11,10 @@ using static XtraOps.CollectionOps;
 using Cysharp.Threading.Tasks;
 using BraleDor;
 using XtraOps.Types;
-using XtraOps.Singletons;
-using DalmeTia.Helpers;
-using DalmeTia.Types;
-using static BraleDor.ArsonMath;
 using static BraleDor.DebugConsole;
 using static XtraOps.OpsVector3;
-using static XtraOps.OpsTransform;
 using static XtraOps.NetworkOps;
-using static DalmeTia.StackingHelpers;
 
-using CompactedHitResults = BraleDor.CompactedArrayTools.CompactedHitResults.CompactedHitResult;
 
 namespace DalmeTia
 {

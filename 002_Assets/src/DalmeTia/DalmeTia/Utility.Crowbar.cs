@@ -1,5 +1,6 @@
 using System;
 using Cysharp.Threading.Tasks;
+using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.Rendering.Universal;
 using XtraOps;
@@ -168,7 +169,7 @@ namespace DalmeTia
                     128, 0.0f, 0.33333333f, 0.0f, AudioRolloffMode.Logarithmic,
                     1.0f, 500.0f);
 
-                AudioSFX l_sfx0 = SFXSourcePool.Instance.SpawnSFX(transform.position, audioSFXes[4], false,
+                AudioSource l_sfx0 = SFXSourcePool.Instance.SpawnSFX(transform.position, audioSFXes[4], false,
                     false, false, false, false,
                     128, 0.0f, 0.33333333f, 0.0f, AudioRolloffMode.Logarithmic,
                     1.0f, 500.0f);

@@ -1,8 +1,6 @@
-using Unity.Collections;
 using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using static XtraOps.ReflectionOps;
 
 namespace __GEN
 {

@@ -6,6 +6,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using XtraOps;
 using MyBox;
+using ReadOnlyAttribute = MyBox.ReadOnlyAttribute;
 using BraleDor;
 using UnityEngine.InputSystem;
 using Cysharp.Threading.Tasks;

@@ -11,11 +11,10 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using VInspector;
 using XtraOps;
-using XtraOps.UI;
 using Math = System.Math;
 
-using ResultEnum = Steamworks.Data.Result;
-using MemberPerm = DalmeTia.PlayerPermissions;
+using ResultEnum = Steamworks.Result;
+using Image = UnityEngine.UI.Image;
 using Member = Steamworks.Friend;
 
 namespace DalmeTia

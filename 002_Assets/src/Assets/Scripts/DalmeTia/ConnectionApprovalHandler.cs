@@ -1,5 +1,4 @@
 using BraleDor;
-using Netcode.Extensions;
 using System;
 using System.Collections.Generic;
 using Unity.Netcode;

@@ -5,7 +5,6 @@ using System.Linq;
 using BraleDor;
 using Cysharp.Threading.Tasks;
 using MyBox;
-using QuickOutline;
 using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -419,7 +418,7 @@ namespace DalmeTia
                     if (await UniTaskOps.Yield_WhileAlive(CTOD, this, 15)) return;
                 }
                 
-                await currentAIPlayerCrig.PlayAnimation_AwaitFinish_Async(1, cumFrameRate_ms: 0.5f);
+                await currentAIPlayerCrig.PlayAnimation_AwaitFinish_Async(1, 0.5f);
                 
                 if (await UniTaskOps.Yield_WhileAlive(CTOD, this, GameLogic.Instance.CameraLookAwaitTicks/2)) return;
 

@@ -7,8 +7,9 @@ using TMPro;
 using BraleDor;
 using VInspector;
 using XtraOps;
-using XtraOps.DebugOps;
+using static XtraOps.DebugOps;
 using UnityEngine;
+using DalmeTia;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.Rendering.Universal;
@@ -567,7 +568,7 @@ public class ControllerNav : MonoBehaviour
         return true;
     }
 
-    public bool IsControlNavAValidFallbackTarget(Camera _camera, bool _checkRaycast)
+    public bool IsControlNavAValidFallbackTarget(Camera _camera, bool _checkRaycast = true)
     {
         if (!AllowFallbackTargeting)
             return false;

@@ -3,6 +3,7 @@ using Cysharp.Threading.Tasks;
 using UnityEngine;
 using VInspector;
 using MyBox;
+using ReadOnlyAttribute = MyBox.ReadOnlyAttribute;
 using TMPro;
 using UnityEngine.Serialization;
 using Random = UnityEngine.Random;

@@ -1,28 +1,17 @@
 using Cysharp.Threading.Tasks;
-using Netcode.Extensions;
-using QuickOutline;
 using System;
 using System.Linq;
 using TMPro;
-using Unity.Collections;
 using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.Rendering;
-using Utilities;
 using XtraOps;
 using static DalmeTia.NetworkCustomUtilities;
-using static BraleDor.AI;
 using static BraleDor.DebugConsole;
-using static BraleDor.HighPerformanceUpdates;
-using static XtraOps.ScriptingOps;
-using static XtraOps.AttributeOps;
-using static XtraOps.Math;
 using static XtraOps.StrOps;
 using static XtraOps.ObjOps;
 using static XtraOps.NetworkOps;
-using static XtraOps.PhysicsOps;
 using static XtraOps.CollectionOps;
-using static XtraOps.UiOps;
 using BraleDor;
 
 namespace DalmeTia

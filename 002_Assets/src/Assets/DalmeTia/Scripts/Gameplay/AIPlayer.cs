@@ -6,10 +6,8 @@ using System.Threading;
 using MyBox;
 using XtraOps;
 using UnityEngine;
-using XtraOps.Effects;
 using XtraOps.Types;
 using BraleDor;
-using BraleDor.PlayerManagementRoot;
 using Cysharp.Threading.Tasks;
 using System.Linq;
 using System.Text;
@@ -218,7 +216,7 @@ namespace DalmeTia
                     return;
                 }
                 
-                await cinematicRig.NetPlayAnimation_AwaitFinish_Async(2, flip_postwait: 0.5f);
+                await cinematicRig.NetPlayAnimation_AwaitFinish_Async(2, 0.5f);
 
                 AcreCard chosenCard = ChooseCardToFlip();
 
@@ -233,7 +231,7 @@ namespace DalmeTia
                     if (await UniTaskOps.Yield_WhileAlive(CTOD, this, waitForTimingUpdate: PlayerLoopTiming.FixedUpdate)) return;
                 }
 
-                await cinematicRig.NetPlayAnimation_AwaitFinish_Async(8, flip_postwait: 0.5f);
+                await cinematicRig.NetPlayAnimation_AwaitFinish_Async(8, 0.5f);
                 cinematicRig.NetPlayAnimation_STCRpc(0);
 
                 isTurnInProgress = false;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading;
 using BraleDor;
-using AssFist.Steamworks;
 using Cysharp.Threading.Tasks;
 using MyBox;
 using Unity.Netcode;

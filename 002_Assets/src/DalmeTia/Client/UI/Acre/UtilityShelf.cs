@@ -13,7 +13,6 @@ using XtraOps.Types;
 using static XtraOps.DebugOps;
 using static XtraOps.CollectionOps;
 using Object = UnityEngine.Object;
-using static DalmeTia.AcreCardAccessor;
 using static XtraOps.NetworkOps;
 using MyBox;
 

@@ -8,10 +8,7 @@ using VInspector;
 using static BraleDor.FInitUtils;
 
 //Namespaces make getters and setters on enums easier
-using static BraleDor.FocusState;
-using static BraleDor.PlayerAlly;
 using static BraleDor.AcreEvent;
-using static DalmeTia.UI_GameLog;
 using BraleDor;
 
 namespace DalmeTia

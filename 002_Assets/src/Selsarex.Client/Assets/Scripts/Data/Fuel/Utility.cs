@@ -4,12 +4,9 @@ using System.Linq;
 using Unity.Netcode;
 using UnityEngine;
 using static XtraOps.AnimatorOps;
-using static XtraOps.AudioAidsOps;
 using static XtraOps.CollectionOps;
 using static XtraOps.MaterialOps;
-using static XtraOps.NetOps;
 using static XtraOps.Ops;
-using static XtraOps.UtilOps;
 
 
 namespace DalmeTia
@@ -166,17 +163,17 @@ namespace DalmeTia
                 FixPOV(ref _viewpoint);
 
 
-                await _cinematicRig.PlayAnimation_AwaitStart_Async((int)INTERACTION_TYPE.UTILITY, speed: 0.5f);
+                await _cinematicRig.PlayAnimation_AwaitStart_Async((int)INTERACTION_TYPE.UTILITY, 0.5f);
 
 
                 // Setting the CAMERA for the first shot
                 CameraController.Instance.LookAtPoint
                 (
-                 lookAtPoint: GameLogic.Instance.GetCurrentAIPlayer().transform.TransformPoint(new Vector3(0f, 1f, -0.2581864f)),
-                 lookFromPoint: GameLogic.Instance.GetCurrentAIPlayer().transform.TransformPoint(new Vector3(0.446f, 0.95f, 0.4f)),
-                 FOV: 70,
-                 _falseSmooth: false,
-                 _falseHold: false
+                 GameLogic.Instance.GetCurrentAIPlayer().transform.TransformPoint(new Vector3(0f, 1f, -0.2581864f)),
+                 GameLogic.Instance.GetCurrentAIPlayer().transform.TransformPoint(new Vector3(0.446f, 0.95f, 0.4f)),
+                 70,
+                 false,
+                 false
                 );
 
                 while (GetCurrentFrame(_cinematicRig.Animator, layer: 0) < _utilityVisiblityFrame)
@@ -202,11 +199,11 @@ namespace DalmeTia
                 // Setting the CAMERA for holding the matchstick
                 CameraController.Instance.LookAtPoint
                 (
-                 lookAtPoint: GameLogic.Instance.GetCurrentAIPlayer().transform.TransformPoint(new Vector3(0f, 0.8968315f, 0.40081024f)),
-                 lookFromPoint: GameLogic.Instance.GetCurrentAIPlayer().transform.TransformPoint(new Vector3(0.375f, 0.7718315f, 0.8508148f)),
-                 FOV: 70,
-                 _falseSmooth: false,
-                 _falseHold: false
+                 GameLogic.Instance.GetCurrentAIPlayer().transform.TransformPoint(new Vector3(0f, 0.8968315f, 0.40081024f)),
+                 GameLogic.Instance.GetCurrentAIPlayer().transform.TransformPoint(new Vector3(0.375f, 0.7718315f, 0.8508148f)),
+                 70,
+                 false,
+                 false
                 );
 
                 while (GetCurrentFrame(_cinematicRig.Animator, layer: 0) < _gasolineVFX_Frame)
@@ -281,7 +278,7 @@ namespace DalmeTia
 
 
                 HandleModelFading(0);
-                _cinematicRig.ClearParentConstraintSources(gameObject, falseWorldPositionStays: true);
+                _cinematicRig.ClearParentConstraintSources(gameObject, true);
 
 
                 // Activating the utility's projectile counterpart
@@ -310,7 +307,7 @@ namespace DalmeTia
                     await UniTask.Yield(PlayerLoopTiming.Update);
                 }
 
-                _cinematicRig.ClearParentConstraintSources(_utilityProjectile, falseWorldPositionStays: true);
+                _cinematicRig.ClearParentConstraintSources(_utilityProjectile, true);
 
                 // Get me the thrower position
                 Vector3 startPoint = _utilityProjectile.transform.position;
@@ -379,14 +376,14 @@ namespace DalmeTia
                     await UniTask.Yield(PlayerLoopTiming.FixedUpdate);
                 }
 
-                while (!_cinematicRig.IsCurrentClipFinished(layer: 0))
+                while (!_cinematicRig.IsCurrentClipFinished(0))
                 { await UniTask.Yield(PlayerLoopTiming.Update); }
 
                 // Resuming normal operations
                 _cinematicRig.PlayAnimation((int)INTERACTION_TYPE.UTILITY);
                 await UniTask.Yield(PlayerLoopTiming.FixedUpdate);
 
-                while (!_cinematicRig.IsCurrentClipFinished(layer: 0))
+                while (!_cinematicRig.IsCurrentClipFinished(0))
                 { await UniTask.Yield(PlayerLoopTiming.Update); }
 
                 _cinematicRig.PlayAnimation((int)ALL_ANIMATIONS.IDLE1);

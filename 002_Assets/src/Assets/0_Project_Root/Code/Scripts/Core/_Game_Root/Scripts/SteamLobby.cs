@@ -15,6 +15,7 @@ using Cysharp.Threading.Tasks;
 using System.Threading;
 using System.Linq;
 using MyBox;
+using ReadOnlyAttribute = MyBox.ReadOnlyAttribute;
 
 [RequireComponent(typeof(FacepunchTransport))]
 public class SteamLobby : MonoBehaviour
