@@ -39,7 +39,7 @@ namespace DalmeTia
 
             GameObject spoon = additionalObjects[1];
             spoon.transform.SetParent(null);
-            SFXSourcePool.Instance.SpawnSFX(spoon.transform.position, audioSFXes[2], hasMaxDistance: false);
+            SFXSourcePool.Instance.SpawnSFX(spoon.transform.position, audioSFXes[2]);
             Vector3 spoonTargetPos = spoon.transform.TransformPoint(Vector3.up * CONSTANT_0_3);
             Debug.DrawLine(spoon.transform.position, spoonTargetPos, Color.magenta, 10);
 
@@ -169,7 +169,7 @@ namespace DalmeTia
                 }
             
                 // Apply impossible leaping animation to the item, from hand to its final destination:
-                SFXSourcePool.Instance.SpawnSFX(transform.position, audioSFXes[3], hasMaxDistance: false); //Smack
+                SFXSourcePool.Instance.SpawnSFX(transform.position, audioSFXes[3]); //Smack
                 Time.timeScale = 1f; //len88 off
 
                 while (cinematicRig.Animator.GetCurrentFrame() < 121)
@@ -199,8 +199,8 @@ namespace DalmeTia
                 transform.rotation = fRotation;
 
                 // SFXs:
-                SFXSourcePool.Instance.SpawnSFX(transform.position, audioSFXes[4], hasMaxDistance: false);
-                SFXSourcePool.Instance.SpawnSFX(transform.position, audioSFXes[5], hasMaxDistance: false);
+                SFXSourcePool.Instance.SpawnSFX(transform.position, audioSFXes[4]);
+                SFXSourcePool.Instance.SpawnSFX(transform.position, audioSFXes[5]);
 
                 // VFXs::
                 _particleSystems[0].gameObject.SetActive(true);
@@ -338,7 +338,7 @@ namespace DalmeTia
             GameObject pin = additionalObjects[0];
             pin.transform.SetParent(null);
 
-            SFXSourcePool.Instance.SpawnSFX(pin.transform.position, audioSFXes[1], hasMaxDistance: false);
+            SFXSourcePool.Instance.SpawnSFX(pin.transform.position, audioSFXes[1]);
             Vector3 initialPoint = pin.transform.position;
             Vector3 finalPoint = pin.transform.position + pin.transform.forward + Vector3.down * 0.5f + Vector3.right; //Destination towards exterior
             Vector3 controlPoint = Vector3.Lerp(initialPoint, finalPoint, 0.5f) + Vector3.up * 0.1f;

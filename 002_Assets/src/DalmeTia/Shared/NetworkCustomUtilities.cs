@@ -106,7 +106,7 @@ namespace DalmeTia
         /// <summary>Host or (lone) server: this process decides.</summary>
         public bool IsHoes => IsServer;
         public ulong LocalClientId => NetworkManager != null ? NetworkManager.LocalClientId : 0;
-        public IList<ulong> ConnectedClientIds => NetworkManager != null ? NetworkManager.ConnectedClientsIds.ToList() : new List<ulong>();
+        public List<ulong> ConnectedClientIds => NetworkManager != null ? NetworkManager.ConnectedClientsIds.ToList() : new List<ulong>();
         /// <summary>The client connected the longest: the one who may edit the room.</summary>
         public ulong SeniorClientId => ConnectedClientIds.Count > 0 ? ConnectedClientIds.Min() : NetworkManager.ServerClientId;
         public bool IsSeniorClient => LocalClientId == SeniorClientId;

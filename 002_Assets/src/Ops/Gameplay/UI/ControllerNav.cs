@@ -647,7 +647,7 @@ public class ControllerNav : MonoBehaviour
             
             BringCursorToSelf();
             AutoTargetNearbyControllerNav(joystickDirection, autoLocateNeighborsRange, angleDegThreshold);
-            if (await UniTaskOps.Yield_WhileAlive(UniTaskOps.GodToken, this, PlayerLoopTiming.FixedUpdate, wrapForwardLoop: false))
+            if (await UniTaskOps.Yield_WhileAlive(UniTaskOps.GodToken, this, PlayerLoopTiming.FixedUpdate, false))
                 return;
         }
     }

@@ -151,7 +151,7 @@ namespace DalmeTia
                     float dist = OpsVector3.DistanceTo(CameraController.Instance.transform.position, CrigHead.position);
                     fadeAmount = Mathf.InverseLerp(_minDistance, _maxDistance, dist);
                     HandleModelFading(fadeAmount);
-                    if (await Yield_SCT(_token, PlayerLoopTiming.Update))
+                    if (await _token.Yield_SCT(PlayerLoopTiming.Update))
                     {
                         return;
                     }
@@ -407,7 +407,7 @@ namespace DalmeTia
                     {
                         return;
                     }
-                    if (await Yield_SCT(queueAnimationCTS.Token, PlayerLoopTiming.FixedUpdate))
+                    if (await queueAnimationCTS.Token.Yield_SCT(PlayerLoopTiming.FixedUpdate))
                     {
                         return;
                     }
@@ -685,7 +685,7 @@ namespace DalmeTia
                         return;
                     }
                     await UniTask.Delay(TimeOps.Tick60Hz);
-                    if (CheckCancellation(CTOD, this))
+                    if (CTOD.CheckCancellation(this))
                     {
                         return;
                     }

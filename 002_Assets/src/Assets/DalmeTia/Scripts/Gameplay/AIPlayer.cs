@@ -164,7 +164,7 @@ namespace DalmeTia
                         if (!isTurnInProgress) break;
 
                         // Cancel this async function entirely if game ends.
-                        if (await UniTaskOps.Yield_WhileAlive(CTOD, this, waitForTimingUpdate: PlayerLoopTiming.FixedUpdate)) return;
+                        if (await UniTaskOps.Yield_WhileAlive(CTOD, this, PlayerLoopTiming.FixedUpdate)) return;
 
                         if (i >= GameLogic.ScaledTime(50 * awaitTurnTimeout) - 1) DebugConsole.LogWarning<AIPlayer>($"TakeTurn_Async(): TURN AWAIT TIMED OUT!", gameObject);
                     }
@@ -181,11 +181,11 @@ namespace DalmeTia
                 // Await the previous turn's utility functions to finish.
                 while (GameLogic.Instance.IsTurnStalled)
                 {
-                    if (await UniTaskOps.Yield_WhileAlive(CTOD, this, waitForTimingUpdate: PlayerLoopTiming.FixedUpdate)) return;
+                    if (await UniTaskOps.Yield_WhileAlive(CTOD, this, PlayerLoopTiming.FixedUpdate)) return;
                 }
 
                 // Take time to think
-                if (await UniTaskOps.Yield_WhileAlive(CTOD, this, milliseconds: 25, waitForTimingUpdate: PlayerLoopTiming.FixedUpdate)) return;
+                if (await UniTaskOps.Yield_WhileAlive(CTOD, this, 25, PlayerLoopTiming.FixedUpdate)) return;
 
 
                 if (TryCheckInventory())
@@ -228,7 +228,7 @@ namespace DalmeTia
                 // Wait for field card flip to complete.
                 while (!chosenCard.isFlippingCinematicComplete)
                 {
-                    if (await UniTaskOps.Yield_WhileAlive(CTOD, this, waitForTimingUpdate: PlayerLoopTiming.FixedUpdate)) return;
+                    if (await UniTaskOps.Yield_WhileAlive(CTOD, this, PlayerLoopTiming.FixedUpdate)) return;
                 }
 
                 await cinematicRig.NetPlayAnimation_AwaitFinish_Async(8, 0.5f);
@@ -2184,13 +2184,13 @@ namespace DalmeTia
                 switch (card.AcreEvent)
                 {
                     case AcreCard.AcreEvents.Nothing:
-                        LineDrawer.Instance?.DrawGUILabel(card.transform.position, CameraController.Instance.CursorCamera, "B", fontSize: 14, align: TextAnchor.LowerCenter);
+                        LineDrawer.Instance?.DrawGUILabel(card.transform.position, CameraController.Instance.CursorCamera, "B", 14, TextAnchor.LowerCenter);
                         break;
                     case AcreCard.AcreEvents.Redraw:
-                        LineDrawer.Instance?.DrawGUILabel(card.transform.position, CameraController.Instance.CursorCamera, "R", fontSize: 14, align: TextAnchor.LowerCenter);
+                        LineDrawer.Instance?.DrawGUILabel(card.transform.position, CameraController.Instance.CursorCamera, "R", 14, TextAnchor.LowerCenter);
                         break;
                     case AcreCard.AcreEvents.FoundUtility:
-                        LineDrawer.Instance?.DrawGUILabel(card.transform.position, CameraController.Instance.CursorCamera, "U", fontSize: 14, align: TextAnchor.LowerCenter);
+                        LineDrawer.Instance?.DrawGUILabel(card.transform.position, CameraController.Instance.CursorCamera, "U", 14, TextAnchor.LowerCenter);
                         break;
                     default:
                         break;

@@ -172,8 +172,8 @@ namespace DalmeTia {
             }
             
             SFXSourcePool.Instance.SpawnSFX(
-                transform.position, audioSFXes[0], _serverRpc: false, _clientRpc: false, _setParent: false, 
-                _priority:128, _volume:0.3333333f);
+                transform.position, audioSFXes[0], false, false, false, 
+                priority:128, dopplerLevel:0.3333333f);
         }
         
         public bool TryGetMetaData(string _key, out string _result, bool _reportMissingData = true) {
@@ -420,7 +420,7 @@ namespace DalmeTia {
                 }
                 
                 SFXSourcePool.Instance.SpawnSFX(transform.position, audioSFXes[1],
-                    _serverRpc:false, _clientRpc:false, _setParent:false, _priority:128, _volume:0.3333333f);
+                    false, false, false, priority:128, dopplerLevel:0.3333333f);
                 
                 // Increase Time Back to 1
                 Time.timeScale = 1f;
@@ -456,7 +456,7 @@ namespace DalmeTia {
                 transform.rotation = fRotation;
 
                 SFXSourcePool.Instance.SpawnSFX(transform.position, audioSFXes[2],
-                    _serverRpc:false, _clientRpc:false, _setParent:false, _priority:128, _volume:0.3333333f);
+                    false, false, false, priority:128, dopplerLevel:0.3333333f);
                 
                 cinematicRig.Props[0].SetActive(false);
                 CameraController.Instance.QuickShake(1026f, 0.25f, 15);

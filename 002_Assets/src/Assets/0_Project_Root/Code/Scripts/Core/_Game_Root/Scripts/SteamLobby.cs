@@ -116,8 +116,8 @@ public class SteamLobby : MonoBehaviour
     public FacepunchTransport Transport { get => transport; }
     private static bool s_OnBootInviteChecked
     {
-        get => EnumOps.IsFlagSet(GameConfig.Flags, GameConfigFlags.OnBootInviteChecked);
-        set => EnumOps.SetFlagState(ref GameConfig.Flags, GameConfigFlags.OnBootInviteChecked, value);
+        get => EnumOps.IsFlagSet(GameConfig.Flags, GameConfigFlags.Startup_SteamInviteChecked);
+        set => EnumOps.SetFlagState(ref GameConfig.Flags, GameConfigFlags.Startup_SteamInviteChecked, value);
     }
 
     /////////////////////////////////////////////////
