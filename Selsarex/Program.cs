@@ -1,8 +1,10 @@
 // The start: does what the Unity player does with this game's scenes. It starts the stand-in engine,
 // registers one builder per scene, loads the first scene and runs frames. Each line of standard input
-// is typed into the game, and the game runs on for "-lineframes N" frames (default 50, one second of
-// game time) after it; the program ends at the end of input or when the game quits.
+// is typed into the dev console (DebugConsole.ProcessCommandInput; on with "-devconsole 1"), and the game
+// runs on for "-lineframes N" frames (default 50, one second of game time) after it; the program ends at
+// the end of input or when the game quits.
 using System;
+using BraleDor;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -29,6 +31,11 @@ namespace Selsarex
             return Environment.ExitCode;
         }
 
-        static void TypeLine(string line) => Debug.Log($"> {line}");
+        /// <summary>Types a line into the dev console and presses Enter; an exception is logged, as Unity logs one thrown by a UI callback.</summary>
+        static void TypeLine(string line)
+        {
+            try { DebugConsole.ProcessCommandInput(line); }
+            catch (Exception e) { Debug.LogException(e); }
+        }
     }
 }

@@ -1,8 +1,16 @@
 // The game's scenes, as the start builds them (no scene files): one builder per scene, in build order.
 // A builder creates the GameObjects and components the scene would hold and wires their serialized
 // fields; the project's own Awake/Start do the rest.
+using BraleDor;
+using TMPro;
 using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using XtraOps;
 
 namespace Selsarex
 {
@@ -16,6 +24,85 @@ namespace Selsarex
         /// <summary>The first scene: the persistent objects of the game.</summary>
         static void BuildBoot()
         {
+            new GameObject("ForceInitializer").AddComponent<ForceInitializer>();
+            new GameObject("GameConfig").AddComponent<GameConfig>();
+            new GameObject("EventSystem").AddComponent<EventSystem>();
+            BuildDebugConsole();
+            BuildSFXSourcePool();
+            BuildMusicManager();
+        }
+
+        /// <summary>The dev console: a hidden canvas (backquote shows it) with the log text in a scroll view and the input field.</summary>
+        static void BuildDebugConsole()
+        {
+            var go = new GameObject("DebugConsole");
+            var canvas = Child(go, "(Canvas) Debug Console").AddComponent<Canvas>();
+            canvas.gameObject.SetActive(false);
+
+            var scrollRect = Child(canvas.gameObject, "Scroll View").AddComponent<ScrollRect>();
+            scrollRect.content = Child(scrollRect.gameObject, "Content").AddComponent<RectTransform>();
+            scrollRect.verticalScrollbar = Child(scrollRect.gameObject, "Scrollbar Vertical").AddComponent<Scrollbar>();
+            var logText = InputField(scrollRect.content.gameObject, "(TMP) Debug Console Log", "(TMP) Debug Console Log Text");
+            var input = InputField(canvas.gameObject, "(TMP) Debug Console Input", "Text");
+
+            go.AddComponent<DebugConsole>()
+                .Set("debugConsoleLogUI", canvas)
+                .Set("tmp_InputField", input)
+                .Set("tmp_LogTextGUI", logText)
+                .Set("uiScrollRect", scrollRect)
+                .Set("debugCommandEvents", new DebugCommandEvent[0])
+                .Set("InputOut_UnityEvent", new UnityEvent<string>())
+                .Set("OnConsoleOpen", new UnityEvent())
+                .Set("OnConsoleClose", new UnityEvent());
+        }
+
+        static TMP_InputField InputField(GameObject parent, string name, string textName)
+        {
+            var field = Child(parent, name).AddComponent<TMP_InputField>();
+            field.textComponent = Child(field.gameObject, textName).AddComponent<TextMeshProUGUI>();
+            return field;
+        }
+
+        /// <summary>The SFX pool: a pooled AudioSource prefab and the game's audio mixer with its groups and exposed parameters.</summary>
+        static void BuildSFXSourcePool()
+        {
+            var mixer = new AudioMixer { name = "MasterMixer" };
+            AudioMixerGroup Group(string name) => new AudioMixerGroup { name = name, audioMixer = mixer };
+
+            new GameObject("SFXSourcePool").AddComponent<SFXSourcePool>()
+                .Set("entSfxSource", Engine.Prefab("SFX Source", p => p.AddComponent<AudioSource>()))
+                .Set("masterAudioMixerGroup", Group("Master"))
+                .Set("amg_Music", Group("Music"))
+                .Set("amg_sfxDiegetic", Group("SFX Diegetic"))
+                .Set("amg_sfxDiegeticBoosted", Group("SFX Diegetic Boosted"))
+                .Set("amg_sfxNondiegetic", Group("SFX Nondiegetic"))
+                .Set("amg_sfxIsolated", Group("SFX Isolated"))
+                .Set("excludeKeywords", new string[0])
+                .Set("mixerExposedParams", new[] { "master.Volume", "music.Volume", "music.Lowpass", "sfx.Volume", "sfxDiegetic.Volume",
+                    "sfxDiegeticBoosted.Volume", "sfxNondiegetic.Volume", "sfxIsolated.Volume" });
+        }
+
+        /// <summary>The music player: two AudioSources (the second for overlapping loops) and the game's tracks as blank clips.</summary>
+        static void BuildMusicManager()
+        {
+            var go = new GameObject("MusicManager");
+            var source = go.AddComponent<AudioSource>();
+            go.AddComponent<AudioSource>();
+            var tracks = new UDictionary<string, AudioSFX>();
+            foreach (var name in new[] { "lobby", "intro", "intro2", "main", "yourTurn", "yourTurnToMain", "pity", "finalPhase", "openTheGame" })
+                tracks[name] = new AudioSFX { audioClip = AudioClip.Create(name, 44100 * 120, 2, 44100, false) };
+
+            go.AddComponent<MusicManager>()
+                .Set("musicAudioSource", source)
+                .Set("tracks", tracks)
+                .Set("matchPitchToTimescale", true);
+        }
+
+        static GameObject Child(GameObject parent, string name)
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(parent.transform, false);
+            return child;
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Collections.Generic;                       // For using List
 using MyBox;
 using XtraOps;
 using Cysharp.Threading.Tasks;
+using Types = XtraOps.Types;
 
 
 namespace BraleDor

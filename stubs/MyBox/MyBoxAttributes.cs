@@ -1,5 +1,6 @@
 // Stand-in for the MyBox package's inspector attributes (the package is not available here): markers
-// only, as they change nothing at run time.
+// only, as they change nothing at run time. No Foldout here: the project's bare [Foldout] in files that
+// import both MyBox and VInspector means VInspector's, and no file takes a Foldout from MyBox.
 using System;
 using UnityEngine;
 
@@ -10,11 +11,14 @@ namespace MyBox
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class MustBeAssignedAttribute : PropertyAttribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public sealed class ConditionalFieldAttribute : PropertyAttribute { public ConditionalFieldAttribute(params object[] condition) { } }
+    public sealed class ConditionalFieldAttribute : PropertyAttribute
+    {
+        public ConditionalFieldAttribute(string fieldToCheck, bool inverse = false, params object[] compareValues) { }
+        public ConditionalFieldAttribute(params string[] fieldToCheck) { }
+        public ConditionalFieldAttribute(string[] fieldToCheck, bool[] inverse, params object[] compare) { }
+    }
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class OverrideLabelAttribute : PropertyAttribute { public OverrideLabelAttribute(string label) { } }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public sealed class SeparatorAttribute : PropertyAttribute { public SeparatorAttribute() { } public SeparatorAttribute(string title, bool withOffset = false) { } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class FoldoutAttribute : PropertyAttribute { public FoldoutAttribute(string name, bool foldEverything = false) { } }
 }

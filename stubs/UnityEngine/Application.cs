@@ -9,6 +9,11 @@ namespace UnityEngine
 {
     public enum RuntimePlatform { WindowsPlayer = 2, LinuxPlayer = 13, OSXPlayer = 1, WindowsEditor = 7 }
     public enum SystemLanguage { English = 10, French = 14, German = 15, Spanish = 34, Japanese = 22, Unknown = 42 }
+    public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
+    public enum ApplicationInstallMode { Unknown, Store, DeveloperBuild, Adhoc, Enterprise, Editor }
+    public enum ApplicationSandboxType { Unknown, NotSandboxed, Sandboxed, SandboxBroken }
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum StackTraceLogType { None, ScriptOnly, Full }
 
     public static class Application
     {
@@ -32,6 +37,27 @@ namespace UnityEngine
         public static string productName => "Selsarex";
         public static string companyName => "Selsarex";
         public static string unityVersion => "2022.3 (stand-in)";
+        public static string identifier => "com." + companyName + "." + productName;
+        public static string absoluteURL => "";
+        public static string buildGUID => "";
+        public static string cloudProjectId => "";
+        public static string installerName => "";
+        public static ApplicationInstallMode installMode => ApplicationInstallMode.DeveloperBuild;
+        public static ApplicationSandboxType sandboxType => ApplicationSandboxType.NotSandboxed;
+        public static NetworkReachability internetReachability => NetworkReachability.NotReachable;
+        public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;
+        public static StackTraceLogType stackTraceLogType { get; set; } = StackTraceLogType.ScriptOnly;
+        public static bool genuine => true;
+        public static bool genuineCheckAvailable => false;
+        public static bool isBatchMode => true;
+        public static bool isConsolePlatform => false;
+        public static bool isPlayer => true;
+        public static bool isShowingSplashScreen => false;
+        public static bool isLoadingLevel => false;
+        public static int streamedBytes => 0;
+        public static int levelCount => SceneManagement.SceneManager.sceneCountInBuildSettings;
+        public static int loadedLevel => SceneManagement.SceneManager.GetActiveScene().buildIndex;
+        public static string loadedLevelName => SceneManagement.SceneManager.GetActiveScene().name;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static SystemLanguage systemLanguage => SystemLanguage.English;
         public static string dataPath => Path.Combine(AppContext.BaseDirectory, "Selsarex_Data");

@@ -14,7 +14,8 @@ namespace UnityEngine
         public RuntimeInitializeLoadType loadType { get; }
     }
 
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+    // No usage limit, as in Unity: [SerializeField] on a property compiles there (and does nothing).
+    public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeReference : Attribute { }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute

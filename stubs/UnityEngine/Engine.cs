@@ -131,6 +131,7 @@ namespace UnityEngine.StandIn
             destroyAtEndOfFrame.Clear(); destroyLater.Clear(); deferred.Clear(); deferDepth = 0;
             SceneManager.ResetScenes();
             Time.ResetTime();
+            InputSystem.InputSystem.ResetStandIn();
             QuitRequested = false;
         }
 
@@ -312,8 +313,11 @@ namespace UnityEngine.StandIn
         internal static MethodInfo FindMethod(Type type, string name)
         {
             if (methodCache.TryGetValue((type, name), out var m)) return m;
-            for (var t = type; t != null && m == null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
-                m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+            // The stand-ins' own components (UI, audio ...) receive messages through their non-public methods only,
+            // as Unity's UIBehaviour declares them protected; their public API is never taken for a message.
+            for (var t = type; t != null && m == null; t = t.BaseType)
+                m = t.GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly
+                        | (t.Assembly == typeof(Object).Assembly ? 0 : BindingFlags.Public))
                     .Where(x => x.Name == name && x.GetParameters().Length <= 1 && !x.ContainsGenericParameters)
                     .OrderBy(x => x.GetParameters().Length).FirstOrDefault();
             return methodCache[(type, name)] = m;

@@ -1,4 +1,5 @@
-// Stand-in for Unity's immediate-mode GUI (Unity is not available here): nothing is drawn.
+// Stand-in for Unity's immediate-mode GUI and GL (Unity is not available here): nothing is drawn. The
+// clipboard (GUIUtility.systemCopyBuffer) is kept in the process.
 namespace UnityEngine
 {
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
@@ -11,6 +12,24 @@ namespace UnityEngine
         public TextAnchor alignment { get; set; }
         public int fontSize { get; set; }
     }
+    public class GUIContent
+    {
+        public string text { get; set; } = "";
+        public GUIContent() { }
+        public GUIContent(string text) => this.text = text;
+    }
     public static class GUI { public static void Label(Rect position, string text, GUIStyle style) { } }
     public static class GUILayout { public static void Label(string text) { } }
+    public static class GUIUtility { public static string systemCopyBuffer { get; set; } = ""; }
+
+    public static class GL
+    {
+        public const int LINES = 1;
+        public static void PushMatrix() { }
+        public static void PopMatrix() { }
+        public static void LoadPixelMatrix() { }
+        public static void Begin(int mode) { }
+        public static void End() { }
+        public static void Vertex(Vector3 v) { }
+    }
 }

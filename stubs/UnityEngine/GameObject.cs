@@ -63,7 +63,14 @@ namespace UnityEngine
         }
         internal Component AddComponentUnawakened(Type type)
         {
-            if (type == typeof(Transform)) return transform;
+            if (type == typeof(Transform) || type == typeof(RectTransform) && transform is RectTransform) return transform;
+            if (type == typeof(RectTransform))
+            {
+                var rt = new RectTransform();
+                transform.MoveInto(rt);
+                components[0] = rt;
+                return rt;
+            }
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObjectValue = this;
             components.Add(c);

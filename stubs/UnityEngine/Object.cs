@@ -85,6 +85,7 @@ namespace UnityEngine
                 copy.name = so.name + "(Clone)";
                 return copy;
             }
+            if (original is Material material) return new Material(material) { name = material.name + "(Clone)" };
             var srcGo = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<Object, Object>();
             GameObject clone;
@@ -107,6 +108,7 @@ namespace UnityEngine
         {
             var go = new GameObject(src.name, src.activeSelf) { tag = src.tag, layer = src.layer };
             map[src] = go;
+            if (src.transform is RectTransform srt) ((RectTransform)go.AddComponentUnawakened(typeof(RectTransform))).CopyRectFrom(srt);
             var st = src.transform; var t = go.transform;
             t.localPosition = st.localPosition; t.localRotation = st.localRotation; t.localScale = st.localScale;
             map[st] = t;

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.LowLevel.PlayerLoop and the UnityEngine.PlayerLoop phase types (Unity is not
-// available here). The default loop holds the engine's own steps; UniTask inserts its runners into it,
-// and StandIn.Engine.Frame walks it once a frame (the FixedUpdate phase once per fixed step).
+// available here). The default loop holds the engine's own steps and the input update; UniTask inserts its
+// runners into it, and StandIn.Engine.Frame walks it once a frame (the FixedUpdate phase once per fixed step).
 using System;
 using UnityEngine.StandIn;
 
@@ -10,7 +10,7 @@ namespace UnityEngine.PlayerLoop
     public struct Initialization { }
     public struct EarlyUpdate { }
     public struct FixedUpdate { public struct ScriptRunBehaviourFixedUpdate { } }
-    public struct PreUpdate { }
+    public struct PreUpdate { public struct NewInputUpdate { } }
     public struct Update { public struct ScriptRunBehaviourUpdate { } }
     public struct PreLateUpdate { public struct ScriptRunBehaviourLateUpdate { } }
     public struct PostLateUpdate { public struct PlayerSendFrameComplete { } }
@@ -41,7 +41,7 @@ namespace UnityEngine.LowLevel
                 Phase(typeof(UnityEngine.PlayerLoop.Initialization)),
                 Phase(typeof(UnityEngine.PlayerLoop.EarlyUpdate)),
                 Phase(typeof(UnityEngine.PlayerLoop.FixedUpdate), Step(typeof(UnityEngine.PlayerLoop.FixedUpdate.ScriptRunBehaviourFixedUpdate), Engine.FixedUpdateStep)),
-                Phase(typeof(UnityEngine.PlayerLoop.PreUpdate)),
+                Phase(typeof(UnityEngine.PlayerLoop.PreUpdate), Step(typeof(UnityEngine.PlayerLoop.PreUpdate.NewInputUpdate), InputSystem.InputSystem.Update)),
                 Phase(typeof(UnityEngine.PlayerLoop.Update), Step(typeof(UnityEngine.PlayerLoop.Update.ScriptRunBehaviourUpdate), Engine.UpdateStep)),
                 Phase(typeof(UnityEngine.PlayerLoop.PreLateUpdate), Step(typeof(UnityEngine.PlayerLoop.PreLateUpdate.ScriptRunBehaviourLateUpdate), Engine.LateUpdateStep)),
                 Phase(typeof(UnityEngine.PlayerLoop.PostLateUpdate), Step(typeof(UnityEngine.PlayerLoop.PostLateUpdate.PlayerSendFrameComplete), Engine.EndOfFrameStep)),

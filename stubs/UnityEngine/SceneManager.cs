@@ -43,6 +43,7 @@ namespace UnityEngine.SceneManagement
         internal static void ResetScenes() { pending.Clear(); active = default; }
 
         public static int sceneCountInBuildSettings => builders.Count;
+        internal static string ScenePath(int index) => index >= 0 && index < builders.Count ? builders[index].name + ".unity" : "";
         public static int sceneCount => active.IsValid() ? 1 : 0;
         public static Scene GetActiveScene() => active;
         public static Scene GetSceneByBuildIndex(int index) => active.buildIndex == index ? active : default;
@@ -99,5 +100,11 @@ namespace UnityEngine.SceneManagement
             sceneLoaded?.Invoke(active, mode);
             activeSceneChanged?.Invoke(old, active);
         }
+    }
+
+    public static class SceneUtility
+    {
+        /// <summary>The registered scene's name as a path ("Name.unity"), "" outside the build settings.</summary>
+        public static string GetScenePathByBuildIndex(int buildIndex) => SceneManager.ScenePath(buildIndex);
     }
 }

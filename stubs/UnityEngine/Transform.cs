@@ -73,6 +73,18 @@ namespace UnityEngine
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
         internal void RemoveChild(Transform t) => children.Remove(t);
+        /// <summary>Stand-in: a RectTransform takes this Transform's place, as Unity swaps them when UI is added.</summary>
+        internal void MoveInto(Transform t)
+        {
+            t.gameObjectValue = gameObjectValue;
+            t.localPosition = localPosition; t.localRotation = localRotation; t.localScale = localScale;
+            t.parentValue = parentValue;
+            if (parentValue != null) parentValue.children[parentValue.children.IndexOf(this)] = t;
+            t.children.AddRange(children);
+            foreach (var c in children) c.parentValue = t;
+            children.Clear();
+            parentValue = null;
+        }
         public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
         #endregion
 

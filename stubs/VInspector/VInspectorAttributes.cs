@@ -6,4 +6,10 @@ namespace VInspector
 {
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method)]
     public sealed class ShowInInspectorAttribute : Attribute { }
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
+    public sealed class ReadOnlyAttribute : Attribute { }
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method)]
+    public sealed class FoldoutAttribute : Attribute { public FoldoutAttribute(string name) { } }
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method)]
+    public sealed class EndFoldoutAttribute : Attribute { }
 }

@@ -31,7 +31,7 @@ public static partial class GameConfigUtils
 
         if (!CommandManager.TryParseNextArg_Int(out int _sectionID))
         {
-            DebugConsole.LogError($"\n[ERROR] Invalid score!\n", logPrefix: false);
+            DebugConsole.LogError($"\n[ERROR] Invalid score!\n");
             DebugConsole.Log(CommandInfo());
             return;
         }

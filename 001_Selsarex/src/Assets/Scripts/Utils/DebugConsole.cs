@@ -29,6 +29,7 @@ using XtraOps;
 using ReadOnlyAttribute = MyBox.ReadOnlyAttribute;
 using LocalizationManagerRuntime;
 using VinspectorAttribute  = VInspector.ShowInInspectorAttribute;
+using Debug = UnityEngine.Debug;
 
 namespace BraleDor
 {
@@ -641,7 +642,7 @@ public class DebugConsole : MonoBehaviour, IForceInitialize
         Log($"<color=#FFFFFF>> {_commandInput}</color>");
 
         // Process Command Events
-        Instance.ProcessCommandEvents(CommandManager.Args);
+        Instance.ProcessCommandEvents(CommandManager.ParseArgs(_commandInput.ToLower()));
 
         // Handle Internal Commands
         CommandManager.ProcessCommand(_commandInput);
@@ -1624,7 +1625,7 @@ Commands:
         string CommandInfo()
         {
             var name    = "dc_logInputActions";
-            var currVal = $"<color=#569cd6>{DC_logGamepadButtons}</color>";
+            var currVal = $"<color=#569cd6>{Instance.DC_logInputActions}</color>";
             var defVal  = $"{false}";
             CommandManager.TryGetCommandDesc(name, out var cmdDesc);
 
@@ -2002,7 +2003,7 @@ Application:
         }
 
         var cameras = Camera.allCameras;
-        if (!CommandManager.TryParseNextArg_Int(out var camIndex) && camIndex != -1 && cameras.IsIndexValid(camIndex)) 
+        if (!(CommandManager.TryParseNextArg_Int(out var camIndex) && camIndex != -1 && cameras.IsIndexValid(camIndex))) 
         { 
             LogError($"\nERROR: Invalid camera index!\n");
             Log(CommandInfo_Camera());

@@ -196,14 +196,14 @@ public class MusicManager : MonoBehaviour
     public float GetCurrentTrackNextEvenMeasureTimeSec(int _beatsPerMeasure)
     {
         var num = GetCurrentTrackMeasure(_beatsPerMeasure);
-        if (!IsEven(num))
+        if (!MathOps.IsEven(num))
             num += 1;
         return (num + 1) * _beatsPerMeasure * (60f / currentTrackInfo.BPM);
     }
     public float GetCurrentTrackNextOddMeasureTimeSec(int _beatsPerMeasure)
     {
         var num = GetCurrentTrackMeasure(_beatsPerMeasure);
-        if (IsEven(num))
+        if (MathOps.IsEven(num))
             num += 1;
         return (num + 1) * _beatsPerMeasure * (60f / currentTrackInfo.BPM);
     }
@@ -236,7 +236,7 @@ public class MusicManager : MonoBehaviour
                 {
                     if (!musicAudioSource.isPlaying && !currentTrackInfo.Loop)
                     {
-                        if (await Yield_WhileAlive(_token, this, PlayerLoopTiming.Update)) return;
+                        if (await UniTaskOps.Yield_WhileAlive(_token, this, PlayerLoopTiming.Update)) return;
                         continue;
                     }
                     #region HANDLE TRACK LOOP
@@ -326,6 +326,7 @@ public class MusicManager : MonoBehaviour
         if (!musicAudioSource.isPlaying)
         {
             PlayTrack(_trackQueueEntry);
+            trackQueue.Remove(_trackQueueEntry);
         }
         #endregion
         #region ELSE IF MUSIC IS PLAYING

@@ -1,5 +1,8 @@
 using System;
+using System.Globalization;
+using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 namespace XtraOps
@@ -38,6 +41,124 @@ namespace XtraOps
         }
 
         public static string GetSubstringFromEnd(this StringBuilder _sb, int _length) => _sb.ToString().GetSubstringFromEnd(_length);
+
+        /// <summary>The substring from _startIndex (clamped to the string) to the end.</summary>
+        public static string SafeSubstring(this string _str, int _startIndex) => _str.SafeSubstring(_startIndex, int.MaxValue);
+
+        /// <summary>Up to _length characters from _startIndex, both clamped to the string.</summary>
+        public static string SafeSubstring(this string _str, int _startIndex, int _length)
+        {
+            if (_str == null) return null;
+            _startIndex = Math.Clamp(_startIndex, 0, _str.Length);
+            return _str.Substring(_startIndex, Math.Clamp(_length, 0, _str.Length - _startIndex));
+        }
+
+        public static string SafeSubstring(this StringBuilder _sb, int _startIndex)
+        {
+            _startIndex = Math.Clamp(_startIndex, 0, _sb.Length);
+            return _sb.ToString(_startIndex, _sb.Length - _startIndex);
+        }
+
+        /// <summary>Removes everything from _startIndex (clamped to the builder) to the end.</summary>
+        public static void SafeRemove(this StringBuilder _sb, int _startIndex)
+        {
+            _startIndex = Math.Clamp(_startIndex, 0, _sb.Length);
+            _sb.Remove(_startIndex, _sb.Length - _startIndex);
+        }
+
+        /// <summary>
+        /// The index of the _instance-th _char met when reading |_length| characters from _startIndex,
+        /// backwards when _length is negative; -1 when there are fewer.
+        /// </summary>
+        public static int IndexOfCharInstance(this StringBuilder _sb, char _char, int _instance, int _startIndex, int _length)
+        {
+            int step = _length < 0 ? -1 : 1;
+            for (int i = _startIndex, n = 0; n < Math.Abs(_length) && i >= 0 && i < _sb.Length; i += step, n++)
+            {
+                if (_sb[i] == _char && --_instance <= 0) return i;
+            }
+            return -1;
+        }
+
+        #endregion
+
+        #region TEXT
+
+        /// <summary>_str without _prefix at its start (unchanged when it does not start with it).</summary>
+        public static string RemovedFromStart(this string _str, string _prefix) =>
+            _str != null && _str.BeginsWith(_prefix) ? _str.Substring(_prefix.Length) : _str;
+
+        public static bool BeginsWith(this string _str, string _prefix) =>
+            _str != null && _prefix != null && _str.StartsWith(_prefix, StringComparison.Ordinal);
+
+        /// <summary>The text without its rich-text tags (<color=...>, </b> ...).</summary>
+        public static string StripRichTextTags(this string _str) => _str == null ? null : Regex.Replace(_str, "<[^<>]*>", "");
+
+        /// <summary>The strings padded with spaces to the length of the longest one.</summary>
+        public static string[] AlignedLengths(this string[] _strs)
+        {
+            int width = _strs.Length == 0 ? 0 : _strs.Max(s => s?.Length ?? 0);
+            return _strs.Select(s => (s ?? "").PadRight(width)).ToArray();
+        }
+
+        #endregion
+
+        #region PARSING
+
+        /// <summary>Parses an integer (invariant culture); _result is left as it was when _str is not one.</summary>
+        public static bool TryParseInt(this string _str, ref int _result)
+        {
+            if (!int.TryParse(_str, NumberStyles.Integer, CultureInfo.InvariantCulture, out int value)) return false;
+            _result = value;
+            return true;
+        }
+
+        /// <summary>Parses a number ("1.5", "2", "1e3"; invariant culture); _result is left as it was when _str is not one.</summary>
+        public static bool TryParseFloat(this string _str, ref float _result)
+        {
+            if (!float.TryParse(_str, NumberStyles.Float, CultureInfo.InvariantCulture, out float value)) return false;
+            _result = value;
+            return true;
+        }
+
+        public static bool TryParseUlong(this string _str, ref ulong _result)
+        {
+            if (!ulong.TryParse(_str, NumberStyles.Integer, CultureInfo.InvariantCulture, out ulong value)) return false;
+            _result = value;
+            return true;
+        }
+
+        #endregion
+
+        #region MORE RICH TEXT
+
+        public static string Colored(this float _number, string _unit = "") =>
+            $"<color={ColorOps.Numeric}>{_number.ToString(CultureInfo.InvariantCulture)}{_unit}</color>";
+        public static string Colored(this bool _value) => $"<color={ColorOps.Keyword}>{_value}</color>";
+        public static string Colored<T>(this T _enumValue) where T : struct, Enum => $"<color={ColorOps.EnumMember}>{_enumValue}</color>";
+
+        public static string Clrd(this string _str, Color _color) => _str.Clrd($"#{ColorUtility.ToHtmlStringRGB(_color)}");
+        public static string QtClrd(this string _str, string _htmlColor = "#FFD966") => _str.Qt().Clrd(_htmlColor);
+
+        /// <summary>A TextMeshPro sprite tag at _sizePercent % of the text size, inside a font tag when _font is given.</summary>
+        public static string RttSprite(this string _spriteName, int _sizePercent = 100, string _font = null)
+        {
+            string tag = $"<size={_sizePercent}%><sprite name=\"{_spriteName}\"></size>";
+            return string.IsNullOrEmpty(_font) ? tag : $"<font=\"{_font}\">{tag}</font>";
+        }
+
+        #endregion
+
+        #region SIMPLE-NAME FORMS
+        // `using static XtraOps.StrOps` does not make extension methods callable by simple name (Clrd(Qt(x))).
+        // These twins serve such calls; each has one more optional parameter than its extension (or none where
+        // the extension has one), so StrOps.X(..) and x.X(..) still bind to the extension.
+
+        public static string Colored(Type _type, bool _simpleName = true) => _type.Colored();
+        public static string Clrd(string _str) => _str.Clrd();
+        public static string Clrd(string _str, string _htmlColor, bool _simpleName = true) => _str.Clrd(_htmlColor);
+        public static string Qt(string _str, bool _simpleName = true) => _str.Qt();
+        public static string QtClrd(string _str, string _htmlColor, bool _simpleName = true) => _str.QtClrd(_htmlColor);
 
         #endregion
     }

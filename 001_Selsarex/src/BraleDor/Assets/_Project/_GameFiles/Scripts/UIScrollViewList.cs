@@ -1,5 +1,5 @@
 using XtraOps;
-using XtraOps.DebugOps;
+using static XtraOps.DebugOps;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

@@ -776,7 +776,7 @@ public class GamepadNav : MonoBehaviour, IForceInitialize
                 break;
             }
 
-            if ( await Yield_WhileAlive( GodToken , this ) ) break;
+            if ( await UniTaskOps.Yield_WhileAlive( GodToken , this ) ) break;
         }
     }
 

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+namespace XtraOps
+{
+    public static class ColorOps
+    {
+        #region RICH TEXT COLOURS (#RRGGBB, for StrOps.Clrd)
+
+        public const string Numeric    = "#B5CEA8";
+        public const string Type       = "#4EC9B0";
+        public const string Keyword    = "#569CD6";
+        public const string EnumMember = "#B8D7A3";
+        public const string SourceRed  = "#FF5A5A";
+
+        #endregion
+
+        public static Color WithAlphaAs(this Color _color, float _alpha) => new Color(_color.r, _color.g, _color.b, _alpha);
+    }
+}

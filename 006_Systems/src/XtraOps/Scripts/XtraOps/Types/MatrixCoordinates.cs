@@ -1,0 +1,25 @@
+using System;
+
+namespace XtraOps.Types
+{
+    /// <summary>A cell of a matrix (T[row, column]).</summary>
+    [Serializable]
+    public struct MatrixCoordinates : IEquatable<MatrixCoordinates>
+    {
+        public int Row;
+        public int Column;
+
+        public MatrixCoordinates(int _row, int _column)
+        {
+            Row = _row;
+            Column = _column;
+        }
+
+        public bool Equals(MatrixCoordinates _other) => Row == _other.Row && Column == _other.Column;
+        public override bool Equals(object _obj) => _obj is MatrixCoordinates other && Equals(other);
+        public override int GetHashCode() => HashCode.Combine(Row, Column);
+        public static bool operator ==(MatrixCoordinates _a, MatrixCoordinates _b) => _a.Equals(_b);
+        public static bool operator !=(MatrixCoordinates _a, MatrixCoordinates _b) => !_a.Equals(_b);
+        public override string ToString() => $"({Row}, {Column})";
+    }
+}

@@ -1,0 +1,14 @@
+// Stand-in for Facepunch.Steamworks' SteamClient and SteamUtils (the package is not available here): a
+// local stand-in user is signed in; this machine is not a Steam Deck. No Steam client or server is reached.
+namespace Steamworks
+{
+    public static class SteamClient
+    {
+        public static bool IsValid => true;
+    }
+
+    public static class SteamUtils
+    {
+        public static bool IsRunningOnSteamDeck => false;
+    }
+}
