@@ -2,6 +2,7 @@
 // A builder creates the GameObjects and components the scene would hold and wires their serialized
 // fields; the project's own Awake/Start do the rest.
 using BraleDor;
+using LocalizationManagerRuntime;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -30,6 +31,8 @@ namespace Selsarex
             BuildDebugConsole();
             BuildSFXSourcePool();
             BuildMusicManager();
+            var localization = new GameObject("LocalizationManager").AddComponent<LocalizationManager>();
+            localization.Set("localeCodeIndexMap", new[] { "en", "ru" });
         }
 
         /// <summary>The dev console: a hidden canvas (backquote shows it) with the log text in a scroll view and the input field.</summary>
