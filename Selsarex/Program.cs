@@ -35,7 +35,7 @@ namespace Selsarex
         static void TypeLine(string line)
         {
             try { DebugConsole.ProcessCommandInput(line); }
-            catch (Exception e) { Debug.LogException(e); }
+            catch (Exception e) { Debug.LogException(e.InnerException ?? e); }
         }
     }
 }

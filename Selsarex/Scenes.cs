@@ -28,18 +28,18 @@ namespace Selsarex
             new GameObject("ForceInitializer").AddComponent<ForceInitializer>();
             new GameObject("GameConfig").AddComponent<GameConfig>();
             new GameObject("EventSystem").AddComponent<EventSystem>();
+            new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
             BuildDebugConsole();
-            BuildSFXSourcePool();
-            BuildMusicManager();
+            BuildMusicManager(BuildSFXSourcePool());
             var localization = new GameObject("LocalizationManager").AddComponent<LocalizationManager>();
             localization.Set("localeCodeIndexMap", new[] { "en", "ru" });
         }
 
-        /// <summary>The dev console: a hidden canvas (backquote shows it) with the log text in a scroll view and the input field.</summary>
+        /// <summary>The dev console: a canvas (hidden until backquote opens it) holding the console, the log text in a
+        /// scroll view and the input field. ForceInitializer initializes the console while it is hidden.</summary>
         static void BuildDebugConsole()
         {
-            var go = new GameObject("DebugConsole");
-            var canvas = Child(go, "(Canvas) Debug Console").AddComponent<Canvas>();
+            var canvas = new GameObject("(Canvas) Debug Console").AddComponent<Canvas>();
             canvas.gameObject.SetActive(false);
 
             var scrollRect = Child(canvas.gameObject, "Scroll View").AddComponent<ScrollRect>();
@@ -47,8 +47,9 @@ namespace Selsarex
             scrollRect.verticalScrollbar = Child(scrollRect.gameObject, "Scrollbar Vertical").AddComponent<Scrollbar>();
             var logText = InputField(scrollRect.content.gameObject, "(TMP) Debug Console Log", "(TMP) Debug Console Log Text");
             var input = InputField(canvas.gameObject, "(TMP) Debug Console Input", "Text");
+            input.onEndEdit.AddListener(_ => DebugConsole.tmpInputField_OnEndEdit(input));
 
-            go.AddComponent<DebugConsole>()
+            canvas.gameObject.AddComponent<DebugConsole>()
                 .Set("debugConsoleLogUI", canvas)
                 .Set("tmp_InputField", input)
                 .Set("tmp_LogTextGUI", logText)
@@ -67,33 +68,35 @@ namespace Selsarex
         }
 
         /// <summary>The SFX pool: a pooled AudioSource prefab and the game's audio mixer with its groups and exposed parameters.</summary>
-        static void BuildSFXSourcePool()
+        static AudioMixerGroup BuildSFXSourcePool()
         {
-            var mixer = new AudioMixer { name = "MasterMixer" };
-            AudioMixerGroup Group(string name) => new AudioMixerGroup { name = name, audioMixer = mixer };
+            var exposed = new[] { "master.Volume", "music.Volume", "music.Lowpass", "sfx.Volume", "sfxDiegetic.Volume",
+                "sfxDiegeticBoosted.Volume", "sfxNondiegetic.Volume", "sfxIsolated.Volume" };
+            var mixer = new AudioMixer("MasterMixer", exposed);
+            var music = new AudioMixerGroup(mixer, "Music");
 
             new GameObject("SFXSourcePool").AddComponent<SFXSourcePool>()
                 .Set("entSfxSource", Engine.Prefab("SFX Source", p => p.AddComponent<AudioSource>()))
-                .Set("masterAudioMixerGroup", Group("Master"))
-                .Set("amg_Music", Group("Music"))
-                .Set("amg_sfxDiegetic", Group("SFX Diegetic"))
-                .Set("amg_sfxDiegeticBoosted", Group("SFX Diegetic Boosted"))
-                .Set("amg_sfxNondiegetic", Group("SFX Nondiegetic"))
-                .Set("amg_sfxIsolated", Group("SFX Isolated"))
+                .Set("masterAudioMixerGroup", new AudioMixerGroup(mixer, "Master"))
+                .Set("amg_Music", music)
+                .Set("amg_sfxDiegetic", new AudioMixerGroup(mixer, "SFX Diegetic"))
+                .Set("amg_sfxDiegeticBoosted", new AudioMixerGroup(mixer, "SFX Diegetic Boosted"))
+                .Set("amg_sfxNondiegetic", new AudioMixerGroup(mixer, "SFX Nondiegetic"))
+                .Set("amg_sfxIsolated", new AudioMixerGroup(mixer, "SFX Isolated"))
                 .Set("excludeKeywords", new string[0])
-                .Set("mixerExposedParams", new[] { "master.Volume", "music.Volume", "music.Lowpass", "sfx.Volume", "sfxDiegetic.Volume",
-                    "sfxDiegeticBoosted.Volume", "sfxNondiegetic.Volume", "sfxIsolated.Volume" });
+                .Set("mixerExposedParams", exposed);
+            return music;
         }
 
-        /// <summary>The music player: two AudioSources (the second for overlapping loops) and the game's tracks as blank clips.</summary>
-        static void BuildMusicManager()
+        /// <summary>The music player: two AudioSources (the second for overlapping loops) and the game's tracks as blank two-minute clips.</summary>
+        static void BuildMusicManager(AudioMixerGroup music)
         {
             var go = new GameObject("MusicManager");
             var source = go.AddComponent<AudioSource>();
             go.AddComponent<AudioSource>();
             var tracks = new UDictionary<string, AudioSFX>();
             foreach (var name in new[] { "lobby", "intro", "intro2", "main", "yourTurn", "yourTurnToMain", "pity", "finalPhase", "openTheGame" })
-                tracks[name] = new AudioSFX { audioClip = AudioClip.Create(name, 44100 * 120, 2, 44100, false) };
+                tracks[name] = new AudioSFX { audioClip = AudioClip.Create(name, 44100 * 120, 2, 44100, false), audioMixerGroup = music };
 
             go.AddComponent<MusicManager>()
                 .Set("musicAudioSource", source)

@@ -64,16 +64,14 @@ namespace UnityEngine.InputSystem
             if (enabled) return;
             phase = InputActionPhase.Waiting;
             InputSystem.enabledActions.Add(this);
-            InputSystem.NotifyAction(this, InputActionChange.ActionEnabled);
         }
         public void Disable()
         {
             if (!enabled) return;
-            if (phase == InputActionPhase.Started || phase == InputActionPhase.Performed) Step(InputActionPhase.Canceled, canceled, InputActionChange.ActionCanceled);
+            if (phase == InputActionPhase.Started || phase == InputActionPhase.Performed) Step(InputActionPhase.Canceled, canceled);
             phase = InputActionPhase.Disabled;
             activeControl = null;
             InputSystem.enabledActions.Remove(this);
-            InputSystem.NotifyAction(this, InputActionChange.ActionDisabled);
         }
 
         public TValue ReadValue<TValue>() where TValue : struct => activeControl is InputControl<TValue> c ? c.ReadValue() : default;
@@ -88,7 +86,7 @@ namespace UnityEngine.InputSystem
                 foreach (var c in bound.Where(c => c.ChangedThisUpdate))
                 {
                     activeControl = c;
-                    Step(InputActionPhase.Performed, performed, InputActionChange.ActionPerformed);
+                    Step(InputActionPhase.Performed, performed);
                 }
                 return;
             }
@@ -100,25 +98,25 @@ namespace UnityEngine.InputSystem
             {
                 activeControl = control;
                 lastValue = control.ReadValueAsObject();
-                Step(InputActionPhase.Started, started, InputActionChange.ActionStarted);
-                Step(InputActionPhase.Performed, performed, InputActionChange.ActionPerformed);
+                Step(InputActionPhase.Started, started);
+                Step(InputActionPhase.Performed, performed);
             }
             else if (actuated && type == InputActionType.Value && (control != activeControl || !Equals(control.ReadValueAsObject(), lastValue)))
             {
                 activeControl = control;
                 lastValue = control.ReadValueAsObject();
-                Step(InputActionPhase.Performed, performed, InputActionChange.ActionPerformed);
+                Step(InputActionPhase.Performed, performed);
             }
             else if (!actuated && inProgress)
             {
-                Step(InputActionPhase.Canceled, canceled, InputActionChange.ActionCanceled);
+                Step(InputActionPhase.Canceled, canceled);
                 phase = InputActionPhase.Waiting;
                 activeControl = null;
                 lastValue = null;
             }
         }
 
-        void Step(InputActionPhase to, Action<CallbackContext> listeners, InputActionChange change)
+        void Step(InputActionPhase to, Action<CallbackContext> listeners)
         {
             phase = to;
             var context = new CallbackContext(this, activeControl, to);
@@ -128,7 +126,6 @@ namespace UnityEngine.InputSystem
                     try { l(context); }
                     catch (Exception e) { Debug.LogException(e); }
                 }
-            InputSystem.NotifyAction(this, change);
         }
 
         public readonly struct CallbackContext

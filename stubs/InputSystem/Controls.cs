@@ -63,8 +63,7 @@ namespace UnityEngine.InputSystem.Controls
 
     public class KeyControl : ButtonControl
     {
-        internal KeyControl(InputDevice device, Key key) : base(device, char.ToLowerInvariant(key.ToString()[0]) + key.ToString().Substring(1)) => keyCode = key;
-        public Key keyCode { get; }
+        internal KeyControl(InputDevice device, Key key) : base(device, char.ToLowerInvariant(key.ToString()[0]) + key.ToString().Substring(1)) { }
     }
 
     public class Vector2Control : InputControl<Vector2>

@@ -16,8 +16,6 @@ namespace UnityEngine.InputSystem
 
         protected InputDevice() => name = GetType().Name;
         public string name { get; internal set; }
-        public bool added => InputSystem.devices.Contains(this);
-        public double lastUpdateTime { get; internal set; }
         public bool wasUpdatedThisFrame => updatedInFrame == Time.frameCount && updatedInFrame >= 0;
         public ReadOnlyArray<InputControl> allControls => controls.ToArray();
         public override string ToString() => $"{GetType().Name}:/{name}";

@@ -10,9 +10,6 @@ using UnityEngine.InputSystem.Utilities;
 
 namespace UnityEngine.InputSystem
 {
-    public enum InputDeviceChange { Added, Removed }
-    public enum InputActionChange { ActionEnabled, ActionDisabled, ActionStarted, ActionPerformed, ActionCanceled }
-
     public static class InputSystem
     {
         static readonly List<InputDevice> deviceList = new List<InputDevice>();
@@ -23,8 +20,6 @@ namespace UnityEngine.InputSystem
         static void AddDesktopDevices() { AddDevice<Keyboard>(); AddDevice<Mouse>(); }
 
         public static ReadOnlyArray<InputDevice> devices => deviceList.ToArray();
-        public static event Action<InputDevice, InputDeviceChange> onDeviceChange;
-        public static event Action<object, InputActionChange> onActionChange;
 
         public static TDevice AddDevice<TDevice>(string name = null) where TDevice : InputDevice, new()
         {
@@ -32,7 +27,6 @@ namespace UnityEngine.InputSystem
             if (name != null) device.name = name;
             deviceList.Add(device);
             device.MakeCurrent();
-            onDeviceChange?.Invoke(device, InputDeviceChange.Added);
             return device;
         }
         public static void RemoveDevice(InputDevice device)
@@ -40,7 +34,6 @@ namespace UnityEngine.InputSystem
             if (!deviceList.Remove(device)) return;
             device.OnRemoved();
             deviceList.LastOrDefault(d => d.GetType() == device.GetType())?.MakeCurrent();
-            onDeviceChange?.Invoke(device, InputDeviceChange.Removed);
         }
 
         /// <summary>Sets the control to the value (1 or true presses a button) at the next input update.</summary>
@@ -61,7 +54,6 @@ namespace UnityEngine.InputSystem
                 if (e.text.HasValue) (e.device as Keyboard)?.Type(e.text.Value);
                 else e.control.Apply(e.value);
                 e.device.updatedInFrame = Time.frameCount;
-                e.device.lastUpdateTime = Time.realtimeSinceStartupAsDouble;
                 e.device.MakeCurrent();
             }
             foreach (var d in deviceList) d.AfterStateApplied();
@@ -70,7 +62,6 @@ namespace UnityEngine.InputSystem
 
         /// <summary>Runs the static constructor, so the desktop devices exist before the first read of a device's current.</summary>
         internal static void EnsureStarted() { }
-        internal static void NotifyAction(object action, InputActionChange change) => onActionChange?.Invoke(action, change);
 
         /// <summary>Stand-in: a fresh start (StandIn.Engine.Reset): only a new keyboard and mouse, nothing queued, no action enabled.</summary>
         internal static void ResetStandIn()

@@ -57,7 +57,7 @@ namespace UnityEngine.StandIn
                     var name = AssemblyName.GetAssemblyName(dll);
                     if (AppDomain.CurrentDomain.GetAssemblies().All(a => a.GetName().Name != name.Name)) Assembly.Load(name);
                 }
-                catch (BadImageFormatException) { }
+                catch (Exception e) when (e is BadImageFormatException || e is FileNotFoundException || e is FileLoadException) { }
             }
             var engine = typeof(Object).Assembly;
             return AppDomain.CurrentDomain.GetAssemblies()

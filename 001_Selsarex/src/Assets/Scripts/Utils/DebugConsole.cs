@@ -284,7 +284,7 @@ public class DebugConsole : MonoBehaviour, IForceInitialize
 
 
         s_DebugLog_sb.AppendLine(_log);
-        lastLogLength = _log.Length + 2;
+        lastLogLength = _log.Length + Environment.NewLine.Length;
 
 
         if (_unityLog || _context != null)
@@ -317,7 +317,7 @@ public class DebugConsole : MonoBehaviour, IForceInitialize
 
             s_DebugLog_sb.AppendLine(rgx_log);
             lastLogLength = rgx_log.Length;
-            lastLogLength += 2;
+            lastLogLength += Environment.NewLine.Length;
 
 
             if (__unityLog || __context != null)
@@ -2031,7 +2031,7 @@ Application:
     static string CommandInfo_Camera()
     {
         var name    = "camera";
-        var currVal = $"{Camera.current.gameObject.name}";
+        var currVal = $"{Camera.main.gameObject.name}";
         var defVal  = "DEFAULT";
         var desc    = string.Empty;
         if (CommandManager.Commands.TryGetValue(name, out var methodInfo))

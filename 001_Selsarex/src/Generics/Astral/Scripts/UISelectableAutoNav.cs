@@ -8,6 +8,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using XtraOps;
 using VInspector;
+using ReadOnlyAttribute = MyBox.ReadOnlyAttribute;
 
 
 namespace BraleDor

@@ -10,7 +10,7 @@ namespace BraleDor
 {
 	public static class CommandManager
 	{
-		private static readonly Dictionary<string, MethodInfo> commands = new();
+		private static readonly Dictionary<string, MethodInfo> commands = new(StringComparer.OrdinalIgnoreCase);
 		public static Dictionary<string, MethodInfo> Commands => commands;
 
 		#region Args Parsing

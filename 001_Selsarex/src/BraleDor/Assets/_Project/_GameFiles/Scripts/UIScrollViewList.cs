@@ -445,7 +445,7 @@ namespace BraleDor
         }
         public void OnScroll(PointerEventData eventData)
         {
-            if (thisScrollRect == null) return;
+            if (thisScrollRect == null) thisScrollRect = GetComponent<ScrollRect>();
             if (thisScrollRect.IsActive() == false) return;
             if (thisScrollRectTransform == null) thisScrollRectTransform = GetComponent<RectTransform>();
 

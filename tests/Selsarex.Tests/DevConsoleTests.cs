@@ -1,0 +1,254 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using BraleDor;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
+using UnityEngine.StandIn;
+using XtraOps;
+using Xunit;
+
+namespace Selsarex.Tests
+{
+    /// <summary>001_Selsarex: the start's console session, the dev console and its commands, logging, game config, forced initialization.</summary>
+    public class DevConsoleTests : EngineTest
+    {
+        static string Run(string input, params string[] args)
+        {
+            var data = Path.Combine(Path.GetTempPath(), "selsarex-start-" + Guid.NewGuid().ToString("N"));
+            var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
+            { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+            foreach (var a in new[] { typeof(Scenes).Assembly.Location, "-datapath", data, "-lineframes", "5" }.Concat(args)) start.ArgumentList.Add(a);
+            using var process = Process.Start(start);
+            process.StandardInput.Write(input);
+            process.StandardInput.Close();
+            string output = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+            Directory.Delete(data, true);
+            return output;
+        }
+
+        [Fact]
+        public void Start_TypesEachInputLineIntoTheDevConsole()
+        {
+            string output = Run("help\necho hi\ntimescale 2\ntimescale abc\nq\necho never\n", "-devconsole", "1");
+            Assert.Contains("-<color=#FFFFFF>prefs_gamesTaken   </color>: [DEPRICATED] Get/Set PlayerPrefs.GamesTaken", output);
+            Assert.Contains("<color=#FFFFFF>> echo hi</color>\nhi\n", output);
+            Assert.Contains("Time.timeScale set to <color=#B5CEA8>2</color>", output);
+            Assert.Contains("ERROR: Invalid timescale!", output);
+            Assert.Contains(" - Usage: <color=#FFFFFF>timescale <float-value></color>", output);
+            Assert.Contains("ExitGame(): Quitting application.", output);
+            Assert.DoesNotContain("never", output);
+
+            Assert.DoesNotContain("hi", Run("echo hi\n"));               // without -devconsole 1 the console is off
+        }
+
+        [Fact]
+        public void EveryCommand_PrintsItsResultOrUsage()
+        {
+            Boot.Load();
+            var silent = new[] { "debugconsole", "gameconfigutils", "q", "reset", "doubletime_swing", "foldedlogtest" };
+            foreach (var name in CommandManager.Commands.Keys.Except(silent))
+            {
+                string shown = Boot.Type(name);
+                Assert.True(shown.Split('\n').Any(l => l.Trim().Length > 0 && !l.StartsWith("<color=#FFFFFF>> ")), $"{name} printed nothing");
+            }
+            // 37 in DebugConsole.cs (one a section header), gameversion, the GameConfigUtils header and prefs_gamesTaken
+            Assert.Equal(40, CommandManager.Commands.Values.Count(m => m.DeclaringType.Assembly == typeof(DebugConsole).Assembly));
+
+            foreach (var bad in new[] { "echo", "timescale abc", "dc_charLimit x", "dc_lineLimit x", "dc_drawRate x", "quality_lv x", "camera 9",
+                "sceneload_clean x", "map 9", "gcf nope", "locale xx", "mixervol music.Volume abc", "bind zz", "dc_muteType Nope true",
+                "dc_logInputActions 0 +freq x", "prefs_gamesTaken x" })
+            {
+                string shown = Boot.Type(bad).ToLowerInvariant();
+                Assert.True(shown.Contains("error") && shown.Contains("usage"), $"{bad}: {shown}");
+            }
+
+            Assert.Contains("Time.timeScale set to", Boot.Type("timescale 500"));
+            Assert.Equal(100f, Time.timeScale);                          // clamped to 1/60..100
+            Boot.Type("mixervol music.Volume -6");
+            SFXSourcePool.Instance.MasterAudioMixerGroup.audioMixer.GetFloat("music.Volume", out float db);
+            Assert.Equal(-6f, db);
+            Boot.Type("prefs_gamesTaken 7");
+            Assert.Equal(7, SaveData.Instance.Solo_Normal_GamesTaken);
+            Assert.True(Engine.RunUntil(() => File.Exists(Path.Combine(Application.persistentDataPath, "SaveData.json")), 50));
+            var config = GameConfig.Instance;
+            DebugConsole.ProcessCommandInput("map 0");                      // the scene again, persistent objects kept
+            Engine.Frames(3);
+            Assert.Same(config, GameConfig.Instance);
+            DebugConsole.ProcessCommandInput("reset");                      // the first scene again, from scratch
+            Engine.Frames(3);
+            Assert.NotSame(config, GameConfig.Instance);
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<GameConfig>());
+            Boot.Type("q");
+            Assert.True(Engine.QuitRequested);
+        }
+
+        [Fact]
+        public void Commands_SplitChainQuoteAndRaiseEvents()
+        {
+            Boot.Load();
+            int pings = 0;
+            var ping = new DebugCommandEvent { Command = "Ping", UnityEvent = new UnityEvent() };
+            ping.UnityEvent.AddListener(() => pings++);
+            DebugConsole.Instance.Set("debugCommandEvents", new[] { ping });
+            var heard = new List<string>();
+            var inputOut = new UnityEvent<string>();
+            inputOut.AddListener(heard.Add);
+            DebugConsole.Instance.Set("InputOut_UnityEvent", inputOut);
+
+            Assert.Contains("\ntwo words\n", Boot.Type("echo \"two words\""));
+            // ';' splits commands, names are case-insensitive, and words a command leaves run as the next command
+            Assert.Contains("</color>\none\ntwo\nthree\n", Boot.Type("ECHO one; echo two echo three"));
+
+            Boot.Type("ping now");                                          // the command event sees this very input
+            Boot.Type("echo later");
+            Assert.Equal(1, pings);
+            Assert.Equal(new[] { "ping now" }, heard);                      // words that are no command go out to the game
+
+            Assert.Equal(new[] { "timescale" }, CommandManager.GetCommandMatches("TIME"));
+            Assert.Contains(" - Print every gamepad button press", Boot.Type("dc_logButtons"));   // its usage finds its description
+        }
+
+        [Fact]
+        public void ConsoleWindow_BackquoteTypingHistoryTabAndKeyBinds()
+        {
+            Boot.Load();
+            var window = DebugConsole.Instance.DebugConsoleLogUI.gameObject;
+            var input = window.GetComponentsInChildren<TMP_InputField>(true).Single(f => f.name == "(TMP) Debug Console Input");
+            void Press(Key key)
+            {
+                InputSystem.QueueDeltaStateEvent(Keyboard.current[key], 1f);
+                Engine.Frame();
+                InputSystem.QueueDeltaStateEvent(Keyboard.current[key], 0f);
+                Engine.Frame();
+            }
+
+            Press(Key.Backquote);
+            Assert.True(window.activeSelf);
+            Assert.Same(input.gameObject, EventSystem.current.currentSelectedGameObject);
+            foreach (char c in "echo typed") InputSystem.QueueTextEvent(Keyboard.current, c);
+            Engine.Frame();
+            Press(Key.Enter);
+            Assert.Contains("\ntyped\n", Boot.ConsoleText());
+            Assert.Equal("", input.text);
+            Press(Key.UpArrow);                                             // the last command again
+            Assert.Equal("echo typed", input.text);
+            input.text = "times";
+            Press(Key.Tab);                                                 // completed
+            Assert.Equal("timescale", input.text);
+
+            Boot.Type("bind F1 \"echo bound\"");
+            EventSystem.current.SetSelectedGameObject(null);                // binds wait while an input field is selected
+            DebugConsole.ClearLog();
+            Press(Key.F1);
+            Assert.Contains("\nbound\n", Boot.ConsoleText());
+        }
+
+        [Fact]
+        public void Logging_PrefixesColoursFoldsRepeatsAndMutesTypes()
+        {
+            Boot.Load();
+            var unityLog = new List<string>();
+            Application.LogCallback onLog = (text, stack, type) => unityLog.Add(text);
+            Application.logMessageReceived += onLog;
+            try
+            {
+                DebugConsole.ClearLog();
+                DebugConsole.Log<SFXSourcePool>("hello");
+                DebugConsole.LogError("bad");
+                for (int i = 0; i < 3; i++) DebugConsole.FoldedLog("again");
+                string shown = Boot.ConsoleText();
+                Assert.Contains("[<color=#4EC9B0>SFXSourcePool</color>] hello", shown);
+                Assert.Contains("<color=#FF0000>bad</color>", shown);
+                Assert.Contains("[<color=#B5CEA8>3</color>] again", shown);
+                Assert.Single(shown.Split('\n'), l => l.EndsWith("again"));
+
+                Boot.Type("dc_muteType SFXSourcePool false");
+                DebugConsole.Log<SFXSourcePool>("muted");
+                Assert.DoesNotContain("muted", Boot.ConsoleText());
+                Boot.Type("dc_muteType SFXSourcePool true");
+                DebugConsole.Log<SFXSourcePool>("heard");
+                Assert.Contains("heard", Boot.ConsoleText());
+
+                EnumOps.ClearFlag(ref GameConfig.Flags, GameConfigFlags.DevConsole);   // console off: logs go nowhere
+                unityLog.Clear();
+                DebugConsole.Log("quiet");
+                Assert.Empty(unityLog);
+            }
+            finally
+            {
+                Application.logMessageReceived -= onLog;
+                Boot.DevConsoleOn();
+            }
+        }
+
+        [Fact]
+        public void GameConfig_MetaDataFlagsVersionAndWindowMode()
+        {
+            PlayerPrefs.SetInt("Screen.fullScreenMode", (int)FullScreenMode.Windowed);
+            EnumOps.ClearFlag(ref GameConfig.Flags, GameConfigFlags.StartFirstTime);
+            Boot.Load();
+            var config = GameConfig.Instance;
+            Assert.Equal(FullScreenMode.Windowed, Screen.fullScreenMode);  // the saved window mode, loaded on the first start
+            Assert.Equal(1280, Screen.width);
+            GameConfig.SetWindowMode((int)FullScreenMode.FullScreenWindow);
+            Assert.Equal((int)FullScreenMode.FullScreenWindow, PlayerPrefs.GetInt("Screen.fullScreenMode"));
+
+            config.SetMetaData("lives", "3");
+            config.SetMetaData("spawn", "(1, 2.5, -3)");
+            Assert.Equal(3, GameConfig.GetInt("lives", 0));
+            Assert.Equal(7, GameConfig.GetInt("missing", 7));
+            Assert.True(config.TryGetMetaData_Vector3("spawn", out var spawn));
+            Assert.Equal(new Vector3(1, 2.5f, -3), spawn);
+            Assert.False(config.TryGetMetaData_Float("lives_", out _));
+
+            Boot.Type("gcf FlagF true");
+            Assert.True(GameConfig.Flags.IsFlagSet(GameConfigFlags.FlagF));
+            Boot.Type("gcf flagf 0");
+            Assert.False(GameConfig.Flags.IsFlagSet(GameConfigFlags.FlagF));
+
+            Boot.Type("gameversion 9.9");
+            Assert.Equal("9.9", GameConfig.BuildVersion);
+            EnumOps.ClearFlag(ref GameConfig.Flags, GameConfigFlags.DevConsole);
+            Assert.Equal(Application.version, GameConfig.BuildVersion);   // the override holds only with the dev console on
+            Boot.DevConsoleOn();
+            Boot.Type("gameversion " + Application.version);
+            Assert.False(GameConfig.IsRunningOnSteamOS());
+
+            new GameObject("second").AddComponent<GameConfig>();
+            Engine.Frame();
+            Assert.Same(config, GameConfig.Instance);
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<GameConfig>());
+        }
+
+        [Fact]
+        public void ForceInitializer_InitsFlaggedComponentsOnce()
+        {
+            AudioSFX Sfx()
+            {
+                var clip = AudioClip.Create("use", 4410, 1, 44100, false);
+                clip.UnloadAudioData();
+                return new AudioSFX { audioClip = clip, memoryOptions = AudioSFXMemoryOptions.Preload };
+            }
+            AudioSFX inScene = Sfx(), skipped = Sfx(), instantiated = Sfx();
+            Boot.Load(() =>
+            {
+                new GameObject("lamp").AddComponent<GenericInteractable>().Set("use_sfxpath", inScene);
+                new GameObject("door").AddComponent<GenericInteractable>().Set("use_sfxpath", skipped).Set("forceInitialize", false);
+            });
+            Assert.True(inScene.Initialized);
+            Assert.Equal(AudioDataLoadState.Loaded, inScene.audioClip.loadState);
+            Assert.False(skipped.Initialized);
+
+            var prefab = Engine.Prefab("Crate", p => new GameObject("lid").AddComponent<AudioSFXSource>().Set("audioSFX", instantiated).transform.SetParent(p.transform));
+            var copy = FInitUtils.Instantiate(prefab);
+            Assert.True(copy.GetComponentInChildren<AudioSFXSource>().AudioSFX.Initialized);
+        }
+    }
+}
