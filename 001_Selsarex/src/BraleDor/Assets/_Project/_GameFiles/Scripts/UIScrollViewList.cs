@@ -1,5 +1,5 @@
 using XtraOps;
-using XtraOps.DebugOps;
+using static XtraOps.DebugOps;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -445,7 +445,7 @@ namespace BraleDor
         }
         public void OnScroll(PointerEventData eventData)
         {
-            if (thisScrollRect == null) return;
+            if (thisScrollRect == null) thisScrollRect = GetComponent<ScrollRect>();
             if (thisScrollRect.IsActive() == false) return;
             if (thisScrollRectTransform == null) thisScrollRectTransform = GetComponent<RectTransform>();
 
