@@ -71,4 +71,11 @@ namespace UnityEngine.InputSystem.Controls
         internal Vector2Control(InputDevice device, string name) : base(device, name) { }
         public override float EvaluateMagnitude() => value.magnitude;
     }
+
+    /// <summary>A touch: its value is the touch position, also read through <see cref="position"/>.</summary>
+    public class TouchControl : Vector2Control
+    {
+        internal TouchControl(InputDevice device, string name) : base(device, name) { }
+        public Vector2Control position => this;
+    }
 }

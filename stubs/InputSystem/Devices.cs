@@ -106,7 +106,14 @@ namespace UnityEngine.InputSystem
     }
 
     /// <summary>A touch screen; none is present unless code adds one.</summary>
-    public class Touchscreen : InputDevice { }
+    public class Touchscreen : InputDevice
+    {
+        public Touchscreen() => primaryTouch = Add(new TouchControl(this, "primaryTouch"));
+        /// <summary>The first finger's touch (its position is the control's value).</summary>
+        public TouchControl primaryTouch { get; }
+        /// <summary>The touchscreen last used; none is present on this desktop unless code adds one.</summary>
+        public static Touchscreen current => InputSystem.devices.OfType<Touchscreen>().LastOrDefault();
+    }
 
     public class Gamepad : InputDevice
     {

@@ -16,6 +16,16 @@ namespace UnityEngine
         public int pixelHeight => Screen.height;
         public float aspect { get => aspectValue ?? (float)pixelWidth / pixelHeight; set => aspectValue = value; }
         public void ResetAspect() => aspectValue = null;
+        public RenderTexture targetTexture { get; set; }
+        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
+        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
+
+        public static float VerticalToHorizontalFieldOfView(float verticalFieldOfView, float aspectRatio) =>
+            2f * Mathf.Atan(Mathf.Tan(verticalFieldOfView * Mathf.Deg2Rad * 0.5f) * aspectRatio) * Mathf.Rad2Deg;
+        public static float HorizontalToVerticalFieldOfView(float horizontalFieldOfView, float aspectRatio) =>
+            2f * Mathf.Atan(Mathf.Tan(horizontalFieldOfView * Mathf.Deg2Rad * 0.5f) / aspectRatio) * Mathf.Rad2Deg;
+        /// <summary>Makes the camera the one rendering callbacks report; there are no such callbacks here.</summary>
+        public static void SetupCurrent(Camera cur) { }
 
         public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
         public static Camera current => null;
@@ -43,5 +53,13 @@ namespace UnityEngine
             var origin = transform.TransformPoint(new Vector3(x, y, 1f) * nearClipPlane);
             return new Ray(origin, transform.TransformDirection(new Vector3(x, y, 1f)));
         }
+        public Vector3 ScreenToWorldPoint(Vector3 position)
+        {
+            float x = (position.x / pixelWidth * 2f - 1f) * aspect / FocalLength;
+            float y = (position.y / pixelHeight * 2f - 1f) / FocalLength;
+            return transform.TransformPoint(new Vector3(x, y, 1f) * position.z);
+        }
     }
+
+    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 }

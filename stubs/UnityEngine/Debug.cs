@@ -5,6 +5,7 @@ using System;
 namespace UnityEngine
 {
     public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogOption { None = 0, NoStacktrace = 1 }
 
     public static class Debug
     {
@@ -14,6 +15,8 @@ namespace UnityEngine
         public static void Log(object message) => Write(LogType.Log, message, null);
         public static void Log(object message, Object context) => Write(LogType.Log, message, context);
         public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args), null);
+        /// <summary>Logs without a stack trace when logOptions says so (this stand-in writes no stack trace for a message anyway).</summary>
+        public static void LogFormat(LogType logType, LogOption logOptions, Object context, string format, params object[] args) => Write(logType, string.Format(format, args), context);
         public static void LogWarning(object message) => Write(LogType.Warning, message, null);
         public static void LogWarning(object message, Object context) => Write(LogType.Warning, message, context);
         public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args), null);

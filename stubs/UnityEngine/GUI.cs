@@ -18,7 +18,7 @@ namespace UnityEngine
         public GUIContent() { }
         public GUIContent(string text) => this.text = text;
     }
-    public static class GUI { public static void Label(Rect position, string text, GUIStyle style) { } }
+    public static class GUI { public static void Label(Rect position, string text, GUIStyle style) { } public static void Label(Rect position, string text) { } }
     public static class GUILayout { public static void Label(string text) { } }
     public static class GUIUtility { public static string systemCopyBuffer { get; set; } = ""; }
 

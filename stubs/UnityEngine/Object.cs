@@ -133,6 +133,27 @@ namespace UnityEngine
             && (f.DeclaringType.Assembly == typeof(Object).Assembly
                 || !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null || f.GetCustomAttribute<SerializeReference>() != null));
 
+        /// <summary>Unity never leaves a serialized list, array or [Serializable] class null: a new component's are empty (nested ones too, a few levels deep).</summary>
+        internal static void FillNullSerializedFields(object target, int depth = 0)
+        {
+            if (depth > 7) return;
+            for (var type = target.GetType(); type != null && type != typeof(object); type = type.BaseType)
+                foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!IsSerialized(f) || f.DeclaringType.Assembly == typeof(Object).Assembly || f.GetValue(target) != null) continue;
+                    Type ft = f.FieldType;
+                    if (ft.IsArray && ft.GetArrayRank() == 1) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(ft));
+                    else if (ft.IsClass && !ft.IsAbstract && !ft.IsGenericType && ft.IsSerializable && ft != typeof(string) && !typeof(Object).IsAssignableFrom(ft)
+                        && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                    {
+                        object value = Activator.CreateInstance(ft, true);
+                        f.SetValue(target, value);
+                        FillNullSerializedFields(value, depth + 1);
+                    }
+                }
+        }
+
         static void CopySerializedFields(object src, object dst, Dictionary<Object, Object> map)
         {
             for (var type = src.GetType(); type != null && type != typeof(object); type = type.BaseType)

@@ -20,6 +20,69 @@ namespace UnityEngine
         {
             foreach (var ps in Systems(withChildren).Where(p => !p.isPlaying)) ps.isPlaying = true;
         }
+        // The modules hold their settings for the system; nothing is emitted.
+        public MainModule main => new MainModule(this);
+        public EmissionModule emission => new EmissionModule(this);
+        public CollisionModule collision => new CollisionModule(this);
+        internal MinMaxGradient startColor = new MinMaxGradient(Color.white);
+        internal MinMaxCurve startSpeed = new MinMaxCurve(5f);
+        internal Burst[] bursts = new Burst[0];
+        internal Transform[] collisionPlanes = new Transform[0];
+
+        public struct MinMaxGradient
+        {
+            public Color colorMin, colorMax;
+            public MinMaxGradient(Color color) { colorMin = colorMax = color; }
+            public MinMaxGradient(Color min, Color max) { colorMin = min; colorMax = max; }
+            public Color color { get => colorMax; set => colorMin = colorMax = value; }
+            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
+        }
+
+        public struct MinMaxCurve
+        {
+            public float constantMin, constantMax;
+            public MinMaxCurve(float constant) { constantMin = constantMax = constant; }
+            public MinMaxCurve(float min, float max) { constantMin = min; constantMax = max; }
+            public float constant { get => constantMax; set => constantMin = constantMax = value; }
+            public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
+        }
+
+        public struct Burst
+        {
+            public float time;
+            public MinMaxCurve count;
+            public int cycleCount;
+            public float repeatInterval;
+            public float probability;
+        }
+
+        public struct MainModule
+        {
+            readonly ParticleSystem system;
+            internal MainModule(ParticleSystem system) => this.system = system;
+            public MinMaxGradient startColor { get => system.startColor; set => system.startColor = value; }
+            public MinMaxCurve startSpeed { get => system.startSpeed; set => system.startSpeed = value; }
+        }
+
+        public struct EmissionModule
+        {
+            readonly ParticleSystem system;
+            internal EmissionModule(ParticleSystem system) => this.system = system;
+            public int burstCount => system.bursts.Length;
+            public void SetBursts(Burst[] bursts) => system.bursts = (Burst[])bursts.Clone();
+        }
+
+        public struct CollisionModule
+        {
+            readonly ParticleSystem system;
+            internal CollisionModule(ParticleSystem system) => this.system = system;
+            public void SetPlane(int index, Transform transform)
+            {
+                if (system.collisionPlanes.Length <= index) System.Array.Resize(ref system.collisionPlanes, index + 1);
+                system.collisionPlanes[index] = transform;
+            }
+        }
+
         public void Stop() => Stop(true);
         public void Stop(bool withChildren)
         {

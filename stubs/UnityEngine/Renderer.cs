@@ -25,5 +25,5 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer { }
 
-    public class SpriteRenderer : Renderer { }
+    public class SpriteRenderer : Renderer { public Sprite sprite { get; set; } }
 }

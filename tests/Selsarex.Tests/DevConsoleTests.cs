@@ -37,7 +37,7 @@ namespace Selsarex.Tests
         public void Start_TypesEachInputLineIntoTheDevConsole()
         {
             string output = Run("help\necho hi\ntimescale 2\ntimescale abc\nq\necho never\n", "-devconsole", "1");
-            Assert.Contains("-<color=#FFFFFF>prefs_gamesTaken   </color>: [DEPRICATED] Get/Set PlayerPrefs.GamesTaken", output);
+            Assert.Matches(@"-<color=#FFFFFF>prefs_gamesTaken +</color>: \[DEPRICATED\] Get/Set PlayerPrefs.GamesTaken", output);   // padded to the longest name
             Assert.Contains("<color=#FFFFFF>> echo hi</color>\nhi\n", output);
             Assert.Contains("Time.timeScale set to <color=#B5CEA8>2</color>", output);
             Assert.Contains("ERROR: Invalid timescale!", output);
@@ -53,7 +53,8 @@ namespace Selsarex.Tests
         {
             Boot.Load();
             var silent = new[] { "debugconsole", "gameconfigutils", "q", "reset", "doubletime_swing", "foldedlogtest" };
-            foreach (var name in CommandManager.Commands.Keys.Except(silent))
+            // 002's online commands (mp_...) act on a running match: OnlineTests tries one in its session.
+            foreach (var name in CommandManager.Commands.Keys.Except(silent).Where(n => CommandManager.Commands[n].DeclaringType.Assembly.GetName().Name != "DalmeTia"))
             {
                 string shown = Boot.Type(name);
                 Assert.True(shown.Split('\n').Any(l => l.Trim().Length > 0 && !l.StartsWith("<color=#FFFFFF>> ")), $"{name} printed nothing");

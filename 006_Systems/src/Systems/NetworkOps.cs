@@ -85,15 +85,16 @@ namespace XtraOps
             }
         }
 
-        public static void ThrowIfNotServer([CallerMemberName] string _methodName = "")
+        public static bool ThrowIfNotServer([CallerMemberName] string _methodName = "")
         {
-            if (IsNetworkActive(true) == false) return;
+            if (IsNetworkActive(true) == false) return false;
 
             if (NetworkManager.Singleton.IsServer == false)
             {
                 throw new System.InvalidOperationException
                 ($"Method '{_methodName}' is marked as [ServerOnly] but was called on a non-server instance.");
             }
+            return true;
         }
 
         public static bool IsServer(bool _silentFail = true)

@@ -16,6 +16,9 @@ namespace UnityEngine.Animations
         readonly List<Vector3> translationOffsets = new List<Vector3>(), rotationOffsets = new List<Vector3>();
 
         public bool constraintActive { get; set; }
+        public float weight { get; set; } = 1f;
+        public Vector3 translationAtRest { get; set; }
+        public Vector3 rotationAtRest { get; set; }
         public int sourceCount => sources.Count;
 
         public int AddSource(ConstraintSource source)

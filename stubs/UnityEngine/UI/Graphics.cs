@@ -12,6 +12,7 @@ namespace UnityEngine
         public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
         public Camera worldCamera { get; set; }
         public float planeDistance { get; set; } = 100f;
+        public float scaleFactor { get; set; } = 1f;
     }
 
     public sealed class CanvasRenderer : Component { }
@@ -26,6 +27,8 @@ namespace UnityEngine.UI
     }
     public abstract class MaskableGraphic : Graphic { }
     public class Image : MaskableGraphic { }
+    public class Text : MaskableGraphic { public string text { get; set; } = ""; }
+    public class RawImage : MaskableGraphic { public Texture texture { get; set; } }
 
     [RequireComponent(typeof(Canvas))]
     public class CanvasScaler : UIBehaviour

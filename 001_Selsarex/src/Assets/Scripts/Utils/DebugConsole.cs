@@ -79,7 +79,7 @@ public class DebugConsole : MonoBehaviour, IForceInitialize
     }
 
     static int lastLogLength = 0;
-    public static void Log(string _log, GameObject _context = null, bool _updateUI = true, bool _openLogWindow = false, bool _unityLog = true)
+    public static void Log(string _log, GameObject _context = null, bool _updateUI = true, bool _openLogWindow = false, bool _unityLog = true, bool logInBuild = false, bool showStackTrace = true)
     {
         try
         {
@@ -89,24 +89,24 @@ public class DebugConsole : MonoBehaviour, IForceInitialize
                 return;
             }
 
-            if (!GameConfig.IsDevConsoleEnabled()) return;
+            if (!GameConfig.IsDevConsoleEnabled()) { if (logInBuild) Debug.LogFormat(LogType.Log, showStackTrace ? LogOption.None : LogOption.NoStacktrace, _context, "{0}", _log); return; }
 
             FoldedLog(_log, _context, _updateUI, _openLogWindow, _unityLog);
         }
         catch (Exception _ex) { Debug.LogError($"{_ex}"); }
     }
 
-    public static void Log(Type _type, string _log, GameObject _context = null, bool _updateUI = true, bool _openLogWindow = false, bool _unityLog = true)
+    public static void Log(Type _type, string _log, GameObject _context = null, bool _updateUI = true, bool _openLogWindow = false, bool _unityLog = true, bool logInBuild = false)
     {
         var typeStr     = _type.ToString();
         var ignoreTypes = s_ignoredTypes.Contains(typeStr);
         if (Application.isPlaying && GameConfig.IsDevConsoleEnabled() && ignoreTypes)
             return;
 
-        Log($"[{_type.Colored()}] {_log}", _context, _updateUI, _openLogWindow, _unityLog);
+        Log($"[{_type.Colored()}] {_log}", _context, _updateUI, _openLogWindow, _unityLog, logInBuild);
     }
 
-    public static void Log<T>(string _log, GameObject _context = null, bool _updateUI = true, bool _openLogWindow = false, bool _unityLog = true)
+    public static void Log<T>(string _log, GameObject _context = null, bool _updateUI = true, bool _openLogWindow = false, bool _unityLog = true, bool logInBuild = false)
     {
         if (Application.isPlaying && GameConfig.IsDevConsoleEnabled())
         {
@@ -116,8 +116,10 @@ public class DebugConsole : MonoBehaviour, IForceInitialize
 
         }
 
-        Log($"[{typeof(T).Colored()}] {_log}", _context, _updateUI, _openLogWindow, _unityLog);
+        Log($"[{typeof(T).Colored()}] {_log}", _context, _updateUI, _openLogWindow, _unityLog, logInBuild);
     }
+
+    public static void Log(UnityEngine.Object _context, string _log) => Log(_context.GetType(), _log, (_context as Component)?.gameObject ?? _context as GameObject);
 
     [Callback]
     public static void Log(string _log)
@@ -151,7 +153,7 @@ public class DebugConsole : MonoBehaviour, IForceInitialize
         LogWarning($"[{_type.Colored()}] {_log}", _context, _updateUI, _openLogWindow, _unityLog);
     }
 
-    public static void LogWarning<T>(string _log, GameObject _context = null, bool _updateUI = true, bool _openLogWindow = false, bool _unityLog = true)
+    public static void LogWarning<T>(string _log, GameObject _context = null, bool _updateUI = true, bool _openLogWindow = false, bool _unityLog = true, bool logInBuild = false)
     {
         if (Application.isPlaying && GameConfig.IsDevConsoleEnabled())
         {
@@ -161,11 +163,13 @@ public class DebugConsole : MonoBehaviour, IForceInitialize
 
         }
 
-        LogWarning($"[{typeof(T).Colored()}] {_log}", _context, _updateUI, _openLogWindow, _unityLog);
+        LogWarning($"[{typeof(T).Colored()}] {_log}", _context, _updateUI, _openLogWindow, _unityLog || logInBuild);
     }
+
+    public static void LogWarning(UnityEngine.Object _context, string _log) => LogWarning(_context.GetType(), _log, (_context as Component)?.gameObject ?? _context as GameObject);
     //----------------------------------------------------------------------------------------------------------------------------------------------------
 
-    public static void LogError(string _log, GameObject _context = null, bool _updateUI = true, bool _openLogWindow = false, bool _unityLog = true)
+    public static void LogError(string _log, GameObject _context = null, bool _updateUI = true, bool _openLogWindow = false, bool _unityLog = true, bool logInBuild = false, bool showStackTrace = true)
     {
         if (!Application.isPlaying)
         {
@@ -173,24 +177,26 @@ public class DebugConsole : MonoBehaviour, IForceInitialize
             return;
         }
 
-        if (_unityLog || _context != null)
+        if (!showStackTrace)
+            Debug.LogFormat(LogType.Error, LogOption.NoStacktrace, _context, "{0}", StrOps.ColorizeLines(_log, Color.red));
+        else if (_unityLog || _context != null || logInBuild)
             DebugOps.LogError(_log, _context);
 
         if (GameConfig.IsDevConsoleEnabled())
             Log(_log.Clrd(Color.red), null, _updateUI, _openLogWindow, false);
     }
 
-    public static void LogError(Type _type, string _log, GameObject _context = null, bool _updateUI = true, bool _openLogWindow = false, bool _unityLog = true)
+    public static void LogError(Type _type, string _log, GameObject _context = null, bool _updateUI = true, bool _openLogWindow = false, bool _unityLog = true, bool logInBuild = false)
     {
         var typeStr     = _type.ToString();
         var ignoreTypes = s_ignoredTypes.Contains(typeStr);
         if (Application.isPlaying && GameConfig.IsDevConsoleEnabled() && ignoreTypes) 
             return;
 
-        LogError($"[{_type.Colored()}] {_log}", _context, _updateUI, _openLogWindow, _unityLog);
+        LogError($"[{_type.Colored()}] {_log}", _context, _updateUI, _openLogWindow, _unityLog, logInBuild);
     }
 
-    public static void LogError<T>(string _log, GameObject _context = null, bool _updateUI = true, bool _openLogWindow = false, bool _unityLog = true)
+    public static void LogError<T>(string _log, GameObject _context = null, bool _updateUI = true, bool _openLogWindow = false, bool _unityLog = true, bool logInBuild = false)
     {
         if (Application.isPlaying && GameConfig.IsDevConsoleEnabled())
         {
@@ -200,7 +206,7 @@ public class DebugConsole : MonoBehaviour, IForceInitialize
 
         }
 
-        LogError($"[{typeof(T).Colored()}] {_log}", _context, _updateUI, _openLogWindow, _unityLog);
+        LogError($"[{typeof(T).Colored()}] {_log}", _context, _updateUI, _openLogWindow, _unityLog, logInBuild);
     }
     //----------------------------------------------------------------------------------------------------------------------------------------------------
 
@@ -227,7 +233,7 @@ public class DebugConsole : MonoBehaviour, IForceInitialize
     }
     //----------------------------------------------------------------------------------------------------------------------------------------------------
 
-    public static void Yippee(string _log, GameObject _context = null, bool _updateUI = true, bool _openLogWindow = false, bool _unityLog = true)
+    public static void Yippee(string _log, GameObject _context = null, bool _updateUI = true, bool _openLogWindow = false, bool _unityLog = true, bool logInBuild = false)
     {
         if (!Application.isPlaying)
         {
@@ -235,7 +241,7 @@ public class DebugConsole : MonoBehaviour, IForceInitialize
             return;
         }
 
-        if (_unityLog || _context != null)
+        if (_unityLog || _context != null || logInBuild)
             DebugOps.Yippee(_log, _context);
 
         if (GameConfig.IsDevConsoleEnabled())
@@ -252,7 +258,7 @@ public class DebugConsole : MonoBehaviour, IForceInitialize
         Yippee($"[{_type.Colored()}] {_log.Clrd(Color.green)}", _context, _updateUI, _openLogWindow, _unityLog);
     }
 
-    public static void Yippee<T>(string _log, GameObject _context = null, bool _updateUI = true, bool _openLogWindow = false, bool _unityLog = true)
+    public static void Yippee<T>(string _log, GameObject _context = null, bool _updateUI = true, bool _openLogWindow = false, bool _unityLog = true, bool logInBuild = false)
     {
         if (Application.isPlaying && GameConfig.IsDevConsoleEnabled())
         {
@@ -261,8 +267,10 @@ public class DebugConsole : MonoBehaviour, IForceInitialize
             if (ignoreTypes) return;
         }
 
-        Yippee($"[{typeof(T).Colored()}] {_log}", _context, _updateUI, _openLogWindow, _unityLog);
+        Yippee($"[{typeof(T).Colored()}] {_log}", _context, _updateUI, _openLogWindow, _unityLog, logInBuild);
     }
+
+    public static void Yippee(UnityEngine.Object _context, string _log) => Yippee(_context.GetType(), _log, (_context as Component)?.gameObject ?? _context as GameObject);
     //----------------------------------------------------------------------------------------------------------------------------------------------------
 
 

@@ -28,6 +28,8 @@ namespace BraleDor
         private int sampleFrameCount = 60;
         [SerializeField]
         private bool lowResMode;
+        [SerializeField, Range(0.1f, 2f), Tooltip("Scale of the 3D render resolution (1 = the screen's).")]
+        private float renderScale = 1f;
 
         private readonly Queue<float> frameTimes = new();
         private float frameTimesSum;
@@ -39,6 +41,9 @@ namespace BraleDor
         }
 
         public void ToggleLowResMode() => LowResMode = !LowResMode;
+
+        public float GetRenderScale() => renderScale;
+        public void SetRenderScale(float _renderScale) => renderScale = Mathf.Clamp(_renderScale, 0.1f, 2f);
 
         /// <summary>True once a full sample of frames averages under minAverageFrameRate.</summary>
         public bool IsAverageFrameRateTooLow()

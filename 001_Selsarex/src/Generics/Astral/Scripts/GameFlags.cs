@@ -16,4 +16,5 @@ public enum GameConfigFlags
 	FlagF                 					= 1 << 5,
 	FlagG                 					= 1 << 6,
 	FlagH                 					= 1 << 7,
+	LOAD_OG_SHIELD_IN_TUTORIAL				= 1 << 8,
 }

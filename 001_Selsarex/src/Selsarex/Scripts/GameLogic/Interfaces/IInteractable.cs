@@ -3,7 +3,11 @@ namespace BraleDor
 	public enum UseState : byte
 	{
 		Ready,
-		Inactive
+		Inactive,
+		Busy,
+		Hold,
+		TransitMain,
+		Unused
 	}
 
 	public interface IInteractable

@@ -470,14 +470,14 @@ namespace DalmeTia
             UtilityShelf playerUtilityShelf = PlayerUtilityShelf;
             Locker camyUtilityLocker        = null;
 
-            UtilityType[] utilityPriority = SharedUtility.LegalUtilityTypes;
+            UtilityType[] utilityPriority = SharedUtility.LegalUtilityTypes.CreateCopy();
             utilityPriority.MoveElementToFront(UtilityType.Hatchet);
             utilityPriority.MoveElementToFront(UtilityType.Arson);
             utilityPriority.MoveElementToFront(UtilityType.Crowbar);
             utilityPriority.MoveElementToFront(UtilityType.Spyglass);
             utilityPriority.MoveElementToFront(UtilityType.Water);
 
-            foreach (UtilityType utilityType in SharedUtility.LegalUtilityTypes)
+            foreach (UtilityType utilityType in utilityPriority)
             {
                 if (playerUtilityShelf.TryGetFirstLockerContainingUtility(ref camyUtilityLocker, utilityType) && TryUseStoredUtility(camyUtilityLocker.StoredUtility))
                 {

@@ -93,6 +93,54 @@ namespace XtraOps
             SceneManager.LoadScene(_buildIndex);
         }
 
+        /// <summary>Destroys every DontDestroyOnLoad object, then loads the scene at _scenePath (its name or path).</summary>
+        public static void SceneLoadClean(string _scenePath)
+        {
+            if (string.IsNullOrEmpty(_scenePath)) throw new ArgumentException("No scene to load!", nameof(_scenePath));
+            SceneLoadClean_ByName(Path.GetFileNameWithoutExtension(_scenePath));
+        }
+
+        /// <summary>Destroys every DontDestroyOnLoad object, then loads the scene named _sceneName.</summary>
+        public static void SceneLoadClean_ByName(string _sceneName)
+        {
+            var probe = new GameObject(nameof(SceneLoadClean));
+            Object.DontDestroyOnLoad(probe);
+            foreach (GameObject root in probe.scene.GetRootGameObjects())
+                Object.Destroy(root);
+
+            SceneManager.LoadScene(_sceneName);
+        }
+
+        /// <summary>The object named _name in _scene (roots and their descendants), active ones only unless _includeInactive.</summary>
+        public static bool TryFindObjectInSceneByName(Scene _scene, string _name, out GameObject _result, bool _includeInactive)
+        {
+            _result = _scene.GetRootGameObjects().SelectMany(root => root.FindRecursive_V2())
+                .FirstOrDefault(go => go.name == _name && (_includeInactive || go.activeInHierarchy));
+            return _result != null;
+        }
+
+        /// <summary>_root and all its descendants (inactive ones too), depth first.</summary>
+        public static GameObject[] FindRecursive_V2(this GameObject _root) =>
+            new[] { _root }.Concat(Enumerable.Range(0, _root.transform.childCount)
+                .SelectMany(i => _root.transform.GetChild(i).gameObject.FindRecursive_V2())).ToArray();
+
+        /// <summary>The component of a descendant named _name, searched down to _maxDepth levels (any depth when below 0).</summary>
+        public static bool TryFindObjectComponentByNameRecursive<T>(GameObject _root, string _name, ref T _result, bool _includeInactive, int _maxDepth)
+        {
+            for (int i = 0; i < _root.transform.childCount; i++)
+            {
+                GameObject child = _root.transform.GetChild(i).gameObject;
+                if (!_includeInactive && !child.activeInHierarchy) continue;
+                if (child.name == _name && child.TryGetComponent(out T component)) { _result = component; return true; }
+                if (_maxDepth != 0 && TryFindObjectComponentByNameRecursive(child, _name, ref _result, _includeInactive, _maxDepth - 1)) return true;
+            }
+            return false;
+        }
+
+        /// <summary>Simple-name form of the extension (`using static XtraOps.Ops`).</summary>
+        public static bool TryFindObjectByNameRecursive(GameObject _root, string _name, out GameObject _result, bool _simpleName = true) =>
+            _root.TryFindObjectByNameRecursive(_name, out _result);
+
         /// <summary>_root's descendant named _name (depth first, inactive ones too).</summary>
         public static bool TryFindObjectByNameRecursive(this GameObject _root, string _name, out GameObject _result)
         {
@@ -115,6 +163,54 @@ namespace XtraOps
         /// <summary>Smooth noise in [0, _amplitude] along _time (Perlin noise; _offset and _phase pick the noise row and start).</summary>
         public static float GetNoiseWaveY(float _time, float _scale, float _amplitude, float _offset, float _phase) =>
             Mathf.PerlinNoise(_time * _scale + _phase, _offset) * _amplitude;
+
+        /// <summary>
+        /// Eased interpolation from _a to _b: fast at first, slowing towards _b. _steepness in (0, 1): the smaller,
+        /// the sharper the ease (1 is linear).
+        /// </summary>
+        public static float ELerp(float _a, float _b, float _t, float _steepness)
+        {
+            _t = Mathf.Clamp01(_t);
+            if (_steepness <= 0f || Mathf.Approximately(_steepness, 1f)) return Mathf.Lerp(_a, _b, _t);
+            return Mathf.Lerp(_a, _b, (1f - Mathf.Pow(_steepness, _t)) / (1f - _steepness));
+        }
+
+        /// <summary>The reverse ease of ELerp: slow at first, fast towards _b.</summary>
+        public static float ELerpN(float _a, float _b, float _t, float _steepness) => Mathf.Lerp(_a, _b, 1f - ELerp(0f, 1f, 1f - Mathf.Clamp01(_t), _steepness));
+
+        public static Vector3 ELerpVector3(Vector3 _a, Vector3 _b, float _t, float _steepness) => Vector3.LerpUnclamped(_a, _b, ELerp(0f, 1f, _t, _steepness));
+
+        /// <summary>A bounce that fades out: _power high, _frequency half-swings over _t in [0, 1], damped by _dampening; 0 at both ends.</summary>
+        public static float BounceCurve(float _power, float _frequency, float _dampening, float _t)
+        {
+            _t = Mathf.Clamp01(_t);
+            return _power * Mathf.Abs(Mathf.Sin(_frequency * Mathf.PI * _t)) * Mathf.Exp(-_dampening * _t);
+        }
+
+        /// <summary>The point at _t on the arc from _start over _control to _end (a quadratic Bezier curve).</summary>
+        public static Vector3 GetPointInBallisticPath(Vector3 _start, Vector3 _control, Vector3 _end, float _t)
+        {
+            float u = 1f - _t;
+            return u * u * _start + 2f * u * _t * _control + _t * _t * _end;
+        }
+
+        /// <summary>Turns _transform about _pivot from _from towards _to by _t (its position swings round the pivot).</summary>
+        public static void InterpolateAroundPoint(Transform _transform, Vector3 _pivot, Quaternion _from, Quaternion _to, float _t)
+        {
+            Quaternion step = Quaternion.Slerp(_from, _to, _t) * Quaternion.Inverse(_from);
+            _transform.position = _pivot + step * (_transform.position - _pivot);
+            _transform.rotation = step * _from;
+        }
+
+        /// <summary>Damps _current towards _target over about _smoothTime, angle by angle; _velocity holds the angular speeds.</summary>
+        public static Quaternion SmoothDampQuaternion(Quaternion _current, Quaternion _target, ref Vector3 _velocity, float _smoothTime)
+        {
+            Vector3 from = _current.eulerAngles, to = _target.eulerAngles;
+            return Quaternion.Euler(
+                Mathf.SmoothDampAngle(from.x, to.x, ref _velocity.x, _smoothTime),
+                Mathf.SmoothDampAngle(from.y, to.y, ref _velocity.y, _smoothTime),
+                Mathf.SmoothDampAngle(from.z, to.z, ref _velocity.z, _smoothTime));
+        }
 
         #endregion
     }

@@ -24,5 +24,11 @@ namespace XtraOps
             _screenPoint = screenPoint;
             return onScreen;
         }
+
+        /// <summary>The vertical field of view that shows, at _aspect, as wide a view as _fov shows at _baseAspect.</summary>
+        public static float GetCorrectedVFOV(float _fov, float _aspect, float _baseAspect) =>
+            Camera.HorizontalToVerticalFieldOfView(Camera.VerticalToHorizontalFieldOfView(_fov, _baseAspect), _aspect);
+
+        public static float GetCorrectedVFOV(Camera _refCamera, float _aspect, float _baseAspect) => GetCorrectedVFOV(_refCamera.fieldOfView, _aspect, _baseAspect);
     }
 }

@@ -51,6 +51,56 @@ namespace XtraOps
             if (_index >= 0 && _index < _list.Count) _list.RemoveAt(_index);
         }
 
+        /// <summary>A random element (UnityEngine.Random); default when empty.</summary>
+        public static T X_GetRandom<T>(this T[] _array) => _array == null || _array.Length == 0 ? default : _array[UnityEngine.Random.Range(0, _array.Length)];
+        public static T X_GetRandom<T>(this List<T> _list) => _list == null || _list.Count == 0 ? default : _list[UnityEngine.Random.Range(0, _list.Count)];
+
+        /// <summary>Shuffles the list in place (Fisher-Yates with UnityEngine.Random, so a seeded Random repeats it).</summary>
+        public static void Randomize<T>(this List<T> _list)
+        {
+            for (int i = _list.Count - 1; i > 0; i--)
+            {
+                int j = UnityEngine.Random.Range(0, i + 1);
+                (_list[i], _list[j]) = (_list[j], _list[i]);
+            }
+        }
+
+        /// <summary>A shuffled copy of the array.</summary>
+        public static T[] Randomized<T>(this T[] _array)
+        {
+            var list = _array.ToList();
+            list.Randomize();
+            return list.ToArray();
+        }
+
+        /// <summary>Moves _element (in place) to the end of the list; nothing when it is absent.</summary>
+        public static void MoveElementToEnd<T>(this List<T> _list, T _element)
+        {
+            if (!_list.Remove(_element)) return;
+            _list.Add(_element);
+        }
+
+        /// <summary>Moves _element (in place) to the front of the array, shifting the elements before it.</summary>
+        public static void MoveElementToFront<T>(this T[] _array, T _element) => _array.MoveElementToIndex(_element, 0);
+
+        public static T[] CreateCopy<T>(this T[] _array) => _array?.ToArray();
+
+        /// <summary>A copy resized to _length (cut, or padded with default values).</summary>
+        public static T[] CreateCopy<T>(this T[] _array, int _length)
+        {
+            var copy = new T[_length];
+            if (_array != null) Array.Copy(_array, copy, Math.Min(_length, _array.Length));
+            return copy;
+        }
+
+        public static short ShortLength<T>(this T[] _array) => (short)_array.Length;
+
+        /// <summary>"[a, b, c]"</summary>
+        public static string AsArrayString<T>(this IEnumerable<T> _elements) => $"[{string.Join(", ", _elements)}]";
+
+        /// <summary>The element at _index, or default when _index is out of range.</summary>
+        public static T ElementAt_Catch<T>(this List<T> _list, int _index) => _list != null && _index >= 0 && _index < _list.Count ? _list[_index] : default;
+
         #endregion
 
         #region 2D (row-major flat indices)
@@ -74,6 +124,44 @@ namespace XtraOps
         {
             _matrix.CoordsAtFlatIndex(_flatIndex, out int row, out int column);
             return new MatrixCoordinates(row, column);
+        }
+
+        /// <summary>Row-major flat index of _element, or -1.</summary>
+        public static int FlatIndexOf<T>(this T[,] _matrix, T _element)
+        {
+            int i = 0;
+            foreach (T element in _matrix)
+            {
+                if (EqualityComparer<T>.Default.Equals(element, _element)) return i;
+                i++;
+            }
+            return -1;
+        }
+
+        public static bool Contains<T>(this T[,] _matrix, T _element) => _matrix.FlatIndexOf(_element) > -1;
+
+        public static bool IsFlatIndexValid<T>(this T[,] _matrix, int _flatIndex) => _matrix != null && _flatIndex >= 0 && _flatIndex < _matrix.Length;
+
+        public static bool AreCoordinatesValid<T>(T[,] _matrix, int _row, int _column) =>
+            _matrix != null && _row >= 0 && _row < _matrix.GetLength(0) && _column >= 0 && _column < _matrix.GetLength(1);
+
+        public static T GetElementAtCoords<T>(this T[,] _matrix, MatrixCoordinates _coords) => _matrix[_coords.Row, _coords.Column];
+
+        /// <summary>Coordinates of _element, or (-1, -1).</summary>
+        public static MatrixCoordinates MatrixCoordinatesOf<T>(this T[,] _matrix, T _element)
+        {
+            int flatIndex = _matrix.FlatIndexOf(_element);
+            return flatIndex < 0 ? new MatrixCoordinates(-1, -1) : _matrix.CoordsAtFlatIndex(flatIndex);
+        }
+
+        /// <summary>The elements of the box {first column, first row, last column, last row} (inclusive), row by row.</summary>
+        public static T[] GetBoxSelection<T>(this T[,] _matrix, int[] _xyXY)
+        {
+            var result = new List<T>();
+            for (int row = Math.Max(0, _xyXY[1]); row <= Math.Min(_matrix.GetLength(0) - 1, _xyXY[3]); row++)
+                for (int column = Math.Max(0, _xyXY[0]); column <= Math.Min(_matrix.GetLength(1) - 1, _xyXY[2]); column++)
+                    result.Add(_matrix[row, column]);
+            return result.ToArray();
         }
 
         /// <summary>Lays the 2D points on the ground: (x, y) becomes (x, 0, y).</summary>
@@ -102,6 +190,9 @@ namespace XtraOps
         // this twin (one more optional parameter) serves ElementAt_Catch(array, i).
 
         public static T ElementAt_Catch<T>(T[] _array, int _index, bool _simpleName = true) => _array.ElementAt_Catch(_index);
+        public static bool IsIndexValid<T>(T[] _array, int _index, bool _simpleName = true) => _array.IsIndexValid(_index);
+        public static T[] FlattenArray<T>(T[,] _matrix, bool _simpleName = true) => _matrix.FlattenArray();
+        public static T GetElementAtFlatIndex<T>(T[,] _matrix, int _flatIndex, bool _simpleName = true) => _matrix.GetElementAtFlatIndex(_flatIndex);
 
         #endregion
     }

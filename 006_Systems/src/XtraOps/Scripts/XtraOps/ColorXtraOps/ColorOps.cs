@@ -15,5 +15,8 @@ namespace XtraOps
         #endregion
 
         public static Color WithAlphaAs(this Color _color, float _alpha) => new Color(_color.r, _color.g, _color.b, _alpha);
+
+        public static readonly Color Orange = new Color(1f, 0.5f, 0f);
+        public static readonly Color Ourple = new Color(0.5f, 0f, 1f);
     }
 }

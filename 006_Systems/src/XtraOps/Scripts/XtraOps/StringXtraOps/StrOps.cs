@@ -91,6 +91,17 @@ namespace XtraOps
         public static bool BeginsWith(this string _str, string _prefix) =>
             _str != null && _prefix != null && _str.StartsWith(_prefix, StringComparison.Ordinal);
 
+        /// <summary>_str without any occurrence of _part.</summary>
+        public static string Removed(this string _str, string _part) => string.IsNullOrEmpty(_part) ? _str : _str?.Replace(_part, "");
+
+        /// <summary>The text from _startIndex up to the first _char after it (the _char included when _include).</summary>
+        public static string SubstringToChar(string _str, int _startIndex, char _char, bool _include)
+        {
+            int end = _str.IndexOf(_char, _startIndex);
+            if (end < 0) return _str.Substring(_startIndex);
+            return _str.Substring(_startIndex, end - _startIndex + (_include ? 1 : 0));
+        }
+
         /// <summary>The text without its rich-text tags (<color=...>, </b> ...).</summary>
         public static string StripRichTextTags(this string _str) => _str == null ? null : Regex.Replace(_str, "<[^<>]*>", "");
 
@@ -128,6 +139,36 @@ namespace XtraOps
             return true;
         }
 
+        /// <summary>Parses an integer of the given styles (invariant culture); _result is 0 when _str is not one.</summary>
+        public static bool TryParseInt(this string _str, out int _result, NumberStyles _styles = NumberStyles.Integer) => int.TryParse(_str, _styles, CultureInfo.InvariantCulture, out _result);
+
+        const string Base33Digits = "0123456789ABCDEFGHJKLMNPQRSTUVWXY";
+
+        /// <summary>The number in base 33 (digits and capitals without I, O and Z, which read like 1, 0 and 2): short room codes.</summary>
+        public static string ToBase33(uint _value)
+        {
+            var sb = new StringBuilder();
+            do { sb.Insert(0, Base33Digits[(int)(_value % 33)]); _value /= 33; } while (_value > 0);
+            return sb.ToString();
+        }
+
+        /// <summary>Reads a base-33 code (case-insensitive); false when it holds another character or is too large.</summary>
+        public static bool TryParseBase33(string _code, out uint _value)
+        {
+            _value = 0;
+            if (string.IsNullOrEmpty(_code)) return false;
+            ulong result = 0;
+            foreach (char c in _code.ToUpperInvariant())
+            {
+                int digit = Base33Digits.IndexOf(c);
+                if (digit < 0) return false;
+                result = result * 33 + (ulong)digit;
+                if (result > uint.MaxValue) return false;
+            }
+            _value = (uint)result;
+            return true;
+        }
+
         #endregion
 
         #region MORE RICH TEXT
@@ -135,6 +176,12 @@ namespace XtraOps
         public static string Colored(this float _number, string _unit = "") =>
             $"<color={ColorOps.Numeric}>{_number.ToString(CultureInfo.InvariantCulture)}{_unit}</color>";
         public static string Colored(this bool _value) => $"<color={ColorOps.Keyword}>{_value}</color>";
+        public static string Colored(this byte _number) => ((int)_number).Colored();
+        public static string Colored(this sbyte _number) => ((int)_number).Colored();
+        public static string Colored(this short _number) => ((int)_number).Colored();
+        public static string Colored(this ushort _number) => ((int)_number).Colored();
+        public static string Colored(this uint _number) => ((long)_number).Colored();
+        public static string Colored(this ulong _number) => $"<color={ColorOps.Numeric}>{_number}</color>";
         public static string Colored<T>(this T _enumValue) where T : struct, Enum => $"<color={ColorOps.EnumMember}>{_enumValue}</color>";
 
         public static string Clrd(this string _str, Color _color) => _str.Clrd($"#{ColorUtility.ToHtmlStringRGB(_color)}");
@@ -146,6 +193,20 @@ namespace XtraOps
             string tag = $"<size={_sizePercent}%><sprite name=\"{_spriteName}\"></size>";
             return string.IsNullOrEmpty(_font) ? tag : $"<font=\"{_font}\">{tag}</font>";
         }
+
+        /// <summary>A tinted TextMeshPro sprite tag.</summary>
+        public static string RttSprite(this string _spriteName, Color _color, int _sizePercent = 100, string _font = null)
+        {
+            string tag = $"<size={_sizePercent}%><sprite name=\"{_spriteName}\" color=#{ColorUtility.ToHtmlStringRGBA(_color)}></size>";
+            return string.IsNullOrEmpty(_font) ? tag : $"<font=\"{_font}\">{tag}</font>";
+        }
+
+        /// <summary>A TextMeshPro sprite tag tinted with _htmlColor (#RRGGBB), at the text size.</summary>
+        public static string RttSprite_(this string _spriteName, string _htmlColor) => $"<sprite name=\"{_spriteName}\" color={_htmlColor}>";
+        public static string RttSprite_(this string _spriteName, Color _color) => _spriteName.RttSprite_($"#{ColorUtility.ToHtmlStringRGBA(_color)}");
+
+        /// <summary>The text in the given font (a TextMeshPro font tag).</summary>
+        public static string RttFont(this string _str, string _font) => $"<font=\"{_font}\">{_str}</font>";
 
         #endregion
 
@@ -159,6 +220,8 @@ namespace XtraOps
         public static string Clrd(string _str, string _htmlColor, bool _simpleName = true) => _str.Clrd(_htmlColor);
         public static string Qt(string _str, bool _simpleName = true) => _str.Qt();
         public static string QtClrd(string _str, string _htmlColor, bool _simpleName = true) => _str.QtClrd(_htmlColor);
+        public static string SafeSubstring(string _str, int _startIndex, int _length, bool _simpleName = true) => _str.SafeSubstring(_startIndex, _length);
+        public static string RttFont(string _str, string _font, bool _simpleName = true) => _str.RttFont(_font);
 
         #endregion
     }

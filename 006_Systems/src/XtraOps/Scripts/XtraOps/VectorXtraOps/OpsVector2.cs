@@ -68,6 +68,10 @@ namespace XtraOps
             return counterClockwise[sector];
         }
 
+        // Extension twins (one more optional parameter, so simple-name and OpsVector2.X(..) calls keep binding to the static form).
+        public static Vector2 DirectionToVector(this Direction8 _direction, bool _extension = true) => DirectionToVector(_direction);
+        public static Direction8 VectorToDirection(this Vector2 _vector, float _threshold, bool _eightDirectional, bool _extension = true) => VectorToDirection(_vector, _threshold, _eightDirectional);
+
         #endregion
     }
 }

@@ -54,5 +54,42 @@ namespace XtraOps
             _result = new Vector3(values[0], values[1], values[2]);
             return true;
         }
+
+        /// <summary>Each angle lerped the short way round (Mathf.LerpAngle).</summary>
+        public static Vector3 LerpAngles(Vector3 _from, Vector3 _to, float _t) =>
+            new Vector3(Mathf.LerpAngle(_from.x, _to.x, _t), Mathf.LerpAngle(_from.y, _to.y, _t), Mathf.LerpAngle(_from.z, _to.z, _t));
+
+        /// <summary>LerpAngles done _shift degrees round, so the way taken avoids the wrap at _shift.</summary>
+        public static Vector3 LerpAngles_Shifted(Vector3 _from, Vector3 _to, float _t, float _shift) =>
+            LerpAngles(_from + Vector3.one * _shift, _to + Vector3.one * _shift, _t) - Vector3.one * _shift;
+
+        /// <summary>_position pulled back to within _maxDistance of _root.</summary>
+        public static Vector3 ClampToRootPosition(Vector3 _position, Vector3 _root, float _maxDistance) =>
+            _root + Vector3.ClampMagnitude(_position - _root, _maxDistance);
+
+        /// <summary>The vector of _vectors that points most along _direction.</summary>
+        public static Vector3 FindClosestVectorFromDirection(this Vector3[] _vectors, Vector3 _direction)
+        {
+            Vector3 closest = Vector3.zero;
+            float bestAngle = float.MaxValue;
+            foreach (Vector3 vector in _vectors)
+            {
+                float angle = Vector3.Angle(vector, _direction);
+                if (angle < bestAngle) { bestAngle = angle; closest = vector; }
+            }
+            return closest;
+        }
+
+        /// <summary>Simple-name form of the extension (`using static XtraOps.OpsVector3`).</summary>
+        public static Vector3 FindClosestVectorFromDirection(Vector3[] _vectors, Vector3 _direction, bool _simpleName = true) => _vectors.FindClosestVectorFromDirection(_direction);
+
+        #region EXTENSION FORMS
+        // Extension twins of the static helpers above (one more optional parameter, so simple-name and
+        // OpsVector3.X(..) calls keep binding to the static form).
+
+        public static float DistanceTo(this Vector3 _from, Vector3 _to, bool _extension = true) => DistanceTo(_from, _to);
+        public static bool TryParseVector3(this string _str, ref Vector3 _result, bool _logError, bool _extension = true) => TryParseVector3(_str, ref _result, _logError);
+
+        #endregion
     }
 }

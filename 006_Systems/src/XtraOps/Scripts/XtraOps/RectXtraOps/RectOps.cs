@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace XtraOps
+{
+    public static class RectOps
+    {
+        /// <summary>_rect scaled by _scale about _pivot (a point in the rect's space).</summary>
+        public static Rect Scale(Rect _rect, float _scale, Vector2 _pivot) =>
+            new Rect(_pivot + (_rect.position - _pivot) * _scale, _rect.size * _scale);
+    }
+}
