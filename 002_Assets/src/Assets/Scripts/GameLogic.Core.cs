@@ -676,6 +676,7 @@ namespace DalmeTia
                         SetClientInputState(GetPlayerClientId(playerNumber), true);
                         emptyLocker.AI_ActionRequest_TryStore(playerNumber, delivered.NetworkObjectId);
                     }
+                    else SetClientInputState_STCRpg(GetPlayerClientId(playerNumber), true);   // the player takes it from the lift
                     // Wait until the utility is stored in a locker (a player may be taken over by the CPU meanwhile).
                     while (delivered != null && delivered.GetOwnerPlayerNumber() == -1)
                         if (await UniTaskOps.Yield_WhileAlive(destroyCancellationToken, this, PlayerLoopTiming.FixedUpdate)) return;
