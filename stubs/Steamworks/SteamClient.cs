@@ -5,6 +5,10 @@ namespace Steamworks
     public static class SteamClient
     {
         public static bool IsValid => true;
+        public static bool IsLoggedOn => true;
+        /// <summary>The local stand-in user.</summary>
+        public static SteamId SteamId => SteamBackend.LocalUser;
+        public static string Name => SteamBackend.NameOf(SteamBackend.LocalUser);
     }
 
     public static class SteamUtils

@@ -1,5 +1,6 @@
 using System;
 using Cysharp.Threading.Tasks;
+using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.Rendering.Universal;
 using XtraOps;
@@ -50,7 +51,7 @@ namespace DalmeTia
                     shelfSlotStoredUtility = _shelfSlot.StoredUtility;
                 }
 
-                UtilityType l_stolenUtilityType = UtilityType.None;
+                UtilityType l_stolenUtilityType = (UtilityType)(-1);
                 try { l_stolenUtilityType = _shelfSlot.StoredUtility.utilityType; } catch { }
 
                 int CROWBAR_VISIBLE_FRAME = 54; // 55th frame shows the Crowbar.
@@ -168,7 +169,7 @@ namespace DalmeTia
                     128, 0.0f, 0.33333333f, 0.0f, AudioRolloffMode.Logarithmic,
                     1.0f, 500.0f);
 
-                AudioSFX l_sfx0 = SFXSourcePool.Instance.SpawnSFX(transform.position, audioSFXes[4], false,
+                AudioSource l_sfx0 = SFXSourcePool.Instance.SpawnSFX(transform.position, audioSFXes[4], false,
                     false, false, false, false,
                     128, 0.0f, 0.33333333f, 0.0f, AudioRolloffMode.Logarithmic,
                     1.0f, 500.0f);
@@ -486,7 +487,7 @@ namespace DalmeTia
                 }
 
                 if (GameLogic.Instance.OngoingDelivery
-                    || _stolenUtilityType == UtilityType.Shield)
+                    || _stolenUtilityType == UtilityType.Crowbar)
                 {
                     UtilityShelf l_utilityShelf = _refLocker.UtilityShelf;
 
@@ -509,7 +510,7 @@ namespace DalmeTia
 
         private void InitSpecialCrowbar()
         {
-            if (UtilityType != UtilityType.Shield)
+            if (UtilityType != UtilityType.Crowbar)
             {
                 return;
             }

@@ -5,7 +5,6 @@ using System.Linq;
 using BraleDor;
 using Cysharp.Threading.Tasks;
 using MyBox;
-using QuickOutline;
 using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -96,25 +95,13 @@ namespace DalmeTia
         {
             switch (UtilityTypeSwitch)
             {
-                case UtilityType.FlatsPass:
-                    return CameraController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
-                
-                case UtilityType.SubdivisionPass:
-                    return CameraController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
-
-                case UtilityType.AirSupply:
-                    return CameraController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
-
-                case UtilityType.WaterCoolerJug:
+                case UtilityType.Water:
                     return CameraController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
                 
                 case UtilityType.Crowbar:
                     return ControllerNav_TryCPUAutoTarget_wCrowbar();
 
-                case UtilityType.QuarantineZone:
-                    return CameraController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
-                
-                case UtilityType.DecreeOfClitInc:
+                case UtilityType.Arson:
                     return CameraController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
                 
                 default:
@@ -126,10 +113,10 @@ namespace DalmeTia
         {
             switch (UtilityTypeSwitch)
             {
-                case UtilityType.WaterCoolerJug:
+                case UtilityType.Water:
                     return ControllerNav_TryAutoTarget_wWater();
                 
-                case UtilityType.DecreeOfClitInc:
+                case UtilityType.Arson:
                     return ControllerNav_TryAutoTarget_wArson();
                 
                 default:
@@ -149,7 +136,7 @@ namespace DalmeTia
         
         private bool ControllerNav_TryAutoTarget_wArson()
         {
-            Player leadingEnemy = GameLogic.Instance.LocalClientAIPlayer.GetLeadingEnemy();
+            AIPlayer leadingEnemy = GameLogic.Instance.LocalClientAIPlayer.GetLeadingEnemy();
             AcreCard[] availableCards = leadingEnemy.GetFieldCards();
 
             if (TryAutoTargetCards(availableCards)) return true;
@@ -431,7 +418,7 @@ namespace DalmeTia
                     if (await UniTaskOps.Yield_WhileAlive(CTOD, this, 15)) return;
                 }
                 
-                await currentAIPlayerCrig.PlayAnimation_AwaitFinish_Async(1, cumFrameRate_ms: 0.5f);
+                await currentAIPlayerCrig.PlayAnimation_AwaitFinish_Async(1, 0.5f);
                 
                 if (await UniTaskOps.Yield_WhileAlive(CTOD, this, GameLogic.Instance.CameraLookAwaitTicks/2)) return;
 
