@@ -16,6 +16,7 @@ namespace TMPro
         public float fontSize { get; set; } = 36f;
         public float lineSpacing { get; set; }
         public bool enableWordWrapping { get; set; } = true;
+        public bool enableAutoSizing { get; set; }
 
         public string GetParsedText() => richTextTag.Replace(text ?? "", "");
         public void ForceMeshUpdate() { }

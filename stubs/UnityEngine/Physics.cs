@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Physics and colliders (Unity is not available here): a ray hits the world
+// Stand-in for UnityEngine.Physics, colliders and Rigidbody (Unity is not available here): a ray hits the world
 // bounds of active, enabled colliders on the layers of the mask; the nearest hit wins. No simulation.
 using System.Linq;
 
@@ -19,6 +19,14 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
+    }
+
+    /// <summary>Holds its velocity and settings; there is no simulation, so it does not move the object.</summary>
+    public class Rigidbody : Component
+    {
+        public Vector3 velocity { get; set; }
+        public bool useGravity { get; set; } = true;
+        public bool isKinematic { get; set; }
     }
 
     public class BoxCollider : Collider

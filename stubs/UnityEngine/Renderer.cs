@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Renderer, MeshRenderer and SpriteRenderer (Unity is not available here): they
-// hold their materials and enabled state; nothing is drawn. As in Unity, reading `materials` gives the
+// hold their materials, enabled state (and a sprite's tint); nothing is drawn. As in Unity, reading `materials` gives the
 // renderer its own copies of the shared materials, once.
 using System.Linq;
 
@@ -25,5 +25,9 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer { }
 
-    public class SpriteRenderer : Renderer { public Sprite sprite { get; set; } }
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+    }
 }

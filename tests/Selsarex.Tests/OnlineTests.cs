@@ -157,7 +157,7 @@ namespace Selsarex.Tests
 
             UtilityPoolConfig pool = UtilityPoolConfig.GetDefaults(2);
             Assert.Equal(UtilityPoolConfig.PoolSize, pool.UtilityPool.Length);
-            Assert.Equal(1f, Utility.LegalUtilityTypes.Sum(pool.GetOdds), 3);
+            Assert.Equal(100, Utility.LegalUtilityTypes.Sum(pool.GetOdds));
             pool.SetLimit(UtilityType.Hatchet, 7);
             UtilityPoolConfig copy = UtilityPoolConfig.FromString(pool.AsString());
             Assert.Equal(pool.AsString(), copy.AsString());

@@ -24,9 +24,10 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         public virtual Color color { get; set; } = Color.white;
+        public RectTransform rectTransform => (RectTransform)transform;
     }
     public abstract class MaskableGraphic : Graphic { }
-    public class Image : MaskableGraphic { }
+    public class Image : MaskableGraphic { public Sprite sprite { get; set; } }
     public class Text : MaskableGraphic { public string text { get; set; } = ""; }
     public class RawImage : MaskableGraphic { public Texture texture { get; set; } }
 

@@ -1848,7 +1848,7 @@ public class CinematicManager : MonoBehaviour
         
         // Update Name Tag
         string statusText = LK_NameTag_Retired.GetLocalizedString("-RETIRED-");
-        TurnIndicator.Instance.UpdateNameTag(GameLogic.Instance.CurrentTurnPlayerNumber, statusText, forceUpdate: true, ongoingSequenceCall: true);
+        TurnIndicator.Instance.UpdateNameTag(GameLogic.Instance.CurrentTurnPlayerNumber, statusText, true, true);
 
         // Wait / For SFX / For Viewership / or whatever....
         for (int i = 0; i < GameLogic.Instance.CameraLookAwaitTicks; i++)
@@ -1881,7 +1881,7 @@ public class CinematicManager : MonoBehaviour
         }
 
         // De-Texture
-        GameLogic.Instance.GetCurrentAIPlayer().CinematicRig.HandleModelFading(shaderProgress: 1f);
+        GameLogic.Instance.GetCurrentAIPlayer().CinematicRig.HandleModelFading(1f);
         yield return YieldOps.FixedUpdate;
 
         // Burn the Player.
@@ -2114,8 +2114,8 @@ public class CinematicManager : MonoBehaviour
             const float dur = 1f;
             float sfxDiegeticLinear = 0f;
             float sfxNondiegeticLinear = 0f;
-            SFXSourcePool.Instance.TryGetAmgSfxDiegeticVolume_Linear(ref sfxDiegeticLinear);
-            SFXSourcePool.Instance.TryGetAmgSfxNondiegeticVolume_Linear(ref sfxNondiegeticLinear);
+            SFXSourcePool.Instance.TryGetAmgSfxDiegeticVolume_Linear(out sfxDiegeticLinear);
+            SFXSourcePool.Instance.TryGetAmgSfxNondiegeticVolume_Linear(out sfxNondiegeticLinear);
             for (; elapsed < dur; elapsed += Time.deltaTime)
             {
                 SFXSourcePool.Instance.SetAmgSfxDiegeticVolume_Linear(Mathf.Lerp(sfxDiegeticLinear, 0f, (elapsed / dur)));
@@ -2341,10 +2341,7 @@ public class CinematicManager : MonoBehaviour
             return true;
         } catch (Exception ex)
         {
-            DebugConsole.LogError<CinematicManager>($"{ex}", caller : null, 
-                useLog : true, useTabForCallerLog : false,
-                useConsoleEntry : true
-            );
+            DebugConsole.LogError<CinematicManager>($"{ex}", null, true, false, true);
             return false;
         }
     }
@@ -2442,7 +2439,7 @@ public class CinematicManager : MonoBehaviour
     }
     public static bool[] CheckUCS_MatchSettings(
         CardSuitCount _csc, CardSuitCount _cscDEF,
-        UtilityPoolConfig _utilityPoolConfig, bool _logReason
+        UtilityPoolConfig _utilityPoolConfig, bool _logReason = false
     )
     {
         // Index
@@ -2543,10 +2540,7 @@ public class CinematicManager : MonoBehaviour
             return result;
         } catch (Exception ex)
         {
-            DebugConsole.LogError<CinematicManager>($"{ex}", caller : null,
-                useLog : true, useTabForCallerLog : false,
-                useConsoleEntry : true
-            );
+            DebugConsole.LogError<CinematicManager>($"{ex}", null, true, false, true);
             return result;
         }
     }
@@ -2680,7 +2674,7 @@ public class CinematicManager : MonoBehaviour
             // Set AFK Text ==
             if(await UniTaskOps.Yield_WhileAlive(CTOD, this, 25)) return;
             string playerName = NetworkCustomUtilities.Instance.GetPlayerNumberPlayerName(playerNumber, printIfNull: -1);
-            TurnIndicator.Instance.UpdateNameTag(GameLogic.Instance.CurrentTurnPlayerNumber, playerName, forceUpdate:true, ongoingSequenceCall:true);
+            TurnIndicator.Instance.UpdateNameTag(GameLogic.Instance.CurrentTurnPlayerNumber, playerName, true, true);
 
             if(await UniTaskOps.Yield_WhileAlive(CTOD, this, GameLogic.Instance.CameraLookAwaitTicks)) return;
             #region default camera
@@ -2692,10 +2686,7 @@ public class CinematicManager : MonoBehaviour
             NetworkCustomUtilities.Instance.ClientIsReady_NTSRpg();
         }catch(Exception ex)
         {
-            DebugConsole.LogError(GetType(), $"{ex}", caller: gameObject, 
-                useLog: true, useTabForCallerLog: false,
-                useConsoleEntry: true
-            );
+            DebugConsole.LogError(GetType(), $"{ex}", gameObject, true, false, true);
         }
     }
     [Callback]

@@ -15,14 +15,13 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-using UnityEngine.U2D;
 
 using BraleDor;
+using DalmeTia;
 
 using TMPro;
 using XtraOps;
 
-using AssFist.Steamworks;
 
 
 public partial class UIMenuRoomSetup : NetworkBehaviour
@@ -638,12 +637,4 @@ public partial class UIMenuRoomSetup : NetworkBehaviour
     [MustBeAssigned, SerializeField] Texture2D spriteFlag;
     [MustBeAssigned, SerializeField] Texture2D spriteFlagRandom;
 
-    [ReadOnly, SerializeField]
-    [NetworkSynced]
-    private List<ulong> clientsReady;
-
-
-
-
-    [ReadOnly, SerializeField] ushort countdownTimeRemaining;
 }

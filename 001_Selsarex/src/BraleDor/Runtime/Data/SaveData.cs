@@ -7,7 +7,7 @@ using UnityEngine;
 
 /// <summary>
 /// The player's saved progress, kept as JSON in Application.persistentDataPath.
-/// Instance is read from the file on first use; Save_Async() writes it back.
+/// Instance is read from the file on first use; Save() or Save_Async() writes it back.
 /// </summary>
 [Serializable]
 public class SaveData
@@ -19,6 +19,12 @@ public class SaveData
     public static SaveData Instance => instance ??= Load();
 
     public ushort Solo_Normal_GamesTaken;
+    public ushort OnlineVS_GamesTaken;
+    /// <summary>Utility credits: won in online matches played with fair settings.</summary>
+    public int UtilityCredits;
+    public bool NotifShown_UtilityCreditsScore;
+
+    public void UtilityCreditsGain(int _amount) => UtilityCredits += _amount;
 
     static SaveData Load()
     {
@@ -31,6 +37,8 @@ public class SaveData
 
         return new SaveData();
     }
+
+    public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(Instance, Formatting.Indented));
 
     public static async UniTask Save_Async()
     {

@@ -106,26 +106,26 @@ public class MusicManager : MonoBehaviour
 
     #region METHODS
     #region PUBLIC METHODS
-    public void EnqueueTrack(string _trackName, float _queueInTimeSec, bool _overlapCurrentTrack, float _startAtSec, float _endAtSec, bool _loop, bool _loopOverlap, int _bpm)
+    public void EnqueueTrack(string name, float nextTrackStartTimeSec, bool skipSameTrack, float nudgeTimeOnSkip, float clipDuration, bool loop, bool uninterruptable = false, int priority = 140)
     {
-        if (!tracks.ContainsKey(_trackName))
+        if (!tracks.ContainsKey(name))
         {
-            DebugConsole.LogError<MusicManager>($"[ERROR] Track {_trackName.Qt()} not found!", gameObject, true, false, true);
+            DebugConsole.LogError<MusicManager>($"[ERROR] Track {name.Qt()} not found!", gameObject, true, false, true);
             return;
         }
         var current = new TrackQueueEntry()
         {
-            TrackName = _trackName,
-            QueueInTimeSec = _queueInTimeSec,
-            OverlapCurrentTrack = _overlapCurrentTrack,
-            StartAtSec = _startAtSec,
-            EndAtSec = _endAtSec,
-            Loop = _loop,
-            LoopOverlap = _loopOverlap,
-            BPM = _bpm
+            TrackName = name,
+            QueueInTimeSec = nextTrackStartTimeSec,
+            OverlapCurrentTrack = skipSameTrack,
+            StartAtSec = nudgeTimeOnSkip,
+            EndAtSec = clipDuration,
+            Loop = loop,
+            LoopOverlap = uninterruptable,
+            BPM = priority
         };
         trackQueue.Add(current);
-        tracks[_trackName].LoadAudioClip_Async(30f).Forget();
+        tracks[name].LoadAudioClip_Async(30f).Forget();
     }
     public void LoadTrackAudioData(string _trackName)
     {

@@ -40,6 +40,7 @@ namespace DalmeTia
         [Header("TRACKING REFS")]
         [SerializeField, MustBeAssigned] private Camera thisCamera;
         private Coroutine cameraTrackingCoroutine;
+        private bool lookUninterruptable; // set by LookAtPoint(uninterruptable: true): the player's view navigation waits until the next look
         private bool includeShakeOffset = false;
 
         [SerializeField] private Camera currentRefCamera;
@@ -236,8 +237,10 @@ namespace DalmeTia
         /// <param name="_fov"></param>
         /// <param name="_cameraLightFollowCamera"></param>
         /// <param name="_includeShakeOffset"></param>
-        public void LookAtPoint(Vector3 _lookAtPoint, Vector3 _lookFromPoint, float _fov = 70f, bool _cameraLightFollowCamera = false, bool _includeShakeOffset = false)
+        /// <param name="uninterruptable">The player's view navigation (left/right) is ignored until the next look.</param>
+        public void LookAtPoint(Vector3 _lookAtPoint, Vector3 _lookFromPoint, float _fov = 70f, bool _cameraLightFollowCamera = false, bool _includeShakeOffset = false, bool uninterruptable = false)
         {
+            lookUninterruptable = uninterruptable;
             if (cameraTrackingCoroutine != null)
             {
                 StopCoroutine(cameraTrackingCoroutine);
@@ -322,6 +325,7 @@ namespace DalmeTia
         /// <param name="_refCamera"></param>
         public void LookFromCamera(Camera _refCamera)
         {
+            lookUninterruptable = false;
             if (cameraTrackingCoroutine != null)
             {
                 StopCoroutine(cameraTrackingCoroutine);
@@ -635,6 +639,7 @@ namespace DalmeTia
         }
         public void UI_NavLeft()
         {
+            if (lookUninterruptable) return;
             ResetButtons();
             SetInputState_None();
             if (currentRefCamera == fieldCamera)
@@ -668,6 +673,7 @@ namespace DalmeTia
 
         public void UI_NavRight()
         {
+            if (lookUninterruptable) return;
             ResetButtons();
             SetInputState_None();
             if (currentRefCamera == fieldCamera)

@@ -1,7 +1,6 @@
 using BraleDor;
 using Cysharp.Threading.Tasks;
 using LocalizationManagerRuntime;
-using QuickOutline;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,19 +12,15 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using XtraOps;
-using XtraOps.UI;
-using static DalmeTia.NetworkSettings;
 using Random = System.Random;
 
 using Member = Steamworks.Friend;
-using MemberPerm = DalmeTia.PlayerPermissions;
-using ResultEnum = Steamworks.Data.Result;
+using ResultEnum = Steamworks.Result;
 
-namespace DalmeTia
-{
+using DalmeTia;
 	public partial class UIMenuRoomSetup : NetworkBehaviour
 	{
-		private IEnumerator Edit_UtilityPool_Restore()
+		private IEnumerator Edit_UtilityPool_Reset_RT()
 		{
 			matchSettings.UtilityPoolConfig.UtilityPool =
 				ToDistinctToScale100(
@@ -101,4 +96,3 @@ namespace DalmeTia
 			yield break;
 		}
 	}
-}

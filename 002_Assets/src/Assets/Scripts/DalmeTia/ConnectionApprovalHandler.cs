@@ -103,7 +103,7 @@ namespace DalmeTia
             get { return playerLimit; }
         }
 
-        public void SetPlayerLimit(byte _playerLimit, bool _kickSurplusPlayers)
+        public void SetPlayerLimit(byte _playerLimit, bool _kickSurplusPlayers = false)
         {
             playerLimit = _playerLimit;
 

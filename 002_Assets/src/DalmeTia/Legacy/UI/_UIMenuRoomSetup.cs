@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Cysharp.Threading.Tasks;
 using MyBox;
-using Unity.Collections;
 using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.UI;
@@ -603,7 +602,7 @@ public partial class UIMenuRoomSetup : NetworkBehaviour
 
         return true;
     }
-    bool SteamLobbyNullCheck(string _context, bool _throwUponFail)
+    bool SteamLobbyNullCheck(string _context, bool _throwUponFail = false)
     {
         if (SteamLobby.Instance == null)
         {

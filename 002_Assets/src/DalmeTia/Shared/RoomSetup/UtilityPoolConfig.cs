@@ -48,8 +48,8 @@ namespace DalmeTia
             PerPlayerLimits[(int)_utilityType] = _limit;
         }
 
-        /// <summary>The chance (0 - 1) that a delivery brings this utility.</summary>
-        public float GetOdds(UtilityType _utilityType) => UtilityPool == null || UtilityPool.Length == 0 ? 0f : (float)UtilityPool.Count(x => x == _utilityType) / UtilityPool.Length;
+        /// <summary>The chance in percent (0 - 100, rounded) that a delivery brings this utility.</summary>
+        public int GetOdds(UtilityType _utilityType) => UtilityPool == null || UtilityPool.Length == 0 ? 0 : Mathf.RoundToInt(100f * UtilityPool.Count(x => x == _utilityType) / UtilityPool.Length);
 
         /// <summary>"type:count:limit" for each utility in the pool, joined by commas.</summary>
         public string AsString()
@@ -76,12 +76,12 @@ namespace DalmeTia
         }
 
         /// <summary>Per utility: its card glyph, its per-player limit and its odds.</summary>
-        public string AsDecorativeString(Color _glyphColor, Color _valueColor, int _spriteSize)
+        public string AsDecorativeString(Color _glyphColor, Color _valueColor, int spriteSize)
         {
             UtilityPoolConfig self = this;
             return string.Join("\n", (UtilityPool ?? Array.Empty<UtilityType>()).Distinct().OrderBy(x => x)
-                .Select(x => $"{SharedUtility.UtilityCardSprite(x, _spriteSize)} "
-                    + $"{self.GetLimit(x).ToString().Clrd(_valueColor)}, {Mathf.RoundToInt(100f * self.GetOdds(x)).ToString().Clrd(_valueColor)}%".Clrd(_glyphColor)));
+                .Select(x => $"{SharedUtility.UtilityCardSprite(x, spriteSize)} "
+                    + $"{self.GetLimit(x).ToString().Clrd(_valueColor)}, {self.GetOdds(x).ToString().Clrd(_valueColor)}%".Clrd(_glyphColor)));
         }
 
         public bool Equals(UtilityPoolConfig _other) =>

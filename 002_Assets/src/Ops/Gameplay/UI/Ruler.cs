@@ -1,5 +1,4 @@
 using BraleDor;
-using DialogueLibrary;
 using MyBox;
 using TMPro;
 using UnityEngine;

@@ -130,13 +130,13 @@ namespace DalmeTia
         }
 
         CancellationTokenSource fadeAvatarRT_cts;
-        public void FadeAvatarByProximity(float _sec, float _maxDistance, float _minDistance)
+        public void FadeAvatarByProximity(float dur, float maxAlpha, float minAlpha)
         {
             fadeAvatarRT_cts?.Cancel();
             fadeAvatarRT_cts?.Dispose();
             fadeAvatarRT_cts = new();
             fadeAvatarRT_cts.RegisterRaiseCancelOnDestroy(this);
-            FadeAvatarByProximity_RT(_sec, _maxDistance, _minDistance, fadeAvatarRT_cts.Token).Forget();
+            FadeAvatarByProximity_RT(dur, maxAlpha, minAlpha, fadeAvatarRT_cts.Token).Forget();
         }
 
         async UniTaskVoid FadeAvatarByProximity_RT(float _sec, float _maxDistance, float _minDistance, CancellationToken _token)

@@ -1,11 +1,9 @@
 using BraleDor;
 using DalmeTia;
-using DalmeTia.AcreCard;
-using DalmeTia.AIPlayer;
-using DalmeTia.Cards;
+using static DalmeTia.AcreCard;
+using static DalmeTia.AIPlayer;
 using Cysharp.Threading.Tasks;
 using MyBox;
-using MyBox.EditorTools;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -18,13 +16,8 @@ using UnityEngine.UI;
 using XtraOps;
 using XtraOps.Types;
 using Steamworks;
-using Debug = XtraOps.Debug;
-using Input = UnityEngine.Input;
 using Image = UnityEngine.UI.Image;
 using Object = UnityEngine.Object;
-using Player = DalmeTia.Player;
-using LorvotiaSteamUtils = SteamConnectionDemo.Scripts.NetcodeTransport_Steam.LorvotiaSteamUtils;
-using SteamLobby = DalmeTia.SteamConnectionLobby;
 using DebugConsole = BraleDor.DebugConsole;
 
 /// <summary>
@@ -569,22 +562,12 @@ public partial class UIMenuRoomSetup : NetworkBehaviour
             if (uicfg_ecs.sfxTapeDeckStart.audioClip != null)
             {
                 SFXSourcePool.Instance.SpawnSFX(Vector3.zero, uicfg_ecs.sfxTapeDeckStart
-                    , soloAudioSource: false
-                    , toggleLoopMode: false
-                    , manualVolumeMode: false
-                    , getAudibleDistAsRef: false
-                    , ignoreAudioSourceVolume: false
                     , priority: 128);
             }
             // TapeDeck INSERT
             if (uicfg_ecs.sfxTapeDeckInsert.audioClip != null)
             {
                 SFXSourcePool.Instance.SpawnSFX(Vector3.zero, uicfg_ecs.sfxTapeDeckInsert
-                    , soloAudioSource: false
-                    , toggleLoopMode: false
-                    , manualVolumeMode: false
-                    , getAudibleDistAsRef: false
-                    , ignoreAudioSourceVolume: false
                     , priority: 128);
             }
             if (uicfg_ecs.sfxTapeDeckWindStop.audioClip != null)
@@ -594,11 +577,6 @@ public partial class UIMenuRoomSetup : NetworkBehaviour
                     {
                         await UniTask.WaitForSeconds(0.45f, delayTiming: PlayerLoopTiming.FixedUpdate);
                         SFXSourcePool.Instance.SpawnSFX(Vector3.zero, uicfg_ecs.sfxTapeDeckWindStop
-                            , soloAudioSource: false
-                            , toggleLoopMode: false
-                            , manualVolumeMode: false
-                            , getAudibleDistAsRef: false
-                            , ignoreAudioSourceVolume: false
                             , priority: 128);
                     }).Forget();
             }
@@ -614,21 +592,11 @@ public partial class UIMenuRoomSetup : NetworkBehaviour
                     if (uicfg_ecs.sfxTapeDeckFeed.audioClip != null)
                     {
                         uicfg_ecs.sfxTapeDeckFeed_as = SFXSourcePool.Instance.SpawnSFX(Vector3.zero, uicfg_ecs.sfxTapeDeckFeed
-                        , soloAudioSource: false
-                        , toggleLoopMode: false
-                        , manualVolumeMode: false
-                        , getAudibleDistAsRef: false
-                        , ignoreAudioSourceVolume: false
                         , priority: 128);
                 }
                     if (uicfg_ecs.sfxTapeDeckPowerOn.audioClip != null)
                     {
                         SFXSourcePool.Instance.SpawnSFX(Vector3.zero, uicfg_ecs.sfxTapeDeckPowerOn
-                            , soloAudioSource: false
-                            , toggleLoopMode: false
-                            , manualVolumeMode: false
-                            , getAudibleDistAsRef: false
-                            , ignoreAudioSourceVolume: false
                             , priority: 128);
                     }
                 }).Forget();

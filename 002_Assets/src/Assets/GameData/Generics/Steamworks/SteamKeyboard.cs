@@ -159,7 +159,7 @@ namespace BraleDor
 		{
 			try
 			{
-				DebugConsole.Log<SteamUtils>("IsSteamInBigPictureMode: " + XtraOps.StrOps.Colored(SteamUtils.IsSteamInBigPictureMode), null, true, false, true);
+				DebugConsole.Log<SteamKeyboard>("IsSteamInBigPictureMode: " + XtraOps.StrOps.Colored(SteamUtils.IsSteamInBigPictureMode), null, true, false, true);
 			}
 			catch (Exception e)
 			{

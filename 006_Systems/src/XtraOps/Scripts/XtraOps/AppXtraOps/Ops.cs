@@ -31,6 +31,8 @@ namespace XtraOps
 
         public static void SetClipboardText(string _text) => GUIUtility.systemCopyBuffer = _text;
 
+        public static string GetClipboardText() => GUIUtility.systemCopyBuffer ?? "";
+
         #endregion
 
         #region ASSEMBLIES
@@ -111,6 +113,13 @@ namespace XtraOps
             SceneManager.LoadScene(_sceneName);
         }
 
+        /// <summary>The first component of type T in the loaded scenes (inactive objects too).</summary>
+        public static bool TryFindComponentInLoadedScenes<T>(out T _result)
+        {
+            _result = FindAllComponentsOfTypeInLoadedScenes<T>().FirstOrDefault();
+            return _result != null;
+        }
+
         /// <summary>The object named _name in _scene (roots and their descendants), active ones only unless _includeInactive.</summary>
         public static bool TryFindObjectInSceneByName(Scene _scene, string _name, out GameObject _result, bool _includeInactive)
         {
@@ -135,6 +144,35 @@ namespace XtraOps
                 if (_maxDepth != 0 && TryFindObjectComponentByNameRecursive(child, _name, ref _result, _includeInactive, _maxDepth - 1)) return true;
             }
             return false;
+        }
+
+        /// <summary>The component of a descendant named _name (any depth, inactive ones too).</summary>
+        public static bool TryFindObjectComponentByNameRecursive<T>(this GameObject _root, string _name, out T _result)
+        {
+            _result = default;
+            return TryFindObjectComponentByNameRecursive(_root, _name, ref _result, true, -1);
+        }
+
+        /// <summary>_root's descendant named _name, searched down to _maxDepth levels (any depth when below 0), active ones only unless _includeInactive.</summary>
+        public static bool TryFindObjectByNameRecursive(GameObject _root, string _name, out GameObject _result, bool _includeInactive, int _maxDepth)
+        {
+            _result = null;
+            for (int i = 0; i < _root.transform.childCount && _result == null; i++)
+            {
+                GameObject child = _root.transform.GetChild(i).gameObject;
+                if (!_includeInactive && !child.activeInHierarchy) continue;
+                if (child.name == _name) _result = child;
+                else if (_maxDepth != 0) TryFindObjectByNameRecursive(child, _name, out _result, _includeInactive, _maxDepth - 1);
+            }
+            return _result != null;
+        }
+
+        /// <summary>As the out form, but _result keeps its value when nothing is found.</summary>
+        public static bool TryFindObjectByNameRecursive(this GameObject _root, string _name, ref GameObject _result, int _maxDepth = -1)
+        {
+            if (!TryFindObjectByNameRecursive(_root, _name, out GameObject found, true, _maxDepth)) return false;
+            _result = found;
+            return true;
         }
 
         /// <summary>Simple-name form of the extension (`using static XtraOps.Ops`).</summary>

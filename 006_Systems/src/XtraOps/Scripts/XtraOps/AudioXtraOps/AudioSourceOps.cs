@@ -12,6 +12,14 @@ namespace XtraOps
             if (_startTime >= 0f) _source.time = _startTime;
         }
 
+        /// <summary>Stops a source that SFXSourcePool spawned and puts it back in the pool at once.</summary>
+        public static void Return_SFXSourceToPool(this AudioSource _source)
+        {
+            _source.Stop();
+            _source.gameObject.SetActive(false);
+            _source.transform.SetParent(SFXSourcePool.Instance.transform);
+        }
+
         /// <summary>Loads the clip's audio data in the background, then plays it (see Playback).</summary>
         public static async UniTask PlaybackAsync(this AudioSource _source, float _startTime = -1f)
         {

@@ -183,6 +183,35 @@ namespace XtraOps
                     _matrix[r, c] = _position + rotation * _matrix[r, c];
         }
 
+        /// <summary>_matrix's rows, each as an array.</summary>
+        public static T[][] GetRows<T>(this T[,] _matrix) =>
+            Enumerable.Range(0, _matrix.GetLength(0)).Select(r => Enumerable.Range(0, _matrix.GetLength(1)).Select(c => _matrix[r, c]).ToArray()).ToArray();
+
+        /// <summary>_matrix's columns, each as an array (top to bottom).</summary>
+        public static T[][] GetColumns<T>(this T[,] _matrix) =>
+            Enumerable.Range(0, _matrix.GetLength(1)).Select(c => Enumerable.Range(0, _matrix.GetLength(0)).Select(r => _matrix[r, c]).ToArray()).ToArray();
+
+        #endregion
+
+        #region COMPARING AND COUNTING
+
+        /// <summary>How many elements equal _element.</summary>
+        public static int CountOf<T>(this IEnumerable<T> _elements, T _element) => _elements.Count(x => EqualityComparer<T>.Default.Equals(x, _element));
+
+        /// <summary>The same elements, each as many times, in any order.</summary>
+        public static bool SimilarTo<T>(this T[] _array, T[] _other) =>
+            _array.Length == _other.Length && _array.Distinct().All(x => _array.CountOf(x) == _other.CountOf(x));
+
+        /// <summary>The same set of elements (repeats and order aside).</summary>
+        public static bool ContainSameElements<T>(this T[] _array, T[] _other) => _array.ToHashSet().SetEquals(_other);
+
+        /// <summary>The index of a random element equal to _element, or -1 when there is none.</summary>
+        public static int RandomIndexOf<T>(this T[] _array, T _element)
+        {
+            int[] indices = Enumerable.Range(0, _array.Length).Where(i => EqualityComparer<T>.Default.Equals(_array[i], _element)).ToArray();
+            return indices.Length == 0 ? -1 : indices[UnityEngine.Random.Range(0, indices.Length)];
+        }
+
         #endregion
 
         #region SIMPLE-NAME FORMS

@@ -18,5 +18,8 @@ namespace XtraOps
 
         public static readonly Color Orange = new Color(1f, 0.5f, 0f);
         public static readonly Color Ourple = new Color(0.5f, 0f, 1f);
+
+        /// <summary>(x, y, z) as (r, g, b), opaque.</summary>
+        public static Color ToColor(this Vector3 _rgb) => new Color(_rgb.x, _rgb.y, _rgb.z);
     }
 }

@@ -169,6 +169,28 @@ namespace XtraOps
             return true;
         }
 
+        /// <summary>Reads a base-33 code into 64 bits; when it is not one and logSuffixes, logs which part of it is not.</summary>
+        public static bool TryParseBase33(string _code, out ulong _value, bool logSuffixes = true)
+        {
+            _value = 0;
+            string code = (_code ?? "").ToUpperInvariant();
+            for (int i = 0; i < code.Length; i++)
+            {
+                int digit = Base33Digits.IndexOf(code[i]);
+                if (digit < 0 || _value > (ulong.MaxValue - (ulong)digit) / 33)
+                {
+                    if (logSuffixes) Debug.LogWarning($"TryParseBase33(): {code.Qt()} is not a base-33 code from {code.Substring(i).Qt()} on.");
+                    _value = 0;
+                    return false;
+                }
+                _value = _value * 33 + (ulong)digit;
+            }
+            return code.Length > 0;
+        }
+
+        /// <summary>"LobbyVisibility" -> "Lobby Visibility".</summary>
+        public static string SplitCamelCase(this string _str) => Regex.Replace(_str ?? "", "(?<=[a-z0-9])(?=[A-Z])|(?<=[A-Z])(?=[A-Z][a-z])", " ");
+
         #endregion
 
         #region MORE RICH TEXT
@@ -193,6 +215,9 @@ namespace XtraOps
             string tag = $"<size={_sizePercent}%><sprite name=\"{_spriteName}\"></size>";
             return string.IsNullOrEmpty(_font) ? tag : $"<font=\"{_font}\">{tag}</font>";
         }
+
+        /// <summary>A TextMeshPro sprite tag in _font.</summary>
+        public static string RttSprite(this string _spriteName, string _font) => _spriteName.RttSprite(100, _font);
 
         /// <summary>A tinted TextMeshPro sprite tag.</summary>
         public static string RttSprite(this string _spriteName, Color _color, int _sizePercent = 100, string _font = null)

@@ -20,6 +20,9 @@ namespace XtraOps
 
         public static float DistanceTo(Vector3 _from, Vector3 _to) => Vector3.Distance(_from, _to);
 
+        /// <summary>The angle in degrees between the two directions.</summary>
+        public static float VectorAngle(Vector3 _from, Vector3 _to) => Vector3.Angle(_from, _to);
+
         /// <summary>The index of the point farthest from _position (-1 when there is none).</summary>
         public static int IndexOfFarthestPointFromPosition(this List<Vector3> _points, Vector3 _position)
         {

@@ -131,34 +131,34 @@ namespace BraleDor
         [SerializeField] [MyBox.ReadOnly] private float scrollDelta;
         #endregion
 
-        public void PopulateScrollViewList(string[] _items, System.Action<int> _onClick)
+        public void PopulateScrollViewList(string[] strings, System.Action<int> setFocus)
         {
             ClearScrollViewList();
             ResetScroll();
             int t_pixelOffset = 0;
-            foreach (var key in _items)
+            foreach (var key in strings)
             {
                 var buttonCopy = CreateButton(key, ref t_pixelOffset);
-                buttonCopy.onClick.AddListener(() => _onClick(listButtons.IndexOf(buttonCopy)));
+                buttonCopy.onClick.AddListener(() => setFocus(listButtons.IndexOf(buttonCopy)));
             }
             if (!listButtons.Any())
-                CreateButton(NoResultsText, ref t_pixelOffset).onClick.AddListener(() => _onClick(-1));
+                CreateButton(NoResultsText, ref t_pixelOffset).onClick.AddListener(() => setFocus(-1));
             ModifyButtonListNavigation(false, selectOnNavLeft, selectOnNavRight, firstItem_selectOnNavUp, lastItem_selectOnNavDown);
             InitializeAutoScrolling();
         }
 
-        public void PopulateScrollViewList(string[] _items, System.Action<int> _onClick, System.Action<int> _onSelect)
+        public void PopulateScrollViewList(string[] strings, System.Action<int> setFocus, System.Action<int> inspect)
         {
             ClearScrollViewList();
             int t_pixelOffset = 0;
-            foreach (var key in _items)
+            foreach (var key in strings)
             {
                 var buttonCopy = CreateButton(key, ref t_pixelOffset);
-                buttonCopy.onClick.AddListener(() => _onClick(listButtons.IndexOf(buttonCopy)));
-                AddEventTrigger_OnSelect(buttonCopy, _onSelect, listButtons.IndexOf(buttonCopy));
+                buttonCopy.onClick.AddListener(() => setFocus(listButtons.IndexOf(buttonCopy)));
+                AddEventTrigger_OnSelect(buttonCopy, inspect, listButtons.IndexOf(buttonCopy));
             }
             if (!listButtons.Any())
-                CreateButton(NoResultsText, ref t_pixelOffset).onClick.AddListener(() => _onClick(-1));
+                CreateButton(NoResultsText, ref t_pixelOffset).onClick.AddListener(() => setFocus(-1));
             SetButtonListNavigation(false, selectOnNavLeft, selectOnNavRight, firstItem_selectOnNavUp, lastItem_selectOnNavDown);
             scrollbar.value = 1;
             InitializeAutoScrolling();

@@ -16,6 +16,7 @@ using Steamworks.Data;
 
 using MyBox;
 using VInspector;
+using ReadOnlyAttribute = MyBox.ReadOnlyAttribute;
 
 using TMPro;
 using UnityEngine;
@@ -1444,14 +1445,14 @@ public class UIMenuOnlineVS : MonoBehaviour {
                 setupInfoOut = LK_SetupInfo_CorruptedRoom.GetLocalizedString("Room contains\ncorrupted data.");
 
                 DebugConsole.LogError<SteamLobby>(DebugOps.FormattedError(
-                    shortError: "ERROR",
-                        longError: $"Failed to parse metadata for SteamLobby({chosenLobby.Id.Value.Colored()})",
-                        details: new string[] {
+                    "ERROR",
+                        $"Failed to parse metadata for SteamLobby({chosenLobby.Id.Value.Colored()})",
+                        new string[] {
                             $"Lobby.Owner.Name: {chosenLobby.Owner.Name}",
                             $"Lobby.Owner.Id: {chosenLobby.Owner.Id}",
                             $"MetaData: {chosenLobby.MetaDataDebugString()}"
                         },
-                    details_footer: e.StackTrace.ColoredNumbers()
+                    e.StackTrace.ColoredNumbers()
                 ));
             }
         }
