@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using BraleDor;
 using Cysharp.Threading.Tasks;
@@ -8,6 +9,11 @@ using Steamworks.Data;
 using Unity.Netcode;
 using Unity.Netcode.Transports.UTP;
 using UnityEngine;
+using UnityEngine.Localization;
+using UnityEngine.Localization.Settings;
+using Image = UnityEngine.UI.Image;
+using TMPro;
+using XtraOps.Types;
 using UnityEngine.StandIn;
 using XtraOps;
 using Xunit;
@@ -167,6 +173,104 @@ namespace Selsarex.Tests
             Assert.Equal("FFA", UIMenuRoomSetup.SetupInfo.GetTeamMode(false, 4, 4));
             Assert.Equal(new byte[] { 1, 2, 1, 2 }, GameLogic.GetTeamNumbers(2, new byte[4]));
             Assert.True(StrOps.TryParseBase33(StrOps.ToBase33(uint.MaxValue), out uint max) && max == uint.MaxValue);
+        }
+
+        [Fact]
+        public void RoomSetup_WritesTheLobbyMetadataTheBrowserReadsBack()
+        {
+            SteamLobby lobby = null;
+            Session(true, go => lobby = go.AddComponent<SteamLobby>());
+            UniTask<Result> hosting = lobby.StartHost(8).Preserve();
+            Assert.True(Engine.RunUntil(() => hosting.Status.IsCompleted(), 50));
+
+            var menuObject = new GameObject("Room Setup Menu");
+            menuObject.SetActive(false);                                          // not shown: only its data is used
+            var menu = menuObject.AddComponent<UIMenuRoomSetup>();
+            var settings = new UIMenuRoomSetup.SetupInfo
+            {
+                Init = true, Players = 4, TeamCount = 2, CPULevel = AIPlayer.AIDifficultyPreset.PITY, TableSize = new MatrixSize(5, 7),
+                cardSuitCount = CardSuitCount.GetDefaults(35, 4), UtilityPoolConfig = UtilityPoolConfig.GetDefaults(3), TurnTimeLimit = 30,
+            };
+            menu.Set("matchSettings", settings);
+            typeof(UIMenuRoomSetup).GetMethod("SetupInfo_UpdateSteamMetaData", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(menu, new object[] { default(UIMenuRoomSetup.SetupInfo), settings, true });
+
+            // The browser finds the room by the code the player pastes (any case) and reads its setup info.
+            Assert.True(StrOps.TryParseBase33(lobby.DodoCode.ToLowerInvariant(), out ulong code, logSuffixes: false));
+            Assert.Equal(StrOps.ToBase33((uint)code), lobby.DodoCode);
+            Assert.False(StrOps.TryParseBase33("1O", out ulong _, logSuffixes: false));  // O, I and Z are no digits
+            Lobby room = Assert.Single(SteamMatchmaking.LobbyList.WithKeyValue($"{SteamLobby.LobbyMetaDataKeys.DodoCode}", lobby.DodoCode).RequestAsync().Result);
+            string Data(SteamLobby.LobbyMetaDataKeys _key) => room.GetData($"{_key}");
+
+            Assert.Equal(4, room.GetMaxMembers());                                // the seats follow the match settings
+            Assert.Equal("2v2", UIMenuRoomSetup.SetupInfo.GetTeamMode(false, room.GetMaxMembers(), int.Parse(Data(SteamLobby.LobbyMetaDataKeys.SI_TeamCount))));
+            Assert.Equal("7x5", Data(SteamLobby.LobbyMetaDataKeys.SI_TableSize)); // columns by rows
+            MatrixSize table = default;
+            Assert.True(MatrixSize.TryParse(Data(SteamLobby.LobbyMetaDataKeys.SI_TableSize), ref table));
+            Assert.Equal(settings.TableSize, table);
+            Assert.False(MatrixSize.TryParse("7 by 5", ref table));
+            Assert.Equal(settings.cardSuitCount, CardSuitCount.FromString(Data(SteamLobby.LobbyMetaDataKeys.SI_CardSuitCounts)));
+            Assert.Equal(settings.UtilityPoolConfig, UtilityPoolConfig.FromString(Data(SteamLobby.LobbyMetaDataKeys.SI_UtilityPoolConfig)));
+            Assert.Equal(("30", $"{(byte)AIPlayer.AIDifficultyPreset.PITY}"), (Data(SteamLobby.LobbyMetaDataKeys.SI_TurnTimer), Data(SteamLobby.LobbyMetaDataKeys.SI_CPULv)));
+        }
+
+        [Fact]
+        public void MatchSettings_EasierSettingsVoidTheCreditPayout()
+        {
+            CardSuitCount fair = CardSuitCount.GetDefaults(25, 2);
+            UtilityPoolConfig pool = UtilityPoolConfig.GetDefaults(8);
+            Assert.Equal(new[] { false, false }, CinematicManager.CheckUCS_MatchSettings(fair, fair, pool));
+
+            CardSuitCount moreUtilities = fair;
+            moreUtilities.Utilities++;
+            Assert.Equal(new[] { true, false }, CinematicManager.CheckUCS_MatchSettings(moreUtilities, fair, pool));
+            CardSuitCount fewerUtilities = fair;
+            fewerUtilities.Utilities--;
+            Assert.Equal(new[] { false, false }, CinematicManager.CheckUCS_MatchSettings(fewerUtilities, fair, pool));   // harder is fine
+
+            UtilityPoolConfig moreHatchets = UtilityPoolConfig.FromString(pool.AsString().Replace($"{(int)UtilityType.Hatchet}:20:", $"{(int)UtilityType.Hatchet}:21:").Replace($"{(int)UtilityType.Water}:20:", $"{(int)UtilityType.Water}:19:"));
+            Assert.Equal(new[] { false, true }, CinematicManager.CheckUCS_MatchSettings(fair, fair, moreHatchets, true));
+            UtilityPoolConfig higherLimit = pool;
+            higherLimit.PerPlayerLimits = pool.PerPlayerLimits.CreateCopy();
+            higherLimit.SetLimit(UtilityType.Spyglass, 9);
+            Assert.Equal(new[] { false, true }, CinematicManager.CheckUCS_MatchSettings(fair, fair, higherLimit));
+            UtilityPoolConfig noArson = UtilityPoolConfig.FromString(string.Join(",", pool.AsString().Split(',').Where(x => !x.StartsWith($"{(int)UtilityType.Arson}:"))));
+            Assert.Equal(new[] { false, true }, CinematicManager.CheckUCS_MatchSettings(fair, fair, noArson));    // every utility keeps at least 1 %
+        }
+
+        [Fact]
+        public void DisconnectReason_TheErrorScreenShowsItOnceInThePlayersLanguage()
+        {
+            Boot.Load();
+            UIMenuError Screen()
+            {
+                var go = new GameObject("UIMenuError");
+                go.SetActive(false);                                              // wired as the scene would be, then shown
+                var screen = go.AddComponent<UIMenuError>();
+                foreach (string image in new[] { "bgNotice", "bgError", "blackOut", "messageBox" })
+                    screen.Set(image, new GameObject(image).AddComponent<Image>());
+                screen.Set("messageText", new GameObject("Message").AddComponent<TextMeshProUGUI>());
+                screen.Set("sfxCrtNoise", new GameObject("CRT").AddComponent<AudioSFXSource>());
+                screen.Set("sfxTapeDeckFeed", new GameObject("Tape").AddComponent<AudioSFXSource>());
+                go.SetActive(true);
+                Engine.Frame();
+                return screen;
+            }
+            string Message(UIMenuError _screen) => ((TextMeshProUGUI)typeof(UIMenuError).GetField("messageText", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_screen)).text;
+            Image Part(UIMenuError _screen, string _name) => (Image)typeof(UIMenuError).GetField(_name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_screen);
+
+            UIMenuError.SetDisconnectReason(UIMenuError.DCReasons.Kicked);
+            UIMenuError kicked = Screen();
+            Assert.Equal("Disconnected:\nThe Host has kicked you from the room.", Message(kicked));
+            Assert.True(Part(kicked, "bgNotice").gameObject.activeSelf && !Part(kicked, "bgError").gameObject.activeSelf);
+            Assert.Equal(UIMenuError.DCReasons.ErrorGeneral, UIMenuError.DisconnectReason);   // told once: an unexplained drop is an error
+
+            LocalizationSettings.SelectedLocale = LocalizationSettings.AvailableLocales.GetLocale(new LocaleIdentifier("ru"));
+            UIMenuError.SetDisconnectReason(UIMenuError.DCReasons.ErrorDesync);
+            UIMenuError desync = Screen();
+            Assert.StartsWith("Произошла ошибка связи.", Message(desync));
+            Assert.True(Part(desync, "bgError").gameObject.activeSelf);
+            Assert.Equal(Color.red, Part(desync, "messageBox").color);
         }
 
         [Fact]
