@@ -18,6 +18,8 @@ public class LanServerDiscoveryAsync : MonoBehaviour
 
     [SerializeField] int discoveryPort = 47777;
     [SerializeField] float listenSeconds = 1f;
+    // Where a broadcast request goes: a setting, this machine's loopback range unless a scene points it at a LAN's broadcast address.
+    [SerializeField] string broadcastAddress = "127.255.255.255";
 
     readonly List<ServerInfo> discoveredServerInfos = new();
 
@@ -30,7 +32,7 @@ public class LanServerDiscoveryAsync : MonoBehaviour
             byte[] request = Encoding.UTF8.GetBytes(DiscoveryRequest);
             try
             {
-                udp.Send(request, request.Length, new IPEndPoint(useBroadcast ? IPAddress.Broadcast : IPAddress.Loopback, discoveryPort));
+                udp.Send(request, request.Length, new IPEndPoint(useBroadcast ? IPAddress.Parse(broadcastAddress) : IPAddress.Loopback, discoveryPort));
             }
             catch (SocketException e)
             {
