@@ -240,7 +240,7 @@ namespace ZaltaTix {
                 DebugConsole.LogError<AIPlayer>($"{e}");
                 UnityEngine.Debug.Break();
                 if (UniTaskOps.CheckCancellation(CTOD, this)) { return; }
-                if (GameLogic.Ending == WinStatus.None) {
+                if (GameLogic.Ending == GameLogic.Endings.None) {
                     if (await UniTaskOps.Yield_SCT(CTOD)) { return; }
                     TakeTurn();
                 }
@@ -476,7 +476,7 @@ namespace ZaltaTix {
 
             switch(_utility.UtilityTypeSwitch) 
             {
-                case BraleDor.UtilityType.Bear:     { result = ShouldUseBearTrap(out chosenCardIndex);              } break;
+                case BraleDor.UtilityType.X_BearTrap:     { result = ShouldUseBearTrap(out chosenCardIndex);              } break;
                 case BraleDor.UtilityType.Hatchet:  { result = ShouldUseHatchet(out chosenCardIndex);               } break;
                 case BraleDor.UtilityType.Spyglass: { result = ShouldUseSpyglass(out chosenCardIndex);              } break;
                 case BraleDor.UtilityType.Water:    { result = ShouldUseWater(out chosenCardIndex);                 } break;
@@ -1506,7 +1506,7 @@ namespace ZaltaTix {
         private  float CardProbability(BraleDor.AcreEvent _acreEvent, bool _ruleOutKnownGraveyardCards, bool _ruleOutMutualCards, bool _ruleOutKnownUnavailableCards, bool _ruleOutKnownEnemyCards, bool _ruleOutKnownAllyCards) {
             int desiredCardsCount = CountRemainingCardsOfType(_acreEvent);
             if (desiredCardsCount < 1) { return 0; }
-            var remainingCardTotal = CountRemainingCardsOfType(BraleDor.AcreEvent.Nothing, BraleDor.AcreEvent.Redraw, BraleDor.AcreEvent.FoundUtility); // Includes Graveyard && MutualCard
+            var remainingCardTotal = CountRemainingCardsOfType(BraleDor.AcreEvent.Blank, BraleDor.AcreEvent.Redraw, BraleDor.AcreEvent.FoundUtility); // Includes Graveyard && MutualCard
             if (remainingCardTotal < 1) { return 0; }
             var removedDecoys = CountOfEliminatedCardsFromMemory(_acreEvent, _ruleOutKnownGraveyardCards, _ruleOutMutualCards, _ruleOutKnownUnavailableCards, _ruleOutKnownEnemyCards, _ruleOutKnownAllyCards);
             desiredCardsCount -= removedDecoys;
@@ -1783,7 +1783,7 @@ namespace ZaltaTix {
             ElabNewline();
 
             AddElab("Confidence in finding a utility with the remaining number of spyglasses in the AI's inventory?");
-            int utilityCountTotal = CountRemainingCardsOfType(BraleDor.AcreEvent.FoundUtility, BraleDor.AcreEvent.Nothing, BraleDor.AcreEvent.Redraw);
+            int utilityCountTotal = CountRemainingCardsOfType(BraleDor.AcreEvent.FoundUtility, BraleDor.AcreEvent.Blank, BraleDor.AcreEvent.Redraw);
             int utilityCountUtility = CountRemainingCardsOfType(BraleDor.AcreEvent.FoundUtility);
             int eliminatedCount = CountOfEliminatedCardsFromMemory(BraleDor.AcreEvent.FoundUtility, cardCriteria => true);
             utilityCountTotal -= eliminatedCount;

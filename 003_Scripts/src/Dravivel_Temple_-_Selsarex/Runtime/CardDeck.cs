@@ -179,7 +179,7 @@ public class CardDeck : MonoBehaviour
         }
         switch (_type)
         {
-            case AcreEvent.Nothing:
+            case AcreEvent.Blank:
                 return BlankCards;
             case AcreEvent.Redraw:
                 return RedrawCards;

@@ -32,10 +32,10 @@ public class UtilityShelf : MonoBehaviour
     [SerializeField]
     private UtilityType[] utilityPool =
     new UtilityType[5] {
-        UtilityType.Chainsaw,
+        UtilityType.Hatchet,
         UtilityType.Spyglass,
         UtilityType.Water,
-        UtilityType.Cuffs,
+        UtilityType.Crowbar,
         UtilityType.Arson
     };
 
@@ -112,15 +112,15 @@ public class UtilityShelf : MonoBehaviour
         GameObject utilityPrefab = null;
         switch (_utilityType)
         {
-            case UtilityType.Barrel: utilityPrefab = utilityPrefabs.Barrel; break;
-            case UtilityType.Chainsaw: utilityPrefab = utilityPrefabs.Chainsaw; break;
+            case UtilityType.X_BearTrap: utilityPrefab = utilityPrefabs.Barrel; break;
+            case UtilityType.Hatchet: utilityPrefab = utilityPrefabs.Chainsaw; break;
             case UtilityType.Spyglass: utilityPrefab = utilityPrefabs.Spyglass; break;
             case UtilityType.Water: utilityPrefab = utilityPrefabs.Water; break;
-            case UtilityType.Cuffs: utilityPrefab = utilityPrefabs.Cuffs; break;
+            case UtilityType.Crowbar: utilityPrefab = utilityPrefabs.Cuffs; break;
             case UtilityType.Arson: utilityPrefab = utilityPrefabs.Arson; break;
-            case UtilityType.Key: utilityPrefab = utilityPrefabs.Key; break;
-            case UtilityType.Deck: utilityPrefab = utilityPrefabs.Deck; break;
-            case UtilityType.FiremanMask: utilityPrefab = utilityPrefabs.FiremanMask; break;
+            case UtilityType.X_Key: utilityPrefab = utilityPrefabs.Key; break;
+            case UtilityType.X_Deck: utilityPrefab = utilityPrefabs.Deck; break;
+            case UtilityType.X_FiremanMask: utilityPrefab = utilityPrefabs.FiremanMask; break;
         }
 
         if (utilityPrefab == null)
@@ -550,16 +550,16 @@ public class UtilityShelf : MonoBehaviour
 
         if 
         (
-            _randomUtilityType == UtilityType.Cuffs 
-        && CountOfUtilityType(UtilityType.Cuffs) > 1
+            _randomUtilityType == UtilityType.Crowbar 
+        && CountOfUtilityType(UtilityType.Crowbar) > 1
         )
         {
             return GetRandomUtilityType();
         }
         if
         (
-            _randomUtilityType == UtilityType.Chainsaw
-        && CountOfUtilityType(UtilityType.Chainsaw) > 1
+            _randomUtilityType == UtilityType.Hatchet
+        && CountOfUtilityType(UtilityType.Hatchet) > 1
         )
         {
             _randomUtilityType = UtilityType.Spyglass;
@@ -570,12 +570,12 @@ public class UtilityShelf : MonoBehaviour
         && CountOfUtilityType(UtilityType.Spyglass) > 1
         )
         {
-            _randomUtilityType = UnityEngine.Random.Range(0, 2) == 0 ? UtilityType.Chainsaw : UtilityType.Arson;
+            _randomUtilityType = UnityEngine.Random.Range(0, 2) == 0 ? UtilityType.Hatchet : UtilityType.Arson;
         }
         if
         (
-            _randomUtilityType == UtilityType.Chainsaw
-        && CountOfUtilityType(UtilityType.Chainsaw) > 1
+            _randomUtilityType == UtilityType.Hatchet
+        && CountOfUtilityType(UtilityType.Hatchet) > 1
         && CountOfUtilityType(UtilityType.Spyglass) > 1
         )
         {
@@ -778,7 +778,7 @@ public class UtilityShelf : MonoBehaviour
         );
         return true;
     }
-    public bool AI_TryRejectDelivery(bool _autoDismissLift)
+    public bool AI_TryRejectDelivery(bool _autoDismissLift = false)
     {
         if (UtilityLiftRef.ShelfSlot.StoredUtility == null)
         { return true; }
@@ -807,7 +807,7 @@ public class UtilityShelf : MonoBehaviour
 
         _randomShelfSlot.TryDestroyStoredUtility();
         UtilityLiftRef.ShelfSlot.RemoveStoredUtility();
-        _randomShelfSlot.TryStoreUtility(_utility, _ignoreLock: true);
+        _randomShelfSlot.TryStoreUtility(_utility, _ignoreLocks: true);
         return true;
     }
 

@@ -9,15 +9,14 @@ using XtraOps;
 using BoundingBox = ZaltaTix.BoundingBox;
 using OutdatedAttribute = XtraOps.OutdatedAttribute;
 
-namespace BraleDor
-{
-    using static ComponentOps;
-    using static StrOps;
-    using static CollectionOps;
-    using static DebugConsole;
-    using static CameraOps;
-    using static UniTaskOps;
-    using static BurnMatOps;
+using BraleDor;
+    using static XtraOps.ComponentOps;
+    using static XtraOps.StrOps;
+    using static XtraOps.CollectionOps;
+    using static BraleDor.DebugConsole;
+    using static XtraOps.CameraOps;
+    using static XtraOps.UniTaskOps;
+    using static BraleDor.BurnMatOps;
     public partial class Utility : MonoBehaviour , IInteractable
     {
         #region ControllerNavigation
@@ -27,17 +26,17 @@ namespace BraleDor
         {
             switch ( UtilityTypeSwitch )
             {
-                case UtilityType.BearTrap :
+                case UtilityType.X_BearTrap :
                     return NewPlayerController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
                 case UtilityType.Hatchet :
                     return NewPlayerController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
                 case UtilityType.Spyglass :
                     return NewPlayerController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
-                case UtilityType.FireExtinguisher :
+                case UtilityType.Water :
                     return NewPlayerController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
                 case UtilityType.Crowbar :
                     return this.ControllerNav_TryAutoTarget_wCrowbar();
-                case UtilityType.ArsonGasoil :
+                case UtilityType.Arson :
                     return NewPlayerController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
                 case UtilityType.FlashlightShift :
                     return NewPlayerController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
@@ -48,9 +47,9 @@ namespace BraleDor
         {
             switch ( UtilityTypeSwitch )
             {
-                case UtilityType.FireExtinguisher :
+                case UtilityType.Water :
                     return this.ControllerNav_TryAutoTarget_wWater();
-                case UtilityType.ArsonGasoil :
+                case UtilityType.Arson :
                     return this.ControllerNav_TryAutoTarget_wArson();
             }
             return false;
@@ -483,7 +482,7 @@ namespace BraleDor
             
             switch ( UtilityTypeSwitch)
             {
-                case UtilityType.BearTrap:
+                case UtilityType.X_BearTrap:
                 {
                     if ( Validate_BearTrap(targetAcreCard) )
                         StartCoroutine(AI_UtilityFunction_BearTrap_RT(targetAcreCard));
@@ -505,7 +504,7 @@ namespace BraleDor
                     else break;
                     return;
                 }
-                case UtilityType.FireExtinguisher:
+                case UtilityType.Water:
                 {
                     if ( Validate_Water(targetAcreCard, useNewBurnFunc:true) )
                         StartCoroutine(AI_UtilityFunction_Water_RT(targetAcreCard));
@@ -520,7 +519,7 @@ namespace BraleDor
                     else break;
                     return;
                 }
-                case UtilityType.ArsonGasoil:
+                case UtilityType.Arson:
                 {
                     if ( Validate_Arson(targetAcreCard) )
                         StartCoroutine(AI_UtilityFunction_Arson_RT(targetAcreCard));
@@ -593,4 +592,3 @@ namespace BraleDor
         {
         }
     }
-}

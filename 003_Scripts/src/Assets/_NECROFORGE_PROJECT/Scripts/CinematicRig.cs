@@ -161,6 +161,7 @@ namespace ZaltaTix
         #region ANIMATIONS, ANIMATION METADATA AND ANIMATION SFX.
 
         public List<string> AnimationNames => animationClipSfxQueue_KVPs.Select(x => x.key).ToList();
+        public enum AnimationName { _idle = 0, _arson_0_gasoline = 4, _arson_AI_0_gasoline = 11 } // Indices into AnimationNames (player rig / AI rig).
         
         /// <summary>
         /// Plays an Animation With Attached Features (Like SFX).

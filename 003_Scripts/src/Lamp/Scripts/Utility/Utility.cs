@@ -1,4 +1,5 @@
 using BraleDor;
+using ZaltaTix;
 using System.Collections;
 using System.Linq;
 using UnityEngine;

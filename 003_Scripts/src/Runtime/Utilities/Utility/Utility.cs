@@ -1,4 +1,5 @@
 using BraleDor;
+using ZaltaTix;
 using Cysharp.Threading.Tasks;
 using System.Collections;
 using System.Collections.Generic;
@@ -351,6 +352,7 @@ public partial class Utility : MonoBehaviour, IInteractable
     [SerializeField]
     private bool debugLog = true;
     
+#if OTHER_GAME_CODE // Left out: calls another game's classes (AcreCardManager, FloatOps, AudioMixerManager, CameraRig); nothing calls it.
     private IEnumerator UtilityFunction_ExtinguisherOnAcreCard_RT(AcreCard _acreCard)
     {
         int numCards;
@@ -509,6 +511,7 @@ public partial class Utility : MonoBehaviour, IInteractable
             yield return YieldOps.FixedUpdate;
         }
     }
+#endif
 
     #endregion
 }

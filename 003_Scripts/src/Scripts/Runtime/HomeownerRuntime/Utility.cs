@@ -254,7 +254,7 @@ public partial class Utility : MonoBehaviour, BraleDor.IInteractable
         
         switch (UtilityTypeSwitch)
         {
-            case UtilityType.BearTrap:
+            case UtilityType.X_BearTrap:
                 return Validate_BearTrap(_acreCard);
             
             case UtilityType.Hatchet:
@@ -265,13 +265,13 @@ public partial class Utility : MonoBehaviour, BraleDor.IInteractable
                 return Validate_Spyglass(_acreCard);
             
             
-            case UtilityType.BucketWater:
+            case UtilityType.Water:
                 return Validate_Water(_acreCard, false);
             
             case UtilityType.Crowbar:
                 return false;
             
-            case UtilityType.Lighter:
+            case UtilityType.Arson:
                 return Validate_Arson(_acreCard);
         }
 
@@ -285,7 +285,7 @@ public partial class Utility : MonoBehaviour, BraleDor.IInteractable
         {
             switch (UtilityTypeSwitch)
             {
-                case UtilityType.BearTrap:
+                case UtilityType.X_BearTrap:
                     UtilityFunction_BearTrap(_acreCard);
                     break;
 
@@ -297,15 +297,15 @@ public partial class Utility : MonoBehaviour, BraleDor.IInteractable
                     UtilityFunction_Spyglass(_acreCard);
                     break;
 
-                case UtilityType.BucketWater:
+                case UtilityType.Water:
                     UtilityFunction_Water(_acreCard);
                     break;
 
-                case UtilityType.Lighter:
-                    UtilityFunction_Arson(_acreCard);
+                case UtilityType.Arson:
+                    StartCoroutine(UtilityFunction_Arson(_acreCard));
                     break;
                 
-                case UtilityType.Key:
+                case UtilityType.X_Key:
                     break;
             }
             return;
@@ -358,12 +358,12 @@ public partial class Utility : MonoBehaviour, BraleDor.IInteractable
 
         if (!allowDiscard) return false;
 
-        if (UtilityType == UtilityType.DeckOfCards)
+        if (UtilityType == UtilityType.X_Deck)
         {
             Discarded_Deck();
         }
 
-        if (UtilityType == UtilityType.FiremanMask)
+        if (UtilityType == UtilityType.X_FiremanMask)
         {
             if (GameLogic.Instance.GameSet)
             {
@@ -410,7 +410,7 @@ public partial class Utility : MonoBehaviour, BraleDor.IInteractable
             if(CheckAltInteractions_Crowbar(_genericInteractable)) return true;
         }
         
-        if (utilityType == UtilityType.Key)
+        if (utilityType == UtilityType.X_Key)
         {
             if(Validate_Desc(_genericInteractable))
             {
@@ -419,7 +419,7 @@ public partial class Utility : MonoBehaviour, BraleDor.IInteractable
             }
         }
 
-        if (utilityType == UtilityType.DeckOfCards)
+        if (utilityType == UtilityType.X_Deck)
         {
             if(Validate_Desc(_genericInteractable))
             {
@@ -428,7 +428,7 @@ public partial class Utility : MonoBehaviour, BraleDor.IInteractable
             }
         }
         
-        if (utilityType == UtilityType.FiremanMask)
+        if (utilityType == UtilityType.X_FiremanMask)
         {
             if(Validate_Desc(_genericInteractable))
             {

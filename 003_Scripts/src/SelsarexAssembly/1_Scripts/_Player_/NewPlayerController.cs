@@ -196,9 +196,10 @@ namespace ZaltaTix
         }
 
         #region LookAtPoint()
-        public void LookAtPoint(Vector3 _lookAtPoint, Vector3 _lookFromPoint, float _fov = 70.0f, bool _cameraLightFollowCamera = false, bool _includeShakeOffset = false)
+        public void LookAtPoint(Vector3 _lookAtPoint, Vector3 _lookFromPoint, float _fov = 70.0f, bool _cameraLightFollowCamera = false, bool _includeShakeOffset = false, bool instant = false)
         {
             if (cameraTrackingCoroutine != null) StopCoroutine(cameraTrackingCoroutine);
+            if (instant) { float _lerpSpeed = lerpSpeed; lerpSpeed = 1f; LerpToPoint(_lookAtPoint, _lookFromPoint, _fov, _cameraLightFollowCamera); lerpSpeed = _lerpSpeed; }
 
             cameraTrackingCoroutine = StartCoroutine(LookAtPoint_RT(_lookAtPoint, _lookFromPoint, _fov, _cameraLightFollowCamera, _includeShakeOffset));
         }

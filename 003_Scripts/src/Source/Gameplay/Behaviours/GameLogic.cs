@@ -26,6 +26,7 @@ using static XtraOps.OpsVector3;
 
 using __UnityObject = UnityEngine.Object;
 using Object = System.Object;
+using ForestFire = BraleDor.ForestFireManager;
 
 
 using XtraOps;
@@ -155,7 +156,7 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
     [SerializeField] GameObject AIRadioLight;
     [SerializeField] AudioClip sfxRadioCut;
 
-    [SerializeField] AcreEvent doubleDownCardType = AcreEvent.None;
+    [SerializeField] AcreEvent doubleDownCardType = AcreEvent.Null;
 
     [SerializeField] byte[] teamNumbers = new byte[]{ 1, 2 };
 
@@ -252,7 +253,7 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
             if (IsTowerCardIndex(i))
                 continue;
 
-            bool anyNextCardIsAvailable = cardDeck.TryDrawNextUnusedCard(out tempAcreCard, draw:true);
+            bool anyNextCardIsAvailable = cardDeck.TryDrawNextUnusedCard(out tempAcreCard, setActive:true);
 
             if (anyNextCardIsAvailable == false)
                 continue;
@@ -260,11 +261,11 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
             PlaceCardOnFieldAtIndex(tempAcreCard, i, true);
         }
 
-        if (cardDeck.TryDrawVictoryCard(out tempAcreCard, draw:true)) {
+        if (cardDeck.TryDrawVictoryCard(out tempAcreCard, setActive:true)) {
             PlaceCardOnFieldAtIndex(tempAcreCard, victoryCardIndex, true);
         }
 
-        if (cardDeck.TryDrawGameOverCard(out tempAcreCard, draw:true)) {
+        if (cardDeck.TryDrawGameOverCard(out tempAcreCard, setActive:true)) {
             PlaceCardOnFieldAtIndex(tempAcreCard, gameOverCardIndex, true);
         }
 
@@ -403,7 +404,7 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
 
     private void AdvanceTurn() {
         currentTurn++;
-        currentTurn = WrapIntValue_(currentTurn, 1, PlayerCount);
+        currentTurn = MathOps.WrapIntValue_(currentTurn, 1, PlayerCount);
     }
 
     /// <summary> Returns the amount of AIPlayer scripts are set up in AIPlayers (in the inspector). </summary>
@@ -532,7 +533,7 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
     }
 
     public void ClearDoubleDownCardInfo() {
-        doubleDownCardType = AcreEvent.None;
+        doubleDownCardType = AcreEvent.Null;
         doubleDownCardStruckByHatchet = false;
     }
 
@@ -540,11 +541,11 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
     public bool IsDoublingDown {
         get {
             switch (doubleDownCardType) {
-                case AcreEvent.StockUtilities:
+                case AcreEvent.Blank:
                     return true;
-                case AcreEvent.TacticalStockpile:
+                case AcreEvent.Redraw:
                     return true;
-                case AcreEvent.FreeAccess:
+                case AcreEvent.FoundUtility:
                     return true;
                 default:
                     return false;
@@ -647,7 +648,7 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
     public AIPlayer GetNextAIPlayer() {
         int nextTurn = this.currentTurn + 1;
 
-        nextTurn = WrapIntValue_(nextTurn, 1, this.AIPlayers.Length);
+        nextTurn = MathOps.WrapIntValue_(nextTurn, 1, this.AIPlayers.Length);
 
         for (int i = 0; i < this.AIPlayers.Length; i++) {
             if (nextTurn == this.AIPlayers[i].MoveOnTurn) {
@@ -822,14 +823,14 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
             if (
                 currentAIPlayer.GetEnemyCountOfUtilityType(UtilityType.Crowbar) > 0 ||
                 (
-                        currentAIPlayer.GetEnemyCountOfUtilityType(UtilityType.Crowbag) > 0 &&
+                        currentAIPlayer.GetEnemyCountOfUtilityType(UtilityType.Crowbar) > 0 &&
                         rule_AllowStealingCrowbars
                 )
             ) {
                 MaterializeUtilityToPlayer(
                     currentTurn,
                     X_GetRandom(new UtilityType[] {
-                        UtilityType.Crowbar, UtilityType.Crowbag, UtilityType.Firefist
+                        UtilityType.Crowbar, UtilityType.Crowbar, UtilityType.Arson
                     })
                 );
 
@@ -838,7 +839,7 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
                 MaterializeUtilityToPlayer(
                     currentTurn,
                     X_GetRandom(new UtilityType[] {
-                        UtilityType.Crowbar, UtilityType.Firefist
+                        UtilityType.Crowbar, UtilityType.Arson
                     })
                 );
             }
@@ -1226,7 +1227,7 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
 
         // Keep on pulling new cards until the deck is exhausted.
         AcreCard buffer;
-        while (cardDeck.TryDrawNextUnusedCard(out buffer, draw:true)) {
+        while (cardDeck.TryDrawNextUnusedCard(out buffer, setActive:true)) {
             this.graveyard.Insert(0, buffer);
         }
 
@@ -1312,7 +1313,7 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
         }
     }
 
-    public void ReplaceCardOnField_V2(AcreCard _acreCard, int _ticks) {
+    public void ReplaceCardOnField_V2(AcreCard _acreCard, int _ticks = 50) {
         StartCoroutine(ReplaceCardOnField_V2_RT(_acreCard, _ticks));
     }
 

@@ -37,7 +37,7 @@ namespace ZaltaTix
             (
                 doorHandleRef.transform.position, 
                 doorHandleRef.transform.position + _lookFromLocalPoint, 
-                rotLerpTime: 70, use_yAxis: false, useArcMotion: false
+                70
             );  
             
             for (int i = 0; i < GameLogic.Instance.CameraLookAwaitTicks; i++)

@@ -7,6 +7,7 @@ using XtraOps;
 using System.Linq;
 
 using BraleDor;
+using ZaltaTix;
 using MyBox;
 using LocalizationManagerRuntime;
 
@@ -149,7 +150,7 @@ public class Dialogue : MonoBehaviour, IForceInitialize
 
 
     #region Speech Methods
-    public void _Say(string _content, bool _awaitInput, bool _restoreInput, bool _reportMissing = true)
+    public void _Say(string _content, bool _awaitInput = true, bool _restoreInput = false, bool _reportMissing = true)
     {
         gameObject.SetActive(true);
 
@@ -162,7 +163,7 @@ public class Dialogue : MonoBehaviour, IForceInitialize
         StartCoroutine(Say_RT(_content, _awaitInput, _restoreInput));
     }
 
-    public void SayHashed(DialogueHash _dialogueHash, bool _awaitInput, bool _restoreInput)
+    public void SayHashed(DialogueHash _dialogueHash, bool _awaitInput = true, bool _restoreInput = false)
     {
         gameObject.SetActive(true);
 
@@ -261,7 +262,7 @@ public class Dialogue : MonoBehaviour, IForceInitialize
     /// <summary>
     /// This speech method forces a timeout on how long it lasts, regardless of how fast the player mashes to finish it.
     /// </summary>
-    public void _SayTimeout(string _content, int _timeoutf, bool _restoreInput, bool _reportMissing = true)
+    public void _SayTimeout(string _content, int _timeoutf, bool _restoreInput = false, bool _reportMissing = true)
     {
         gameObject.SetActive(true);
 
@@ -274,7 +275,7 @@ public class Dialogue : MonoBehaviour, IForceInitialize
         StartCoroutine(Say_Timeout_RT(_content, _timeoutf, _restoreInput));
     }
 
-    public void SayTimeoutHashed(DialogueHash _dialogueHash, int _timeoutf, bool _restoreInput)
+    public void SayTimeoutHashed(DialogueHash _dialogueHash, int _timeoutf, bool _restoreInput = false)
     {
         gameObject.SetActive(true);
 
@@ -360,7 +361,7 @@ public class Dialogue : MonoBehaviour, IForceInitialize
     /// <summary>
     /// This speech method forces a timeout on how long it lasts, regardless of how fast the player mashes to finish it.
     /// </summary>
-    public void _AppendTimeout(string _content, int _timeoutf, bool _restoreInput, bool _reportMissing = true)
+    public void _AppendTimeout(string _content, int _timeoutf, bool _restoreInput = false, bool _reportMissing = true)
     {
         gameObject.SetActive(true);
 
@@ -373,7 +374,7 @@ public class Dialogue : MonoBehaviour, IForceInitialize
         StartCoroutine(AppendTimeout_RT(_content, _timeoutf, _restoreInput));
     }
 
-    public void AppendTimeoutHashed(DialogueHash _dialogueHash, int _timeoutf, bool _restoreInput)
+    public void AppendTimeoutHashed(DialogueHash _dialogueHash, int _timeoutf, bool _restoreInput = false)
     {
         gameObject.SetActive(true);
 
@@ -450,7 +451,7 @@ public class Dialogue : MonoBehaviour, IForceInitialize
 
 
     #region Speech Append Methods
-    public void Append_(string _content, bool _awaitInput, bool _restoreInput, bool _reportMissing = true)
+    public void Append_(string _content, bool _awaitInput = true, bool _restoreInput = false, bool _reportMissing = true)
     {
         gameObject.SetActive(true);
 
@@ -463,7 +464,7 @@ public class Dialogue : MonoBehaviour, IForceInitialize
         StartCoroutine(Append_RT(_content, _awaitInput, _restoreInput));
     }
 
-    public void AppendHashed(DialogueHash _dialogueHash, bool _awaitInput, bool _restoreInput)
+    public void AppendHashed(DialogueHash _dialogueHash, bool _awaitInput = true, bool _restoreInput = false)
     {
         gameObject.SetActive(true);
 
@@ -646,7 +647,7 @@ public class Dialogue : MonoBehaviour, IForceInitialize
         textMeshUI.text = textMeshUI.text.Removed("</size>");
     }
 
-    public void ForceClose(bool _restoreInput)
+    public void ForceClose(bool _restoreInput = true)
     {
         textMeshUI.text = ""; isSpeaking = false;
         if (_restoreInput)

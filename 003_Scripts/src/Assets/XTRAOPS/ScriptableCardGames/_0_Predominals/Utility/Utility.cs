@@ -99,7 +99,7 @@ public partial class Utility : MonoBehaviour, IInteractable
         cinematicRig.ClearParentConstraintSources(NewPlayerController.Instance.gameObject);
 
         NewPlayerController.Instance.LookAtPoint(transform.position,
-            transform.position + CROWBAR_ON_DOOR_LOOK_FROM_LOCAL_POINT, 70, autoResetLookAndRect: false);
+            transform.position + CROWBAR_ON_DOOR_LOOK_FROM_LOCAL_POINT, 70);
         
         SFXSourcePool.Instance.SpawnSFX(
             transform.position,
@@ -164,7 +164,7 @@ public partial class Utility : MonoBehaviour, IInteractable
 
     private void InitSpecialCrowbar()
     {
-        if (UtilityType != UtilityType.Firefighter_Crowbar) return;
+        if (UtilityType != UtilityType.Crowbar) return;
 
         if (!GameConfig.Flags.IsFlagSet(GameConfigFlags.IsLucidUI)) return;
 
@@ -179,11 +179,6 @@ public partial class Utility : MonoBehaviour, IInteractable
         var COLORED_MATERIALS = LUCID_MODEL_BURNAWAY.GetComponent<Renderer>().materials;
         additionalObjects[1].GetComponent<Renderer>().materials = COLORED_MATERIALS;
         additionalObjects[2].GetComponent<Renderer>().materials = COLORED_MATERIALS;
-    }
-
-    private void UtilityFunction_Arson(AcreCard _acreCard)
-    {
-        StartCoroutine(UtilityFunction_Arson_RT(_acreCard));
     }
 
     private bool Validate_Arson(AcreCard _acreCard)
@@ -254,46 +249,11 @@ public partial class Utility : MonoBehaviour, IInteractable
     }
 
 
-    private IEnumerator AI_UtilityFunction_Arson_RT(AcreCard _acreCard)
+    private IEnumerator Fireman_FieldCardMatchAction_FireMatchUsed_RT(AcreCard _acreCard)
     {
-        Log("AI_UtilityFunction_Arson_RT()");
-
-        NewPlayerController.Instance.LookAtField();
-
-        for (int i = 0; i < 10; i++)
-        {
-            yield return YieldOps.FixedUpdate;
-        }
-
-        _acreCard.Enable();
-        _acreCard.Use();
-
-
-        var cinematicRig = NewPlayerController.Instance.CinematicRig;
-
-        Vector3 FIELDCARD_ARSON_HOLD_POSITION;
-        if (!cinematicRig.TryGetMetaData("fieldCardArson_holdPosition", out FIELDCARD_ARSON_HOLD_POSITION))
-            yield break;
-
-        Vector3 FIELDCARD_ARSON_HOLD_ROTATION;
-        if (!cinematicRig.TryGetMetaData("fieldCardArson_holdRotation", out FIELDCARD_ARSON_HOLD_ROTATION))
-            yield break;
-
-        _acreCard.Enable();
-        cinematicRig.SmoothConstrainToHand(gameObject, FIELDCARD_ARSON_HOLD_POSITION, FIELDCARD_ARSON_HOLD_ROTATION);
-        cinematicRig.PlayAnimation(2);
-        while (cinematicRig.Animator.GetCurrentAnimatorStateInfo(0).IsName(cinematicRig.AnimationNames[2]))
-            yield return YieldOps.FixedUpdate;
-
-
-        for (var i = 0; i < 100; i++)
-        {
-            yield return YieldOps.FixedUpdate;
-        }
-
+        Log("Fireman_FieldCardMatchAction_FireMatchUsed_RT()");
+        while (!_acreCard.IsFlippingCinematicComplete) yield return YieldOps.FixedUpdate;
         DiscardHeldUtility();
-
-        AI_UtilityFunctionRoutineComplete(true);
     }
 
     private void UtilityFunction_Key(GenericInteractable _genericInteractable)
@@ -353,7 +313,7 @@ public partial class Utility : MonoBehaviour, IInteractable
         NewPlayerController.Instance.gameObject.ClearParentConstraintSources();
 
         NewPlayerController.Instance.LookAtPoint(KEY_UNLOCK_LOOK_AT_POINT,
-            KEY_UNLOCK_LOOK_AT_POINT + KEY_UNLOCK_LOOK_FROM_LOCAL_POINT, 70, autoResetLookAndRect: false);
+            KEY_UNLOCK_LOOK_AT_POINT + KEY_UNLOCK_LOOK_FROM_LOCAL_POINT, 70);
         for (int i = 0; i < GameLogic.Instance.CameraLookAwaitTicks; i++) yield return YieldOps.FixedUpdate;
 
         gameObject.transform.eulerAngles = keyUnlock_initialRotation;
