@@ -119,7 +119,7 @@ public class AcreCard : MonoBehaviour, IInteractable
     }
     public void Use()
     {
-        _state = UseState.Lockout;
+        _state = UseState.Inactive;
         OnUse?.Invoke();
         CinematicFlip();
     }
@@ -177,7 +177,7 @@ public class AcreCard : MonoBehaviour, IInteractable
     }
     public void Disable()
     {
-        _state = UseState.Lockout;
+        _state = UseState.Inactive;
         ShowHighlight(false);
         OnDisable?.Invoke();
         ControllerNav.enabled = false;

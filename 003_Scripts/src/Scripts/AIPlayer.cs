@@ -265,7 +265,7 @@ namespace ZaltaTix {
         [UnusedAttribute]
         private AcreCard ChooseCardToFlip_V1() {
             AcreCard GetFurthestCardFromSelf() {
-                AcreCard[] hidden = GameLogic.Instance.FieldCards.FlattenArray().Where(card => card.State == UseState.Available).ToArray();
+                AcreCard[] hidden = GameLogic.Instance.FieldCards.FlattenArray().Where(card => card.State == UseState.Ready).ToArray();
                 var hiddenPositions = hidden.Select(card => card.transform.position).ToList();
                 var ownSelfPosition = fieldBounds.bounds.center;
                 return hidden[OpsVector3.IndexOfFarthestPointFromPosition(hiddenPositions, ownSelfPosition)];
@@ -280,7 +280,7 @@ namespace ZaltaTix {
             // PSYCHIC:
             if (HandicapCheck() || ClairvoyanceCheck(difficultyConfig.Flip_Clairvoyance))
             {
-                var availableFieldCards = GameLogic.Instance.FieldCards.FlattenArray().Where(card => card.State == UseState.Available).Where(card => !card.IsTowerCard).ToArray();
+                var availableFieldCards = GameLogic.Instance.FieldCards.FlattenArray().Where(card => card.State == UseState.Ready).Where(card => !card.IsTowerCard).ToArray();
 
                 availableFieldCards = OptimizeSelection_Flip(availableFieldCards, availableFieldCards, false);
 
@@ -1078,7 +1078,7 @@ namespace ZaltaTix {
                 _selection
                     .Where(x => GameLogic.Instance.GetAvailableFieldCards().Contains(x))
                     .ToArray();
-            _knownCards = _knownCards.Where(x => x.State == UseState.Available).ToArray();
+            _knownCards = _knownCards.Where(x => x.State == UseState.Ready).ToArray();
 
             var redrawCards = _knownCards.Where(x => x.AcreEvent == AcreCard.AcreEvents.Redraw);
             selection = selection.Where(x => !redrawCards.Contains(x)).ToArray();

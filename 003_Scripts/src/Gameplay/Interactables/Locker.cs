@@ -250,7 +250,7 @@ namespace ZaltaTix
 
         public void TryStoreUtility(Utility _utility, bool _ignoreLocks = false)
         {
-            if (State != UseState.Interactable)
+            if (State != UseState.Ready)
             {
                 return;
             }
@@ -276,7 +276,7 @@ namespace ZaltaTix
             {
                 shelf.ValidateStorage();
             }
-            _utility.State = UseState.Interactable;
+            _utility.State = UseState.Ready;
 
             if (IsAjar)
             {
@@ -383,7 +383,7 @@ namespace ZaltaTix
                 yield break;
             }
 
-            State = UseState.Animating;
+            State = UseState.Inactive;
             SFXSourcePool.Instance.SpawnSFX(transform.position, openSFX);
 
             float halfTimef = durationf / 2f;
@@ -410,7 +410,7 @@ namespace ZaltaTix
             SetAjarState(true);
             isLocked = false;
 
-            State = UseState.Interactable;
+            State = UseState.Ready;
         }
 
 
@@ -429,7 +429,7 @@ namespace ZaltaTix
                 yield break;
             }
 
-            State = UseState.Animating;
+            State = UseState.Inactive;
 
             float halfTimef = durationf / 2f;
 
@@ -460,7 +460,7 @@ namespace ZaltaTix
                 Lock();
             }
 
-            State = UseState.Interactable;
+            State = UseState.Ready;
         }
 
         [Header("BreakOpen Cinematic")]
@@ -490,7 +490,7 @@ namespace ZaltaTix
 
             NewPlayerController.Instance.LookAtPoint(transform.position, transform.position + transform.TransformDirection(open_lookFromLocalPoint), 70);
             Open();
-            while (State == UseState.Animating)
+            while (State == UseState.Inactive)
             {
                 yield return YieldOps.FixedUpdate;
             }
@@ -504,7 +504,7 @@ namespace ZaltaTix
             {
                 Close(ShouldAutoLock());
             }
-            while (State == UseState.Animating)
+            while (State == UseState.Inactive)
             {
                 yield return YieldOps.FixedUpdate;
             }
@@ -534,7 +534,7 @@ namespace ZaltaTix
 
             NewPlayerController.Instance.LookAtPoint(transform.position, transform.position + transform.TransformDirection(open_lookFromLocalPoint), 70);
             Open();
-            while (State == UseState.Animating)
+            while (State == UseState.Inactive)
             {
                 yield return YieldOps.FixedUpdate;
             }
@@ -548,7 +548,7 @@ namespace ZaltaTix
             {
                 Close(ShouldAutoLock());
             }
-            while (State == UseState.Animating)
+            while (State == UseState.Inactive)
             {
                 yield return YieldOps.FixedUpdate;
             }

@@ -38,7 +38,7 @@ using BraleDor;
                     return this.ControllerNav_TryAutoTarget_wCrowbar();
                 case UtilityType.Arson :
                     return NewPlayerController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
-                case UtilityType.FlashlightShift :
+                case UtilityType.X_FlashlightShift :
                     return NewPlayerController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
             }
             return false;

@@ -178,7 +178,7 @@ namespace ZaltaTix
             card.GenericInteractable.OnFocus.AddListener(()=>HoverOption(_index));
             card.GenericInteractable.OnUse.AddListener(()=>PurchaseCard(_index));
             if (_index == 0)
-                InitSaleCard(card, UtilityType.Re_Roll);
+                InitSaleCard(card, UtilityType.X_Re_Roll);
             else
                 InitSaleCard(card, GetRandomUtilityType());
             return card;
@@ -245,7 +245,7 @@ namespace ZaltaTix
                 
                 cardInfo.GenericInteractable.transform.position = Vector3.Lerp(cardInfo.GenericInteractable.transform.position, salePositions[i], _lerpSpeed);
                 var rotation = Quaternion.Euler(cardRotation);
-                if (cardInfo.UtilityType != UtilityType.Re_Roll)
+                if (cardInfo.UtilityType != UtilityType.X_Re_Roll)
                     rotation *= Quaternion.Euler(Vector3.forward * 180);
                 cardInfo.GenericInteractable.transform.rotation = Quaternion.Lerp(cardInfo.GenericInteractable.transform.rotation, rotation, _lerpSpeed);
                 if (cardInfo.GenericInteractable.IsFocused)
@@ -261,7 +261,7 @@ namespace ZaltaTix
                     continue;
                 cardInfo.GenericInteractable.transform.position = Vector3.Lerp(cardInfo.GenericInteractable.transform.position, purchasedPositions[i], _lerpSpeed);
                 var rotation = Quaternion.Euler(purchasedCardsArrangement.CardRotation);
-                if (cardInfo.UtilityType != UtilityType.Re_Roll)
+                if (cardInfo.UtilityType != UtilityType.X_Re_Roll)
                     rotation *= Quaternion.Euler(Vector3.forward * 180);
                 cardInfo.GenericInteractable.transform.rotation = Quaternion.Lerp(cardInfo.GenericInteractable.transform.rotation, rotation, _lerpSpeed);
             }
@@ -367,13 +367,13 @@ namespace ZaltaTix
 
         async UniTask<bool> CardDealText_Async(UtilityCardInfo _purchasedCard)
         {
-            if (_purchasedCard.UtilityType == UtilityType.Re_Roll)
+            if (_purchasedCard.UtilityType == UtilityType.X_Re_Roll)
                 await sfxDoubleDownDouble.LoadAudioClip_Async();
             else 
                 await sfxDoubleDownJackpot.LoadAudioClip_Async();
             
             int waitTicks = 24;
-            if (_purchasedCard.UtilityType == UtilityType.Re_Roll)
+            if (_purchasedCard.UtilityType == UtilityType.X_Re_Roll)
                 SFXSourcePool.Instance.SpawnSFX(_purchasedCard.GameObject.transform.position, sfxDoubleDownDouble,
                 false, false, false, false, false, 128);
             else
@@ -443,7 +443,7 @@ namespace ZaltaTix
             balanceText.gameObject.SetActive(true);
             WithdrawBalance(0);
             giDone.SetFocusState(0);
-            giDone.State = UseState.Use;
+            giDone.State = UseState.Inactive;
             giDone.gameObject.SetActive(true);
             var camTransf = NewPlayerController.Instance.CurrentRefCamera;
             NewPlayerController.Instance.LookAtPoint(camRef.transform.position +camRef.transform.forward , 
@@ -472,7 +472,7 @@ namespace ZaltaTix
                     NewPlayerController.Instance.SFX_Deny();
                     return;    
                 }
-                giDone.State = UseState.None;
+                giDone.State = UseState.Ready;
                 var ctod = this.GetCancellationTokenOnDestroy();
                 
                 handleCardPos = false;
@@ -557,7 +557,7 @@ namespace ZaltaTix
                 foreach (var utilityType in _purchasedCardTypes)
                 {
                     var newUtilityType = utilityType;
-                    if (newUtilityType == UtilityType.Re_Roll)
+                    if (newUtilityType == UtilityType.X_Re_Roll)
                         newUtilityType = GetRandomUtilityType();
                     var isEntityGranted = GameLogic.Instance.TryGiveUtilityToPlayer(newUtilityType, 1,
                         out var utility);
@@ -759,7 +759,7 @@ namespace ZaltaTix
                 var ctod = this.GetCancellationTokenOnDestroy();
                 if (_card.GameObject.TryGetComponentInChildren<GenericInteractable>(out var interactable))
                 {
-                    interactable.State    = UseState.None;
+                    interactable.State    = UseState.Ready;
                     interactable.enabled = false;
                 }
             

@@ -41,7 +41,7 @@ public partial class Utility : MonoBehaviour, BraleDor.IInteractable
     {
         if (TryHold())
         {
-            _state = UseState.Using;
+            _state = UseState.Inactive;
         }
     }
     public string Inspect()
@@ -220,7 +220,7 @@ public partial class Utility : MonoBehaviour, BraleDor.IInteractable
         
         GenericInteractable _hoverGo = _go.GetComponent<GenericInteractable>();
 
-        if (_hoverGo != null && _hoverGo.State == UseState.None)
+        if (_hoverGo != null && _hoverGo.State == UseState.Ready)
         {
             _hoverGo.Inspect();
         }
@@ -443,7 +443,7 @@ public partial class Utility : MonoBehaviour, BraleDor.IInteractable
     
     private bool Validate_Desc(GenericInteractable _genericInteractable)
     {
-        if (_genericInteractable.State != UseState.None) return false;
+        if (_genericInteractable.State != UseState.Ready) return false;
         if (validDesc == string.Empty) return false;
         if (!_genericInteractable.Desc.Contains(validDesc)) return false;
         
@@ -454,7 +454,7 @@ public partial class Utility : MonoBehaviour, BraleDor.IInteractable
     {
         _altDescText = _genericInteractable.Desc;
         
-        if (_genericInteractable.State != UseState.None) return false;
+        if (_genericInteractable.State != UseState.Ready) return false;
 
         // Check valid_1
         if (TryGetMetaData("validDesc_1", out string valid_1) &&
@@ -626,7 +626,7 @@ public partial class Utility : MonoBehaviour, BraleDor.IInteractable
         if(utilityType != UtilityType.Hatchet) return false;
         if (GameLogic.Instance.IsUtilityLiftPresent) return false;
         if (_acreCard.IsOnFire) return false;
-        if (_acreCard.State != UseState.None) return false;
+        if (_acreCard.State != UseState.Ready) return false;
         if (_acreCard.IsTowerCard) return false;
         
         return true;
