@@ -538,8 +538,8 @@ namespace ZaltaTix
                 var hostCrig = GameLogic.Instance.GetNextAIPlayer().CinematicRig;
 
 #region LOOK AT
-                if (hostCrig.TryGetMetaData("taptap_lookAtPoint", out var lookPoint) 
-                    & hostCrig.TryGetMetaData("taptap_lookFromLocalPoint", out var lookLocalPoint))
+                if (hostCrig.TryGetMetaData("taptap_lookAtPoint", out Vector3 lookPoint) 
+                    & hostCrig.TryGetMetaData("taptap_lookFromLocalPoint", out Vector3 lookLocalPoint))
                 {
                     NewPlayerController.Instance.LookAtPoint(lookPoint, lookLocalPoint,70, false, false);
                     if (await ctod.Yield_WhileAlive(this, 15)) return;
