@@ -24,7 +24,6 @@ using VectorOps           = XtraOps.VectorOps;
 using ColorOps            = XtraOps.ColorOps;
 using CollectionOps       = XtraOps.CollectionOps;
 using YieldOps            = XtraOps.YieldOps;
-using GridOrientationStdDD = BraleDor.SH_GridNav.GridOrientationStdDD;
 using DebugConsole        = BraleDor.DebugConsole;
 
 public class AcreCard : MonoBehaviour, IInteractable

@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using BraleDor;
 using ZaltaTix;
-using ZaltaTix.Decorators;
 using MyBox;
 using UnityEngine;
 using UnityEngine.Serialization;
 using XtraOps;
 using IInteractable = BraleDor.IInteractable;
-using ToolTip = BraleDor.ToolTip;
 
 /// <summary>
 /// Base class for usable objects in the game

@@ -6,7 +6,6 @@ using ZaltaTix;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 using XtraOps;
-using BoundingBox = ZaltaTix.BoundingBox;
 using OutdatedAttribute = XtraOps.OutdatedAttribute;
 
 using BraleDor;
