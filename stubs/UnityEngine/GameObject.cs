@@ -63,8 +63,16 @@ namespace UnityEngine
         }
         internal Component AddComponentUnawakened(Type type)
         {
-            if (type == typeof(Transform)) return transform;
+            if (type == typeof(Transform) || type == typeof(RectTransform) && transform is RectTransform) return transform;
+            if (type == typeof(RectTransform))
+            {
+                var rt = new RectTransform();
+                transform.MoveInto(rt);
+                components[0] = rt;
+                return rt;
+            }
             var c = (Component)Activator.CreateInstance(type, true);
+            FillNullSerializedFields(c);
             c.gameObjectValue = this;
             components.Add(c);
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))

@@ -7,8 +7,9 @@ using TMPro;
 using BraleDor;
 using VInspector;
 using XtraOps;
-using XtraOps.DebugOps;
+using static XtraOps.DebugOps;
 using UnityEngine;
+using DalmeTia;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.Rendering.Universal;
@@ -567,7 +568,7 @@ public class ControllerNav : MonoBehaviour
         return true;
     }
 
-    public bool IsControlNavAValidFallbackTarget(Camera _camera, bool _checkRaycast)
+    public bool IsControlNavAValidFallbackTarget(Camera _camera, bool _checkRaycast = true)
     {
         if (!AllowFallbackTargeting)
             return false;
@@ -646,7 +647,7 @@ public class ControllerNav : MonoBehaviour
             
             BringCursorToSelf();
             AutoTargetNearbyControllerNav(joystickDirection, autoLocateNeighborsRange, angleDegThreshold);
-            if (await UniTaskOps.Yield_WhileAlive(UniTaskOps.GodToken, this, PlayerLoopTiming.FixedUpdate, wrapForwardLoop: false))
+            if (await UniTaskOps.Yield_WhileAlive(UniTaskOps.GodToken, this, PlayerLoopTiming.FixedUpdate, false))
                 return;
         }
     }

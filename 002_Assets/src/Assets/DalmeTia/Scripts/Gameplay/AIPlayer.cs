@@ -6,10 +6,8 @@ using System.Threading;
 using MyBox;
 using XtraOps;
 using UnityEngine;
-using XtraOps.Effects;
 using XtraOps.Types;
 using BraleDor;
-using BraleDor.PlayerManagementRoot;
 using Cysharp.Threading.Tasks;
 using System.Linq;
 using System.Text;
@@ -166,7 +164,7 @@ namespace DalmeTia
                         if (!isTurnInProgress) break;
 
                         // Cancel this async function entirely if game ends.
-                        if (await UniTaskOps.Yield_WhileAlive(CTOD, this, waitForTimingUpdate: PlayerLoopTiming.FixedUpdate)) return;
+                        if (await UniTaskOps.Yield_WhileAlive(CTOD, this, PlayerLoopTiming.FixedUpdate)) return;
 
                         if (i >= GameLogic.ScaledTime(50 * awaitTurnTimeout) - 1) DebugConsole.LogWarning<AIPlayer>($"TakeTurn_Async(): TURN AWAIT TIMED OUT!", gameObject);
                     }
@@ -183,11 +181,11 @@ namespace DalmeTia
                 // Await the previous turn's utility functions to finish.
                 while (GameLogic.Instance.IsTurnStalled)
                 {
-                    if (await UniTaskOps.Yield_WhileAlive(CTOD, this, waitForTimingUpdate: PlayerLoopTiming.FixedUpdate)) return;
+                    if (await UniTaskOps.Yield_WhileAlive(CTOD, this, PlayerLoopTiming.FixedUpdate)) return;
                 }
 
                 // Take time to think
-                if (await UniTaskOps.Yield_WhileAlive(CTOD, this, milliseconds: 25, waitForTimingUpdate: PlayerLoopTiming.FixedUpdate)) return;
+                if (await UniTaskOps.Yield_WhileAlive(CTOD, this, 25, PlayerLoopTiming.FixedUpdate)) return;
 
 
                 if (TryCheckInventory())
@@ -218,7 +216,7 @@ namespace DalmeTia
                     return;
                 }
                 
-                await cinematicRig.NetPlayAnimation_AwaitFinish_Async(2, flip_postwait: 0.5f);
+                await cinematicRig.NetPlayAnimation_AwaitFinish_Async(2, 0.5f);
 
                 AcreCard chosenCard = ChooseCardToFlip();
 
@@ -230,10 +228,10 @@ namespace DalmeTia
                 // Wait for field card flip to complete.
                 while (!chosenCard.isFlippingCinematicComplete)
                 {
-                    if (await UniTaskOps.Yield_WhileAlive(CTOD, this, waitForTimingUpdate: PlayerLoopTiming.FixedUpdate)) return;
+                    if (await UniTaskOps.Yield_WhileAlive(CTOD, this, PlayerLoopTiming.FixedUpdate)) return;
                 }
 
-                await cinematicRig.NetPlayAnimation_AwaitFinish_Async(8, flip_postwait: 0.5f);
+                await cinematicRig.NetPlayAnimation_AwaitFinish_Async(8, 0.5f);
                 cinematicRig.NetPlayAnimation_STCRpc(0);
 
                 isTurnInProgress = false;
@@ -376,7 +374,7 @@ namespace DalmeTia
 
         // This AIPlayer's Domain + Unaligned Cards == GetFieldCards()
         // This AIPlayer's Domain - Unaligned Cards == GetAllyFieldCards()
-        public AcreCard[] GetFieldCards(bool _includeMutualCards)
+        public AcreCard[] GetFieldCards(bool _includeMutualCards = true)
         {
             if (_includeMutualCards) return GameLogic.Instance.GetFieldCardsWithinDomainOfPlayer(PlayerNumber);
             else                     return GameLogic.Instance.GetFieldCardsWithinDomainOfPlayer(PlayerNumber).Where(card => !card.IsMutualCard).ToArray();
@@ -394,7 +392,7 @@ namespace DalmeTia
             return ownFieldCards.ToArray();
         }
 
-        public AcreCard[] GetEnemyFieldCards(bool _includeMutualCards)
+        public AcreCard[] GetEnemyFieldCards(bool _includeMutualCards = true)
         {
             List<AcreCard> enemyFieldCards = new List<AcreCard>();
             for (int i = 0; i < GameLogic.Instance.FieldCards.Length; i++)
@@ -472,14 +470,14 @@ namespace DalmeTia
             UtilityShelf playerUtilityShelf = PlayerUtilityShelf;
             Locker camyUtilityLocker        = null;
 
-            UtilityType[] utilityPriority = SharedUtility.LegalUtilityTypes;
+            UtilityType[] utilityPriority = SharedUtility.LegalUtilityTypes.CreateCopy();
             utilityPriority.MoveElementToFront(UtilityType.Hatchet);
             utilityPriority.MoveElementToFront(UtilityType.Arson);
             utilityPriority.MoveElementToFront(UtilityType.Crowbar);
             utilityPriority.MoveElementToFront(UtilityType.Spyglass);
             utilityPriority.MoveElementToFront(UtilityType.Water);
 
-            foreach (UtilityType utilityType in SharedUtility.LegalUtilityTypes)
+            foreach (UtilityType utilityType in utilityPriority)
             {
                 if (playerUtilityShelf.TryGetFirstLockerContainingUtility(ref camyUtilityLocker, utilityType) && TryUseStoredUtility(camyUtilityLocker.StoredUtility))
                 {
@@ -686,7 +684,7 @@ namespace DalmeTia
 
             switch (_utility.UtilityTypeSwitch)
             {
-                case UtilityType.BearTrap:
+                case UtilityType.X_BearTrap:
                 shouldUse       = ShouldUseBearTrap(out _acreCardIndex);
                 _targetCoords   = GameLogic.Instance.FieldCards.CoordsAtFlatIndex(_acreCardIndex);
                 break;
@@ -720,8 +718,6 @@ namespace DalmeTia
                 break;
 
                 // Land-Onkeep Utilities
-                case UtilityType.Fire:
-                break;
                 default: break;
             }
 
@@ -1649,7 +1645,7 @@ namespace DalmeTia
             // All remaining cards of given type
             int potentialTypedCardsInDeck   = CountRemainingCardsOfType(_acreEvent);
             if (potentialTypedCardsInDeck   < 1) return 0; // Skip all the fluff if no remaining cards of there type
-            int totalCardsInDeckButGiven    = CountRemainingCardsOfType(AcreEvent.Nothing, AcreEvent.Redraw, AcreEvent.FoundUtility);
+            int totalCardsInDeckButGiven    = CountRemainingCardsOfType(AcreEvent.Blank, AcreEvent.Redraw, AcreEvent.FoundUtility);
             if (totalCardsInDeckButGiven    < 1) return 0;
 
             // Subtract known cards by these parameters
@@ -1947,7 +1943,7 @@ namespace DalmeTia
             else ElabNewline();
 
             AddElab($"Confidence in finding a utility with the remaining number of spyglasses in the AI's inventory?");
-            int remainingDeckCount  = CountRemainingCardsOfType(AcreEvent.FoundUtility, AcreEvent.Nothing, AcreEvent.Redraw);
+            int remainingDeckCount  = CountRemainingCardsOfType(AcreEvent.FoundUtility, AcreEvent.Blank, AcreEvent.Redraw);
             int remainingVisions    = CountRemainingCardsOfType(AcreEvent.FoundUtility);
             int eliminatedSpyglasses = CountOfEliminatedCardsFromMemory(AcreEvent.FoundUtility, ac => true);
             remainingDeckCount -= eliminatedSpyglasses;
@@ -2188,13 +2184,13 @@ namespace DalmeTia
                 switch (card.AcreEvent)
                 {
                     case AcreCard.AcreEvents.Nothing:
-                        LineDrawer.Instance?.DrawGUILabel(card.transform.position, CameraController.Instance.CursorCamera, "B", fontSize: 14, align: TextAnchor.LowerCenter);
+                        LineDrawer.Instance?.DrawGUILabel(card.transform.position, CameraController.Instance.CursorCamera, "B", 14, TextAnchor.LowerCenter);
                         break;
                     case AcreCard.AcreEvents.Redraw:
-                        LineDrawer.Instance?.DrawGUILabel(card.transform.position, CameraController.Instance.CursorCamera, "R", fontSize: 14, align: TextAnchor.LowerCenter);
+                        LineDrawer.Instance?.DrawGUILabel(card.transform.position, CameraController.Instance.CursorCamera, "R", 14, TextAnchor.LowerCenter);
                         break;
                     case AcreCard.AcreEvents.FoundUtility:
-                        LineDrawer.Instance?.DrawGUILabel(card.transform.position, CameraController.Instance.CursorCamera, "U", fontSize: 14, align: TextAnchor.LowerCenter);
+                        LineDrawer.Instance?.DrawGUILabel(card.transform.position, CameraController.Instance.CursorCamera, "U", 14, TextAnchor.LowerCenter);
                         break;
                     default:
                         break;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading;
 using BraleDor;
-using AssFist.Steamworks;
 using Cysharp.Threading.Tasks;
 using MyBox;
 using Unity.Netcode;
@@ -78,7 +77,6 @@ namespace DalmeTia {
             }
         }
 
-        bool goAhead = false;
         [ClientRpc]
         void GoAhead_ClientRpc(ClientRpcParams _clientRpcParams = default) { goAhead = true; }
         async UniTask AwaitServerGoAhead_Async() { while (!goAhead) { await UniTask.Yield(PlayerLoopTiming.FixedUpdate); } goAhead = false; }
@@ -88,7 +86,6 @@ namespace DalmeTia {
             get { return utilityType; }
         }
 
-        static UtilityType[] legalUtilityTypes_c = null;
         public static UtilityType[] LegalUtilityTypes {
             get { if (legalUtilityTypes_c != null) return legalUtilityTypes_c;
                 legalUtilityTypes_c = EnumOps.GetAllValues<UtilityType>()
@@ -117,11 +114,11 @@ namespace DalmeTia {
             if (!RaycastHitGameObject(out GameObject _gameObject)) return "";
             
             if (_gameObject.TryGetComponent(out AcreCard acreCard)) {
-                if (utilityType == UtilityType.X_Hatchet_Reclaimed) return ""; // Using an Axe already? Cannot inspect more!
+                if (utilityType == UtilityType.Crowbar) return ""; // Using an Axe already? Cannot inspect more!
                 MatrixCoordinates coords = GameLogic.Instance.MatrixCoordsOfAcreCard(acreCard);
                 ValidateRequest_Execute(coords, NetworkCustomUtilities.Instance.LocalClientPlayerNumber);
                 acreCard.ForceFocusState();
-                if (utilityType != UtilityType.X_Hatchet_Reclaimed && GameLogic.Instance.OngoingDelivery)
+                if (utilityType != UtilityType.Crowbar && GameLogic.Instance.OngoingDelivery)
                     return LK_InspectText_Utility_DeliveryBlock.GetLocalizedString("Cannot use this during delivery!");
                 return desc_acreCard;
             } 
@@ -129,7 +126,7 @@ namespace DalmeTia {
                 locker.Inspect();
                 if (locker.IsLocked) {
                     string desc = "LOCKER\n<color=#00000000>InputGlyph.Use</color> Break open";
-                    if (utilityType == UtilityType.X_Hatchet_Reclaimed) {
+                    if (utilityType == UtilityType.Crowbar) {
                         Validate_Crowbar(locker, ref desc);
                         return desc;
                     }
@@ -175,8 +172,8 @@ namespace DalmeTia {
             }
             
             SFXSourcePool.Instance.SpawnSFX(
-                transform.position, audioSFXes[0], _serverRpc: false, _clientRpc: false, _setParent: false, 
-                _priority:128, _volume:0.3333333f);
+                transform.position, audioSFXes[0], false, false, false, 
+                priority:128, dopplerLevel:0.3333333f);
         }
         
         public bool TryGetMetaData(string _key, out string _result, bool _reportMissingData = true) {
@@ -261,7 +258,7 @@ namespace DalmeTia {
         bool WasItALocker(GameObject _gameObject) {
             if (!_gameObject.TryGetComponent(out Locker locker)) return false;
             if (locker.IsLocked || !locker.IsAccessibleToPlayer(GameLogic.Instance.LocalClientPlayerNumber)) {
-                if (utilityType != UtilityType.X_Hatchet_Reclaimed) { // Not Using Crowbar
+                if (utilityType != UtilityType.Crowbar) { // Not Using Crowbar
                     CameraController.Instance.SFX_Deny();
                     return true; }
                 // Using Crowbar
@@ -423,7 +420,7 @@ namespace DalmeTia {
                 }
                 
                 SFXSourcePool.Instance.SpawnSFX(transform.position, audioSFXes[1],
-                    _serverRpc:false, _clientRpc:false, _setParent:false, _priority:128, _volume:0.3333333f);
+                    false, false, false, priority:128, dopplerLevel:0.3333333f);
                 
                 // Increase Time Back to 1
                 Time.timeScale = 1f;
@@ -459,7 +456,7 @@ namespace DalmeTia {
                 transform.rotation = fRotation;
 
                 SFXSourcePool.Instance.SpawnSFX(transform.position, audioSFXes[2],
-                    _serverRpc:false, _clientRpc:false, _setParent:false, _priority:128, _volume:0.3333333f);
+                    false, false, false, priority:128, dopplerLevel:0.3333333f);
                 
                 cinematicRig.Props[0].SetActive(false);
                 CameraController.Instance.QuickShake(1026f, 0.25f, 15);

@@ -8,10 +8,7 @@ using VInspector;
 using static BraleDor.FInitUtils;
 
 //Namespaces make getters and setters on enums easier
-using static BraleDor.FocusState;
-using static BraleDor.PlayerAlly;
 using static BraleDor.AcreEvent;
-using static DalmeTia.UI_GameLog;
 using BraleDor;
 
 namespace DalmeTia
@@ -112,7 +109,7 @@ namespace DalmeTia
             acreCards.Randomize();
         }
 
-        public bool TryDrawNextUnusedCard(out AcreCard _acreCard, bool _setActive)
+        public bool TryDrawNextUnusedCard(out AcreCard _acreCard, bool _setActive = true)
         {
             _acreCard = null;
             foreach (AcreCard c in GetUnusedCards())
@@ -186,7 +183,7 @@ namespace DalmeTia
             int cardsCount = AcreCards.Length;
             switch (_type)
             {
-                case BraleDor.AcreEvent.Nothing:
+                case BraleDor.AcreEvent.Blank:
                     return CardSuitCount.Blanks;
                 case BraleDor.AcreEvent.Redraw:
                     return CardSuitCount.Redraws;

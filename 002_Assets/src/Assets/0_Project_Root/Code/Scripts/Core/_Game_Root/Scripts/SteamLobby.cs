@@ -15,6 +15,7 @@ using Cysharp.Threading.Tasks;
 using System.Threading;
 using System.Linq;
 using MyBox;
+using ReadOnlyAttribute = MyBox.ReadOnlyAttribute;
 
 [RequireComponent(typeof(FacepunchTransport))]
 public class SteamLobby : MonoBehaviour
@@ -115,8 +116,8 @@ public class SteamLobby : MonoBehaviour
     public FacepunchTransport Transport { get => transport; }
     private static bool s_OnBootInviteChecked
     {
-        get => EnumOps.IsFlagSet(GameConfig.Flags, GameConfigFlags.OnBootInviteChecked);
-        set => EnumOps.SetFlagState(ref GameConfig.Flags, GameConfigFlags.OnBootInviteChecked, value);
+        get => EnumOps.IsFlagSet(GameConfig.Flags, GameConfigFlags.Startup_SteamInviteChecked);
+        set => EnumOps.SetFlagState(ref GameConfig.Flags, GameConfigFlags.Startup_SteamInviteChecked, value);
     }
 
     /////////////////////////////////////////////////
