@@ -5,22 +5,17 @@ using BraleDor;
 using ZaltaTix;
 using Cysharp.Threading.Tasks;
 using LocalizationManagerRuntime;
-using MonkeyWrench.AudioPlus.Modules.SFXSourceSpawner;
-using QuickOutline;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.Events;
 using UnityEngine.Rendering;
 using UnityEngine.Rendering.Universal;
 using VInspector;
-using VolumeSys;
 using Object              = UnityEngine.Object;
 using Ops                 = XtraOps.Ops;
 using StrOps              = XtraOps.StrOps;
 using MaterialOps         = XtraOps.MaterialOps;
 using MathOps             = XtraOps.MathOps;
-using VariableOps         = XtraOps.VariableOps;
-using VectorOps           = XtraOps.VectorOps;
 using ColorOps            = XtraOps.ColorOps;
 using CollectionOps       = XtraOps.CollectionOps;
 using YieldOps            = XtraOps.YieldOps;
@@ -455,7 +450,7 @@ public class AcreCard : MonoBehaviour, IInteractable
         burnerCard.SetActive(true);
         embersVFX.gameObject.SetActive(true); embersVFX.Play();
         transform.rotation = transform.rotation * Quaternion.Euler(animAddRotation);
-        SFXSourcePool.Instance.SpawnSFX(transform.position, sfxBurnaway, distanceMod: 0.33333333f).pitch = sfxBurnaway.pitch + UnityEngine.Random.Range(-0.05f, 0.05f);
+        SFXSourcePool.Instance.SpawnSFX(transform.position, sfxBurnaway).pitch = sfxBurnaway.pitch + UnityEngine.Random.Range(-0.05f, 0.05f);
         Material[] rendererMats = burnerCard.GetComponent<Renderer>().materials;
         for (int i = Mathf.RoundToInt((float)burnFrames * 0.33333333f); i < burnFrames; i++)
         {

@@ -16,6 +16,7 @@ namespace MyBox
         public ConditionalFieldAttribute(string fieldToCheck, bool inverse = false, params object[] compareValues) { }
         public ConditionalFieldAttribute(params string[] fieldToCheck) { }
         public ConditionalFieldAttribute(string[] fieldToCheck, bool[] inverse, params object[] compare) { }
+        public ConditionalFieldAttribute(bool useMethod, string method, bool inverse = false) { }
     }
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class OverrideLabelAttribute : PropertyAttribute { public OverrideLabelAttribute(string label) { } }

@@ -169,6 +169,10 @@ namespace XtraOps
             return CheckCancellation(_token);
         }
 
+        /// <summary>Simple-name form (`using static XtraOps.UniTaskOps`); a params twin, so UniTaskOps.X(..) keeps binding to the extension.</summary>
+        public static UniTask<bool> Yield_WhileAlive(CancellationToken _token, MonoBehaviour _mb, PlayerLoopTiming _plt, bool _cancelImmediately = false, params bool[] _simpleName) =>
+            _token.Yield_WhileAlive(_mb, _plt, _cancelImmediately);
+
         public static async UniTask<bool> YieldAny_WhileAlive
             (this CancellationToken[] _tokens, MonoBehaviour           _mb,
              PlayerLoopTiming         _plt           = PlayerLoopTiming.Update,

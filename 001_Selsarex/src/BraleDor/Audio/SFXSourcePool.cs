@@ -556,7 +556,8 @@ public class SFXSourcePool : MonoBehaviour
                                 float spread = 0f,
                                 AudioRolloffMode rolloffMode = AudioRolloffMode.Logarithmic,
                                 float minDistance = 1f,
-                                float maxDistance = 500f)
+                                float maxDistance = 500f,
+                                bool useSpatialBlend = true)
     {
         AudioSource source = PopFromPool(position).GetComponent<AudioSource>();
 
@@ -588,7 +589,7 @@ public class SFXSourcePool : MonoBehaviour
         source.volume = _audioSFX.volume;
         source.pitch = _audioSFX.pitch;
         source.panStereo = panStereo;
-        source.spatialBlend = _audioSFX.spatialBlend;
+        source.spatialBlend = useSpatialBlend ? _audioSFX.spatialBlend : 0f;
         source.reverbZoneMix = _audioSFX.reverbZoneMix;
         source.dopplerLevel = dopplerLevel;
         source.spread = spread;

@@ -3,6 +3,7 @@ using BraleDor;
 using ZaltaTix;
 using VInspector;
 using MyBox;
+using ReadOnlyAttribute = MyBox.ReadOnlyAttribute;
 using System.Collections;
 using XtraOps;
 
@@ -383,7 +384,7 @@ namespace ZaltaTix
                 yield break;
             }
 
-            State = UseState.Inactive;
+            State = UseState.Busy;
             SFXSourcePool.Instance.SpawnSFX(transform.position, openSFX);
 
             float halfTimef = durationf / 2f;
@@ -429,7 +430,7 @@ namespace ZaltaTix
                 yield break;
             }
 
-            State = UseState.Inactive;
+            State = UseState.Busy;
 
             float halfTimef = durationf / 2f;
 
@@ -490,7 +491,7 @@ namespace ZaltaTix
 
             NewPlayerController.Instance.LookAtPoint(transform.position, transform.position + transform.TransformDirection(open_lookFromLocalPoint), 70);
             Open();
-            while (State == UseState.Inactive)
+            while (State == UseState.Busy)
             {
                 yield return YieldOps.FixedUpdate;
             }
@@ -504,7 +505,7 @@ namespace ZaltaTix
             {
                 Close(ShouldAutoLock());
             }
-            while (State == UseState.Inactive)
+            while (State == UseState.Busy)
             {
                 yield return YieldOps.FixedUpdate;
             }
@@ -534,7 +535,7 @@ namespace ZaltaTix
 
             NewPlayerController.Instance.LookAtPoint(transform.position, transform.position + transform.TransformDirection(open_lookFromLocalPoint), 70);
             Open();
-            while (State == UseState.Inactive)
+            while (State == UseState.Busy)
             {
                 yield return YieldOps.FixedUpdate;
             }
@@ -548,7 +549,7 @@ namespace ZaltaTix
             {
                 Close(ShouldAutoLock());
             }
-            while (State == UseState.Inactive)
+            while (State == UseState.Busy)
             {
                 yield return YieldOps.FixedUpdate;
             }

@@ -861,10 +861,10 @@ public class UtilityShelf : MonoBehaviour
         (
             GetType(),
             _message,
-            context: _context ?? gameObject,
-            includeClassName: true,
-            yellow: false,
-            displayScene: true
+            _context ?? gameObject,
+            true,
+            false,
+            true
         );
     }
     #endregion

@@ -145,7 +145,7 @@ using BraleDor;
 
 
 
-        private Coroutine BurnDiscardUtility(bool _discard) => StartCoroutine(BurnDiscardUtility_RT(_discard));
+        private Coroutine BurnDiscardUtility(bool _discard = false) => StartCoroutine(BurnDiscardUtility_RT(_discard));
         private IEnumerator BurnDiscardUtility_RT(bool _discard)
         {
             Log("BurnDiscardUtility_RT()");
@@ -505,7 +505,7 @@ using BraleDor;
                 }
                 case UtilityType.Water:
                 {
-                    if ( Validate_Water(targetAcreCard, useNewBurnFunc:true) )
+                    if ( Validate_Water(targetAcreCard) )
                         StartCoroutine(AI_UtilityFunction_Water_RT(targetAcreCard));
                     else break;
                     return;

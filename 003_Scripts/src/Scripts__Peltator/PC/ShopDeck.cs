@@ -6,6 +6,7 @@ using BraleDor;
 using Cysharp.Threading.Tasks;
 using LocalizationManagerRuntime;
 using MyBox;
+using ReadOnlyAttribute = MyBox.ReadOnlyAttribute;
 using TMPro;
 using UnityEngine;
 using VInspector;
@@ -442,8 +443,8 @@ namespace ZaltaTix
         {
             balanceText.gameObject.SetActive(true);
             WithdrawBalance(0);
-            giDone.SetFocusState(0);
-            giDone.State = UseState.Inactive;
+            giDone.SetFocusState(0, true);
+            giDone.State = UseState.Busy;
             giDone.gameObject.SetActive(true);
             var camTransf = NewPlayerController.Instance.CurrentRefCamera;
             NewPlayerController.Instance.LookAtPoint(camRef.transform.position +camRef.transform.forward , 
@@ -605,8 +606,7 @@ namespace ZaltaTix
                 var ctod = this.GetCancellationTokenOnDestroy();
                 if (!_card.GameObject.TryGetComponentInChildren<ParticleSystem>(out var embersVFX))
                 {
-                    DebugOps.LogError<ShopDeck>($"ParticleSystem not found in {_card.GameObject.name.Qt()
-                        .Clrd("#FF5A5A")}!", _card.GameObject);
+                    DebugOps.LogError<ShopDeck>($"ParticleSystem not found in {_card.GameObject.name.Qt().Clrd("#FF5A5A")}!", _card.GameObject);
                     return;
                 }
 
@@ -678,8 +678,7 @@ namespace ZaltaTix
                 var ctod = this.GetCancellationTokenOnDestroy();
                 if (!_go.TryGetComponentInChildren<ParticleSystem>(out var embersVFX))
                 {
-                    LogError<ShopDeck>($"ParticleSystem not found in {_go.name.Qt()
-                        .Clrd("#FF5A5A")}!", _go);
+                    LogError<ShopDeck>($"ParticleSystem not found in {_go.name.Qt().Clrd("#FF5A5A")}!", _go);
                     return;
                 }
 
@@ -769,8 +768,7 @@ namespace ZaltaTix
                 }
                 if (!_card.GameObject.TryGetComponentInChildren<ParticleSystem>(out var embersVFX))
                 {
-                    DebugOps.LogError<ShopDeck>($"ParticleSystem not found in {_card.GameObject.name.Qt()
-                        .Clrd("#FF5A5A")}!", _card.GameObject);
+                    DebugOps.LogError<ShopDeck>($"ParticleSystem not found in {_card.GameObject.name.Qt().Clrd("#FF5A5A")}!", _card.GameObject);
                     return;
                 }
 

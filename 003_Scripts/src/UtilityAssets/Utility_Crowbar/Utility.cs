@@ -36,7 +36,7 @@ public partial class Utility : MonoBehaviour, IInteractable
         Vector3 offset = playerCinematicRig.Head.position - playerCinematicRig.transform.position;
 
         playerCinematicRig.transform.position = NewPlayerController.Instance.transform.position - offset;
-        playerCinematicRig.transform.SetRotation(NewPlayerController.Instance.transform.eulerAngles.y + 180f, TransformOps.Axis.y);
+        playerCinematicRig.transform.SetRotation(NewPlayerController.Instance.transform.eulerAngles.y + 180f, TransformOps.Axis.Y);
         playerCinematicRig.SmoothConstrainToHead(NewPlayerController.Instance.gameObject, Vector3.zero, new Vector3(0f, 180f, 0f), 120, 1f);
 
         playerCinematicRig.SmoothConstrainToHand(gameObject, PovUsePositionOffset, PovUseRotationOffset, 120, 1f);

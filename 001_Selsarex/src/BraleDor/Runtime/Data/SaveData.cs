@@ -19,6 +19,7 @@ public class SaveData
     public static SaveData Instance => instance ??= Load();
 
     public ushort Solo_Normal_GamesTaken;
+    public int UtilityCredits;
 
     static SaveData Load()
     {

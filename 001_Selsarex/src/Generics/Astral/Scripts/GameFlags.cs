@@ -17,4 +17,5 @@ public enum GameConfigFlags
 	FlagG                 					= 1 << 6,
 	FlagH                 					= 1 << 7,
 	LOAD_OG_SHIELD_IN_TUTORIAL				= 1 << 8,
+	IsLucidUI								= 1 << 9,
 }

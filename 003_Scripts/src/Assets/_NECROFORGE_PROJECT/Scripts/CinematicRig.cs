@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
 using BraleDor;
-using QuickOutline;
 using XtraOps;
 using MyBox;
 using UnityEngine;
@@ -228,18 +227,12 @@ namespace ZaltaTix
                         currentSFX.sfx,
                         currentSFX.audioMixerGroup,
                         
-                        dotSpatializeSFX: false,
-                        parentToListener: false,
-                        parentToAimTarget: false,
-                        isUnimportant: false,
-                        
-                        forceRepool: true,
                         
                         priority: 128,
                         volume: currentSFX.volume,
                         pitch: currentSFX.pitch,
                         
-                        stereoPan: 0,
+                        panStereo: 0,
                         spatialBlend: currentSFX.spatialBlend, // Adjust this value as necessary
                         reverbZoneMix: 1,
                         dopplerLevel: 0.3333333f,
@@ -395,7 +388,7 @@ namespace ZaltaTix
             {
                 Debug.LogError($"TryGetMetaData_Int(): Could not get \"{_key}\".", gameObject);
                 return false;
-            } else if(!StrOps.TryParseFloat(result, out _result))
+            } else if(!StrOps.TryParseFloat(result, ref _result))
             {
                 Debug.LogError($"TryGetMetaData_Int(): Could not parse\"{_key}\": \"{result}\"", gameObject);
                 return false;
@@ -414,7 +407,7 @@ namespace ZaltaTix
             {
                 Debug.LogError($"TryGetMetaData_Vector3(): Could not get \"{_key}\".", gameObject);
                 return false;
-            } else if(!OpsVector3.TryParseVector3(result, out _result))
+            } else if(!OpsVector3.TryParseVector3(result, ref _result))
             {
                 Debug.LogError($"TryGetMetaData_Vector3(): Could not parse\"{_key}\": \"{result}\"", gameObject);
                 return false;
@@ -511,7 +504,7 @@ namespace ZaltaTix
             
             // [TECH.DEBUG] 17-07-2023
             DebugConsole.Log(GetType(), _message, _context ?? gameObject, 
-                onlyInEditMode: true, allowStackTrace: false, allowUnityDebugLog: true);
+                true, false, true);
         }
     }
 }

@@ -170,7 +170,7 @@ public partial class Utility : MonoBehaviour, IInteractable
     IEnumerator AI_UtilityFunction_Water_RT(AcreCard _acreCard)
     {
         Log("AI_UtilityFunction_Water_RT()");
-        Types.MatrixCoordinates mc = GameLogic.Instance.FieldCards.MatrixCoordinatesOf(_acreCard);
+        XtraOps.Types.MatrixCoordinates mc = GameLogic.Instance.FieldCards.MatrixCoordinatesOf(_acreCard);
         mc.ToString();
 
         // Necessary to refresh any c# dictionaries that depend on prefab editing during playmode.
@@ -351,7 +351,7 @@ public partial class Utility : MonoBehaviour, IInteractable
             if (Time.fixedTime > replacementFinishTime) break;  
             yield return YieldOps.FixedUpdate;
         }
-        AI_UtilityFunctionRoutineComplete();
+        AI_UtilityFunctionRoutineComplete(false);
 
         // Discard spent utility.
         ParticleSystem gyass = _particleSystems[1];

@@ -32,7 +32,7 @@ public partial class Utility : MonoBehaviour, IInteractable
 
         if(HeldUtility == null)
         {
-            DebugConsole.LogError(message: "\n[ERROR] Not holding anything!\n", contextObject: null, stackTrace: true, timestamp: false, once: true);
+            DebugConsole.LogError("\n[ERROR] Not holding anything!\n", null, true, false, true);
             DebugConsole.Log(CommandInfo());
             return;
         }
@@ -62,7 +62,7 @@ public partial class Utility : MonoBehaviour, IInteractable
 
         if(HeldUtility == null)
         {
-            DebugConsole.LogError(message: "\n[ERROR] Not holding anything!\n", contextObject: null, stackTrace: true, timestamp: false, once: true);
+            DebugConsole.LogError("\n[ERROR] Not holding anything!\n", null, true, false, true);
             DebugConsole.Log(CommandInfo());
             return;
         }

@@ -41,7 +41,7 @@ public partial class Utility : MonoBehaviour, BraleDor.IInteractable
     {
         if (TryHold())
         {
-            _state = UseState.Inactive;
+            _state = UseState.Hold;
         }
     }
     public string Inspect()

@@ -15,7 +15,6 @@ using Cysharp.Threading.Tasks;
 using MyBox;
 
 using XtraOps;
-using static XtraOps.Debugger;
 
 using BraleDor;
 using LocalizationManagerRuntime;
@@ -1281,7 +1280,7 @@ namespace ZaltaTix
             if ((_activeInputDeviceChanged && InputOps.IsCurrentInputDeviceGamepad()) || GamepadNav.currentFocus == null || !GamepadNav.currentFocus.enabled || !GamepadNav.currentFocus.gameObject.activeInHierarchy)
             {
                 var _dir = OpsVector2.VectorToDirection(Input_JoystickValue, usingJoystickThreshold);
-                GamepadNav.TargetClosestValidControlNavInScreenSpace(cursorCamera, input_CursorPosition, _dir);     //* Allow navigation by switching focus towards whichever closest ControlNav on screen.
+                GamepadNav.TargetClosestValidControlNavInScreenSpace(cursorCamera, input_CursorPosition, _dir, 90);     //* Allow navigation by switching focus towards whichever closest ControlNav on screen.
             }
         }
 

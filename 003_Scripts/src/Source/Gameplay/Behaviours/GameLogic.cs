@@ -7,21 +7,17 @@ using UnityEngine;
 using UnityEngine.Events;
 using TMPro;
 using Cysharp.Threading.Tasks;
-using QuickOutline;
 using Random = UnityEngine.Random;
 using LocalizationManagerRuntime;
 
 using static UnityEngine.Mathf;
 using static BraleDor.DebugConsole;
-using static BraleDor.FMath;
-using static XtraOps.ForestUtility;
 using static XtraOps.CollectionOps;
 using static XtraOps.DebugOps;
 using static XtraOps.MathOps;
 using static XtraOps.Ops;
 using static XtraOps.UniTaskOps;
 using static XtraOps.YieldOps;
-using static XtraOps.OpsRandom;
 using static XtraOps.OpsVector3;
 
 using __UnityObject = UnityEngine.Object;
@@ -590,9 +586,9 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
         UtilityShelf targetShelf = Instance.GetPlayerNumberUtilityShelf(_playerNumber);
         if (targetShelf.FirstFlatIndexOfEmptyLocker() < 0) {
             LogError(
-                callingSystemType:  GetType(),
-                message:            $"\nERROR: Utility shelf has no more room!",
-                context:            null
+                GetType(),
+                $"\nERROR: Utility shelf has no more room!",
+                null
             );
             return false;
         }
@@ -964,7 +960,7 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
             }
         
         } catch (Exception x) {
-            LogError<GameLogic>($"{x}");
+            DebugConsole.LogError<GameLogic>($"{x}");
         }
     }
 
@@ -992,7 +988,7 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
             FoundUtility_Cleanup();
         
         } catch (Exception x) {
-            LogError<GameLogic>($"{x}");
+            DebugConsole.LogError<GameLogic>($"{x}");
         }
     }
 
@@ -1006,7 +1002,7 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
             }
         
         } catch (Exception x) {
-            LogError<GameLogic>($"{x}");
+            DebugConsole.LogError<GameLogic>($"{x}");
         }
     }
 
@@ -1034,7 +1030,7 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
             }
         
         } catch (Exception x) {
-            LogError<GameLogic>($"{x}");
+            DebugConsole.LogError<GameLogic>($"{x}");
         }
     }
 

@@ -7,7 +7,8 @@ namespace BraleDor
 		Busy,
 		Hold,
 		TransitMain,
-		Unused
+		Unused,
+		Requesting
 	}
 
 	public interface IInteractable

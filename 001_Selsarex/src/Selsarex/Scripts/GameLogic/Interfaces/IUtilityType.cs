@@ -16,6 +16,8 @@ namespace BraleDor
 
 		X_FiremanMask = 8,
 		X_Padlock = 9,
+		X_Re_Roll = 10,
+		X_FlashlightShift = 11,
 
 	}
 }

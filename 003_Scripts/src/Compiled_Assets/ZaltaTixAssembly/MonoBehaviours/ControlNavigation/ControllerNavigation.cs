@@ -7,22 +7,17 @@ using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using TMPro;
 using System.Linq;
-using UnityEngine.InputSystem.Users;
 using BraleDor;
 using ZaltaTix;
 using static XtraOps.OpsVector2;
 using VInspector;
-using VInspector.Libs;
 using MyBox;
 using static XtraOps.DebugOps;
 using static XtraOps.StrOps;
-using static XtraOps.ColorOps.Colors;
-using static XtraOps.StrOps.Arrows;
 using static XtraOps.InputOps;
 using static XtraOps.ColorOps;
 using static XtraOps.Ops;
 using Cysharp.Threading.Tasks;
-using XtraOps.UI;
 
 [Obsolete("Use GamepadNav")]
 public class ControllerNavigation : MonoBehaviour {

@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.Localization;
+using RetroLookPro.URP;
 using XtraOps;
 using static XtraOps.InputOps;
 using static XtraOps.RectOps;
@@ -180,7 +181,7 @@ namespace ZaltaTix
 			string _originalText = LocalizationManager.GetLocalizedString("UI Text", "EXIT");
 			string _injectedText = "<color=#00000000>InputGlyph.Start</color> " + _originalText;
 
-			exitGameButtonText.text = _injectedText.InjectInputDeviceGlyph(NewPlayerController.Instance.InputActionGlyphsTable);
+			exitGameButtonText.text = InputActionDeviceGlyphs.InjectInputDeviceGlyph(_injectedText, NewPlayerController.Instance.InputActionGlyphsTable);
 		}
 
 		public void SetUIAlpha(float _value)

@@ -71,6 +71,9 @@ namespace XtraOps
         public static bool IsCurrentStateName(this Animator _animator, string _stateName) =>
             _animator.GetCurrentAnimatorStateInfo(0).IsName(_stateName);
 
+        public static bool IsCurrentStateName(this Animator _animator, string _stateName, int _layer) =>
+            _animator.GetCurrentAnimatorStateInfo(_layer).IsName(_stateName);
+
         #endregion
 
         #region SIMPLE-NAME FORMS

@@ -156,6 +156,28 @@ namespace XtraOps
             return false;
         }
 
+        /// <summary>_root's descendant named _name (depth first, inactive ones too), down to _maxDepth levels (any depth when below 0).</summary>
+        public static bool TryFindObjectByNameRecursive(this GameObject _root, string _name, out GameObject _result, bool isCaseSensitive, int maxDepth = -1)
+        {
+            _result = null;
+            StringComparison comparison = isCaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
+            for (int i = 0; i < _root.transform.childCount && _result == null; i++)
+            {
+                GameObject child = _root.transform.GetChild(i).gameObject;
+                if (string.Equals(child.name, _name, comparison)) _result = child;
+                else if (maxDepth < 0 || maxDepth > 1) child.TryFindObjectByNameRecursive(_name, out _result, isCaseSensitive, maxDepth - 1);
+            }
+            return _result != null;
+        }
+
+        /// <summary>As above; _result is left as it was when there is no such descendant.</summary>
+        public static bool TryFindObjectByNameRecursive(this GameObject _root, string _name, ref GameObject _result, int maxDepth = -1)
+        {
+            if (!_root.TryFindObjectByNameRecursive(_name, out GameObject found, true, maxDepth)) return false;
+            _result = found;
+            return true;
+        }
+
         #endregion
 
         #region CURVES
@@ -168,7 +190,7 @@ namespace XtraOps
         /// Eased interpolation from _a to _b: fast at first, slowing towards _b. _steepness in (0, 1): the smaller,
         /// the sharper the ease (1 is linear).
         /// </summary>
-        public static float ELerp(float _a, float _b, float _t, float _steepness)
+        public static float ELerp(float _a, float _b, float _t, float _steepness = 0.5f)
         {
             _t = Mathf.Clamp01(_t);
             if (_steepness <= 0f || Mathf.Approximately(_steepness, 1f)) return Mathf.Lerp(_a, _b, _t);
@@ -178,7 +200,10 @@ namespace XtraOps
         /// <summary>The reverse ease of ELerp: slow at first, fast towards _b.</summary>
         public static float ELerpN(float _a, float _b, float _t, float _steepness) => Mathf.Lerp(_a, _b, 1f - ELerp(0f, 1f, 1f - Mathf.Clamp01(_t), _steepness));
 
-        public static Vector3 ELerpVector3(Vector3 _a, Vector3 _b, float _t, float _steepness) => Vector3.LerpUnclamped(_a, _b, ELerp(0f, 1f, _t, _steepness));
+        public static Vector3 ELerpVector3(Vector3 _a, Vector3 _b, float _t, float _steepness = 0.5f) => Vector3.LerpUnclamped(_a, _b, ELerp(0f, 1f, _t, _steepness));
+
+        /// <summary>Extension form (one more optional parameter, so Ops.ELerpVector3(..) and simple-name calls keep binding to the static form).</summary>
+        public static Vector3 ELerpVector3(this Vector3 _a, Vector3 _b, float _t, float _steepness, bool _extension = true) => ELerpVector3(_a, _b, _t, _steepness);
 
         /// <summary>A bounce that fades out: _power high, _frequency half-swings over _t in [0, 1], damped by _dampening; 0 at both ends.</summary>
         public static float BounceCurve(float _power, float _frequency, float _dampening, float _t)
@@ -186,6 +211,16 @@ namespace XtraOps
             _t = Mathf.Clamp01(_t);
             return _power * Mathf.Abs(Mathf.Sin(_frequency * Mathf.PI * _t)) * Mathf.Exp(-_dampening * _t);
         }
+
+        /// <summary>A snap back and forth that fades out: like BounceCurve, but swinging to both sides of 0.</summary>
+        public static float RubberBandCurve(float _power, float _frequency, float _dampening, float _t)
+        {
+            _t = Mathf.Clamp01(_t);
+            return _power * Mathf.Sin(_frequency * Mathf.PI * _t) * Mathf.Exp(-_dampening * _t);
+        }
+
+        /// <summary>Eased-out interpolation from _a to _b: 1 - (1 - _t)^_power of the way.</summary>
+        public static float LerpPowEO(float _a, float _b, float _t, float _power) => Mathf.Lerp(_a, _b, 1f - Mathf.Pow(1f - Mathf.Clamp01(_t), _power));
 
         /// <summary>The point at _t on the arc from _start over _control to _end (a quadratic Bezier curve).</summary>
         public static Vector3 GetPointInBallisticPath(Vector3 _start, Vector3 _control, Vector3 _end, float _t)

@@ -12,6 +12,13 @@ namespace XtraOps
             if (_startTime >= 0f) _source.time = _startTime;
         }
 
+        /// <summary>Plays the clip again from its start (a typewriter's tick).</summary>
+        public static void Replay(this AudioSource _source)
+        {
+            _source.Stop();
+            _source.Play();
+        }
+
         /// <summary>Loads the clip's audio data in the background, then plays it (see Playback).</summary>
         public static async UniTask PlaybackAsync(this AudioSource _source, float _startTime = -1f)
         {

@@ -9,10 +9,10 @@ namespace XtraOps
         readonly Func<TKey, TValue> compute;
         readonly Dictionary<TKey, TValue> entries;
 
-        public Cache(Func<TKey, TValue> _compute, IEqualityComparer<TKey> _comparer = null)
+        public Cache(Func<TKey, TValue> _compute, IEqualityComparer<TKey> comparer = null)
         {
             compute = _compute;
-            entries = new Dictionary<TKey, TValue>(_comparer ?? EqualityComparer<TKey>.Default);
+            entries = new Dictionary<TKey, TValue>(comparer ?? EqualityComparer<TKey>.Default);
         }
 
         /// <summary>The remembered result for the key, if any.</summary>

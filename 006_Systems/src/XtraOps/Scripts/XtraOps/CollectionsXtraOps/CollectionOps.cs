@@ -183,6 +183,52 @@ namespace XtraOps
                     _matrix[r, c] = _position + rotation * _matrix[r, c];
         }
 
+        /// <summary>The elements above, below, left and right of [_row, _column] that lie inside the matrix.</summary>
+        public static List<T> GetGridNeighbors<T>(this T[,] _matrix, int _row, int _column)
+        {
+            var neighbors = new List<T>();
+            foreach (var (row, column) in new[] { (_row - 1, _column), (_row + 1, _column), (_row, _column - 1), (_row, _column + 1) })
+                if (AreCoordinatesValid(_matrix, row, column)) neighbors.Add(_matrix[row, column]);
+            return neighbors;
+        }
+
+        /// <summary>True when _element lies in the middle row (row count / 2), the row both halves of the field share.</summary>
+        public static bool IsInMiddleRow<T>(this T[,] _matrix, T _element) => _matrix.MatrixCoordinatesOf(_element).Row == _matrix.GetLength(0) / 2;
+
+        public enum ArrayDirection { Up, Down, Left, Right }
+
+        /// <summary>The element next to [_row, _column] in _direction (Up/Down: the next/previous row, Left/Right: the previous/next column); false at the edge.</summary>
+        public static bool TryGetArrayNeighbor<T>(this T[,] _matrix, int _row, int _column, ArrayDirection _direction, ref T _neighbor)
+        {
+            switch (_direction)
+            {
+                case ArrayDirection.Up:    _row++;    break;
+                case ArrayDirection.Down:  _row--;    break;
+                case ArrayDirection.Left:  _column--; break;
+                case ArrayDirection.Right: _column++; break;
+            }
+            if (!AreCoordinatesValid(_matrix, _row, _column)) return false;
+            _neighbor = _matrix[_row, _column];
+            return true;
+        }
+
+        #endregion
+
+        #region MORE 1D
+
+        /// <summary>Moves _element (in place) to _index of the list; nothing when it is absent or _index is out of range.</summary>
+        public static void MoveElementToIndex<T>(this List<T> _list, T _element, int _index)
+        {
+            if (_index < 0 || _index >= _list.Count || !_list.Remove(_element)) return;
+            _list.Insert(_index, _element);
+        }
+
+        public static void MoveElementToFront<T>(this List<T> _list, T _element) => _list.MoveElementToIndex(_element, 0);
+
+        /// <summary>The point of _points nearest to _position (Vector3.zero when there is none).</summary>
+        public static Vector3 ClosestPointTo(this Vector3[] _points, Vector3 _position) =>
+            _points.Length == 0 ? Vector3.zero : _points.OrderBy(p => (p - _position).sqrMagnitude).First();
+
         #endregion
 
         #region SIMPLE-NAME FORMS
@@ -193,6 +239,9 @@ namespace XtraOps
         public static bool IsIndexValid<T>(T[] _array, int _index, bool _simpleName = true) => _array.IsIndexValid(_index);
         public static T[] FlattenArray<T>(T[,] _matrix, bool _simpleName = true) => _matrix.FlattenArray();
         public static T GetElementAtFlatIndex<T>(T[,] _matrix, int _flatIndex, bool _simpleName = true) => _matrix.GetElementAtFlatIndex(_flatIndex);
+        public static void CoordsAtFlatIndex<T>(T[,] _matrix, int _flatIndex, out int _row, out int _column, bool _simpleName = true) => _matrix.CoordsAtFlatIndex(_flatIndex, out _row, out _column);
+        public static int FlatIndexOf<T>(T[,] _matrix, T _element, bool _simpleName = true) => _matrix.FlatIndexOf(_element);
+        public static T X_GetRandom<T>(T[] _array, bool _simpleName = true) => _array.X_GetRandom();
 
         #endregion
     }

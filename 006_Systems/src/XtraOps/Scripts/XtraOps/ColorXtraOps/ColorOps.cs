@@ -18,5 +18,8 @@ namespace XtraOps
 
         public static readonly Color Orange = new Color(1f, 0.5f, 0f);
         public static readonly Color Ourple = new Color(0.5f, 0f, 1f);
+
+        /// <summary>Reads "#RRGGBB" or "#RRGGBBAA" (or a colour name); false when _hex is neither.</summary>
+        public static bool TryParseColorFromHex(string _hex, out Color _color) => ColorUtility.TryParseHtmlString(_hex, out _color);
     }
 }

@@ -19,5 +19,21 @@ namespace XtraOps
             _component = found;
             return true;
         }
+
+        /// <summary>The first T on the component's GameObject or its children (inactive ones too).</summary>
+        public static bool TryGetComponentInChildren<T>(this Component _owner, out T _component) => _owner.gameObject.TryGetComponentInChildren(out _component);
+
+        /// <summary>The first T on _go or its children, else on its parents; _component is left as it was when there is none.</summary>
+        public static bool TryGetComponentInHierarchy<T>(this GameObject _go, ref T _component)
+        {
+            T found = _go.GetComponentInChildren<T>(true);
+            if (found == null || found is Object unityObject && unityObject == null) found = _go.GetComponentInParent<T>();
+            if (found == null || found is Object parentObject && parentObject == null) return false;
+            _component = found;
+            return true;
+        }
+
+        /// <summary>Simple-name form (`using static XtraOps.ComponentOps`); a params twin, so ComponentOps.X(..) keeps binding to the extension.</summary>
+        public static bool TryGetComponentInChildren<T>(GameObject _go, out T _component, params bool[] _simpleName) => _go.TryGetComponentInChildren(out _component);
     }
 }

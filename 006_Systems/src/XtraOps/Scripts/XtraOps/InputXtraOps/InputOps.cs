@@ -13,6 +13,7 @@ namespace XtraOps
 
         public static InputDevice LastUsedInputDevice { get; private set; }
         public static bool HasUsedKeyboardBefore { get; private set; }
+        public static string LastUsedInputDeviceName => LastUsedInputDevice?.name ?? "None";
 
         /// <summary>Makes _device the current one; true when that changes the current device.</summary>
         public static bool TryUpdateCurrentInputDeviceType(InputDevice _device)

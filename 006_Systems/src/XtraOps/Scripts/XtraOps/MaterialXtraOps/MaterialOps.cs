@@ -31,5 +31,23 @@ namespace XtraOps
         }
 
         #endregion
+
+        #region MATERIAL SLOTS (the renderer on the GameObject itself)
+
+        public static Material[] GetMaterials(this GameObject _go) => _go.GetComponent<Renderer>().materials;
+
+        public static Material GetMaterialAtIndex(this GameObject _go, int _index) => _go.GetComponent<Renderer>().materials[_index];
+
+        public static void SetMaterialAtIndex(this GameObject _go, Material _material, int _index) => _go.GetComponent<Renderer>().SetMaterialAtIndex(_material, _index);
+
+        /// <summary>Puts _material in slot _index of the renderer's own materials.</summary>
+        public static void SetMaterialAtIndex(this Renderer _renderer, Material _material, int _index)
+        {
+            Material[] materials = _renderer.materials;
+            materials[_index] = _material;
+            _renderer.materials = materials;
+        }
+
+        #endregion
     }
 }

@@ -285,7 +285,7 @@ namespace XtraOps
         }
 
 
-        public static void DrawBoxForTime(Vector3 origin, Vector3 halfExtents, Quaternion orientation, Color color, float time, bool _depthTest = true)
+        public static void DrawBoxForTime(Vector3 origin, Vector3 halfExtents, Quaternion orientation, Color color, float time = 0, bool _depthTest = true)
         {
             DrawBoxForTime(new Box(origin, halfExtents, orientation), color, time, _depthTest);
         }

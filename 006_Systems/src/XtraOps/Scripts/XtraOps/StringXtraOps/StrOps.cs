@@ -208,6 +208,53 @@ namespace XtraOps
         /// <summary>The text in the given font (a TextMeshPro font tag).</summary>
         public static string RttFont(this string _str, string _font) => $"<font=\"{_font}\">{_str}</font>";
 
+        public static string Colored(this Vector2 _vector) => $"<color={ColorOps.Numeric}>{_vector}</color>";
+
+        /// <summary>
+        /// The text without its colour tags, for typing it out character by character: _indexMap[i] is the index in
+        /// _stringPool of the colour of character i (_defaultColorHtml outside any colour tag).
+        /// </summary>
+        public static string StringCharColors(this string _str, ref string[] _stringPool, ref int[] _indexMap, string _defaultColorHtml)
+        {
+            var pool = new System.Collections.Generic.List<string> { _defaultColorHtml };
+            var colors = new System.Collections.Generic.Stack<int>();
+            var map = new System.Collections.Generic.List<int>();
+            var text = new StringBuilder();
+            foreach (Match part in Regex.Matches(_str ?? "", "<color=([^<>]*)>|</color>|[^<]+|<"))
+            {
+                if (part.Value == "</color>") { if (colors.Count > 0) colors.Pop(); continue; }
+                if (part.Groups[1].Success)
+                {
+                    string color = part.Groups[1].Value.Trim('"');
+                    if (!pool.Contains(color)) pool.Add(color);
+                    colors.Push(pool.IndexOf(color));
+                    continue;
+                }
+                text.Append(part.Value);
+                for (int i = 0; i < part.Value.Length; i++) map.Add(colors.Count > 0 ? colors.Peek() : 0);
+            }
+            _stringPool = pool.ToArray();
+            _indexMap = map.ToArray();
+            return text.ToString();
+        }
+
+        /// <summary>The value of the first &lt;_tag=value&gt; in the text, or "".</summary>
+        public static string GetTextTagValue(this string _str, string _tag)
+        {
+            Match match = Regex.Match(_str ?? "", $"<{Regex.Escape(_tag)}=([^<>]*)>");
+            return match.Success ? match.Groups[1].Value : "";
+        }
+
+        /// <summary>The text with the value of its first &lt;_tag=...&gt; set to _value (the tag is put in front when there is none).</summary>
+        public static string SetTextTagValue(this string _str, string _tag, string _value)
+        {
+            var tag = new Regex($"<{Regex.Escape(_tag)}=[^<>]*>");
+            return tag.IsMatch(_str ?? "") ? tag.Replace(_str, $"<{_tag}={_value}>", 1) : $"<{_tag}={_value}>{_str}";
+        }
+
+        /// <summary>The text with only the characters found in _allowed.</summary>
+        public static string OnlyCharacters(this string _str, string _allowed) => new string((_str ?? "").Where(c => _allowed.IndexOf(c) >= 0).ToArray());
+
         #endregion
 
         #region SIMPLE-NAME FORMS

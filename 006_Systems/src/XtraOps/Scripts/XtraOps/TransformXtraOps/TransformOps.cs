@@ -26,5 +26,22 @@ namespace XtraOps
         /// <summary>The rotation _transform would have turned _angle degrees about its local _localAxis (it is not turned).</summary>
         public static Quaternion RotateAroundLocalAxis(this Transform _transform, Vector3 _localAxis, float _angle) =>
             _transform.rotation * Quaternion.AngleAxis(_angle, _localAxis);
+
+        /// <summary>The rotation _transform would have turned _angle degrees about the world _axis (it is not turned).</summary>
+        public static Quaternion RotateAroundGlobalAxis(this Transform _transform, Vector3 _axis, float _angle) =>
+            Quaternion.AngleAxis(_angle, _axis) * _transform.rotation;
+
+        /// <summary>The world rotation of _localEulerAngles given in _transform's space.</summary>
+        public static Quaternion LocalizeEulerRotation(this Transform _transform, Vector3 _localEulerAngles) =>
+            _transform.rotation * Quaternion.Euler(_localEulerAngles);
+
+        public enum Axis { X, Y, Z }
+
+        /// <summary>Sets one euler angle of _transform (Y unless told), keeping the other two.</summary>
+        public static void SetRotation(this Transform _transform, float _angle, Axis _axis = Axis.Y)
+        {
+            Vector3 e = _transform.eulerAngles;
+            _transform.eulerAngles = new Vector3(_axis == Axis.X ? _angle : e.x, _axis == Axis.Y ? _angle : e.y, _axis == Axis.Z ? _angle : e.z);
+        }
     }
 }

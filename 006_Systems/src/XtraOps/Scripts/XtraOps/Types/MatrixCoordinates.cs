@@ -4,7 +4,7 @@ namespace XtraOps.Types
 {
     /// <summary>A cell of a matrix (T[row, column]).</summary>
     [Serializable]
-    public struct MatrixCoordinates : IEquatable<MatrixCoordinates>
+    public struct MatrixCoordinates : IEquatable<MatrixCoordinates>, IFormattable
     {
         public int Row;
         public int Column;
@@ -21,5 +21,9 @@ namespace XtraOps.Types
         public static bool operator ==(MatrixCoordinates _a, MatrixCoordinates _b) => _a.Equals(_b);
         public static bool operator !=(MatrixCoordinates _a, MatrixCoordinates _b) => !_a.Equals(_b);
         public override string ToString() => $"({Row}, {Column})";
+
+        /// <summary>The coordinates in _format, where r and c stand for the row and the column ("rRcC" gives "r3c5"; other letters stay).</summary>
+        public string ToString(string _format, IFormatProvider _provider) =>
+            string.IsNullOrEmpty(_format) ? ToString() : _format.Replace("rR", "r" + Row).Replace("cC", "c" + Column);
     }
 }

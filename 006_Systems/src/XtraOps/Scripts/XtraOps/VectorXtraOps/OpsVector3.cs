@@ -88,6 +88,7 @@ namespace XtraOps
         // OpsVector3.X(..) calls keep binding to the static form).
 
         public static float DistanceTo(this Vector3 _from, Vector3 _to, bool _extension = true) => DistanceTo(_from, _to);
+        public static float SquareDistanceTo(this Vector3 _from, Vector3 _to) => (_to - _from).sqrMagnitude;
         public static bool TryParseVector3(this string _str, ref Vector3 _result, bool _logError, bool _extension = true) => TryParseVector3(_str, ref _result, _logError);
 
         #endregion

@@ -585,7 +585,7 @@ public class GamepadNav : MonoBehaviour, IForceInitialize
             }
         return true;
     }
-    public bool IsControlNavAValidFallbackTarget ( Camera _camera , bool _checkRaycast )
+    public bool IsControlNavAValidFallbackTarget ( Camera _camera , bool _checkRaycast = true )
     {
         if ( !AllowFallbackTargeting )
             return false;

@@ -7,7 +7,6 @@ using ZaltaTix;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Rendering.Universal;
-using UnityEngine.SocialPlatforms;
 using XtraOps;
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
@@ -77,13 +76,13 @@ public partial class Utility : MonoBehaviour, IInteractable
         transform.position = fPosition;
         transform.eulerAngles = fRotation;
         SFXSourcePool.Instance.SpawnSFX(
-            _pos: transform.position,
-            audioSFX: audioSFXes[5],
+            transform.position,
+            audioSFXes[5],
             useSpatialBlend: false);
 
         var as_crowbarRing = SFXSourcePool.Instance.SpawnSFX(
-            _pos: transform.position,
-            audioSFX: audioSFXes[4],
+            transform.position,
+            audioSFXes[4],
             useSpatialBlend: false);
         as_crowbarRing.pitch = audioSFXes[4].pitch + Random.Range(-0.05f, 0.05f);
         
@@ -128,8 +127,8 @@ public partial class Utility : MonoBehaviour, IInteractable
                 brokenHalf1.transform.SetParent(null);
                 NewPlayerController.Instance.QuickShake(1026, 0.25f, 30);
                 SFXSourcePool.Instance.SpawnSFX(
-                    _pos: transform.position,
-                    audioSFX: audioSFXes[4],
+                    transform.position,
+                    audioSFXes[4],
                     useSpatialBlend: false);
                 as_crowbarRing.pitch = audioSFXes[4].pitch + Random.Range(-0.05f, 0.05f) + 0.5f;
             }
@@ -554,7 +553,7 @@ public partial class Utility : MonoBehaviour, IInteractable
         transform.position = OpsVector3.ClampToRootPosition(
             transform.position,
             NewPlayerController.Instance.transform.position +
-            NewPlayerController.Instance.transform.TransformDirection(PovLocalPosition));
+            NewPlayerController.Instance.transform.TransformDirection(PovLocalPosition), 0.1f);
     }
 
     private void FollowCameraRotation()
