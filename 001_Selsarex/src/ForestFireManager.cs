@@ -475,6 +475,21 @@ namespace BraleDor
 
         public float FireCurrentAudioVolume => GetFireAudioCompensation(activeFireCount, GetUnmutedFireCount());
 
+        [Header("Title Screen")]
+        [SerializeField] private GameObject titleScreenFire;
+        [SerializeField] private GameObject titleScreenFireAlt;
+
+        // The fire burning behind the title screen, and the other one the post-ending title screens show.
+        public void HideTitleScreenFire()
+        {
+            if (titleScreenFire != null) titleScreenFire.SetActive(false);
+        }
+
+        public void ShowTitleScreenFireAlt()
+        {
+            if (titleScreenFireAlt != null) titleScreenFireAlt.SetActive(true);
+        }
+
 
         private void Awake()
         {

@@ -19,6 +19,8 @@ namespace MyBox
         public ConditionalFieldAttribute(bool useMethod, string method, bool inverse = false) { }
     }
     [AttributeUsage(AttributeTargets.Field)]
+    public sealed class MinMaxRangeAttribute : PropertyAttribute { public MinMaxRangeAttribute(float min, float max) { } }
+    [AttributeUsage(AttributeTargets.Field)]
     public sealed class OverrideLabelAttribute : PropertyAttribute { public OverrideLabelAttribute(string label) { } }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public sealed class SeparatorAttribute : PropertyAttribute { public SeparatorAttribute() { } public SeparatorAttribute(string title, bool withOffset = false) { } }

@@ -16,6 +16,7 @@ namespace TMPro
         public float fontSize { get; set; } = 36f;
         public float lineSpacing { get; set; }
         public bool enableWordWrapping { get; set; } = true;
+        public HorizontalAlignmentOptions horizontalAlignment { get; set; } = HorizontalAlignmentOptions.Left;
 
         public string GetParsedText() => richTextTag.Replace(text ?? "", "");
         public void ForceMeshUpdate() { }
@@ -32,6 +33,8 @@ namespace TMPro
             }
         }
     }
+
+    public enum HorizontalAlignmentOptions { Left = 1, Center = 2, Right = 4, Justified = 8, Flush = 16, Geometry = 32 }
 
     public class TextMeshProUGUI : TMP_Text { }
     public class TextMeshPro : TMP_Text { }

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Light (Unity is not available here): it holds its settings; nothing is lit.
+// Stand-in for UnityEngine.Light and RenderSettings (Unity is not available here): they hold their
+// settings; nothing is lit or fogged.
 namespace UnityEngine
 {
     public enum LightType { Spot = 0, Directional = 1, Point = 2 }
@@ -10,5 +11,16 @@ namespace UnityEngine
         public float intensity { get; set; } = 1f;
         public float range { get; set; } = 10f;
         public float spotAngle { get; set; } = 30f;
+    }
+
+    public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
+
+    public static class RenderSettings
+    {
+        public static bool fog { get; set; }
+        public static FogMode fogMode { get; set; } = FogMode.ExponentialSquared;
+        public static float fogDensity { get; set; } = 0.01f;
+        public static float fogStartDistance { get; set; }
+        public static float fogEndDistance { get; set; } = 300f;
     }
 }

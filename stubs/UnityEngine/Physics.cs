@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Physics and colliders (Unity is not available here): a ray hits the world
+// Stand-in for UnityEngine.Physics, colliders and rigid bodies (Unity is not available here): a ray hits the world
 // bounds of active, enabled colliders on the layers of the mask; the nearest hit wins. No simulation.
 using System.Linq;
 
@@ -36,6 +36,14 @@ namespace UnityEngine
                 return b;
             }
         }
+    }
+
+    /// <summary>A rigid body's settings and velocity (held; no simulation moves it).</summary>
+    public class Rigidbody : Component
+    {
+        public bool useGravity { get; set; } = true;
+        public bool isKinematic { get; set; }
+        public Vector3 velocity { get; set; }
     }
 
     public static class Physics

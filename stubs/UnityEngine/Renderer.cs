@@ -12,6 +12,12 @@ namespace UnityEngine
 
         public bool enabled { get; set; } = true;
         public Material[] sharedMaterials { get => mats.ToArray(); set { mats = value?.ToArray() ?? new Material[0]; instanced = false; } }
+        /// <summary>The renderer's own copy of its first material (as `materials`); setting it replaces the first slot.</summary>
+        public Material material
+        {
+            get => materials.FirstOrDefault();
+            set { var m = materials; if (m.Length == 0) m = new Material[1]; m[0] = value; materials = m; }
+        }
         public Material[] materials
         {
             get

@@ -53,8 +53,8 @@ namespace Selsarex.Tests
         {
             Boot.Load();
             var silent = new[] { "debugconsole", "gameconfigutils", "q", "reset", "doubletime_swing", "foldedlogtest" };
-            // 002's online commands (mp_...) act on a running match: OnlineTests tries one in its session.
-            foreach (var name in CommandManager.Commands.Keys.Except(silent).Where(n => CommandManager.Commands[n].DeclaringType.Assembly.GetName().Name != "DalmeTia"))
+            // 002's online commands (mp_...) act on a running match: OnlineTests tries one in its session; 003's act on the solo table (SoloTests).
+            foreach (var name in CommandManager.Commands.Keys.Except(silent).Where(n => CommandManager.Commands[n].DeclaringType.Assembly.GetName().Name is not ("DalmeTia" or "ZaltaTix")))
             {
                 string shown = Boot.Type(name);
                 Assert.True(shown.Split('\n').Any(l => l.Trim().Length > 0 && !l.StartsWith("<color=#FFFFFF>> ")), $"{name} printed nothing");

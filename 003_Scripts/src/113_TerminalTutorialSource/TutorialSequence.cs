@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using VInspector;
 using XtraOps;
-using MusicManager = ZaltaTix.MusicManager;
 using Time = UnityEngine.Time;
 
 namespace ZaltaTix
@@ -329,7 +328,7 @@ namespace ZaltaTix
             yield return null;
         }
 
-        public void CardHighlightRoutine(AcreCard[] _acreCards)
+        public void CardHighlightRoutine(params AcreCard[] _acreCards)
         {
             if (highlightRoutine is not null)
                 StopCoroutine(highlightRoutine);
@@ -349,7 +348,7 @@ namespace ZaltaTix
             // ReSharper disable once IteratorNeverReturns
         }
 
-        public void GenericInteractableHighlight(GenericInteractable[] _genericInteractables)
+        public void GenericInteractableHighlight(params GenericInteractable[] _genericInteractables)
         {
             if (highlightRoutine is not null)
                 StopCoroutine(highlightRoutine);
@@ -638,9 +637,9 @@ namespace ZaltaTix
         IEnumerator FireMusic_Sequence_RT()
         {
             MusicManager.Instance.EnqueueTrack(
-                "openTheGame",
-                destructAbleAfterImmediatePlay: false,
-                playPosition: MusicManager.Instance.GetTrackLength("openTheGame") - Time.deltaTime
+                "openTheGame", 0f, false,
+                MusicManager.Instance.GetTrackLength("openTheGame") - Time.deltaTime,
+                MusicManager.Instance.GetTrackLength("openTheGame"), false, false, 0
             );
 
             // ReSharper disable once UnusedVariable
@@ -652,7 +651,7 @@ namespace ZaltaTix
 
         IEnumerator PityMusic_Sequence_RT()
         {
-            MusicManager.Instance.EnqueueTrack("pity", doLoop: true);
+            MusicManager.Instance.EnqueueTrack("pity", 0f, false, 0f, MusicManager.Instance.GetTrackLength("pity"), true, false, 0);
             yield break;
         }
 

@@ -52,7 +52,7 @@ namespace ZaltaTix
                 & OpsVector3.TryParseVector3(lookFromLocalString, out Vector3 m_LocalFromLocalString)
                 )
             {
-                NewPlayerController.Instance.LookAtPoint(m_LookAtPoint, localPlayerOffset: m_LocalFromLocalString);
+                NewPlayerController.Instance.LookAtPoint(m_LookAtPoint, m_LocalFromLocalString);
                 
                 for (int i = 0; i < 15; i++)
                     yield return XtraOps.YieldOps.FixedUpdate;
@@ -78,7 +78,7 @@ namespace ZaltaTix
             NewPlayerController.Instance.LookFromCamera(NewPlayerController.Instance.UtilityLiftCamera);
             NewPlayerController.Instance.LerpPrimaryLight(NewPlayerController.Instance.transform);
 
-            m_CurrentShelf.DeliverUtility(UtilityType.ZEROHour_Drill, isTutorial: true);
+            m_CurrentShelf.DeliverUtility(UtilityType.X_Deck);
             m_CurrentShelf.UtilityLiftRef.DismissButton.GetComponent<Collider>().enabled = false; //BEEN DISMISSED!
 
             while (!m_CurrentShelf.UtilityLiftRef.IsPresent)
@@ -99,7 +99,7 @@ namespace ZaltaTix
 
             this.tableTrigger.SetActive(true);
             GenericInteractable intr = this.tableTrigger.GetComponent<GenericInteractable>();
-            intr.State = UseState.Interactable;
+            intr.State = UseState.Ready;
             
             NewPlayerController.Instance.SetInputState_UseOnly();
 
@@ -154,7 +154,7 @@ namespace ZaltaTix
                 & OpsVector3.TryParseVector3(lookFromLocalString, out Vector3 m_LocalFromLocalString)
                 )
             {
-                NewPlayerController.Instance.LookAtPoint(m_LookAtPoint, localPlayerOffset: m_LocalFromLocalString);
+                NewPlayerController.Instance.LookAtPoint(m_LookAtPoint, m_LocalFromLocalString);
                 
                 for (int i = 0; i < 15; i++)
                     yield return XtraOps.YieldOps.FixedUpdate;
@@ -180,7 +180,7 @@ namespace ZaltaTix
             NewPlayerController.Instance.LookFromCamera(NewPlayerController.Instance.UtilityLiftCamera);
             NewPlayerController.Instance.LerpPrimaryLight(NewPlayerController.Instance.transform);
 
-            m_CurrentShelf.DeliverUtility(UtilityType.ZEROHour_Drill, isTutorial : true);
+            m_CurrentShelf.DeliverUtility(UtilityType.X_Deck);
             m_CurrentShelf.UtilityLiftRef.DismissButton.GetComponent<Collider>().enabled = false; //BEEN DISMISSED!
 
             while (!m_CurrentShelf.UtilityLiftRef.IsPresent)
@@ -196,7 +196,7 @@ namespace ZaltaTix
 
             this.tableTrigger.SetActive(true);
             GenericInteractable intr = this.tableTrigger.GetComponent<GenericInteractable>();
-            intr.State = UseState.Interactable;
+            intr.State = UseState.Ready;
             
             NewPlayerController.Instance.SetInputState_UseOnly();
 
@@ -249,7 +249,7 @@ namespace ZaltaTix
             float m_LastLerp = NewPlayerController.Instance.LerpSpeed;
             NewPlayerController.Instance.LerpSpeed = 1f; //INSTANT LOOK
 
-            NewPlayerController.Instance.LookAtPoint(Vector3.down*10f, localPlayerOffset: Vector3.down*1f); //DOWN BIT
+            NewPlayerController.Instance.LookAtPoint(Vector3.down*10f, Vector3.down*1f); //DOWN BIT
 
             yield return XtraOps.YieldOps.FixedUpdate;
 

@@ -548,7 +548,7 @@ namespace ZaltaTix
         
         #region STEAM SEQUENCES
 
-        public Coroutine CheckSteamInvite() => StartCoroutine(CheckSteamInvite_RT());
+        public Coroutine CheckSteamInvite() => StartCoroutine(new fx(0));
 
         #endregion
 

@@ -3,21 +3,17 @@ using System.Collections;
 using System.Linq;
 using BraleDor;
 using Cysharp.Threading.Tasks;
-using PracticalAnimatorControl;
 using UnityEngine;
 using UnityEngine.Rendering.Universal;
 using XtraOps;
-using static BraleDor.BraleDorOps;
-using static ZaltaTix.MusicManager;
-using static ZaltaTix.SaveData;
+using static MusicManager;
+using static SaveData;
 using static Dialogue;
 using static GameLogic;
-using static NewPlayerController;
+using static ZaltaTix.NewPlayerController;
 using static Utility;
 using static XtraOps.Ops;
-using static XtraOps.XtraOps;
 using System.Collections.Generic;
-using EventFlag = GameLogic.EventFlag;
 using Object = UnityEngine.Object;
 
 namespace ZaltaTix
@@ -382,7 +378,7 @@ namespace ZaltaTix
             if (!skipPostExposition)
             {
                 var ol_i = new List<GameObject> { hatchetAI.gameObject, GameLogic.Instance.GetAllTowerCards().First().gameObject }.ToList();
-                yield return StartCoroutine(PlayerDefeatAccept_Exposition_Sequence_RT(ol_i));
+                yield return StartCoroutine(PlayerDefeatAccept_Exposition_Sequence_RT(ol_i.ToArray()));
             }
 
             UniTask.Create(async () =>

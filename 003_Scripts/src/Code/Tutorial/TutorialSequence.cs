@@ -3,11 +3,13 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using BraleDor;
+using XtraOps;
 using Cysharp.Threading.Tasks;
 using MyBox;
 using UnityEngine;
 using UnityEngine.Serialization;
 using static XtraOps.YieldOps;
+using ForestFire = BraleDor.ForestFireManager;
 
 // ReSharper disable CommentTypo
 
@@ -243,12 +245,12 @@ namespace ZaltaTix
 		    sq_TargetHost_wood_reroll_GI.gameObject.SetActive(false);
 		    sq_TargetHost_wood_reroll_GI.enabled = true;
 		    sq_TargetHost_wood_reroll_GI.SetFocusState(0, true);
-		    sq_TargetHost_wood_reroll_GI.State = UseState.Enabled;
+		    sq_TargetHost_wood_reroll_GI.State = UseState.Ready;
 		    
 		    sq_TargetHost_wood_stand_GI.gameObject.SetActive(false);
 		    sq_TargetHost_wood_stand_GI.enabled = true;
 		    sq_TargetHost_wood_stand_GI.SetFocusState(0, true);
-		    sq_TargetHost_wood_stand_GI.State = UseState.Enabled;
+		    sq_TargetHost_wood_stand_GI.State = UseState.Ready;
 		    	
 		    otherCinematicRig.PlayAnimation(8);
 		    yield return FixedUpdate;
@@ -362,13 +364,13 @@ namespace ZaltaTix
 			    {
 				    if (Utility.HeldUtility == null)
 				    {
-					    if (HeldUtilityType_i != UtilityType.None)
+					    if (HeldUtilityType_i != UtilityType.X_None)
 					    {
 						    host_GI_LastClickedInteractable.gameObject.SetActive(true);
 						    
 						    host_GI_LastClickedInteractable.Desc = ogDesc;
 						    
-						    HeldUtilityType_i = UtilityType.None;
+						    HeldUtilityType_i = UtilityType.X_None;
 					    }
 
 					    continue;
@@ -398,7 +400,7 @@ namespace ZaltaTix
 					    HeldUtilityType_i = Utility.HeldUtility.UtilityType;
 				    }
 			    }
-			    while (!await XtraOps.UniTaskOps.Yield_WhileAlive(_token, this, eUMB_Occasion.LateUpdate, PlayerLoopTiming.FixedUpdate));
+			    while (!await XtraOps.UniTaskOps.Yield_WhileAlive(_token, this, PlayerLoopTiming.FixedUpdate));
 		    }
 		    catch (Exception e)
 		    {
@@ -437,13 +439,9 @@ namespace ZaltaTix
 
 		    MusicManager.Instance.EnqueueTrack(
 			    "finalPhase",
-			    fadeOutOverride: 0f,
-			    overrideCrossFade: false,
-			    minimumTimeToLoopOverride_minutes: 0f,
-			    lengthOverride_minutes: -1f,
-			    loopCutoff: true,
-			    forceIgnoreLoopCutoff: false,
-			    flags: flags
+			    0f, false, 0f,
+			    MusicManager.Instance.GetTrackLength("finalPhase"),
+			    true, false, 0
 		    );
 		    
 		    for (var i = 0; i < 60; i++)

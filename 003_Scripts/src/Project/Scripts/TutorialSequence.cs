@@ -10,11 +10,11 @@ using TMPro;
 using Cysharp.Threading.Tasks;
 using LocalizationManagerRuntime;
 using MyBox;
-using QuickOutline;
 using VInspector;
 using XtraOps;
 using static BraleDor.FInitUtils;
 using BraleDor;
+using ForestFire = BraleDor.ForestFireManager;
 
 namespace ZaltaTix
 {
@@ -47,8 +47,8 @@ namespace ZaltaTix
       UniTask<bool> loadSFXsAsync_2 = sfxtitleMusicAltAmbience.LoadAudioClip_Async();
       while (!loadSFXsAsync_1.Status.IsCompleted() || !loadSFXsAsync_2.Status.IsCompleted()) { yield return null; }
 
-      var music = SFXSourcePool.Instance.SpawnSFX(transform.position, sfxTitleMusicAlt, loop: false, spatial: false);
-      var ambience = SFXSourcePool.Instance.SpawnSFX(transform.position, sfxtitleMusicAltAmbience, loop: false,spatial: false);
+      var music = SFXSourcePool.Instance.SpawnSFX(transform.position, sfxTitleMusicAlt, useSpatialBlend: false);
+      var ambience = SFXSourcePool.Instance.SpawnSFX(transform.position, sfxtitleMusicAltAmbience, useSpatialBlend: false);
       stopAudioSourcesOnStart.Add(music);
       stopAudioSourcesOnStart.Add(ambience);
 
@@ -109,7 +109,7 @@ namespace ZaltaTix
 
       _currentTimeScale = Time.timeScale;
       Time.timeScale = 0.0f;
-      SFXSourcePool.Instance.SpawnSFX(Vector3.zero, sfxBoom, loop: false, spatial: false);
+      SFXSourcePool.Instance.SpawnSFX(Vector3.zero, sfxBoom, useSpatialBlend: false);
       foreach (AudioSource itr in stopAudioSourcesOnStart) { itr.Stop(); }
     }
 
@@ -206,7 +206,7 @@ namespace ZaltaTix
       }
       if (showExposition == true)
       {
-        NewPlayerController.Instance.IntroUI.SetActive(true);
+        NewPlayerController.Instance.IntroUI.gameObject.SetActive(true);
 
         {
           const int k_NumFrames = 50;
@@ -264,7 +264,7 @@ namespace ZaltaTix
           }
         }
 
-        NewPlayerController.Instance.IntroUI.SetActive(false);
+        NewPlayerController.Instance.IntroUI.gameObject.SetActive(false);
       }
       GameLogic.Ending = GameLogic.Endings.None;
       AudioSourceOps.Playback(as_clock, -1.0f);
@@ -476,12 +476,12 @@ namespace ZaltaTix
       }
       else if (s_EventFlag_TutorialPassed == true)
       {
-        StartCoroutine(Tutorial_SequenceVeteran_RT());
+        StartCoroutine(InitialDialogue_Guerilla());
       }
       else
       {
         TutorialPrompt_Sequence();
-        StartCoroutine(Tutorial_Sequence_RT());
+        StartCoroutine(InitialDialogue_Enc());
       }
     }
 
@@ -497,7 +497,7 @@ namespace ZaltaTix
         yield return YieldOps.FixedUpdate;
       }
 
-      uncannyMusic = SFXSourcePool.Instance.SpawnSFX(Vector3.zero, sfxUncannyMusic, loop: false, spatial: false);
+      uncannyMusic = SFXSourcePool.Instance.SpawnSFX(Vector3.zero, sfxUncannyMusic, useSpatialBlend: false);
 
       const int k_IdleFrames = 50;
       for (int i = 0; i < k_IdleFrames; i++)
@@ -533,7 +533,7 @@ namespace ZaltaTix
         yield return YieldOps.FixedUpdate;
       }
 
-      uncannyMusic = SFXSourcePool.Instance.SpawnSFX(Vector3.zero, sfxUncannyMusic, loop: false, spatial: false);
+      uncannyMusic = SFXSourcePool.Instance.SpawnSFX(Vector3.zero, sfxUncannyMusic, useSpatialBlend: false);
       {
         /// INTRO_S0
         const int k_WaitFrames = 50; /// one second.

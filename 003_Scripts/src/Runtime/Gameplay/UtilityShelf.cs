@@ -415,7 +415,7 @@ public class UtilityShelf : MonoBehaviour
 
 
     public UtilityLift UtilityLiftRef => utilityLift;
-    public void DeliverUtility(UtilityType _utilityType, bool _allowDismissButton, bool _allowAutoDismiss, bool _disableInputAfterDismissal)
+    public void DeliverUtility(UtilityType _utilityType, bool _allowDismissButton = true, bool _allowAutoDismiss = true, bool _disableInputAfterDismissal = true)
     {
         UtilityLiftRef.ShelfSlot.Unlock();
         UtilityLiftRef.SetDarkInterior(false);

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Linq;
 using System.Threading;
 using BraleDor;
-using outeraxis.quickoutline;
 using Cysharp.Threading.Tasks;
 using MyBox;
 using UnityEngine;
@@ -340,7 +339,7 @@ namespace ZaltaTix
             GameObject CR_Head = nextAIRig.Head.gameObject;
             Vector3 postAnimCameraPos = NewPlayerController.Instance.ThisCamera.transform.position;
             NewPlayerController.Instance.LookAtPoint(CR_Head.transform.position, postAnimCameraPos,
-                customDuration: 35f);
+                35f);
             // End Movement Of Camera
             
             GameObject CR_RedEye = nextAIRig.Props[0]; // Red Eye found on the next AI Player! CONSTANT .
@@ -424,7 +423,7 @@ namespace ZaltaTix
         private GenericInteractable Get_HostGI() {
             if (hostGI != null) { return  hostGI; }
             
-            if (Ops.TryFindObjectInSceneByName(gameObject.scene, HostGIName, out var go, false, 1)
+            if (Ops.TryFindObjectInSceneByName(gameObject.scene, HostGIName, out var go, false)
             && go.TryGetComponent(out hostGI)) {
                 return hostGI;
             }
@@ -492,13 +491,13 @@ namespace ZaltaTix
 
             UtilityShelf utilShelf = GameLogic.Instance.GetCurrentPlayerUtilityShelf();
             ShelfSlot firstSlotFound = null;
-            if (utilShelf.TryGetFirstLockerContainingUtility(ref firstSlotFound, UtilityType.Firearm)) { return; } // Player must have NO firearms left.
-            if (utilShelf.TryGetFirstLockerContainingUtility(ref firstSlotFound, UtilityType.Taser)) { // Player must have NO tazers left.
-                if (GameLogic.Instance.GetCurrentAIPlayer().GetEnemyCountOfUtilityType(UtilityType.Firearm) > 0) { // AI must have firearm(s) left.
+            if (utilShelf.TryGetFirstLockerContainingUtility(ref firstSlotFound, UtilityType.Water)) { return; } // Player must have NO firearms left.
+            if (utilShelf.TryGetFirstLockerContainingUtility(ref firstSlotFound, UtilityType.Crowbar)) { // Player must have NO tazers left.
+                if (GameLogic.Instance.GetCurrentAIPlayer().GetEnemyCountOfUtilityType(UtilityType.Water) > 0) { // AI must have firearm(s) left.
                     return; 
                 }
             }
-            if (utilShelf.TryGetFirstLockerContainingUtility(ref firstSlotFound, UtilityType.GearWrench)) { // Player must have NO gear wrenches left
+            if (utilShelf.TryGetFirstLockerContainingUtility(ref firstSlotFound, UtilityType.Arson)) { // Player must have NO gear wrenches left
                 if (aiCards.Length != 0) { // AI must not have any remaining card
                     return;
                 }

@@ -10,7 +10,6 @@ using LocalizationManagerRuntime;
 using MyBox;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Rendering.RenderGraphModule;
 using VInspector;
 using XtraOps;
 using static XtraOps.StrOps;
@@ -288,7 +287,7 @@ namespace ZaltaTix
 
 		[SerializeField] private bool forceInitialize = true;
 		[SerializeField] private string ongoingSequence = string.Empty;
-		private BraleDor.UtilityType HeldUtilityType_i = BraleDor.UtilityType.none;
+		private BraleDor.UtilityType HeldUtilityType_i = BraleDor.UtilityType.X_None;
 
 		// Cutscene vars
 		[SerializeField] private Lowk LK_StartupNotif_PityModeUnlocked = new() { TableName = "UI Text", EntryKeyName = "StartupNotif.PityModeUnlocked" };
@@ -398,6 +397,7 @@ namespace ZaltaTix
 		[Foldout("DEBUG OPTIONS:"), SerializeField] private bool debugLog = true;
 
 
+#if DECOMPILED_STUB // Left out: an unused decompiler stub of an iterator (no MoveNext/Current/Reset); it cannot compile.
 		private sealed partial class gc : IEnumerator<object>, IEnumerator, IDisposable
 		{
 			private int bcy;
@@ -422,6 +422,7 @@ namespace ZaltaTix
 			{
 			}
 		}
+#endif
 
 		private sealed class fx : IEnumerator<object>, IEnumerator, IDisposable
 		{
@@ -452,13 +453,13 @@ namespace ZaltaTix
 						}
 
 						string s = string.Empty;
-						if (Ops.TryGetLaunchArg("+connect_lobby", ref s))
+						if (Ops.TryGetLaunchArg("+connect_lobby", out s))
 						{
 							waitedTicks = 0;
 							return WaitForLobby(1);
 						}
 
-						if (Ops.TryGetLaunchArg("-mp_joinSteamLobby", ref s))
+						if (Ops.TryGetLaunchArg("-mp_joinSteamLobby", out s))
 						{
 							waitedTicks = 0;
 							return WaitForLobby(2);

@@ -20,6 +20,29 @@ public class SaveData
 
     public ushort Solo_Normal_GamesTaken;
     public int UtilityCredits;
+    public ushort Solo_Fair_GamesTaken;
+    public ushort Solo_Pity_GamesTaken;
+    public ushort Solo_Pity_GamesTaken_BEST;
+    public int Solo_Pity_CreditsEarned_BEST;
+    public ushort OnlineVS_GamesTaken;
+    public bool Solo_RejectedFinalDeal;
+    public bool Solo_AcceptedFinalDeal;
+    public bool NotifShown_PityModeUnlocked;
+    public bool NotifShown_DevilsDenUnlocked;
+    public bool NotifShown_PityModeLevelIncrease;
+    public bool NotifShown_UtilityCreditsScore;
+
+    public void UtilityCreditsGain(int _credits) => UtilityCredits += _credits;
+
+    /// <summary>Counts pity games taken in a row, keeping the best run.</summary>
+    public void Solo_Pity_GamesTaken_Admit(int _games)
+    {
+        Solo_Pity_GamesTaken = (ushort)(Solo_Pity_GamesTaken + _games);
+        if (Solo_Pity_GamesTaken > Solo_Pity_GamesTaken_BEST) Solo_Pity_GamesTaken_BEST = Solo_Pity_GamesTaken;
+    }
+
+    /// <summary>Keeps the most credits a pity game has earned.</summary>
+    public void Solo_Pity_CreditsAdmit(int _credits) => Solo_Pity_CreditsEarned_BEST = Math.Max(Solo_Pity_CreditsEarned_BEST, _credits);
 
     static SaveData Load()
     {
@@ -32,6 +55,8 @@ public class SaveData
 
         return new SaveData();
     }
+
+    public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(Instance, Formatting.Indented));
 
     public static async UniTask Save_Async()
     {

@@ -18,4 +18,5 @@ public enum GameConfigFlags
 	FlagH                 					= 1 << 7,
 	LOAD_OG_SHIELD_IN_TUTORIAL				= 1 << 8,
 	IsLucidUI								= 1 << 9,
+	TutorialPassed							= 1 << 10,
 }

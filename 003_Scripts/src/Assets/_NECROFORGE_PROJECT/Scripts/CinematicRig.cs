@@ -388,7 +388,7 @@ namespace ZaltaTix
             {
                 Debug.LogError($"TryGetMetaData_Int(): Could not get \"{_key}\".", gameObject);
                 return false;
-            } else if(!StrOps.TryParseFloat(result, ref _result))
+            } else if(!StrOps.TryParseFloat(result, out _result))
             {
                 Debug.LogError($"TryGetMetaData_Int(): Could not parse\"{_key}\": \"{result}\"", gameObject);
                 return false;
@@ -407,7 +407,7 @@ namespace ZaltaTix
             {
                 Debug.LogError($"TryGetMetaData_Vector3(): Could not get \"{_key}\".", gameObject);
                 return false;
-            } else if(!OpsVector3.TryParseVector3(result, ref _result))
+            } else if(!OpsVector3.TryParseVector3(result, out _result))
             {
                 Debug.LogError($"TryGetMetaData_Vector3(): Could not parse\"{_key}\": \"{result}\"", gameObject);
                 return false;

@@ -14,6 +14,7 @@ using TMPro;
 using MyBox;
 using LocalizationManagerRuntime;
 using Random = UnityEngine.Random;
+using ForestFire = BraleDor.ForestFireManager;
 
 namespace ZaltaTix
 {
@@ -62,7 +63,7 @@ namespace ZaltaTix
             }
             catch (Exception ex)
             {
-                BraleDor.DebugConsole.LogError(string.Format("[ERROR] {0}", ex), null, logToFile: true);
+                BraleDor.DebugConsole.LogError(string.Format("[ERROR] {0}", ex), null);
             }
         }
 
@@ -82,7 +83,7 @@ namespace ZaltaTix
             }
             catch (Exception ex)
             {
-                BraleDor.DebugConsole.LogError(string.Format("[ERROR] {0}", ex), null, logToFile: true);
+                BraleDor.DebugConsole.LogError(string.Format("[ERROR] {0}", ex), null);
             }
         }
 
@@ -408,11 +409,7 @@ namespace ZaltaTix
             }
 
             AudioSource as_windDrone = SFXSourcePool.Instance.SpawnSFX(Vector3.zero,
-                                                                       sfxWindDrone,
-                                                                       isLooping: false,
-                                                                       min3d: false,
-                                                                       isInMusicMixerGroup: false,
-                                                                       isInSfxDiegMixerGroup: false);
+                                                                       sfxWindDrone);
 
             float as_windDrone_vol_i = as_windDrone.volume;
             for (int i = 0; i < 100; i++)
@@ -490,11 +487,7 @@ namespace ZaltaTix
             //~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~
 
             AudioSource as_voices = SFXSourcePool.Instance.SpawnSFX(position: transform.position,
-                                                    sfx: sfxVoices,
-                                                    isLooping: false,
-                                                    min3d: false,
-                                                    isInMusicMixerGroup: false,
-                                                    isInSfxDiegMixerGroup: false);
+                                                    sfxVoices);
 
             stopAudioSourcesOnStart.Add(as_voices);
 
@@ -524,11 +517,7 @@ namespace ZaltaTix
                 sfxVoices.audioClip.LoadAudioData();
 
                 as_voices = SFXSourcePool.Instance.SpawnSFX(position: transform.position,
-                                                        sfx: sfxVoices,
-                                                        isLooping: false,
-                                                        min3d: false,
-                                                        isInMusicMixerGroup: false,
-                                                        isInSfxDiegMixerGroup: false);
+                                                        sfxVoices);
 
                 stopAudioSourcesOnStart.Add(as_voices);
             }
@@ -558,21 +547,13 @@ namespace ZaltaTix
             //~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~
 
             titleMusic = SFXSourcePool.Instance.SpawnSFX(position: Vector3.zero,
-                                                         sfx: sfxTitleMusic,
-                                                         isLooping: false,
-                                                         min3d: false,
-                                                         isInMusicMixerGroup: false,
-                                                         isInSfxDiegMixerGroup: false);
+                                                         sfxTitleMusic);
 
             stopAudioSourcesOnStart.Add(titleMusic);
             //~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~
 
             sirenMusicInstance = SFXSourcePool.Instance.SpawnSFX(position: Vector3.zero,
-                                                         sfx: sfxSirenMusic,
-                                                         isLooping: false,
-                                                         min3d: false,
-                                                         isInMusicMixerGroup: false,
-                                                         isInSfxDiegMixerGroup: false);
+                                                         sfxSirenMusic);
 
             #endregion
 
@@ -658,11 +639,7 @@ namespace ZaltaTix
             }
 
             AudioSource as_windDrone = SFXSourcePool.Instance.SpawnSFX(Vector3.zero,
-                                                                       sfxWindDrone,
-                                                                       isLooping: false,
-                                                                       min3d: false,
-                                                                       isInMusicMixerGroup: false,
-                                                                       isInSfxDiegMixerGroup: false);
+                                                                       sfxWindDrone);
 
             float as_windDrone_vol_i = as_windDrone.volume;
             for (int i = 0; i < 100; i++)

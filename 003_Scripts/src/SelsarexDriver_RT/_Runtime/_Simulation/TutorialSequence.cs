@@ -63,7 +63,7 @@ namespace ZaltaTix
 
 			#region FUNCTIONAL
 			float originalVolume = 0f;
-			SFXSourcePool.Instance.TryGetAmgMusicVolume_Linear(ref originalVolume);
+			SFXSourcePool.Instance.TryGetAmgMusicVolume_Linear(out originalVolume);
 			float originalSirenVolume = Instance.SirenMusic.volume;
 			for (int i = 0; i < 60; i++)
 			{
@@ -189,7 +189,7 @@ namespace ZaltaTix
 
 			UtilityShelf shelf = GameLogic.Instance.GetPlayerNumberUtilityShelf(1);
 
-			shelf.DeliverUtility(UtilityType.Delicious);
+			shelf.DeliverUtility(UtilityType.X_Key);
 			#region FUNCTIONAL
 			shelf.UtilityLiftRef.DismissButton.GetComponent<Collider>().enabled = false;
 
@@ -216,7 +216,7 @@ namespace ZaltaTix
 		}
 
 
-		private IEnumerator PlayerDefeat_Sequence()
+		private IEnumerator PlayerDefeat_Sequence_RT()
 		{
 			this.DeclareOngoingSequence("PlayerDefeat_Sequence_RT");
 			#region FUNCTIONAL
@@ -256,7 +256,7 @@ namespace ZaltaTix
 			NewPlayerController.Instance.LookAtField();
 			#region FUNCTIONAL
 			float originalVolume = 0f;
-			SFXSourcePool.Instance.TryGetAmgMusicVolume_Linear(ref originalVolume);
+			SFXSourcePool.Instance.TryGetAmgMusicVolume_Linear(out originalVolume);
 			float originalSirenVolume = Instance.SirenMusic.volume;
 			for (int i = 0; i < 60; i++)
 			{
@@ -388,7 +388,7 @@ namespace ZaltaTix
 			NewPlayerController.Instance.LerpPrimaryLight(NewPlayerController.Instance.transform);
 
 			UtilityShelf shelf = GameLogic.Instance.GetCurrentPlayerUtilityShelf();
-			shelf.DeliverUtility(UtilityType.Cigarettes, false, true);
+			shelf.DeliverUtility(UtilityType.X_FiremanMask, false, true);
 			shelf.UtilityLiftRef.DismissButton.GetComponent<Collider>().enabled = false;
 			while (shelf.UtilityLiftRef.ShelfSlot.StoredUtility == null)
 			{
@@ -397,13 +397,12 @@ namespace ZaltaTix
 			Utility utility = shelf.UtilityLiftRef.ShelfSlot.StoredUtility;
 
 			AnimatorOps.AddParentConstraint(
-				target:		SFXSourcePool.Instance.SpawnSFX(
+							SFXSourcePool.Instance.SpawnSFX(
 								position:	utility.transform.position,
-								clip:		pds_sfxVoices,
-								fadeOut:	false).gameObject,
-								parent:		utility.gameObject,
-				locationOffset:				Vector3.zero,
-				rotationOffset:				Vector3.zero);
+								pds_sfxVoices).gameObject,
+								utility.gameObject,
+								Vector3.zero,
+								Vector3.zero);
 			SFXSourcePool.Instance.SetAmgMusicVolume_Linear(originalVolume);
 			as_dramaticPulse = SFXSourcePool.Instance.SpawnSFX(utility.transform.position, pds_sfxDramaticPulse);
 			while (!shelf.UtilityLiftRef.IsPresent)
@@ -425,7 +424,7 @@ namespace ZaltaTix
 			}
 			this.dialogueInstance.Clear();
 			this.dialogueInstance.ForceClose();
-			this.otherCinematicRig.PlayAnimation();
+			this.otherCinematicRig.PlayAnimation(0);
 			gi_acceptDealTrigger.gameObject.SetActive(true);
 
 

@@ -1399,6 +1399,7 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
         Normal = 1,
         Pity = 2,
         Custom = 3,
+        Orange = 4,
     }
 
     [Serializable]

@@ -18,6 +18,7 @@ namespace BraleDor
 		X_Padlock = 9,
 		X_Re_Roll = 10,
 		X_FlashlightShift = 11,
+		X_None = -1,
 
 	}
 }

@@ -464,7 +464,7 @@ public class Dialogue : MonoBehaviour, IForceInitialize
         StartCoroutine(Append_RT(_content, _awaitInput, _restoreInput));
     }
 
-    public void AppendHashed(DialogueHash _dialogueHash, bool _awaitInput = true, bool _restoreInput = false)
+    public void AppendHashed(DialogueHash _dialogueHash, bool _awaitInput = true, bool _restoreInput = false, bool printSlowly = false)
     {
         gameObject.SetActive(true);
 
@@ -489,11 +489,11 @@ public class Dialogue : MonoBehaviour, IForceInitialize
             return;
         }
 
-        StartCoroutine(Append_RT(localizedContent, _awaitInput, _restoreInput));
+        StartCoroutine(Append_RT(localizedContent, _awaitInput, _restoreInput, printSlowly ? delayFrames * 2 : delayFrames));
     }
 
     // Appends to the existing text without clearing it first.
-    private IEnumerator Append_RT(string _content, bool _awaitInput, bool _restoreInput)
+    private IEnumerator Append_RT(string _content, bool _awaitInput, bool _restoreInput, int _delayFrames = -1)
     {
         SetInputState(false);
         isSpeaking = true;
@@ -524,7 +524,7 @@ public class Dialogue : MonoBehaviour, IForceInitialize
             scrollSFX.pitch = UnityEngine.Random.Range(scrollSFXDefaultPitch - scrollSFXPitchRange / 2, scrollSFXDefaultPitch + scrollSFXPitchRange / 2);
             scrollSFX.Replay();
 
-            for (int j = 0; j < delayFrames; ++j)
+            for (int j = 0; j < (_delayFrames < 0 ? delayFrames : _delayFrames); ++j)
                 yield return YieldOps.FixedUpdate;
         }
         // Reset SFX

@@ -195,6 +195,17 @@ namespace XtraOps
         /// <summary>True when _element lies in the middle row (row count / 2), the row both halves of the field share.</summary>
         public static bool IsInMiddleRow<T>(this T[,] _matrix, T _element) => _matrix.MatrixCoordinatesOf(_element).Row == _matrix.GetLength(0) / 2;
 
+        /// <summary>The matrix's columns, each as an array from the first row to the last.</summary>
+        public static T[][] GetColumns<T>(this T[,] _matrix) =>
+            Enumerable.Range(0, _matrix.GetLength(1)).Select(c => Enumerable.Range(0, _matrix.GetLength(0)).Select(r => _matrix[r, c]).ToArray()).ToArray();
+
+        /// <summary>The coordinates of the middle cell (row count / 2, column count / 2).</summary>
+        public static void GetGridCenterCoords<T>(T[,] _matrix, out int _row, out int _column)
+        {
+            _row = _matrix.GetLength(0) / 2;
+            _column = _matrix.GetLength(1) / 2;
+        }
+
         public enum ArrayDirection { Up, Down, Left, Right }
 
         /// <summary>The element next to [_row, _column] in _direction (Up/Down: the next/previous row, Left/Right: the previous/next column); false at the edge.</summary>
@@ -224,6 +235,9 @@ namespace XtraOps
         }
 
         public static void MoveElementToFront<T>(this List<T> _list, T _element) => _list.MoveElementToIndex(_element, 0);
+
+        /// <summary>True when both arrays hold equal elements in the same order.</summary>
+        public static bool AreArraysEqual<T>(this T[] _array, T[] _other) => _array.SequenceEqual(_other);
 
         /// <summary>The point of _points nearest to _position (Vector3.zero when there is none).</summary>
         public static Vector3 ClosestPointTo(this Vector3[] _points, Vector3 _position) =>

@@ -290,6 +290,10 @@ namespace XtraOps
             DrawBoxForTime(new Box(origin, halfExtents, orientation), color, time, _depthTest);
         }
 
+        /// <summary>Extension form (a params twin, so DebugOps.DrawBoxForTime(..) and simple-name calls keep binding to the static form).</summary>
+        public static void DrawBoxForTime(this Vector3 origin, Vector3 halfExtents, Quaternion orientation, Color color, float time, params bool[] _extension) =>
+            DrawBoxForTime(origin, halfExtents, orientation, color, time);
+
         public static void DrawBoxForTime(Box box, Color color, float time, bool _depthTest = true)
         {
             Debug.DrawLine(box.frontTopLeft, box.frontTopRight, color, time, _depthTest);

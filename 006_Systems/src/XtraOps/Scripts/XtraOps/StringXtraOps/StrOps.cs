@@ -139,6 +139,9 @@ namespace XtraOps
             return true;
         }
 
+        /// <summary>Parses a number (invariant culture); _result is 0 when _str is not one.</summary>
+        public static bool TryParseFloat(this string _str, out float _result, NumberStyles _styles = NumberStyles.Float) => float.TryParse(_str, _styles, CultureInfo.InvariantCulture, out _result);
+
         /// <summary>Parses an integer of the given styles (invariant culture); _result is 0 when _str is not one.</summary>
         public static bool TryParseInt(this string _str, out int _result, NumberStyles _styles = NumberStyles.Integer) => int.TryParse(_str, _styles, CultureInfo.InvariantCulture, out _result);
 
@@ -263,6 +266,9 @@ namespace XtraOps
         // the extension has one), so StrOps.X(..) and x.X(..) still bind to the extension.
 
         public static string Colored(Type _type, bool _simpleName = true) => _type.Colored();
+        public static string Colored(int _number, bool _simpleName = true) => _number.Colored();
+        public static string Colored(bool _value, bool _simpleName = true) => _value.Colored();
+        public static string Clrd(string _str, Color _color, bool _simpleName = true) => _str.Clrd(_color);
         public static string Clrd(string _str) => _str.Clrd();
         public static string Clrd(string _str, string _htmlColor, bool _simpleName = true) => _str.Clrd(_htmlColor);
         public static string Qt(string _str, bool _simpleName = true) => _str.Qt();

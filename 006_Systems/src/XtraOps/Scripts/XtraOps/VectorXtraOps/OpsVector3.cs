@@ -33,6 +33,13 @@ namespace XtraOps
             return farthest;
         }
 
+        /// <summary>Parses "(x, y, z)" or "x, y, z"; _result is Vector3.zero when _str is not a vector.</summary>
+        public static bool TryParseVector3(string _str, out Vector3 _result)
+        {
+            _result = Vector3.zero;
+            return TryParseVector3(_str, ref _result, false);
+        }
+
         /// <summary>
         /// Parses "x, y, z" or "(x, y, z)" (invariant culture, as Vector3.ToString writes it). _result is left as it
         /// was when _str is not a vector; _logError reports that.
