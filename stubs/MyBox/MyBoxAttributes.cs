@@ -16,7 +16,10 @@ namespace MyBox
         public ConditionalFieldAttribute(string fieldToCheck, bool inverse = false, params object[] compareValues) { }
         public ConditionalFieldAttribute(params string[] fieldToCheck) { }
         public ConditionalFieldAttribute(string[] fieldToCheck, bool[] inverse, params object[] compare) { }
+        public ConditionalFieldAttribute(bool useMethod, string method, bool inverse = false) { }
     }
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class MinMaxRangeAttribute : PropertyAttribute { public MinMaxRangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class OverrideLabelAttribute : PropertyAttribute { public OverrideLabelAttribute(string label) { } }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]

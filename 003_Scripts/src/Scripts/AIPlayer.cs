@@ -240,7 +240,7 @@ namespace ZaltaTix {
                 DebugConsole.LogError<AIPlayer>($"{e}");
                 UnityEngine.Debug.Break();
                 if (UniTaskOps.CheckCancellation(CTOD, this)) { return; }
-                if (GameLogic.Ending == WinStatus.None) {
+                if (GameLogic.Ending == GameLogic.Endings.None) {
                     if (await UniTaskOps.Yield_SCT(CTOD)) { return; }
                     TakeTurn();
                 }
@@ -265,7 +265,7 @@ namespace ZaltaTix {
         [UnusedAttribute]
         private AcreCard ChooseCardToFlip_V1() {
             AcreCard GetFurthestCardFromSelf() {
-                AcreCard[] hidden = GameLogic.Instance.FieldCards.FlattenArray().Where(card => card.State == UseState.Available).ToArray();
+                AcreCard[] hidden = GameLogic.Instance.FieldCards.FlattenArray().Where(card => card.State == UseState.Ready).ToArray();
                 var hiddenPositions = hidden.Select(card => card.transform.position).ToList();
                 var ownSelfPosition = fieldBounds.bounds.center;
                 return hidden[OpsVector3.IndexOfFarthestPointFromPosition(hiddenPositions, ownSelfPosition)];
@@ -280,7 +280,7 @@ namespace ZaltaTix {
             // PSYCHIC:
             if (HandicapCheck() || ClairvoyanceCheck(difficultyConfig.Flip_Clairvoyance))
             {
-                var availableFieldCards = GameLogic.Instance.FieldCards.FlattenArray().Where(card => card.State == UseState.Available).Where(card => !card.IsTowerCard).ToArray();
+                var availableFieldCards = GameLogic.Instance.FieldCards.FlattenArray().Where(card => card.State == UseState.Ready).Where(card => !card.IsTowerCard).ToArray();
 
                 availableFieldCards = OptimizeSelection_Flip(availableFieldCards, availableFieldCards, false);
 
@@ -476,7 +476,7 @@ namespace ZaltaTix {
 
             switch(_utility.UtilityTypeSwitch) 
             {
-                case BraleDor.UtilityType.Bear:     { result = ShouldUseBearTrap(out chosenCardIndex);              } break;
+                case BraleDor.UtilityType.X_BearTrap:     { result = ShouldUseBearTrap(out chosenCardIndex);              } break;
                 case BraleDor.UtilityType.Hatchet:  { result = ShouldUseHatchet(out chosenCardIndex);               } break;
                 case BraleDor.UtilityType.Spyglass: { result = ShouldUseSpyglass(out chosenCardIndex);              } break;
                 case BraleDor.UtilityType.Water:    { result = ShouldUseWater(out chosenCardIndex);                 } break;
@@ -1078,7 +1078,7 @@ namespace ZaltaTix {
                 _selection
                     .Where(x => GameLogic.Instance.GetAvailableFieldCards().Contains(x))
                     .ToArray();
-            _knownCards = _knownCards.Where(x => x.State == UseState.Available).ToArray();
+            _knownCards = _knownCards.Where(x => x.State == UseState.Ready).ToArray();
 
             var redrawCards = _knownCards.Where(x => x.AcreEvent == AcreCard.AcreEvents.Redraw);
             selection = selection.Where(x => !redrawCards.Contains(x)).ToArray();
@@ -1506,7 +1506,7 @@ namespace ZaltaTix {
         private  float CardProbability(BraleDor.AcreEvent _acreEvent, bool _ruleOutKnownGraveyardCards, bool _ruleOutMutualCards, bool _ruleOutKnownUnavailableCards, bool _ruleOutKnownEnemyCards, bool _ruleOutKnownAllyCards) {
             int desiredCardsCount = CountRemainingCardsOfType(_acreEvent);
             if (desiredCardsCount < 1) { return 0; }
-            var remainingCardTotal = CountRemainingCardsOfType(BraleDor.AcreEvent.Nothing, BraleDor.AcreEvent.Redraw, BraleDor.AcreEvent.FoundUtility); // Includes Graveyard && MutualCard
+            var remainingCardTotal = CountRemainingCardsOfType(BraleDor.AcreEvent.Blank, BraleDor.AcreEvent.Redraw, BraleDor.AcreEvent.FoundUtility); // Includes Graveyard && MutualCard
             if (remainingCardTotal < 1) { return 0; }
             var removedDecoys = CountOfEliminatedCardsFromMemory(_acreEvent, _ruleOutKnownGraveyardCards, _ruleOutMutualCards, _ruleOutKnownUnavailableCards, _ruleOutKnownEnemyCards, _ruleOutKnownAllyCards);
             desiredCardsCount -= removedDecoys;
@@ -1783,7 +1783,7 @@ namespace ZaltaTix {
             ElabNewline();
 
             AddElab("Confidence in finding a utility with the remaining number of spyglasses in the AI's inventory?");
-            int utilityCountTotal = CountRemainingCardsOfType(BraleDor.AcreEvent.FoundUtility, BraleDor.AcreEvent.Nothing, BraleDor.AcreEvent.Redraw);
+            int utilityCountTotal = CountRemainingCardsOfType(BraleDor.AcreEvent.FoundUtility, BraleDor.AcreEvent.Blank, BraleDor.AcreEvent.Redraw);
             int utilityCountUtility = CountRemainingCardsOfType(BraleDor.AcreEvent.FoundUtility);
             int eliminatedCount = CountOfEliminatedCardsFromMemory(BraleDor.AcreEvent.FoundUtility, cardCriteria => true);
             utilityCountTotal -= eliminatedCount;

@@ -3,6 +3,7 @@ using BraleDor;
 using ZaltaTix;
 using VInspector;
 using MyBox;
+using ReadOnlyAttribute = MyBox.ReadOnlyAttribute;
 using System.Collections;
 using XtraOps;
 
@@ -250,7 +251,7 @@ namespace ZaltaTix
 
         public void TryStoreUtility(Utility _utility, bool _ignoreLocks = false)
         {
-            if (State != UseState.Interactable)
+            if (State != UseState.Ready)
             {
                 return;
             }
@@ -276,7 +277,7 @@ namespace ZaltaTix
             {
                 shelf.ValidateStorage();
             }
-            _utility.State = UseState.Interactable;
+            _utility.State = UseState.Ready;
 
             if (IsAjar)
             {
@@ -383,7 +384,7 @@ namespace ZaltaTix
                 yield break;
             }
 
-            State = UseState.Animating;
+            State = UseState.Busy;
             SFXSourcePool.Instance.SpawnSFX(transform.position, openSFX);
 
             float halfTimef = durationf / 2f;
@@ -410,7 +411,7 @@ namespace ZaltaTix
             SetAjarState(true);
             isLocked = false;
 
-            State = UseState.Interactable;
+            State = UseState.Ready;
         }
 
 
@@ -429,7 +430,7 @@ namespace ZaltaTix
                 yield break;
             }
 
-            State = UseState.Animating;
+            State = UseState.Busy;
 
             float halfTimef = durationf / 2f;
 
@@ -460,7 +461,7 @@ namespace ZaltaTix
                 Lock();
             }
 
-            State = UseState.Interactable;
+            State = UseState.Ready;
         }
 
         [Header("BreakOpen Cinematic")]
@@ -490,7 +491,7 @@ namespace ZaltaTix
 
             NewPlayerController.Instance.LookAtPoint(transform.position, transform.position + transform.TransformDirection(open_lookFromLocalPoint), 70);
             Open();
-            while (State == UseState.Animating)
+            while (State == UseState.Busy)
             {
                 yield return YieldOps.FixedUpdate;
             }
@@ -504,7 +505,7 @@ namespace ZaltaTix
             {
                 Close(ShouldAutoLock());
             }
-            while (State == UseState.Animating)
+            while (State == UseState.Busy)
             {
                 yield return YieldOps.FixedUpdate;
             }
@@ -534,7 +535,7 @@ namespace ZaltaTix
 
             NewPlayerController.Instance.LookAtPoint(transform.position, transform.position + transform.TransformDirection(open_lookFromLocalPoint), 70);
             Open();
-            while (State == UseState.Animating)
+            while (State == UseState.Busy)
             {
                 yield return YieldOps.FixedUpdate;
             }
@@ -548,7 +549,7 @@ namespace ZaltaTix
             {
                 Close(ShouldAutoLock());
             }
-            while (State == UseState.Animating)
+            while (State == UseState.Busy)
             {
                 yield return YieldOps.FixedUpdate;
             }

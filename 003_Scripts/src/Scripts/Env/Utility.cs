@@ -6,18 +6,16 @@ using ZaltaTix;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 using XtraOps;
-using BoundingBox = ZaltaTix.BoundingBox;
 using OutdatedAttribute = XtraOps.OutdatedAttribute;
 
-namespace BraleDor
-{
-    using static ComponentOps;
-    using static StrOps;
-    using static CollectionOps;
-    using static DebugConsole;
-    using static CameraOps;
-    using static UniTaskOps;
-    using static BurnMatOps;
+using BraleDor;
+    using static XtraOps.ComponentOps;
+    using static XtraOps.StrOps;
+    using static XtraOps.CollectionOps;
+    using static BraleDor.DebugConsole;
+    using static XtraOps.CameraOps;
+    using static XtraOps.UniTaskOps;
+    using static BraleDor.BurnMatOps;
     public partial class Utility : MonoBehaviour , IInteractable
     {
         #region ControllerNavigation
@@ -27,19 +25,19 @@ namespace BraleDor
         {
             switch ( UtilityTypeSwitch )
             {
-                case UtilityType.BearTrap :
+                case UtilityType.X_BearTrap :
                     return NewPlayerController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
                 case UtilityType.Hatchet :
                     return NewPlayerController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
                 case UtilityType.Spyglass :
                     return NewPlayerController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
-                case UtilityType.FireExtinguisher :
+                case UtilityType.Water :
                     return NewPlayerController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
                 case UtilityType.Crowbar :
                     return this.ControllerNav_TryAutoTarget_wCrowbar();
-                case UtilityType.ArsonGasoil :
+                case UtilityType.Arson :
                     return NewPlayerController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
-                case UtilityType.FlashlightShift :
+                case UtilityType.X_FlashlightShift :
                     return NewPlayerController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
             }
             return false;
@@ -48,9 +46,9 @@ namespace BraleDor
         {
             switch ( UtilityTypeSwitch )
             {
-                case UtilityType.FireExtinguisher :
+                case UtilityType.Water :
                     return this.ControllerNav_TryAutoTarget_wWater();
-                case UtilityType.ArsonGasoil :
+                case UtilityType.Arson :
                     return this.ControllerNav_TryAutoTarget_wArson();
             }
             return false;
@@ -147,7 +145,7 @@ namespace BraleDor
 
 
 
-        private Coroutine BurnDiscardUtility(bool _discard) => StartCoroutine(BurnDiscardUtility_RT(_discard));
+        private Coroutine BurnDiscardUtility(bool _discard = false) => StartCoroutine(BurnDiscardUtility_RT(_discard));
         private IEnumerator BurnDiscardUtility_RT(bool _discard)
         {
             Log("BurnDiscardUtility_RT()");
@@ -483,7 +481,7 @@ namespace BraleDor
             
             switch ( UtilityTypeSwitch)
             {
-                case UtilityType.BearTrap:
+                case UtilityType.X_BearTrap:
                 {
                     if ( Validate_BearTrap(targetAcreCard) )
                         StartCoroutine(AI_UtilityFunction_BearTrap_RT(targetAcreCard));
@@ -505,9 +503,9 @@ namespace BraleDor
                     else break;
                     return;
                 }
-                case UtilityType.FireExtinguisher:
+                case UtilityType.Water:
                 {
-                    if ( Validate_Water(targetAcreCard, useNewBurnFunc:true) )
+                    if ( Validate_Water(targetAcreCard) )
                         StartCoroutine(AI_UtilityFunction_Water_RT(targetAcreCard));
                     else break;
                     return;
@@ -520,7 +518,7 @@ namespace BraleDor
                     else break;
                     return;
                 }
-                case UtilityType.ArsonGasoil:
+                case UtilityType.Arson:
                 {
                     if ( Validate_Arson(targetAcreCard) )
                         StartCoroutine(AI_UtilityFunction_Arson_RT(targetAcreCard));
@@ -593,4 +591,3 @@ namespace BraleDor
         {
         }
     }
-}

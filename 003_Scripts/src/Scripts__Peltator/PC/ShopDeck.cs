@@ -6,6 +6,7 @@ using BraleDor;
 using Cysharp.Threading.Tasks;
 using LocalizationManagerRuntime;
 using MyBox;
+using ReadOnlyAttribute = MyBox.ReadOnlyAttribute;
 using TMPro;
 using UnityEngine;
 using VInspector;
@@ -178,7 +179,7 @@ namespace ZaltaTix
             card.GenericInteractable.OnFocus.AddListener(()=>HoverOption(_index));
             card.GenericInteractable.OnUse.AddListener(()=>PurchaseCard(_index));
             if (_index == 0)
-                InitSaleCard(card, UtilityType.Re_Roll);
+                InitSaleCard(card, UtilityType.X_Re_Roll);
             else
                 InitSaleCard(card, GetRandomUtilityType());
             return card;
@@ -245,7 +246,7 @@ namespace ZaltaTix
                 
                 cardInfo.GenericInteractable.transform.position = Vector3.Lerp(cardInfo.GenericInteractable.transform.position, salePositions[i], _lerpSpeed);
                 var rotation = Quaternion.Euler(cardRotation);
-                if (cardInfo.UtilityType != UtilityType.Re_Roll)
+                if (cardInfo.UtilityType != UtilityType.X_Re_Roll)
                     rotation *= Quaternion.Euler(Vector3.forward * 180);
                 cardInfo.GenericInteractable.transform.rotation = Quaternion.Lerp(cardInfo.GenericInteractable.transform.rotation, rotation, _lerpSpeed);
                 if (cardInfo.GenericInteractable.IsFocused)
@@ -261,7 +262,7 @@ namespace ZaltaTix
                     continue;
                 cardInfo.GenericInteractable.transform.position = Vector3.Lerp(cardInfo.GenericInteractable.transform.position, purchasedPositions[i], _lerpSpeed);
                 var rotation = Quaternion.Euler(purchasedCardsArrangement.CardRotation);
-                if (cardInfo.UtilityType != UtilityType.Re_Roll)
+                if (cardInfo.UtilityType != UtilityType.X_Re_Roll)
                     rotation *= Quaternion.Euler(Vector3.forward * 180);
                 cardInfo.GenericInteractable.transform.rotation = Quaternion.Lerp(cardInfo.GenericInteractable.transform.rotation, rotation, _lerpSpeed);
             }
@@ -367,13 +368,13 @@ namespace ZaltaTix
 
         async UniTask<bool> CardDealText_Async(UtilityCardInfo _purchasedCard)
         {
-            if (_purchasedCard.UtilityType == UtilityType.Re_Roll)
+            if (_purchasedCard.UtilityType == UtilityType.X_Re_Roll)
                 await sfxDoubleDownDouble.LoadAudioClip_Async();
             else 
                 await sfxDoubleDownJackpot.LoadAudioClip_Async();
             
             int waitTicks = 24;
-            if (_purchasedCard.UtilityType == UtilityType.Re_Roll)
+            if (_purchasedCard.UtilityType == UtilityType.X_Re_Roll)
                 SFXSourcePool.Instance.SpawnSFX(_purchasedCard.GameObject.transform.position, sfxDoubleDownDouble,
                 false, false, false, false, false, 128);
             else
@@ -442,8 +443,8 @@ namespace ZaltaTix
         {
             balanceText.gameObject.SetActive(true);
             WithdrawBalance(0);
-            giDone.SetFocusState(0);
-            giDone.State = UseState.Use;
+            giDone.SetFocusState(0, true);
+            giDone.State = UseState.Busy;
             giDone.gameObject.SetActive(true);
             var camTransf = NewPlayerController.Instance.CurrentRefCamera;
             NewPlayerController.Instance.LookAtPoint(camRef.transform.position +camRef.transform.forward , 
@@ -472,7 +473,7 @@ namespace ZaltaTix
                     NewPlayerController.Instance.SFX_Deny();
                     return;    
                 }
-                giDone.State = UseState.None;
+                giDone.State = UseState.Ready;
                 var ctod = this.GetCancellationTokenOnDestroy();
                 
                 handleCardPos = false;
@@ -538,8 +539,8 @@ namespace ZaltaTix
                 var hostCrig = GameLogic.Instance.GetNextAIPlayer().CinematicRig;
 
 #region LOOK AT
-                if (hostCrig.TryGetMetaData("taptap_lookAtPoint", out var lookPoint) 
-                    & hostCrig.TryGetMetaData("taptap_lookFromLocalPoint", out var lookLocalPoint))
+                if (hostCrig.TryGetMetaData("taptap_lookAtPoint", out Vector3 lookPoint) 
+                    & hostCrig.TryGetMetaData("taptap_lookFromLocalPoint", out Vector3 lookLocalPoint))
                 {
                     NewPlayerController.Instance.LookAtPoint(lookPoint, lookLocalPoint,70, false, false);
                     if (await ctod.Yield_WhileAlive(this, 15)) return;
@@ -557,7 +558,7 @@ namespace ZaltaTix
                 foreach (var utilityType in _purchasedCardTypes)
                 {
                     var newUtilityType = utilityType;
-                    if (newUtilityType == UtilityType.Re_Roll)
+                    if (newUtilityType == UtilityType.X_Re_Roll)
                         newUtilityType = GetRandomUtilityType();
                     var isEntityGranted = GameLogic.Instance.TryGiveUtilityToPlayer(newUtilityType, 1,
                         out var utility);
@@ -605,8 +606,7 @@ namespace ZaltaTix
                 var ctod = this.GetCancellationTokenOnDestroy();
                 if (!_card.GameObject.TryGetComponentInChildren<ParticleSystem>(out var embersVFX))
                 {
-                    DebugOps.LogError<ShopDeck>($"ParticleSystem not found in {_card.GameObject.name.Qt()
-                        .Clrd("#FF5A5A")}!", _card.GameObject);
+                    DebugOps.LogError<ShopDeck>($"ParticleSystem not found in {_card.GameObject.name.Qt().Clrd("#FF5A5A")}!", _card.GameObject);
                     return;
                 }
 
@@ -678,8 +678,7 @@ namespace ZaltaTix
                 var ctod = this.GetCancellationTokenOnDestroy();
                 if (!_go.TryGetComponentInChildren<ParticleSystem>(out var embersVFX))
                 {
-                    LogError<ShopDeck>($"ParticleSystem not found in {_go.name.Qt()
-                        .Clrd("#FF5A5A")}!", _go);
+                    LogError<ShopDeck>($"ParticleSystem not found in {_go.name.Qt().Clrd("#FF5A5A")}!", _go);
                     return;
                 }
 
@@ -759,7 +758,7 @@ namespace ZaltaTix
                 var ctod = this.GetCancellationTokenOnDestroy();
                 if (_card.GameObject.TryGetComponentInChildren<GenericInteractable>(out var interactable))
                 {
-                    interactable.State    = UseState.None;
+                    interactable.State    = UseState.Ready;
                     interactable.enabled = false;
                 }
             
@@ -769,8 +768,7 @@ namespace ZaltaTix
                 }
                 if (!_card.GameObject.TryGetComponentInChildren<ParticleSystem>(out var embersVFX))
                 {
-                    DebugOps.LogError<ShopDeck>($"ParticleSystem not found in {_card.GameObject.name.Qt()
-                        .Clrd("#FF5A5A")}!", _card.GameObject);
+                    DebugOps.LogError<ShopDeck>($"ParticleSystem not found in {_card.GameObject.name.Qt().Clrd("#FF5A5A")}!", _card.GameObject);
                     return;
                 }
 

@@ -19,12 +19,30 @@ public class SaveData
     public static SaveData Instance => instance ??= Load();
 
     public ushort Solo_Normal_GamesTaken;
-    public ushort OnlineVS_GamesTaken;
-    /// <summary>Utility credits: won in online matches played with fair settings.</summary>
     public int UtilityCredits;
+    public ushort Solo_Fair_GamesTaken;
+    public ushort Solo_Pity_GamesTaken;
+    public ushort Solo_Pity_GamesTaken_BEST;
+    public int Solo_Pity_CreditsEarned_BEST;
+    public ushort OnlineVS_GamesTaken;
+    public bool Solo_RejectedFinalDeal;
+    public bool Solo_AcceptedFinalDeal;
+    public bool NotifShown_PityModeUnlocked;
+    public bool NotifShown_DevilsDenUnlocked;
+    public bool NotifShown_PityModeLevelIncrease;
     public bool NotifShown_UtilityCreditsScore;
 
-    public void UtilityCreditsGain(int _amount) => UtilityCredits += _amount;
+    public void UtilityCreditsGain(int _credits) => UtilityCredits += _credits;
+
+    /// <summary>Counts pity games taken in a row, keeping the best run.</summary>
+    public void Solo_Pity_GamesTaken_Admit(int _games)
+    {
+        Solo_Pity_GamesTaken = (ushort)(Solo_Pity_GamesTaken + _games);
+        if (Solo_Pity_GamesTaken > Solo_Pity_GamesTaken_BEST) Solo_Pity_GamesTaken_BEST = Solo_Pity_GamesTaken;
+    }
+
+    /// <summary>Keeps the most credits a pity game has earned.</summary>
+    public void Solo_Pity_CreditsAdmit(int _credits) => Solo_Pity_CreditsEarned_BEST = Math.Max(Solo_Pity_CreditsEarned_BEST, _credits);
 
     static SaveData Load()
     {

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
 using BraleDor;
-using QuickOutline;
 using XtraOps;
 using MyBox;
 using UnityEngine;
@@ -161,6 +160,7 @@ namespace ZaltaTix
         #region ANIMATIONS, ANIMATION METADATA AND ANIMATION SFX.
 
         public List<string> AnimationNames => animationClipSfxQueue_KVPs.Select(x => x.key).ToList();
+        public enum AnimationName { _idle = 0, _arson_0_gasoline = 4, _arson_AI_0_gasoline = 11 } // Indices into AnimationNames (player rig / AI rig).
         
         /// <summary>
         /// Plays an Animation With Attached Features (Like SFX).
@@ -227,18 +227,12 @@ namespace ZaltaTix
                         currentSFX.sfx,
                         currentSFX.audioMixerGroup,
                         
-                        dotSpatializeSFX: false,
-                        parentToListener: false,
-                        parentToAimTarget: false,
-                        isUnimportant: false,
-                        
-                        forceRepool: true,
                         
                         priority: 128,
                         volume: currentSFX.volume,
                         pitch: currentSFX.pitch,
                         
-                        stereoPan: 0,
+                        panStereo: 0,
                         spatialBlend: currentSFX.spatialBlend, // Adjust this value as necessary
                         reverbZoneMix: 1,
                         dopplerLevel: 0.3333333f,
@@ -510,7 +504,7 @@ namespace ZaltaTix
             
             // [TECH.DEBUG] 17-07-2023
             DebugConsole.Log(GetType(), _message, _context ?? gameObject, 
-                onlyInEditMode: true, allowStackTrace: false, allowUnityDebugLog: true);
+                true, false, true);
         }
     }
 }

@@ -15,7 +15,6 @@ using Cysharp.Threading.Tasks;
 using MyBox;
 
 using XtraOps;
-using static XtraOps.Debugger;
 
 using BraleDor;
 using LocalizationManagerRuntime;
@@ -196,9 +195,10 @@ namespace ZaltaTix
         }
 
         #region LookAtPoint()
-        public void LookAtPoint(Vector3 _lookAtPoint, Vector3 _lookFromPoint, float _fov = 70.0f, bool _cameraLightFollowCamera = false, bool _includeShakeOffset = false)
+        public void LookAtPoint(Vector3 _lookAtPoint, Vector3 _lookFromPoint, float _fov = 70.0f, bool _cameraLightFollowCamera = false, bool _includeShakeOffset = false, bool instant = false)
         {
             if (cameraTrackingCoroutine != null) StopCoroutine(cameraTrackingCoroutine);
+            if (instant) { float _lerpSpeed = lerpSpeed; lerpSpeed = 1f; LerpToPoint(_lookAtPoint, _lookFromPoint, _fov, _cameraLightFollowCamera); lerpSpeed = _lerpSpeed; }
 
             cameraTrackingCoroutine = StartCoroutine(LookAtPoint_RT(_lookAtPoint, _lookFromPoint, _fov, _cameraLightFollowCamera, _includeShakeOffset));
         }
@@ -1280,7 +1280,7 @@ namespace ZaltaTix
             if ((_activeInputDeviceChanged && InputOps.IsCurrentInputDeviceGamepad()) || GamepadNav.currentFocus == null || !GamepadNav.currentFocus.enabled || !GamepadNav.currentFocus.gameObject.activeInHierarchy)
             {
                 var _dir = OpsVector2.VectorToDirection(Input_JoystickValue, usingJoystickThreshold);
-                GamepadNav.TargetClosestValidControlNavInScreenSpace(cursorCamera, input_CursorPosition, _dir);     //* Allow navigation by switching focus towards whichever closest ControlNav on screen.
+                GamepadNav.TargetClosestValidControlNavInScreenSpace(cursorCamera, input_CursorPosition, _dir, 90);     //* Allow navigation by switching focus towards whichever closest ControlNav on screen.
             }
         }
 

@@ -7,25 +7,22 @@ using UnityEngine;
 using UnityEngine.Events;
 using TMPro;
 using Cysharp.Threading.Tasks;
-using QuickOutline;
 using Random = UnityEngine.Random;
 using LocalizationManagerRuntime;
 
 using static UnityEngine.Mathf;
 using static BraleDor.DebugConsole;
-using static BraleDor.FMath;
-using static XtraOps.ForestUtility;
 using static XtraOps.CollectionOps;
 using static XtraOps.DebugOps;
 using static XtraOps.MathOps;
 using static XtraOps.Ops;
 using static XtraOps.UniTaskOps;
 using static XtraOps.YieldOps;
-using static XtraOps.OpsRandom;
 using static XtraOps.OpsVector3;
 
 using __UnityObject = UnityEngine.Object;
 using Object = System.Object;
+using ForestFire = BraleDor.ForestFireManager;
 
 
 using XtraOps;
@@ -155,7 +152,7 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
     [SerializeField] GameObject AIRadioLight;
     [SerializeField] AudioClip sfxRadioCut;
 
-    [SerializeField] AcreEvent doubleDownCardType = AcreEvent.None;
+    [SerializeField] AcreEvent doubleDownCardType = AcreEvent.Null;
 
     [SerializeField] byte[] teamNumbers = new byte[]{ 1, 2 };
 
@@ -252,7 +249,7 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
             if (IsTowerCardIndex(i))
                 continue;
 
-            bool anyNextCardIsAvailable = cardDeck.TryDrawNextUnusedCard(out tempAcreCard, draw:true);
+            bool anyNextCardIsAvailable = cardDeck.TryDrawNextUnusedCard(out tempAcreCard, setActive:true);
 
             if (anyNextCardIsAvailable == false)
                 continue;
@@ -260,11 +257,11 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
             PlaceCardOnFieldAtIndex(tempAcreCard, i, true);
         }
 
-        if (cardDeck.TryDrawVictoryCard(out tempAcreCard, draw:true)) {
+        if (cardDeck.TryDrawVictoryCard(out tempAcreCard, setActive:true)) {
             PlaceCardOnFieldAtIndex(tempAcreCard, victoryCardIndex, true);
         }
 
-        if (cardDeck.TryDrawGameOverCard(out tempAcreCard, draw:true)) {
+        if (cardDeck.TryDrawGameOverCard(out tempAcreCard, setActive:true)) {
             PlaceCardOnFieldAtIndex(tempAcreCard, gameOverCardIndex, true);
         }
 
@@ -403,7 +400,7 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
 
     private void AdvanceTurn() {
         currentTurn++;
-        currentTurn = WrapIntValue_(currentTurn, 1, PlayerCount);
+        currentTurn = MathOps.WrapIntValue_(currentTurn, 1, PlayerCount);
     }
 
     /// <summary> Returns the amount of AIPlayer scripts are set up in AIPlayers (in the inspector). </summary>
@@ -532,7 +529,7 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
     }
 
     public void ClearDoubleDownCardInfo() {
-        doubleDownCardType = AcreEvent.None;
+        doubleDownCardType = AcreEvent.Null;
         doubleDownCardStruckByHatchet = false;
     }
 
@@ -540,11 +537,11 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
     public bool IsDoublingDown {
         get {
             switch (doubleDownCardType) {
-                case AcreEvent.StockUtilities:
+                case AcreEvent.Blank:
                     return true;
-                case AcreEvent.TacticalStockpile:
+                case AcreEvent.Redraw:
                     return true;
-                case AcreEvent.FreeAccess:
+                case AcreEvent.FoundUtility:
                     return true;
                 default:
                     return false;
@@ -589,9 +586,9 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
         UtilityShelf targetShelf = Instance.GetPlayerNumberUtilityShelf(_playerNumber);
         if (targetShelf.FirstFlatIndexOfEmptyLocker() < 0) {
             LogError(
-                callingSystemType:  GetType(),
-                message:            $"\nERROR: Utility shelf has no more room!",
-                context:            null
+                GetType(),
+                $"\nERROR: Utility shelf has no more room!",
+                null
             );
             return false;
         }
@@ -647,7 +644,7 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
     public AIPlayer GetNextAIPlayer() {
         int nextTurn = this.currentTurn + 1;
 
-        nextTurn = WrapIntValue_(nextTurn, 1, this.AIPlayers.Length);
+        nextTurn = MathOps.WrapIntValue_(nextTurn, 1, this.AIPlayers.Length);
 
         for (int i = 0; i < this.AIPlayers.Length; i++) {
             if (nextTurn == this.AIPlayers[i].MoveOnTurn) {
@@ -822,14 +819,14 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
             if (
                 currentAIPlayer.GetEnemyCountOfUtilityType(UtilityType.Crowbar) > 0 ||
                 (
-                        currentAIPlayer.GetEnemyCountOfUtilityType(UtilityType.Crowbag) > 0 &&
+                        currentAIPlayer.GetEnemyCountOfUtilityType(UtilityType.Crowbar) > 0 &&
                         rule_AllowStealingCrowbars
                 )
             ) {
                 MaterializeUtilityToPlayer(
                     currentTurn,
                     X_GetRandom(new UtilityType[] {
-                        UtilityType.Crowbar, UtilityType.Crowbag, UtilityType.Firefist
+                        UtilityType.Crowbar, UtilityType.Crowbar, UtilityType.Arson
                     })
                 );
 
@@ -838,7 +835,7 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
                 MaterializeUtilityToPlayer(
                     currentTurn,
                     X_GetRandom(new UtilityType[] {
-                        UtilityType.Crowbar, UtilityType.Firefist
+                        UtilityType.Crowbar, UtilityType.Arson
                     })
                 );
             }
@@ -963,7 +960,7 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
             }
         
         } catch (Exception x) {
-            LogError<GameLogic>($"{x}");
+            DebugConsole.LogError<GameLogic>($"{x}");
         }
     }
 
@@ -991,7 +988,7 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
             FoundUtility_Cleanup();
         
         } catch (Exception x) {
-            LogError<GameLogic>($"{x}");
+            DebugConsole.LogError<GameLogic>($"{x}");
         }
     }
 
@@ -1005,7 +1002,7 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
             }
         
         } catch (Exception x) {
-            LogError<GameLogic>($"{x}");
+            DebugConsole.LogError<GameLogic>($"{x}");
         }
     }
 
@@ -1033,7 +1030,7 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
             }
         
         } catch (Exception x) {
-            LogError<GameLogic>($"{x}");
+            DebugConsole.LogError<GameLogic>($"{x}");
         }
     }
 
@@ -1226,7 +1223,7 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
 
         // Keep on pulling new cards until the deck is exhausted.
         AcreCard buffer;
-        while (cardDeck.TryDrawNextUnusedCard(out buffer, draw:true)) {
+        while (cardDeck.TryDrawNextUnusedCard(out buffer, setActive:true)) {
             this.graveyard.Insert(0, buffer);
         }
 
@@ -1312,7 +1309,7 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
         }
     }
 
-    public void ReplaceCardOnField_V2(AcreCard _acreCard, int _ticks) {
+    public void ReplaceCardOnField_V2(AcreCard _acreCard, int _ticks = 50) {
         StartCoroutine(ReplaceCardOnField_V2_RT(_acreCard, _ticks));
     }
 
@@ -1402,6 +1399,7 @@ public class GameLogic : MonoBehaviour, IForceInitialize {
         Normal = 1,
         Pity = 2,
         Custom = 3,
+        Orange = 4,
     }
 
     [Serializable]

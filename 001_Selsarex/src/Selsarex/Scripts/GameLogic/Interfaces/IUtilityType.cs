@@ -16,6 +16,9 @@ namespace BraleDor
 
 		X_FiremanMask = 8,
 		X_Padlock = 9,
+		X_Re_Roll = 10,
+		X_FlashlightShift = 11,
+		X_None = -1,
 
 	}
 }

@@ -20,6 +20,13 @@ namespace XtraOps
             _source.transform.SetParent(SFXSourcePool.Instance.transform);
         }
 
+        /// <summary>Plays the clip again from its start (a typewriter's tick).</summary>
+        public static void Replay(this AudioSource _source)
+        {
+            _source.Stop();
+            _source.Play();
+        }
+
         /// <summary>Loads the clip's audio data in the background, then plays it (see Playback).</summary>
         public static async UniTask PlaybackAsync(this AudioSource _source, float _startTime = -1f)
         {

@@ -21,5 +21,7 @@ namespace XtraOps
 
         /// <summary>(x, y, z) as (r, g, b), opaque.</summary>
         public static Color ToColor(this Vector3 _rgb) => new Color(_rgb.x, _rgb.y, _rgb.z);
+        /// <summary>Reads "#RRGGBB" or "#RRGGBBAA" (or a colour name); false when _hex is neither.</summary>
+        public static bool TryParseColorFromHex(string _hex, out Color _color) => ColorUtility.TryParseHtmlString(_hex, out _color);
     }
 }

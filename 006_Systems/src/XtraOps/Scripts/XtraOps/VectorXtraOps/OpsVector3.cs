@@ -36,6 +36,13 @@ namespace XtraOps
             return farthest;
         }
 
+        /// <summary>Parses "(x, y, z)" or "x, y, z"; _result is Vector3.zero when _str is not a vector.</summary>
+        public static bool TryParseVector3(string _str, out Vector3 _result)
+        {
+            _result = Vector3.zero;
+            return TryParseVector3(_str, ref _result, false);
+        }
+
         /// <summary>
         /// Parses "x, y, z" or "(x, y, z)" (invariant culture, as Vector3.ToString writes it). _result is left as it
         /// was when _str is not a vector; _logError reports that.
@@ -91,6 +98,7 @@ namespace XtraOps
         // OpsVector3.X(..) calls keep binding to the static form).
 
         public static float DistanceTo(this Vector3 _from, Vector3 _to, bool _extension = true) => DistanceTo(_from, _to);
+        public static float SquareDistanceTo(this Vector3 _from, Vector3 _to) => (_to - _from).sqrMagnitude;
         public static bool TryParseVector3(this string _str, ref Vector3 _result, bool _logError, bool _extension = true) => TryParseVector3(_str, ref _result, _logError);
 
         #endregion

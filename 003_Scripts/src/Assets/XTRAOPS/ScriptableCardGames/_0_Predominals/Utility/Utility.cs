@@ -7,7 +7,6 @@ using ZaltaTix;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Rendering.Universal;
-using UnityEngine.SocialPlatforms;
 using XtraOps;
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
@@ -77,13 +76,13 @@ public partial class Utility : MonoBehaviour, IInteractable
         transform.position = fPosition;
         transform.eulerAngles = fRotation;
         SFXSourcePool.Instance.SpawnSFX(
-            _pos: transform.position,
-            audioSFX: audioSFXes[5],
+            transform.position,
+            audioSFXes[5],
             useSpatialBlend: false);
 
         var as_crowbarRing = SFXSourcePool.Instance.SpawnSFX(
-            _pos: transform.position,
-            audioSFX: audioSFXes[4],
+            transform.position,
+            audioSFXes[4],
             useSpatialBlend: false);
         as_crowbarRing.pitch = audioSFXes[4].pitch + Random.Range(-0.05f, 0.05f);
         
@@ -99,7 +98,7 @@ public partial class Utility : MonoBehaviour, IInteractable
         cinematicRig.ClearParentConstraintSources(NewPlayerController.Instance.gameObject);
 
         NewPlayerController.Instance.LookAtPoint(transform.position,
-            transform.position + CROWBAR_ON_DOOR_LOOK_FROM_LOCAL_POINT, 70, autoResetLookAndRect: false);
+            transform.position + CROWBAR_ON_DOOR_LOOK_FROM_LOCAL_POINT, 70);
         
         SFXSourcePool.Instance.SpawnSFX(
             transform.position,
@@ -128,8 +127,8 @@ public partial class Utility : MonoBehaviour, IInteractable
                 brokenHalf1.transform.SetParent(null);
                 NewPlayerController.Instance.QuickShake(1026, 0.25f, 30);
                 SFXSourcePool.Instance.SpawnSFX(
-                    _pos: transform.position,
-                    audioSFX: audioSFXes[4],
+                    transform.position,
+                    audioSFXes[4],
                     useSpatialBlend: false);
                 as_crowbarRing.pitch = audioSFXes[4].pitch + Random.Range(-0.05f, 0.05f) + 0.5f;
             }
@@ -164,7 +163,7 @@ public partial class Utility : MonoBehaviour, IInteractable
 
     private void InitSpecialCrowbar()
     {
-        if (UtilityType != UtilityType.Firefighter_Crowbar) return;
+        if (UtilityType != UtilityType.Crowbar) return;
 
         if (!GameConfig.Flags.IsFlagSet(GameConfigFlags.IsLucidUI)) return;
 
@@ -179,11 +178,6 @@ public partial class Utility : MonoBehaviour, IInteractable
         var COLORED_MATERIALS = LUCID_MODEL_BURNAWAY.GetComponent<Renderer>().materials;
         additionalObjects[1].GetComponent<Renderer>().materials = COLORED_MATERIALS;
         additionalObjects[2].GetComponent<Renderer>().materials = COLORED_MATERIALS;
-    }
-
-    private void UtilityFunction_Arson(AcreCard _acreCard)
-    {
-        StartCoroutine(UtilityFunction_Arson_RT(_acreCard));
     }
 
     private bool Validate_Arson(AcreCard _acreCard)
@@ -254,46 +248,11 @@ public partial class Utility : MonoBehaviour, IInteractable
     }
 
 
-    private IEnumerator AI_UtilityFunction_Arson_RT(AcreCard _acreCard)
+    private IEnumerator Fireman_FieldCardMatchAction_FireMatchUsed_RT(AcreCard _acreCard)
     {
-        Log("AI_UtilityFunction_Arson_RT()");
-
-        NewPlayerController.Instance.LookAtField();
-
-        for (int i = 0; i < 10; i++)
-        {
-            yield return YieldOps.FixedUpdate;
-        }
-
-        _acreCard.Enable();
-        _acreCard.Use();
-
-
-        var cinematicRig = NewPlayerController.Instance.CinematicRig;
-
-        Vector3 FIELDCARD_ARSON_HOLD_POSITION;
-        if (!cinematicRig.TryGetMetaData("fieldCardArson_holdPosition", out FIELDCARD_ARSON_HOLD_POSITION))
-            yield break;
-
-        Vector3 FIELDCARD_ARSON_HOLD_ROTATION;
-        if (!cinematicRig.TryGetMetaData("fieldCardArson_holdRotation", out FIELDCARD_ARSON_HOLD_ROTATION))
-            yield break;
-
-        _acreCard.Enable();
-        cinematicRig.SmoothConstrainToHand(gameObject, FIELDCARD_ARSON_HOLD_POSITION, FIELDCARD_ARSON_HOLD_ROTATION);
-        cinematicRig.PlayAnimation(2);
-        while (cinematicRig.Animator.GetCurrentAnimatorStateInfo(0).IsName(cinematicRig.AnimationNames[2]))
-            yield return YieldOps.FixedUpdate;
-
-
-        for (var i = 0; i < 100; i++)
-        {
-            yield return YieldOps.FixedUpdate;
-        }
-
+        Log("Fireman_FieldCardMatchAction_FireMatchUsed_RT()");
+        while (!_acreCard.IsFlippingCinematicComplete) yield return YieldOps.FixedUpdate;
         DiscardHeldUtility();
-
-        AI_UtilityFunctionRoutineComplete(true);
     }
 
     private void UtilityFunction_Key(GenericInteractable _genericInteractable)
@@ -353,7 +312,7 @@ public partial class Utility : MonoBehaviour, IInteractable
         NewPlayerController.Instance.gameObject.ClearParentConstraintSources();
 
         NewPlayerController.Instance.LookAtPoint(KEY_UNLOCK_LOOK_AT_POINT,
-            KEY_UNLOCK_LOOK_AT_POINT + KEY_UNLOCK_LOOK_FROM_LOCAL_POINT, 70, autoResetLookAndRect: false);
+            KEY_UNLOCK_LOOK_AT_POINT + KEY_UNLOCK_LOOK_FROM_LOCAL_POINT, 70);
         for (int i = 0; i < GameLogic.Instance.CameraLookAwaitTicks; i++) yield return YieldOps.FixedUpdate;
 
         gameObject.transform.eulerAngles = keyUnlock_initialRotation;
@@ -594,7 +553,7 @@ public partial class Utility : MonoBehaviour, IInteractable
         transform.position = OpsVector3.ClampToRootPosition(
             transform.position,
             NewPlayerController.Instance.transform.position +
-            NewPlayerController.Instance.transform.TransformDirection(PovLocalPosition));
+            NewPlayerController.Instance.transform.TransformDirection(PovLocalPosition), 0.1f);
     }
 
     private void FollowCameraRotation()
