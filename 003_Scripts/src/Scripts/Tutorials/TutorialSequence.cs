@@ -491,17 +491,19 @@ namespace ZaltaTix
 
             UtilityShelf utilShelf = GameLogic.Instance.GetCurrentPlayerUtilityShelf();
             ShelfSlot firstSlotFound = null;
-            if (utilShelf.TryGetFirstLockerContainingUtility(ref firstSlotFound, UtilityType.Water)) { return; } // Player must have NO firearms left.
-            if (utilShelf.TryGetFirstLockerContainingUtility(ref firstSlotFound, UtilityType.Crowbar)) { // Player must have NO tazers left.
-                if (GameLogic.Instance.GetCurrentAIPlayer().GetEnemyCountOfUtilityType(UtilityType.Water) > 0) { // AI must have firearm(s) left.
+#if OTHER_GAME_UTILITIES // Left out: Firearm, Taser and GearWrench are utilities of another game (no UtilityType of this game), so a player never holds one and these checks never return.
+            if (utilShelf.TryGetFirstLockerContainingUtility(ref firstSlotFound, UtilityType.Firearm)) { return; } // Player must have NO firearms left.
+            if (utilShelf.TryGetFirstLockerContainingUtility(ref firstSlotFound, UtilityType.Taser)) { // Player must have NO tazers left.
+                if (GameLogic.Instance.GetCurrentAIPlayer().GetEnemyCountOfUtilityType(UtilityType.Firearm) > 0) { // AI must have firearm(s) left.
                     return; 
                 }
             }
-            if (utilShelf.TryGetFirstLockerContainingUtility(ref firstSlotFound, UtilityType.Arson)) { // Player must have NO gear wrenches left
+            if (utilShelf.TryGetFirstLockerContainingUtility(ref firstSlotFound, UtilityType.GearWrench)) { // Player must have NO gear wrenches left
                 if (aiCards.Length != 0) { // AI must not have any remaining card
                     return;
                 }
             }
+#endif
             
             StartCoroutine(FinalGambitSequence_RT());
         }

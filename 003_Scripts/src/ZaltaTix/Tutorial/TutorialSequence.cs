@@ -213,7 +213,7 @@ namespace ZaltaTix
         [UnityEventCallback]
         public void PlayerVictory_Sequence()
         {
-            StartCoroutine(PlayerVictory_Sequence_RT());
+            StartCoroutine(PlayerDefeatWin_Sequence());
         }
 
         IEnumerator PlayerVictory_Sequence_RT()
