@@ -118,6 +118,12 @@ namespace Selsarex.Tests
             Engine.RunFor(0.4f);
             Assert.False(never.GetAwaiter().GetResult());
             Assert.True(acted);
+
+            bool noTimeout = false;
+            var untimed = UniTaskOps.WaitUntilThenDo(() => ready, () => noTimeout = true).Preserve();
+            Engine.Frames(3);
+            Assert.True(untimed.GetAwaiter().GetResult());
+            Assert.True(noTimeout);
         }
 
         [Fact]

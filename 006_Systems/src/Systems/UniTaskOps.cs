@@ -315,7 +315,7 @@ namespace XtraOps
         {
             try
             {
-                UniTask timeoutTask = UniTask.Delay(TimeSpan.FromSeconds(_timeoutSec), false);
+                UniTask timeoutTask = float.IsPositiveInfinity(_timeoutSec) ? Never() : UniTask.Delay(TimeSpan.FromSeconds(_timeoutSec), false);
                 UniTask waitTask    = UniTask.WaitUntil(_condition, _timing);
             
                 while (!waitTask.Status.IsCompleted() && !timeoutTask.Status.IsCompleted())
