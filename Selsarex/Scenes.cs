@@ -20,6 +20,8 @@ namespace Selsarex
         public static void Register()
         {
             SceneManager.RegisterScene("Boot", BuildBoot);
+            OnlineScenes.Register();                                      // 1 OnlineMenu, 2 OnlineRoom, 3 error (Selsarex/OnlineScenes.cs)
+            // The solo game's scenes (003: the title screen and the solo table) are registered here, after the online ones.
         }
 
         /// <summary>The first scene: the persistent objects of the game.</summary>
@@ -89,7 +91,7 @@ namespace Selsarex
         }
 
         /// <summary>The music player: two AudioSources (the second for overlapping loops) and the game's tracks as blank two-minute clips.</summary>
-        static void BuildMusicManager(AudioMixerGroup music)
+        internal static void BuildMusicManager(AudioMixerGroup music)
         {
             var go = new GameObject("MusicManager");
             var source = go.AddComponent<AudioSource>();

@@ -42,8 +42,12 @@ namespace Unity.Netcode
         /// <summary>Raised when the local client stops; the argument tells whether it was the host.</summary>
         public event Action<bool> OnClientStopped;
 
+        /// <summary>Keeps the manager (a root object) alive through scene loads, as Netcode does by default.</summary>
+        public bool DontDestroy = true;
+
         void Awake()
         {
+            if (DontDestroy && transform.parent == null) DontDestroyOnLoad(gameObject);
             if (Singleton == null) Singleton = this;
             if (NetworkConfig.NetworkTransport == null) NetworkConfig.NetworkTransport = GetComponent<NetworkTransport>();
         }
