@@ -1,5 +1,5 @@
 // Stand-in for Unity's Animator and animation clips (Unity is not available here): nothing is posed,
-// but the played state's time advances with game time (scaled by speed), so code that waits for a clip
+// but the played state (from the next frame on) has its time advance with game time (scaled by speed), so code that waits for a clip
 // to reach a frame or to finish goes on. A state plays the controller's clip of the same name; a state
 // without a clip lasts one second, as an empty Unity state does.
 using System.Linq;
@@ -39,24 +39,52 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public float speed { get; set; } = 1f;
+        public float speed { get => speedValue; set { stateTime = stateTime; speedValue = value; } }
+        float speedValue = 1f;
 
-        string stateName = string.Empty;
-        float stateTime;
+        // The state's time runs with game time from the moment it was set (an Animator is no MonoBehaviour: it gets no
+        // Update). As in Unity, a state asked for with Play starts at the animator's next update (the next frame): until
+        // then the animator reports the state it was in.
+        string current = string.Empty, pending;
+        float pendingNormalizedTime, pendingStartTime;
+        float stateTimeAtSet, timeAtSet;
 
-        AnimationClip CurrentClip => runtimeAnimatorController?.animationClips.FirstOrDefault(c => c != null && c.name == stateName);
+        string stateName
+        {
+            get
+            {
+                if (pending != null && Time.time >= pendingStartTime)
+                {
+                    current = pending;
+                    pending = null;
+                    var clip = CurrentClip;
+                    stateTimeAtSet = pendingNormalizedTime * (clip != null ? clip.length : 1f);
+                    timeAtSet = pendingStartTime;
+                }
+                return current;
+            }
+        }
+
+        float stateTime
+        {
+            get { _ = stateName; return stateTimeAtSet + (Time.time - timeAtSet) * speedValue; }
+            set { _ = stateName; stateTimeAtSet = value; timeAtSet = Time.time; }
+        }
+
+        AnimationClip CurrentClip => runtimeAnimatorController?.animationClips.FirstOrDefault(c => c != null && c.name == current);
 
         public void Play(string stateName) => Play(stateName, -1, 0f);
         public void Play(string stateName, int layer) => Play(stateName, layer, 0f);
         public void Play(string stateName, int layer, float normalizedTime)
         {
-            this.stateName = stateName;
-            var clip = CurrentClip;
-            stateTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime * (clip != null ? clip.length : 1f);
+            pending = stateName;
+            pendingNormalizedTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
+            pendingStartTime = Time.time + Time.deltaTime;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
+            _ = stateName;
             var clip = CurrentClip;
             float length = clip != null ? clip.length : 1f;
             return new AnimatorStateInfo
@@ -71,6 +99,7 @@ namespace UnityEngine
 
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
         {
+            _ = stateName;
             var clip = CurrentClip;
             return clip == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = clip, weight = 1f } };
         }
@@ -85,6 +114,5 @@ namespace UnityEngine
             }
         }
 
-        void Update() => stateTime += Time.deltaTime * speed;
     }
 }

@@ -205,7 +205,14 @@ namespace DalmeTia
         {
             HideDoubleDownPrompt();
             GameLogic.Instance.EndDoubleDownPrompt();
-            if (NetworkOps.IsServer()) GameLogic.Instance.ExecuteCardEffect_Server(this);
+            StartCoroutine(AfterGrant_RT(() => GameLogic.Instance.ExecuteCardEffect_Server(this)));
+        }
+
+        // The server goes on once it has finished granting the request (the next turn gives the input back).
+        IEnumerator AfterGrant_RT(System.Action _server)
+        {
+            yield return null;
+            if (NetworkOps.IsServer()) _server();
             isFlippingCinematicComplete = true;
         }
 
@@ -215,8 +222,7 @@ namespace DalmeTia
             HideDoubleDownPrompt();
             GameLogic.Instance.EndDoubleDownPrompt();
             GameLogic.Instance.SetDoubleDownCardInfo(acreEvent, struckByHatchet);
-            if (NetworkOps.IsServer()) GameLogic.Instance.NextTurn_Server(false);
-            isFlippingCinematicComplete = true;
+            StartCoroutine(AfterGrant_RT(() => GameLogic.Instance.NextTurn_Server(false)));
         }
         #endregion
 
@@ -296,7 +302,9 @@ namespace DalmeTia
             GameLogic.Instance.BeginDoubleDownPrompt();
             if (GameLogic.Instance.IsCurrentPlayerAIPlayer())
             {
-                if (NetworkOps.IsServer()) GameLogic.Instance.GetCurrentAIPlayer().HandleDoubleDown();
+                if (!NetworkOps.IsServer()) return;
+                GameLogic.Instance.SetClientInputState(GameLogic.Instance.CurrentTurnClientId, true);   // the CPU may answer, as a player may
+                GameLogic.Instance.GetCurrentAIPlayer().HandleDoubleDown();
                 return;
             }
             if (!GameLogic.Instance.IsLocalClientsTurn()) return;
