@@ -43,6 +43,7 @@ namespace Selsarex
         {
             var canvas = new GameObject("(Canvas) Debug Console").AddComponent<Canvas>();
             canvas.gameObject.SetActive(false);
+            Object.DontDestroyOnLoad(canvas.gameObject);                  // the console stays through "map"
 
             var scrollRect = Child(canvas.gameObject, "Scroll View").AddComponent<ScrollRect>();
             scrollRect.content = Child(scrollRect.gameObject, "Content").AddComponent<RectTransform>();

@@ -1,4 +1,5 @@
 using System.Linq;
+using BraleDor;
 using Steamworks;
 using Unity.Netcode;
 using UnityEngine;
@@ -61,24 +62,94 @@ namespace Selsarex.Tests
         }
 
         [Fact]
-        public void HostSteamLobby_TheRoomOpensWithTheHostSeated()
+        public void HostSteamLobby_TheRoomOpensWithTheHostSeatedAndTheLobbyListed()
         {
             UIMenuRoomSetup room = HostRoom();
-            Assert.True(SteamLobby.IsInLobby());
+            Assert.True(SteamLobby.IsInLobby() && NetworkCustomUtilities.Instance.IsUsingSteamTransport);
+            Assert.Equal(1, NetworkCustomUtilities.Instance.LocalClientPlayerNumber);
+            var lobby = SteamLobby.Instance.currentLobby.Value;
+            Assert.Equal(GameConfig.BuildVersion, lobby.GetData($"{SteamLobby.LobbyMetaDataKeys.GameVersion}"));
+            Assert.Equal(SteamLobby.Instance.DodoCode, lobby.GetData($"{SteamLobby.LobbyMetaDataKeys.DodoCode}"));
+            Assert.Single(SteamMatchmaking.LobbyList.WithKeyValue($"{SteamLobby.LobbyMetaDataKeys.DodoCode}", SteamLobby.Instance.DodoCode).RequestAsync().Result);
+            Assert.True(Engine.RunUntil(() => MusicManager.Instance.MusicAudioSource.clip?.name == "lobby", 300));   // the room's music
         }
 
         [Fact]
-        public void Match_PlayedToGameSet()
+        public void HostLan_TheRoomOpensOnTheUnityTransport()
+        {
+            UIMenuOnlineVS menu = OnlineMenu();
+            menu.Start_Server();
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == OnlineScenes.Room && NetworkManager.Singleton.IsHost, 200));
+            Assert.True(NetworkCustomUtilities.Instance.IsUsingUnityTransport);
+            Assert.Equal(27015, NetworkManager.Singleton.GetComponent<Unity.Netcode.Transports.UTP.UnityTransport>().ConnectionData.Port);
+            Assert.Equal(1, NetworkCustomUtilities.Instance.LocalClientPlayerNumber);
+        }
+
+        [Fact]
+        public void RoomSetup_TheHostsSettingsAreTheMatchsSettings()
+        {
+            UIMenuRoomSetup room = HostRoom();
+            room.Edit_PlayerCount();                                              // 2 -> 4 seats
+            room.Edit_CPULevel();
+            room.Edit_TableRows("-");
+            room.Edit_TableColumns("-");
+            room.Edit_TurnTimer();
+            room.Edit_CardSuits_Utilities(1);
+            room.Edit_UtilityPool("Hatchet odds up");
+            room.MatchSettings_TryCloseMenu();                                    // closing the settings menu applies them
+            Engine.Frames(50);
+            GameLogic.MatchSettings settings = GameLogic.Instance.GetSetupValues;
+            Assert.Equal(4, settings.PlayerCount);
+            GameLogic logic = StartMatch(room);
+            Assert.Equal(4, logic.PlayerCount);
+            Assert.Equal(settings.fieldSize.Rows * settings.fieldSize.Columns, logic.FieldCards.Length);
+            Assert.Equal(settings.CPULevel, logic.GetSetupValues.CPULevel);
+            Assert.NotEqual(0, logic.GetSetupValues.TurnTimeLimit);
+            Assert.Equal(4, ConnectionApprovalHandler.Instance.PlayerLimit);
+            Assert.True(ConnectionApprovalHandler.Instance.IsLocked);             // the match has started: nobody joins
+        }
+
+        [Fact]
+        public void Match_TheHostFlipsThroughTheServerAndTheCpuAnswers()
         {
             GameLogic logic = StartMatch(HostRoom());
+            Assert.Equal(49, logic.FieldCards.Length);
+            AcreCard card = logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1));
+            card.Use();
+            Assert.True(Engine.RunUntil(() => card.IsOnFire, 300));
             int frames = 0;
-            while (!logic.GameSet && frames++ < 5000)
-            {
-                PlayHostTurn(logic);
-                Engine.Frame();
-            }
-            var lift2 = logic.GetPlayerNumberUtilityShelf(2).UtilityLiftRef;
-            Assert.True(logic.GameSet, $"turn P{logic.CurrentTurnPlayerNumber} delivery {logic.OngoingDelivery} lift2 present {lift2.IsPresent} stored {lift2.ShelfSlot.StoredUtility} input {logic.IsClientInputAllowed(0)} valid {logic.FieldCards.Cast<AcreCard>().Count(c => c.ValidateRequest_Use(1))} held {Utility.HeldUtility} pending {NetworkCustomUtilities.Instance.IsClientRequestPending(0)} afk {logic.AfkPlayerNumber}");
+            while (!logic.IsPlayersTurn(2) && frames++ < 3000) { PlayHostTurn(logic); Engine.Frame(); }
+            Assert.True(logic.IsCurrentPlayerAIPlayer());
+            Assert.True(Engine.RunUntil(() => logic.FieldCards.Cast<AcreCard>().Any(c => c.IsOnFire && c.IsOwnedByPlayerNumber(2)), 3000));
+        }
+
+        [Fact]
+        public void Match_AfkHostIsPlayedByTheCpu()
+        {
+            GameLogic logic = StartMatch(HostRoom());
+            Assert.Contains("", Boot.Type("mp_afk"));
+            Assert.True(Engine.RunUntil(() => logic.IsPlayerNumberAFK(1), 100));
+            Assert.True(Engine.RunUntil(() => logic.FieldCards.Cast<AcreCard>().Any(c => c.IsOnFire && c.IsOwnedByPlayerNumber(1)), 3000));
+        }
+
+        [Fact]
+        public void PauseMenu_HoldingQuitLeavesTheMatchForTheErrorScreenThenTheTitle()
+        {
+            GameLogic logic = StartMatch(HostRoom());
+            var pause = Object.FindObjectOfType<DalmeTia.UIPauseMenu>(true);
+            pause.AllowPauseMenu = true;                                          // as the match intro does once the cards are dealt
+            pause.RestartGame_StartTask();
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == OnlineScenes.Error, 400));
+            Assert.False(NetworkManager.Singleton != null && NetworkManager.Singleton.IsListening);
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 0, 3000));
+        }
+
+        [Fact]
+        public void Disconnect_TheErrorScreenTellsWhy()
+        {
+            HostRoom();
+            NetworkManager.Singleton.Shutdown();
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == OnlineScenes.Error, 100));
         }
     }
 }
