@@ -71,7 +71,7 @@ namespace Selsarex
         }
 
         /// <summary>The SFX pool: a pooled AudioSource prefab and the game's audio mixer with its groups and exposed parameters.</summary>
-        static AudioMixerGroup BuildSFXSourcePool()
+        internal static AudioMixerGroup BuildSFXSourcePool()
         {
             var exposed = new[] { "master.Volume", "music.Volume", "music.Lowpass", "sfx.Volume", "sfxDiegetic.Volume",
                 "sfxDiegeticBoosted.Volume", "sfxNondiegetic.Volume", "sfxIsolated.Volume" };

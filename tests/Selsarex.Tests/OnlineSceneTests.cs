@@ -75,6 +75,45 @@ namespace Selsarex.Tests
         }
 
         [Fact]
+        public void LobbyBrowser_FindsARoomByItsCodeAndTellsWhyItCannotBeJoined()
+        {
+            UIMenuOnlineVS menu = OnlineMenu();
+            Steamworks.Data.Lobby room = SteamMatchmaking.CreateLobbyAsync(4).Result.Value;   // a room in the lobby list
+            string code = StrOps.ToBase33((uint)room.Id.Value);
+            room.SetData($"{SteamLobby.LobbyMetaDataKeys.RoomName}", "Den");
+            room.SetData($"{SteamLobby.LobbyMetaDataKeys.DodoCode}", code);
+            room.SetData($"{SteamLobby.LobbyMetaDataKeys.GameVersion}", GameConfig.BuildVersion);
+            var info = OnlineScenes.Get<TMPro.TextMeshProUGUI>(menu, "lobbyInfoOut");
+            var browser = OnlineScenes.Get<UIScrollViewList>(menu, "lobbyBrowser");
+
+            // The player finds the room by its code (typed in any case) and picks it; the room changes; the player joins.
+            string Join(System.Action _roomChanges)
+            {
+                room.SetJoinable_meta(true);
+                room.SetMaxMembers(4);
+                room.SetData($"{SteamLobby.LobbyMetaDataKeys.GameVersion}", GameConfig.BuildVersion);
+                menu.SetBrowserLobbyCode(code.ToLowerInvariant());
+                menu.UpdateLobbyBrowser();
+                Engine.Frames(5);
+                browser.ListButtons[0].onClick.Invoke();
+                _roomChanges();
+                OnlineScenes.Get<Button>(menu, "joinLobby_Start").onClick.Invoke();
+                Engine.Frames(20);
+                return info.text.ToUpperInvariant();
+            }
+            Assert.Contains("VERSION", Join(() => room.SetData($"{SteamLobby.LobbyMetaDataKeys.GameVersion}", "0.0.1-old")));
+            Assert.Contains("LOCKED", Join(() => room.SetJoinable_meta(false)));
+            Assert.Contains("FULL", Join(() => room.SetMaxMembers(1)));
+            Assert.Contains("ALREADY", Join(() => { }));                          // the stand-in's user made this room
+            Assert.Contains("Den", OnlineScenes.Get<TMPro.TextMeshProUGUI>(menu, "tmpRoomName").text);   // the picked room's name
+
+            menu.SetBrowserLobbyCode("1O");                                        // no such code
+            menu.UpdateLobbyBrowser();
+            Engine.Frames(5);
+            Assert.DoesNotContain(browser.ListButtons, b => b.GetComponentInChildren<TMPro.TextMeshProUGUI>().text.Contains("Den"));
+        }
+
+        [Fact]
         public void HostLan_TheRoomOpensOnTheUnityTransport()
         {
             UIMenuOnlineVS menu = OnlineMenu();
