@@ -163,6 +163,40 @@ namespace Selsarex.Tests
         }
 
         [Fact]
+        public void Match_AGivenHatchetIsFetchedFromItsLockerAndStrikesACard()
+        {
+            GameLogic logic = StartMatch(HostRoom());
+            Assert.Contains("", Boot.Type("mp_give 1 Hatchet"));
+            Locker locker = logic.GetPlayerNumberUtilityShelf(1).Lockers[0, 0];
+            Assert.True(Engine.RunUntil(() => locker.StoredUtility != null, 300));
+            Utility hatchet = locker.StoredUtility;
+            Assert.True(Engine.RunUntil(() => logic.IsClientInputAllowed(0), 300));
+            locker.Use();                                                         // the host opens the locker and takes the hatchet
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility == hatchet, 500));
+            Assert.True(Engine.RunUntil(() => logic.IsClientInputAllowed(0), 500));
+            AcreCard target = logic.FieldCards.Cast<AcreCard>().First(c => !c.IsOnFire && !c.IsTowerCard && c.IsOwnedByPlayerNumber(2));
+            hatchet.ActionRequest_TryExecute(logic.MatrixCoordsOfAcreCard(target), 1);
+            Assert.True(Engine.RunUntil(() => target.StruckByHatchet || target.IsOnFire, 1500));
+            Assert.True(Engine.RunUntil(() => hatchet == null, 1500));            // used up
+        }
+
+        [Fact]
+        public void Match_PlayedToGameSet_TheCinematicPaysOutAndSaves()
+        {
+            UIMenuRoomSetup room = HostRoom();
+            foreach (AIPlayer cpu in GameLogic.Instance.AIPlayers) cpu.Set("useUtilities", false);   // a CPU that only flips cards
+            int credits = SaveData.Instance.UtilityCredits;
+            GameLogic logic = StartMatch(room);
+            int frames = 0;
+            while (!logic.GameSet && frames++ < 20000) { PlayHostTurn(logic); Engine.Frame(); }
+            Assert.True(logic.GameSet);
+            Assert.True(CinematicManager.TryGetUCSPayout(out _, false) == logic.IsLocalClientTeamAlive);   // the last place earns nothing
+            var banner = OnlineScenes.Get<TMPro.TextMeshPro>(TurnIndicator.Instance, "turnIndicatorText");
+            Assert.True(Engine.RunUntil(() => banner.text.ToUpperInvariant().Contains("GAME SET"), 3000), banner.text);   // the game set cinematic
+            if (!logic.IsLocalClientTeamAlive) Assert.Equal(credits, SaveData.Instance.UtilityCredits);
+        }
+
+        [Fact]
         public void Match_AfkHostIsPlayedByTheCpu()
         {
             GameLogic logic = StartMatch(HostRoom());
