@@ -72,6 +72,12 @@ namespace Selsarex.Tests
             Assert.Equal(SteamLobby.Instance.DodoCode, lobby.GetData($"{SteamLobby.LobbyMetaDataKeys.DodoCode}"));
             Assert.Single(SteamMatchmaking.LobbyList.WithKeyValue($"{SteamLobby.LobbyMetaDataKeys.DodoCode}", SteamLobby.Instance.DodoCode).RequestAsync().Result);
             Assert.True(Engine.RunUntil(() => MusicManager.Instance.MusicAudioSource.clip?.name == "lobby", 300));   // the room's music
+
+            var request = new NetworkManager.ConnectionApprovalRequest { ClientNetworkId = 5, Payload = new RequestPayloadInfo(0, 12345, GameConfig.BuildVersion).ToBytes() };
+            var response = new NetworkManager.ConnectionApprovalResponse();
+            NetworkManager.Singleton.ConnectionApprovalCallback(request, response);  // a stranger who is not in the Steam lobby
+            Assert.False(response.Approved);
+            Assert.Equal(ConnectionApprovalHandler.ConnectionResponseReason.CRR_Steam_NotInLobby, ConnectionApprovalHandler.ParseCRR(response.Reason, out _));
         }
 
         [Fact]
