@@ -159,12 +159,15 @@ namespace Selsarex.Tests
         {
             GameLogic logic = StartMatch(HostRoom());
             Assert.Equal(49, logic.FieldCards.Length);
+            var banner = OnlineScenes.Get<TMPro.TextMeshPro>(TurnIndicator.Instance, "turnIndicatorText");
+            Assert.True(Engine.RunUntil(() => banner.text.ToUpperInvariant().Contains("YOUR TURN"), 200), banner.text);   // the turn indicator
             AcreCard card = logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1));
             card.Use();
             Assert.True(Engine.RunUntil(() => card.IsOnFire, 300));
             int frames = 0;
             while (!logic.IsPlayersTurn(2) && frames++ < 3000) { PlayHostTurn(logic); Engine.Frame(); }
             Assert.True(logic.IsCurrentPlayerAIPlayer());
+            Assert.True(Engine.RunUntil(() => banner.text.Contains(NetworkCustomUtilities.Instance.GetPlayerNumberPlayerName(2)), 200), banner.text);
             Assert.True(Engine.RunUntil(() => logic.FieldCards.Cast<AcreCard>().Any(c => c.IsOnFire && c.IsOwnedByPlayerNumber(2)), 3000));
         }
 
