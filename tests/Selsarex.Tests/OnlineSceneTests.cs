@@ -172,6 +172,28 @@ namespace Selsarex.Tests
         }
 
         [Fact]
+        public void Match_TheHostDoublesDownOnARedrawAndIsPaidInUtilities()
+        {
+            GameLogic logic = StartMatch(HostRoom());
+            AcreCard opener = logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1));
+            opener.SetAcreEvent(AcreCard.AcreEvents.Redraw);                     // a shared card: no bet, the host goes again
+            opener.Use();
+            Assert.True(Engine.RunUntil(() => opener.IsOnFire && logic.IsPlayersTurn(1) && logic.IsClientInputAllowed(0), 500));
+            AcreCard first = logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1) && c.IsDoubleDownAllowed());
+            first.SetAcreEvent(AcreCard.AcreEvents.Redraw);                      // the deal's cards, as the seed laid them
+            first.Use();
+            Assert.True(Engine.RunUntil(() => logic.OngoingDoubleDownPrompt && logic.IsClientInputAllowed(0), 500));
+            first.ActionRequest_TryDoubleDown();                                  // the prompt's double-down button
+            Assert.True(Engine.RunUntil(() => logic.IsDoublingDown && logic.IsClientInputAllowed(0), 500));
+            AcreCard second = logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1));
+            second.SetAcreEvent(AcreCard.AcreEvents.FoundUtility);
+            second.Use();                                                         // redraw + utility: the bet pays two utilities
+            UtilityLift lift = logic.GetPlayerNumberUtilityShelf(1).UtilityLiftRef;
+            Assert.True(Engine.RunUntil(() => lift.ShelfSlot.StoredUtility != null, 1000));
+            Assert.True(logic.OngoingDelivery && !logic.IsDoublingDown);
+        }
+
+        [Fact]
         public void Match_AGivenHatchetIsFetchedFromItsLockerAndStrikesACard()
         {
             GameLogic logic = StartMatch(HostRoom());
