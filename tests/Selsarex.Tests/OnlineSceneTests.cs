@@ -212,7 +212,7 @@ namespace Selsarex.Tests
         }
 
         [Fact]
-        public void Match_PlayedToGameSet_TheCinematicPaysOutAndSaves()
+        public void Match_PlayedToGameSet_TheCinematicAndThePayoutRule()
         {
             UIMenuRoomSetup room = HostRoom();
             foreach (AIPlayer cpu in GameLogic.Instance.AIPlayers) cpu.Set("useUtilities", false);   // a CPU that only flips cards
