@@ -20,6 +20,8 @@ namespace Selsarex
         public static void Register()
         {
             SceneManager.RegisterScene("Boot", BuildBoot);
+            OnlineScenes.Register();                                      // 1 OnlineMenu, 2 OnlineRoom, 3 error (Selsarex/OnlineScenes.cs)
+            // The solo game's scenes (003: the title screen and the solo table) are registered here, after the online ones.
         }
 
         /// <summary>The first scene: the persistent objects of the game.</summary>
@@ -41,6 +43,7 @@ namespace Selsarex
         {
             var canvas = new GameObject("(Canvas) Debug Console").AddComponent<Canvas>();
             canvas.gameObject.SetActive(false);
+            Object.DontDestroyOnLoad(canvas.gameObject);                  // the console stays through "map"
 
             var scrollRect = Child(canvas.gameObject, "Scroll View").AddComponent<ScrollRect>();
             scrollRect.content = Child(scrollRect.gameObject, "Content").AddComponent<RectTransform>();
@@ -68,7 +71,7 @@ namespace Selsarex
         }
 
         /// <summary>The SFX pool: a pooled AudioSource prefab and the game's audio mixer with its groups and exposed parameters.</summary>
-        static AudioMixerGroup BuildSFXSourcePool()
+        internal static AudioMixerGroup BuildSFXSourcePool()
         {
             var exposed = new[] { "master.Volume", "music.Volume", "music.Lowpass", "sfx.Volume", "sfxDiegetic.Volume",
                 "sfxDiegeticBoosted.Volume", "sfxNondiegetic.Volume", "sfxIsolated.Volume" };
@@ -89,7 +92,7 @@ namespace Selsarex
         }
 
         /// <summary>The music player: two AudioSources (the second for overlapping loops) and the game's tracks as blank two-minute clips.</summary>
-        static void BuildMusicManager(AudioMixerGroup music)
+        internal static void BuildMusicManager(AudioMixerGroup music)
         {
             var go = new GameObject("MusicManager");
             var source = go.AddComponent<AudioSource>();

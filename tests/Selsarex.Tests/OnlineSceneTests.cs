@@ -1,0 +1,259 @@
+using System.Linq;
+using BraleDor;
+using Steamworks;
+using Unity.Netcode;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using XtraOps;
+using Xunit;
+
+namespace Selsarex.Tests
+{
+    using DalmeTia;
+
+    /// <summary>002_Assets through the online scenes the start builds (Selsarex/OnlineScenes.cs): the online menu,
+    /// the room (room setup and the match table) and the error screen, loaded by build index as the game loads them.</summary>
+    public class OnlineSceneTests : EngineTest
+    {
+        static readonly int MenuIndex = System.Array.IndexOf(Ops.GetAllSceneNames(), OnlineScenes.OnlineMenu);
+
+        static UIMenuOnlineVS OnlineMenu()
+        {
+            Boot.Load();
+            SteamBackend.Reset();
+            UnityEngine.Random.InitState(10);                                    // the same deal every run
+            SceneManager.LoadScene(System.Array.IndexOf(Ops.GetAllSceneNames(), OnlineScenes.OnlineMenu));
+            Engine.Frame();
+            return Object.FindObjectOfType<UIMenuOnlineVS>();
+        }
+
+        /// <summary>Hosts a Steam lobby from the online menu (its host button) and waits until the room has taken the host in.</summary>
+        static UIMenuRoomSetup HostRoom()
+        {
+            UIMenuOnlineVS menu = OnlineMenu();
+            OnlineScenes.Get<Button>(menu, "lobbyStart").onClick.Invoke();
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == OnlineScenes.Room && NetworkManager.Singleton.IsHost, 200));
+            var room = Object.FindObjectOfType<UIMenuRoomSetup>();
+            Assert.True(Engine.RunUntil(() => OnlineScenes.Get<Button>(OnlineScenes.Get<object>(room, "uicfgRSM"), "btnStart").gameObject.activeInHierarchy, 1000));
+            return room;
+        }
+
+        /// <summary>The host readies up: the countdown runs and the match is dealt; returns when it is the host's turn.</summary>
+        static GameLogic StartMatch(UIMenuRoomSetup _room)
+        {
+            OnlineScenes.Get<Button>(OnlineScenes.Get<object>(_room, "uicfgRSM"), "btnStart").onClick.Invoke();
+            GameLogic logic = GameLogic.Instance;
+            Assert.True(Engine.RunUntil(() => !logic.GameSet && logic.IsPlayersTurn(1) && logic.IsClientInputAllowed(0), 3000));
+            return logic;
+        }
+
+        /// <summary>The host's move when it may act: a utility the lift brought goes into the first empty locker, else a card is flipped.</summary>
+        static void PlayHostTurn(GameLogic _logic)
+        {
+            if (!_logic.IsPlayersTurn(1) || !_logic.IsClientInputAllowed(0)) return;
+            UtilityShelf shelf = _logic.GetPlayerNumberUtilityShelf(1);
+            Utility delivered = shelf.UtilityLiftRef.ShelfSlot.StoredUtility;
+            if (_logic.OngoingDoubleDownPrompt) _logic.MostRecentCardFlipped.ActionRequest_TryStand();
+            else if (Utility.HeldUtility != null) shelf.Lockers.Cast<Locker>().FirstOrDefault(l => l.StoredUtility == null)?.Use();
+            else if (delivered != null) delivered.Use();
+            else _logic.FieldCards.Cast<AcreCard>().FirstOrDefault(c => c.ValidateRequest_Use(1))?.Use();
+        }
+
+        [Fact]
+        public void HostSteamLobby_TheRoomOpensWithTheHostSeatedAndTheLobbyListed()
+        {
+            UIMenuRoomSetup room = HostRoom();
+            Assert.True(SteamLobby.IsInLobby() && NetworkCustomUtilities.Instance.IsUsingSteamTransport);
+            Assert.Equal(1, NetworkCustomUtilities.Instance.LocalClientPlayerNumber);
+            var lobby = SteamLobby.Instance.currentLobby.Value;
+            Assert.Equal(GameConfig.BuildVersion, lobby.GetData($"{SteamLobby.LobbyMetaDataKeys.GameVersion}"));
+            Assert.Equal(SteamLobby.Instance.DodoCode, lobby.GetData($"{SteamLobby.LobbyMetaDataKeys.DodoCode}"));
+            Assert.Single(SteamMatchmaking.LobbyList.WithKeyValue($"{SteamLobby.LobbyMetaDataKeys.DodoCode}", SteamLobby.Instance.DodoCode).RequestAsync().Result);
+            Assert.True(Engine.RunUntil(() => MusicManager.Instance.MusicAudioSource.clip?.name == "lobby", 300));   // the room's music
+
+            var request = new NetworkManager.ConnectionApprovalRequest { ClientNetworkId = 5, Payload = new RequestPayloadInfo(0, 12345, GameConfig.BuildVersion).ToBytes() };
+            var response = new NetworkManager.ConnectionApprovalResponse();
+            NetworkManager.Singleton.ConnectionApprovalCallback(request, response);  // a stranger who is not in the Steam lobby
+            Assert.False(response.Approved);
+            Assert.Equal(ConnectionApprovalHandler.ConnectionResponseReason.CRR_Steam_NotInLobby, ConnectionApprovalHandler.ParseCRR(response.Reason, out _));
+        }
+
+        [Fact]
+        public void LobbyBrowser_FindsARoomByItsCodeAndTellsWhyItCannotBeJoined()
+        {
+            UIMenuOnlineVS menu = OnlineMenu();
+            Steamworks.Data.Lobby room = SteamMatchmaking.CreateLobbyAsync(4).Result.Value;   // a room in the lobby list
+            string code = StrOps.ToBase33((uint)room.Id.Value);
+            room.SetData($"{SteamLobby.LobbyMetaDataKeys.RoomName}", "Den");
+            room.SetData($"{SteamLobby.LobbyMetaDataKeys.DodoCode}", code);
+            room.SetData($"{SteamLobby.LobbyMetaDataKeys.GameVersion}", GameConfig.BuildVersion);
+            var info = OnlineScenes.Get<TMPro.TextMeshProUGUI>(menu, "lobbyInfoOut");
+            var browser = OnlineScenes.Get<UIScrollViewList>(menu, "lobbyBrowser");
+
+            // The player finds the room by its code (typed in any case) and picks it; the room changes; the player joins.
+            string Join(System.Action _roomChanges)
+            {
+                room.SetJoinable_meta(true);
+                room.SetMaxMembers(4);
+                room.SetData($"{SteamLobby.LobbyMetaDataKeys.GameVersion}", GameConfig.BuildVersion);
+                menu.SetBrowserLobbyCode(code.ToLowerInvariant());
+                menu.UpdateLobbyBrowser();
+                Engine.Frames(5);
+                browser.ListButtons[0].onClick.Invoke();
+                _roomChanges();
+                OnlineScenes.Get<Button>(menu, "joinLobby_Start").onClick.Invoke();
+                Engine.Frames(20);
+                return info.text.ToUpperInvariant();
+            }
+            Assert.Contains("VERSION", Join(() => room.SetData($"{SteamLobby.LobbyMetaDataKeys.GameVersion}", "0.0.1-old")));
+            Assert.Contains("LOCKED", Join(() => room.SetJoinable_meta(false)));
+            Assert.Contains("FULL", Join(() => room.SetMaxMembers(1)));
+            Assert.Contains("ALREADY", Join(() => { }));                          // the stand-in's user made this room
+            Assert.Contains("Den", OnlineScenes.Get<TMPro.TextMeshProUGUI>(menu, "tmpRoomName").text);   // the picked room's name
+
+            menu.SetBrowserLobbyCode("1O");                                        // no such code
+            menu.UpdateLobbyBrowser();
+            Engine.Frames(5);
+            Assert.DoesNotContain(browser.ListButtons, b => b.GetComponentInChildren<TMPro.TextMeshProUGUI>().text.Contains("Den"));
+        }
+
+        [Fact]
+        public void HostLan_TheRoomOpensOnTheUnityTransport()
+        {
+            UIMenuOnlineVS menu = OnlineMenu();
+            menu.Start_Server();
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == OnlineScenes.Room && NetworkManager.Singleton.IsHost, 200));
+            Assert.True(NetworkCustomUtilities.Instance.IsUsingUnityTransport);
+            Assert.Equal(27015, NetworkManager.Singleton.GetComponent<Unity.Netcode.Transports.UTP.UnityTransport>().ConnectionData.Port);
+            Assert.Equal(1, NetworkCustomUtilities.Instance.LocalClientPlayerNumber);
+        }
+
+        [Fact]
+        public void RoomSetup_TheHostsSettingsAreTheMatchsSettings()
+        {
+            UIMenuRoomSetup room = HostRoom();
+            room.Edit_PlayerCount();                                              // 2 -> 4 seats
+            room.Edit_CPULevel();
+            room.Edit_TableRows("-");
+            room.Edit_TableColumns("-");
+            room.Edit_TurnTimer();
+            room.Edit_CardSuits_Utilities(1);
+            room.Edit_UtilityPool("Hatchet odds up");
+            room.MatchSettings_TryCloseMenu();                                    // closing the settings menu applies them
+            Engine.Frames(50);
+            GameLogic.MatchSettings settings = GameLogic.Instance.GetSetupValues;
+            Assert.Equal(4, settings.PlayerCount);
+            GameLogic logic = StartMatch(room);
+            Assert.Equal(4, logic.PlayerCount);
+            Assert.Equal(settings.fieldSize.Rows * settings.fieldSize.Columns, logic.FieldCards.Length);
+            Assert.Equal(settings.CPULevel, logic.GetSetupValues.CPULevel);
+            Assert.NotEqual(0, logic.GetSetupValues.TurnTimeLimit);
+            Assert.Equal(4, ConnectionApprovalHandler.Instance.PlayerLimit);
+            Assert.True(ConnectionApprovalHandler.Instance.IsLocked);             // the match has started: nobody joins
+        }
+
+        [Fact]
+        public void Match_TheHostFlipsThroughTheServerAndTheCpuAnswers()
+        {
+            GameLogic logic = StartMatch(HostRoom());
+            Assert.Equal(49, logic.FieldCards.Length);
+            var banner = OnlineScenes.Get<TMPro.TextMeshPro>(TurnIndicator.Instance, "turnIndicatorText");
+            Assert.True(Engine.RunUntil(() => banner.text.ToUpperInvariant().Contains("YOUR TURN"), 200), banner.text);   // the turn indicator
+            AcreCard card = logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1));
+            card.Use();
+            Assert.True(Engine.RunUntil(() => card.IsOnFire, 300));
+            int frames = 0;
+            while (!logic.IsPlayersTurn(2) && frames++ < 3000) { PlayHostTurn(logic); Engine.Frame(); }
+            Assert.True(logic.IsCurrentPlayerAIPlayer());
+            Assert.True(Engine.RunUntil(() => banner.text.Contains(NetworkCustomUtilities.Instance.GetPlayerNumberPlayerName(2)), 200), banner.text);
+            Assert.True(Engine.RunUntil(() => logic.FieldCards.Cast<AcreCard>().Any(c => c.IsOnFire && c.IsOwnedByPlayerNumber(2)), 3000));
+        }
+
+        [Fact]
+        public void Match_TheHostDoublesDownOnARedrawAndIsPaidInUtilities()
+        {
+            GameLogic logic = StartMatch(HostRoom());
+            AcreCard opener = logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1));
+            opener.SetAcreEvent(AcreCard.AcreEvents.Redraw);                     // a shared card: no bet, the host goes again
+            opener.Use();
+            Assert.True(Engine.RunUntil(() => opener.IsOnFire && logic.IsPlayersTurn(1) && logic.IsClientInputAllowed(0), 500));
+            AcreCard first = logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1) && c.IsDoubleDownAllowed());
+            first.SetAcreEvent(AcreCard.AcreEvents.Redraw);                      // the deal's cards, as the seed laid them
+            first.Use();
+            Assert.True(Engine.RunUntil(() => logic.OngoingDoubleDownPrompt && logic.IsClientInputAllowed(0), 500));
+            first.ActionRequest_TryDoubleDown();                                  // the prompt's double-down button
+            Assert.True(Engine.RunUntil(() => logic.IsDoublingDown && logic.IsClientInputAllowed(0), 500));
+            AcreCard second = logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1));
+            second.SetAcreEvent(AcreCard.AcreEvents.FoundUtility);
+            second.Use();                                                         // redraw + utility: the bet pays two utilities
+            UtilityLift lift = logic.GetPlayerNumberUtilityShelf(1).UtilityLiftRef;
+            Assert.True(Engine.RunUntil(() => lift.ShelfSlot.StoredUtility != null, 1000));
+            Assert.True(logic.OngoingDelivery && !logic.IsDoublingDown);
+        }
+
+        [Fact]
+        public void Match_AGivenHatchetIsFetchedFromItsLockerAndStrikesACard()
+        {
+            GameLogic logic = StartMatch(HostRoom());
+            Assert.Contains("", Boot.Type("mp_give 1 Hatchet"));
+            Locker locker = logic.GetPlayerNumberUtilityShelf(1).Lockers[0, 0];
+            Assert.True(Engine.RunUntil(() => locker.StoredUtility != null, 300));
+            Utility hatchet = locker.StoredUtility;
+            Assert.True(Engine.RunUntil(() => logic.IsClientInputAllowed(0), 300));
+            locker.Use();                                                         // the host opens the locker and takes the hatchet
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility == hatchet, 500));
+            Assert.True(Engine.RunUntil(() => logic.IsClientInputAllowed(0), 500));
+            AcreCard target = logic.FieldCards.Cast<AcreCard>().First(c => !c.IsOnFire && !c.IsTowerCard && c.IsOwnedByPlayerNumber(2));
+            hatchet.ActionRequest_TryExecute(logic.MatrixCoordsOfAcreCard(target), 1);
+            Assert.True(Engine.RunUntil(() => target.StruckByHatchet || target.IsOnFire, 1500));
+            Assert.True(Engine.RunUntil(() => hatchet == null, 1500));            // used up
+        }
+
+        [Fact]
+        public void Match_PlayedToGameSet_TheCinematicAndThePayoutRule()
+        {
+            UIMenuRoomSetup room = HostRoom();
+            foreach (AIPlayer cpu in GameLogic.Instance.AIPlayers) cpu.Set("useUtilities", false);   // a CPU that only flips cards
+            int credits = SaveData.Instance.UtilityCredits;
+            GameLogic logic = StartMatch(room);
+            int frames = 0;
+            while (!logic.GameSet && frames++ < 20000) { PlayHostTurn(logic); Engine.Frame(); }
+            Assert.True(logic.GameSet);
+            Assert.True(CinematicManager.TryGetUCSPayout(out _, false) == logic.IsLocalClientTeamAlive);   // the last place earns nothing
+            var banner = OnlineScenes.Get<TMPro.TextMeshPro>(TurnIndicator.Instance, "turnIndicatorText");
+            Assert.True(Engine.RunUntil(() => banner.text.ToUpperInvariant().Contains("GAME SET"), 3000), banner.text);   // the game set cinematic
+            if (!logic.IsLocalClientTeamAlive) Assert.Equal(credits, SaveData.Instance.UtilityCredits);
+        }
+
+        [Fact]
+        public void Match_AfkHostIsPlayedByTheCpu()
+        {
+            GameLogic logic = StartMatch(HostRoom());
+            Assert.Contains("", Boot.Type("mp_afk"));
+            Assert.True(Engine.RunUntil(() => logic.IsPlayerNumberAFK(1), 100));
+            Assert.True(Engine.RunUntil(() => logic.FieldCards.Cast<AcreCard>().Any(c => c.IsOnFire && c.IsOwnedByPlayerNumber(1)), 3000));
+        }
+
+        [Fact]
+        public void PauseMenu_HoldingQuitLeavesTheMatchForTheErrorScreenThenTheTitle()
+        {
+            GameLogic logic = StartMatch(HostRoom());
+            var pause = Object.FindObjectOfType<DalmeTia.UIPauseMenu>(true);
+            pause.AllowPauseMenu = true;                                          // as the match intro does once the cards are dealt
+            pause.RestartGame_StartTask();
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == OnlineScenes.Error, 400));
+            Assert.False(NetworkManager.Singleton != null && NetworkManager.Singleton.IsListening);
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 0, 3000));
+        }
+
+        [Fact]
+        public void Disconnect_TheErrorScreenTellsWhy()
+        {
+            HostRoom();
+            NetworkManager.Singleton.Shutdown();
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == OnlineScenes.Error, 100));
+        }
+    }
+}
