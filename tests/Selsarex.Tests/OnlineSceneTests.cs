@@ -11,6 +11,12 @@ using Xunit;
 
 namespace Selsarex.Tests
 {
+    // 003's global classes of the same names would hide the online ones.
+    using AcreCard = DalmeTia.AcreCard;
+    using GameLogic = DalmeTia.GameLogic;
+    using Utility = DalmeTia.Utility;
+    using UtilityShelf = DalmeTia.UtilityShelf;
+
     using DalmeTia;
 
     /// <summary>002_Assets through the online scenes the start builds (Selsarex/OnlineScenes.cs): the online menu,

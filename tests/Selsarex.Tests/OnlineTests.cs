@@ -20,6 +20,11 @@ using Xunit;
 
 namespace Selsarex.Tests
 {
+    // 003's global classes of the same names would hide the online ones.
+    using AcreCard = DalmeTia.AcreCard;
+    using GameLogic = DalmeTia.GameLogic;
+    using Utility = DalmeTia.Utility;
+
     // Inside the namespace, so that DalmeTia's classes win over ZaltaTix's global ones of the same name.
     using DalmeTia;
     using CRR = DalmeTia.ConnectionApprovalHandler.ConnectionResponseReason;
