@@ -19,7 +19,11 @@ namespace Selsarex
     {
         public static void Register()
         {
-            SceneManager.RegisterScene("Boot", BuildBoot);
+            // 0: the game's first scene, where every SceneLoadClean(0) returns (003 after an ending or a restart, 002 from
+            // its menus): the persistent objects, then the title screen over the solo table (Selsarex/SoloScenes.cs).
+            SceneManager.RegisterScene("Selsarex", () => { BuildBoot(); SoloScenes.BuildSolo(); });
+            // 1...: the online scenes (the lobby at NetworkCustomUtilities.lobbySceneBuildIndex = 1) go here, in build order.
+            SceneManager.RegisterScene("Boot", BuildBoot);   // the persistent objects alone, loaded by name
         }
 
         /// <summary>The first scene: the persistent objects of the game.</summary>
