@@ -43,10 +43,13 @@ namespace Selsarex
                 var host = BuildHost(hostField);
                 var player = new GameObject("Player (AI seat)").AddComponent<AIPlayer>()
                     .Set("teamNumber", 1).Set("moveOnTurn", (byte)1).Set("fieldBounds", playerField);
+                player.Set("cinematicRig", Rig(player.gameObject, "Player CinematicRig"));
 
-                var playerShelf = Shelf("PlayerShelf", new Vector3(0, 0, -3));
+                var playerShelf = Shelf("PlayerShelf", new Vector3(-6, 0, -1));
                 var hostShelf = Shelf("HostShelf", new Vector3(0, 0, 9));
-                var lift = Child(playerShelf.gameObject, "UtilityLift").AddComponent<UtilityLift>();
+                var lift = Lift(playerShelf);
+                Interactable("Trash Bin", "DISCARD UTILITY", new Vector3(-4, 0, -2.5f));
+                Lift(hostShelf);
 
                 var game = new GameObject("GameLogic").AddComponent<GameLogic>()
                     .Set("cardDeck", new GameObject("CardDeck").AddComponent<CardDeck>().Set("acreCardPrefab", CardPrefab()))
@@ -57,13 +60,14 @@ namespace Selsarex
                     .Set("aIPlayers", new[] { player, host })
                     .Set("utilityShelves", new List<UtilityShelf> { playerShelf, hostShelf });
 
-                var controller = BuildPlayer(lift);
+                var exitStation = Station("Exit Camera", new Vector3(0, 3, -4), new Vector3(0, 2, -10));
+                var controller = BuildPlayer(lift, exitStation).Set("cinematicRig", player.CinematicRig);
                 new GameObject("ForestFireManager").AddComponent<ForestFireManager>();
                 new GameObject("Dialogue").AddComponent<Dialogue>();
                 new GameObject("ShopDeck").AddComponent<ShopDeck>();
                 new GameObject("DoorLockedSequence").AddComponent<DoorLockedSequence>();
                 var sequence = new GameObject("TutorialSequence").AddComponent<TutorialSequence>();
-                sequence.transform.position = controller.transform.position;   // the intro starts when the player is in its trigger radius
+                sequence.transform.position = exitStation.transform.position;   // the intro starts when the player's camera is back at the exit
                 BuildTitleScreen(sequence);
                 ScenePlaceholders(boot);
             }
@@ -82,7 +86,46 @@ namespace Selsarex
             multiplayerEnd.AddListener(() => SceneManager.LoadScene(1));
             var redEye = new GameObject("tRedEye");
             redEye.AddComponent<AudioSource>();
-            _sequence.Set("titleScreenUI", canvas).Set("tRedEye", redEye).Set("OnStartMultiplayer_RT_End", multiplayerEnd);
+            _sequence.Set("uiNotification", BuildNotification(Glyphs()))
+                .Set("tableTrigger", Interactable("Table Trigger", "TABLE\nPut the deck down.", new Vector3(0, 0.2f, -1.2f), null, false).gameObject)
+                .Set("prop_tableDeck", Interactable("Table Deck", "DECK\nCut the deck.", new Vector3(0, 0.2f, -1.2f), _sequence.CutShuffle_Sequence, false).gameObject);
+            var victorySetPiece = Engine.Prefab("Title Screen Victory Set Piece", p =>
+                Child(p, "roadSign.003").AddComponent<MeshRenderer>().sharedMaterials = new[] { new Material("Road Sign") });
+            _sequence.Set("titleScreenUI", canvas).Set("titleScreenVictory_setPiece", victorySetPiece).Set("tRedEye", redEye).Set("OnStartMultiplayer_RT_End", multiplayerEnd);
+        }
+
+        /// <summary>The input glyphs the prompts inject: the Use action's key on each device.</summary>
+        static InputActionGlyphsTable Glyphs()
+        {
+            var table = ScriptableObject.CreateInstance<InputActionGlyphsTable>().Set("inputGlyphInjectionCommands", new[] { "InputGlyph.Use" });
+            table.InputDeviceGlyphs["Use.Keyboard"] = "[E]";
+            table.InputDeviceGlyphs["Use.Mouse"] = "[LMB]";
+            table.InputDeviceGlyphs["Use.XInput"] = "(A)";
+            return table;
+        }
+
+        /// <summary>The title's notification screen (unlocks, pity level, the utility-credit score counter with its pool of deposit texts).</summary>
+        static UINotification BuildNotification(InputActionGlyphsTable _glyphs)
+        {
+            var screen = new GameObject("(Canvas) Notification");
+            screen.AddComponent<Canvas>();
+            screen.SetActive(false);
+            var popup = Engine.Prefab("Deposit Text", p => { p.AddComponent<RectTransform>(); Ui<TextMeshProUGUI>(p, "Text"); });
+            var pool = Child(screen, "Deposit Text Pool").AddComponent<GameObjectPool>().Set("prefab", popup).Set("size", 2);
+            var counter = Ui<UIScoreCounter>(screen, "Score Counter").Set("tmpUGUI", Ui<TextMeshProUGUI>(screen, "Score")).Set("tmpPool", pool);
+            var sound = Child(screen, "Notification SFX").AddComponent<AudioSFXSource>();
+            return screen.AddComponent<UINotification>()
+                .Set("sfxSrcNotification", sound).Set("tmpNotification", Ui<TextMeshProUGUI>(Ui<RectTransform>(screen, "Message Panel").gameObject, "Message"))
+                .Set("tmpInputPrompt", Ui<TextMeshProUGUI>(screen, "Prompt")).Set("imgBlackout", Ui<Image>(screen, "Blackout"))
+                .Set("inputActionGlyphsTable", _glyphs).Set("uiScoreCounter", counter)
+                .Set("backgrounds", Enumerable.Range(0, 3).Select(i => Ui<Image>(screen, $"Background {i}").gameObject).ToArray());
+        }
+
+        static T Ui<T>(GameObject _parent, string _name) where T : Component
+        {
+            var go = Child(_parent, _name);
+            go.AddComponent<RectTransform>();
+            return go.TryGetComponent(out T existing) ? existing : go.AddComponent<T>();
         }
 
         static Button Button(string _name, GameObject _parent)
@@ -97,13 +140,25 @@ namespace Selsarex
         {
             var host = new GameObject("Host");
             host.transform.position = new Vector3(0, 0, 8);
-            var rig = Child(host, "CinematicRig").AddComponent<CinematicRig>();
+            var rig = Rig(host, "CinematicRig");
             return host.AddComponent<AIPlayer>()
                 .Set("teamNumber", 2).Set("fieldBounds", _field).Set("cinematicRig", rig);
         }
 
+        /// <summary>A cinematic rig (root, head, hands) whose Animator plays its numbered animations (blank one-second states, no SFX queued).</summary>
+        static CinematicRig Rig(GameObject _owner, string _name)
+        {
+            var rig = Child(_owner, _name);
+            var animations = Enumerable.Range(0, 16).Select(i => new AnimationClipSfxQueue_KVP { key = $"anim_{i:00}", value = new AnimationClipSfxQueue[0] }).ToArray();
+            return rig.AddComponent<CinematicRig>()
+                .Set("root", Child(rig, "Root").transform).Set("head", Child(rig, "Head").transform)
+                .Set("handR", Child(rig, "HandR").transform).Set("handL", Child(rig, "HandL").transform)
+                .Set("animator", rig.AddComponent<Animator>()).Set("props", new[] { Child(rig, "Prop") })
+                .Set("animationClipSfxQueue_KVPs", animations);
+        }
+
         /// <summary>The player: the camera with NewPlayerController, its PlayerInput and the restart UI.</summary>
-        static NewPlayerController BuildPlayer(UtilityLift _lift)
+        static NewPlayerController BuildPlayer(UtilityLift _lift, Camera _exitStation)
         {
             var go = new GameObject("Player Camera");
             go.transform.position = new Vector3(0, 6, -4);
@@ -114,6 +169,7 @@ namespace Selsarex
             var asset = ScriptableObject.CreateInstance<InputActionAsset>();
             var map = asset.AddActionMap("Player");
             foreach (var (action, type, binding) in playerActions) map.AddAction(action, type, binding);
+            map.FindAction("Use").AddBinding("<Keyboard>/e");
             input.actions = asset;
             foreach (var e in input.actionEvents)
             {
@@ -122,8 +178,24 @@ namespace Selsarex
                 e.AddListener(new UnityAction<InputAction.CallbackContext>(handler));
             }
             var exit = Child(go, "(Canvas) Restart Game").AddComponent<ExitGameController>();
-            controller.Set("cursorCamera", camera).Set("exitGameController", exit);
+            controller.Set("cursorCamera", camera).Set("exitGameController", exit)
+                .Set("titleCamera", Station("Title Camera", new Vector3(0, 8, -12), new Vector3(0, 2, 0)))
+                .Set("titleCameraAlt", Station("Title Camera Alt", new Vector3(4, 8, -12), new Vector3(0, 2, 0)))
+                .Set("fieldCamera", Station("Field Camera", new Vector3(0, 6, -4), new Vector3(0, 0, 3)))
+                .Set("utilityShelfCamera", Station("Utility Shelf Camera", new Vector3(-5, 4, -4), new Vector3(-5, 0, -1)))
+                .Set("utilityLiftCamera", Station("Utility Lift Camera", new Vector3(-5, 4, -4), new Vector3(-6, 0, -2.5f)))
+                .Set("exitCamera", _exitStation);
             return controller;
+        }
+
+        /// <summary>A station the player's camera moves to: a disabled camera placed and aimed.</summary>
+        static Camera Station(string _name, Vector3 _position, Vector3 _lookAt)
+        {
+            var station = new GameObject(_name).AddComponent<Camera>();
+            station.enabled = false;
+            station.transform.position = _position;
+            station.transform.LookAt(_lookAt);
+            return station;
         }
 
         /// <summary>The deck's card: a card mesh with its two material slots, the highlight, its gamepad focus and outline.</summary>
@@ -140,13 +212,33 @@ namespace Selsarex
                 .Set("outlineFlashing", card.AddComponent<OutlineFlashing>().Set("outlineRef", outline)));
         });
 
+        /// <summary>The text of the GenericInteractables a utility reacts to (its validDesc), by type.</summary>
+        static readonly Dictionary<UtilityType, string> validDescs = new Dictionary<UtilityType, string>
+        {
+            [UtilityType.X_Deck] = "TABLE", [UtilityType.X_Key] = "DOOR", [UtilityType.X_FiremanMask] = "MASK",
+        };
+
         static GameObject UtilityPrefab(UtilityType _type) => Engine.Prefab(_type.ToString(), u =>
         {
-            u.AddComponent<BoxCollider>();
-            Placeholders(u.AddComponent<Utility>().Set("utilityType", _type));
+            u.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
+            Placeholders(u.AddComponent<Utility>().Set("utilityType", _type).Set("_desc", _type.ToString().Replace("X_", "").ToUpper())
+                .Set("validDesc", validDescs.TryGetValue(_type, out var valid) ? valid : ""));
         });
 
-        /// <summary>A player's shelf of 2 x 3 lockers (spawned at Start) and the prefabs of its utilities.</summary>
+        /// <summary>A clickable thing of the scene: a GenericInteractable with its text and a collider, its OnUse handing on to _onUse.</summary>
+        static GenericInteractable Interactable(string _name, string _desc, Vector3 _position, UnityAction _onUse = null, bool _active = true)
+        {
+            var go = new GameObject(_name);
+            go.transform.position = _position;
+            go.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
+            var interactable = go.AddComponent<GenericInteractable>().Set("_desc", _desc).Set("_state", UseState.Ready);
+            interactable.OnUse = new UnityEvent();
+            if (_onUse != null) interactable.OnUse.AddListener(_onUse);
+            go.SetActive(_active);
+            return interactable;
+        }
+
+        /// <summary>A player's shelf of 2 x 3 lockers (spawned at Start) and the prefabs of each UtilityType it delivers.</summary>
         public static UtilityShelf Shelf(string _name, Vector3 _position)
         {
             var locker = Engine.Prefab("Locker", l =>
@@ -159,6 +251,7 @@ namespace Selsarex
             {
                 Barrel = UtilityPrefab(UtilityType.X_BearTrap), Chainsaw = UtilityPrefab(UtilityType.Hatchet), Spyglass = UtilityPrefab(UtilityType.Spyglass),
                 Water = UtilityPrefab(UtilityType.Water), Cuffs = UtilityPrefab(UtilityType.Crowbar), Arson = UtilityPrefab(UtilityType.Arson),
+                Key = UtilityPrefab(UtilityType.X_Key), Deck = UtilityPrefab(UtilityType.X_Deck), FiremanMask = UtilityPrefab(UtilityType.X_FiremanMask),
             };
             var shelf = new GameObject(_name).AddComponent<UtilityShelf>()
                 .Set("ShelfSlotPrefab", locker).Set("utilityPrefabs", prefabs)
@@ -167,11 +260,36 @@ namespace Selsarex
             return Placeholders(shelf);
         }
 
+        /// <summary>A shelf's delivery lift: its own locker (the utility rides in it), the dismiss button, the false wall and the
+        /// interior's two materials; closed below the shelf, open beside its lockers (lockers lie in a 3 x 2 grid from the shelf's position along x and z).</summary>
+        static UtilityLift Lift(UtilityShelf _shelf)
+        {
+            var go = Child(_shelf.gameObject, "UtilityLift");
+            var lift = go.AddComponent<UtilityLift>();
+            var locker = Child(go, "Lift Locker");
+            locker.AddComponent<BoxCollider>();
+            locker.AddComponent<GamepadNav>();
+            locker.AddComponent<ShelfSlot>().Set("doorModel", Child(locker, "Door"));
+            var dismiss = Child(go, "Dismiss Button");
+            dismiss.transform.localPosition = new Vector3(0, 0.6f, 0);
+            dismiss.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.2f, 0.3f);
+            var button = dismiss.AddComponent<GenericInteractable>();
+            button.OnUse = new UnityEvent();
+            button.OnUse.AddListener(lift.Dismiss);
+            var renderer = Child(go, "Interior").AddComponent<MeshRenderer>();
+            var baseMat = new Material("Lift Interior");
+            renderer.sharedMaterials = new[] { baseMat };
+            return lift.Set("shelfSlot", locker.GetComponent<ShelfSlot>()).Set("dismissButton", button)
+                .Set("positionClosed", new Vector3(0, -3, -1.5f)).Set("positionOpen", new Vector3(0, 0, -1.5f))
+                .Set("mainRenderer", renderer).Set("baseMat", baseMat).Set("darkMat", new Material("Lift Interior Dark"));
+        }
+
         static Collider Box(GameObject _parent, string _name, Vector3 _position, Vector3 _size)
         {
             var box = Child(_parent, _name).AddComponent<BoxCollider>();
             box.transform.position = _position;
             box.size = _size;
+            box.isTrigger = true;   // a player's half of the field: clicks go through it to the cards
             return box;
         }
 
@@ -240,6 +358,7 @@ namespace Selsarex
                 var element = Child(Child(_owner, _name + " (parent)"), _name);   // code may switch a UI element's parent
                 if (typeof(Graphic).IsAssignableFrom(made)) element.AddComponent<RectTransform>();
                 var component = element.AddComponent(made);
+                if (component is Renderer renderer) renderer.sharedMaterials = new[] { new Material(_name) };
                 if (component is Button button)
                 {
                     button.gameObject.AddComponent<UnityEngine.EventSystems.EventTrigger>();

@@ -42,7 +42,8 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
 
         string stateName = string.Empty;
-        float stateTime;
+        float startTime, playedAt;
+        float stateTime => startTime + (Time.time - playedAt) * speed;   // an Animator is a Behaviour: the frame loop sends it no Update
 
         AnimationClip CurrentClip => runtimeAnimatorController?.animationClips.FirstOrDefault(c => c != null && c.name == stateName);
 
@@ -52,7 +53,8 @@ namespace UnityEngine
         {
             this.stateName = stateName;
             var clip = CurrentClip;
-            stateTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime * (clip != null ? clip.length : 1f);
+            startTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime * (clip != null ? clip.length : 1f);
+            playedAt = Time.time;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -84,7 +86,5 @@ namespace UnityEngine
                 return hash;
             }
         }
-
-        void Update() => stateTime += Time.deltaTime * speed;
     }
 }

@@ -1,6 +1,7 @@
 using System.Linq;
 using BraleDor;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -12,16 +13,75 @@ namespace Selsarex.Tests
     /// <summary>003 through the solo scene the start builds (build index 0): title screen, round against the Host, endings.</summary>
     public class SoloSceneTests : EngineTest
     {
-        /// <summary>Loads scene 0 as the start does and runs its first frames (the objects' Start).</summary>
+        /// <summary>A first start: no saved progress (the file is removed and the loaded copy forgotten).</summary>
+        public SoloSceneTests()
+        {
+            System.IO.File.Delete(System.IO.Path.Combine(Application.persistentDataPath, "SaveData.json"));
+            typeof(SaveData).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        }
+
+        /// <summary>Loads scene 0 as the start does and runs until the title screen shows (past the first start's notifications).</summary>
         static TutorialSequence Title()
         {
+            GameLogic.Ending = GameLogic.Endings.None;   // as a new process starts
             Boot.Load();
             SceneManager.LoadScene(0);
-            Engine.Frames(3);
+            Assert.True(RunPressing(() => TitleButton("Start Game")?.gameObject.activeInHierarchy == true, 3000), RunningCoroutines());
             return TutorialSequence.Instance;
         }
 
-        static Button TitleButton(string _name) => Object.FindObjectsOfType<Button>(true).First(b => b.name == "(Button) " + _name);
+        /// <summary>Runs frames until the condition holds, the player pressing Use (E) every second (continuing prompts and dialogue).</summary>
+        static bool RunPressing(System.Func<bool> _condition, int _maxFrames) => Engine.RunUntil(() =>
+        {
+            if (Time.frameCount % 25 == 0) InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.E], Time.frameCount % 50 == 0 ? 1f : 0f);
+            return _condition();
+        }, _maxFrames);
+
+        static string RunningCoroutines()
+        {
+            var list = (System.Collections.IList)typeof(Engine).GetField("coroutines", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            var sb = new System.Text.StringBuilder();
+            foreach (var c in list)
+            {
+                var t = c.GetType(); var f = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                var stack = (System.Collections.IEnumerable)t.GetField("stack", f).GetValue(c);
+                sb.Append($"[{t.GetField("owner", f).GetValue(c)} {t.GetField("done", f).GetValue(c)} {t.GetField("waitingOn", f).GetValue(c)}: ");
+                foreach (var e in stack) sb.Append(e.GetType().Name + "@" + e.GetType().GetField("<>1__state", f | System.Reflection.BindingFlags.Public)?.GetValue(e) + " < ");
+                sb.Append("] ");
+            }
+            return Application.persistentDataPath + " " + sb.ToString();
+        }
+
+        /// <summary>Once the player has input, the player points the cursor at _target and presses Use (E) (the Use action, raycast from the player's camera).</summary>
+        static void Click(Component _target)
+        {
+            Assert.True(Engine.RunUntil(() => NewPlayerController.Instance.InputAllowed, 500), "no input");
+            NewPlayerController.Instance.SetCursorToWorldPoint(_target.transform.position);
+            InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.E], 0f);
+            Engine.Frame();
+            InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.E], 1f);
+            Engine.Frame();
+            InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.E], 0f);
+            Engine.Frame();
+        }
+
+        /// <summary>From the title: starts the game, takes the deck the lift brings and throws it in the bin (the tutorial's short way), the Host deals.</summary>
+        static GameLogic DealtRound()
+        {
+            Title();
+            TitleButton("Start Game").onClick.Invoke();
+            var lift = GameLogic.Instance.GetPlayerNumberUtilityShelf(1).UtilityLiftRef;
+            Assert.True(RunPressing(() => lift.ShelfSlot.StoredUtility != null && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());
+            Click(lift.ShelfSlot.StoredUtility);
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility != null, 300), RunningCoroutines());
+            Assert.Equal(UtilityType.X_Deck, Utility.HeldUtility.UtilityType);
+            var bin = Object.FindObjectsOfType<GenericInteractable>().First(g => g.Desc == "DISCARD UTILITY");
+            Click(bin);
+            Assert.True(RunPressing(() => GameLogic.Instance.FieldCards.Length == 49, 5000), RunningCoroutines());
+            return GameLogic.Instance;
+        }
+
+        static Button TitleButton(string _name) => Object.FindObjectsOfType<Button>(true).FirstOrDefault(b => b.name == "(Button) " + _name);
 
         [Fact]
         public void TitleScreen_ExitButtonQuits()
@@ -41,14 +101,11 @@ namespace Selsarex.Tests
             Assert.Equal(UtilityType.Hatchet, GameLogic.Instance.GetPlayerNumberUtilityShelf(2).Lockers[0, 0].StoredUtility.UtilityType);
         }
 
-        [Fact(Skip = "The intro does not reach the deal yet: the score-counter notification's and the tutorial's scene objects are still to be wired")]
-        public void StartGame_DealsTheBoard()
+        [Fact]
+        public void StartGame_TheDeckIsThrownAway_HostDealsTheBoard()
         {
-            Title();
-            TitleButton("Start Game").onClick.Invoke();
-            Assert.True(Engine.RunUntil(() => GameLogic.Instance.FieldCards.Length == 49, 5000), $"frame {Time.frameCount}");
+            DealtRound();
             Assert.True(GameLogic.Instance.FieldCards[6, 3].IsVictoryCard() && GameLogic.Instance.FieldCards[0, 3].IsGameOverCard());
-            System.Console.WriteLine($"dealt at frame {Time.frameCount}");
         }
     }
 }
