@@ -53,16 +53,25 @@ namespace Selsarex
 
                 var game = new GameObject("GameLogic").AddComponent<GameLogic>()
                     .Set("cardDeck", new GameObject("CardDeck").AddComponent<CardDeck>().Set("acreCardPrefab", CardPrefab()))
-                    .Set("cardOffset", new Vector2(1, 1))
+                    .Set("cardOffset", new Vector2(1, 1)).Set("fieldRotation", new Vector3(90, 0, 0))   // 7 x 7 cards on the table, rows along z
                     .Set("openingCardPositions", new[] { new MatrixCoordinates(0, 2), new MatrixCoordinates(0, 4), new MatrixCoordinates(6, 2), new MatrixCoordinates(6, 4) })
                     .Set("victoryCardIndex", 45).Set("gameOverCardIndex", 3)
                     .Set("playerFieldBounds", new List<Collider> { playerField, hostField })
                     .Set("aIPlayers", new[] { player, host })
                     .Set("utilityShelves", new List<UtilityShelf> { playerShelf, hostShelf });
+                game.transform.position = new Vector3(0, 0, 3);   // the field's centre: the player's rows 0-3 (z 0-3), the Host's 3-6
 
                 var exitStation = Station("Exit Camera", new Vector3(0, 3, -4), new Vector3(0, 2, -10));
                 var controller = BuildPlayer(lift, exitStation).Set("cinematicRig", player.CinematicRig);
-                new GameObject("ForestFireManager").AddComponent<ForestFireManager>();
+                new GameObject("ForestFireManager").AddComponent<ForestFireManager>()   // the field's fires, spawned at Start around the player's tower card
+                    .Set("setupOnStart", true).Set("originAcreIndex", 3).Set("fireOffset", new Vector2(1, 1))
+                    .Set("acreFirePrefab", Engine.Prefab("Acre Fire", f =>
+                    {
+                        f.AddComponent<ParticleSystem>();
+                        var loop = f.AddComponent<AudioSource>();
+                        loop.clip = AudioClip.Create("Fire Loop", 44100 * 10, 1, 44100, false);
+                        loop.loop = true;
+                    }));
                 new GameObject("Dialogue").AddComponent<Dialogue>();
                 new GameObject("ShopDeck").AddComponent<ShopDeck>();
                 new GameObject("DoorLockedSequence").AddComponent<DoorLockedSequence>();
@@ -91,7 +100,8 @@ namespace Selsarex
                 .Set("prop_tableDeck", Interactable("Table Deck", "DECK\nCut the deck.", new Vector3(0, 0.2f, -1.2f), _sequence.CutShuffle_Sequence, false).gameObject);
             var victorySetPiece = Engine.Prefab("Title Screen Victory Set Piece", p =>
                 Child(p, "roadSign.003").AddComponent<MeshRenderer>().sharedMaterials = new[] { new Material("Road Sign") });
-            _sequence.Set("titleScreenUI", canvas).Set("titleScreenVictory_setPiece", victorySetPiece).Set("tRedEye", redEye).Set("OnStartMultiplayer_RT_End", multiplayerEnd);
+            _sequence.Set("dealStackOnFrames", new[] { 6, 12, 18, 24, 30, 36, 42 })   // the Host's deal animation puts down a column on each
+                .Set("titleScreenUI", canvas).Set("titleScreenVictory_setPiece", victorySetPiece).Set("tRedEye", redEye).Set("OnStartMultiplayer_RT_End", multiplayerEnd);
         }
 
         /// <summary>The input glyphs the prompts inject: the Use action's key on each device.</summary>
@@ -204,10 +214,15 @@ namespace Selsarex
             card.AddComponent<MeshRenderer>().sharedMaterials = new[] { new Material("Card Back"), new Material("Card Face") };
             var highlight = Child(card, "Highlight");
             highlight.AddComponent<SpriteRenderer>();
-            card.AddComponent<BoxCollider>();
+            card.AddComponent<BoxCollider>().size = new Vector3(0.7f, 0.05f, 0.9f);
             card.AddComponent<GamepadNav>();
             var outline = card.AddComponent<Outline>();
-            Placeholders(card.AddComponent<AcreCard>()
+            var acreCard = card.AddComponent<AcreCard>();
+            Placeholders(acreCard
+                .Set("giDoubleDown", CardButton(card, "Double Down", new Vector3(-0.25f, 0.3f, -0.3f), acreCard.CinematicDoubleDown))
+                .Set("giStand", CardButton(card, "Stand", new Vector3(0.25f, 0.3f, -0.3f), acreCard.CinematicStand))
+                .Set("_lookFromLocalPoint", new Vector3(0.5f, 2.5f, -2f)).Set("peer_lookFromLocalPoint", new Vector3(0, 1.5f, -1f))   // the camera's view of a flip
+                .Set("doubleDownResultText", ResultText(card))
                 .Set("highlight", highlight)
                 .Set("outlineFlashing", card.AddComponent<OutlineFlashing>().Set("outlineRef", outline)));
         });
@@ -217,6 +232,31 @@ namespace Selsarex
         {
             [UtilityType.X_Deck] = "TABLE", [UtilityType.X_Key] = "DOOR", [UtilityType.X_FiremanMask] = "MASK",
         };
+
+        /// <summary>The shaking text over a card that shows a double down's payout (STAND, SINGLE, JACKPOT, BUST ...).</summary>
+        static TextMeshPro ResultText(GameObject _card)
+        {
+            var go = Child(_card, "Double Down Result Text");
+            var rect = go.AddComponent<RectTransform>();
+            var text = go.AddComponent<TextMeshPro>();
+            go.AddComponent<UIShake>().Set("ui_target", rect);
+            return text;
+        }
+
+        /// <summary>One of a card's two double-down buttons (inactive until the card prompts), over the card's near edge.</summary>
+        static GenericInteractable CardButton(GameObject _card, string _name, Vector3 _localPosition, UnityAction _onUse)
+        {
+            var button = Child(_card, $"(Button) {_name}");
+            button.transform.localPosition = _localPosition;
+            button.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.1f, 0.2f);
+            button.AddComponent<GamepadNav>();
+            var interactable = button.AddComponent<GenericInteractable>().Set("_desc", _name.ToUpper());
+            interactable.OnUse = new UnityEvent();
+            interactable.OnUse.AddListener(_onUse);
+            interactable.State = UseState.Inactive;   // shown, enabled and made ready by the card's prompt
+            interactable.enabled = false;
+            return interactable;
+        }
 
         static GameObject UtilityPrefab(UtilityType _type) => Engine.Prefab(_type.ToString(), u =>
         {

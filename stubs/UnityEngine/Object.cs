@@ -168,6 +168,8 @@ namespace UnityEngine
                 case null: return null;
                 case Object o: return map.TryGetValue(o, out var m) ? m : o;
                 case string _: return v;
+                case Delegate d when d.Target is Object t && map.TryGetValue(t, out var mt):   // a listener wired to the copied object calls the copy, as Unity's persistent calls do
+                    return Delegate.CreateDelegate(d.GetType(), mt, d.Method);
                 case Array a:
                     var arr = (Array)a.Clone();
                     for (int i = 0; i < arr.Length; i++) arr.SetValue(CopyValue(arr.GetValue(i), map), i);

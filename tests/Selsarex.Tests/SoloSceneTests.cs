@@ -107,5 +107,22 @@ namespace Selsarex.Tests
             DealtRound();
             Assert.True(GameLogic.Instance.FieldCards[6, 3].IsVictoryCard() && GameLogic.Instance.FieldCards[0, 3].IsGameOverCard());
         }
+
+        [Fact]
+        public void Player_FlipsABlankThroughInput_Stands_ThenTheHostTakesItsTurn()
+        {
+            var game = DealtRound();
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            var card = game.GetAvailableFieldCards()[0];
+            card.SetAcreEvent(AcreCard.AcreEvents.Nothing);
+            Click(card);
+            Assert.True(Engine.RunUntil(() => game.MostRecentCardFlipped == card, 500), RunningCoroutines());
+            var stand = card.transform.Find("(Button) Stand").GetComponent<GenericInteractable>();
+            Assert.True(Engine.RunUntil(() => stand.State == UseState.Ready, 500), RunningCoroutines());   // a blank: double down or stand?
+            Click(stand);
+            Assert.True(Engine.RunUntil(() => game.CurrentTurnPlayerNumber == 2, 1000), RunningCoroutines());
+            Assert.True(Engine.RunUntil(() => game.MostRecentCardFlipped != card, 3000), RunningCoroutines());
+            Assert.True(game.MostRecentCardFlipped.IsOwnedByPlayerNumber(2) || game.MostRecentCardFlipped.IsMutualCard);
+        }
     }
 }

@@ -56,7 +56,7 @@ namespace Selsarex.Tests
         static Collider Bounds(string _name, float _z)
         {
             var box = new GameObject(_name).AddComponent<BoxCollider>();
-            box.transform.position = new Vector3(0, -3, _z);
+            box.transform.position = new Vector3(0, 0, _z);
             box.size = new Vector3(8, 2, 4);
             return box;
         }
@@ -78,12 +78,13 @@ namespace Selsarex.Tests
                 var host = new GameObject("Host").AddComponent<AIPlayer>().Set("teamNumber", 2).Set("fieldBounds", hostField);
                 game = new GameObject("GameLogic").AddComponent<GameLogic>()
                     .Set("cardDeck", Deck())
-                    .Set("cardOffset", new Vector2(1, 1))
+                    .Set("cardOffset", new Vector2(1, 1)).Set("fieldRotation", new Vector3(90, 0, 0))
                     .Set("openingCardPositions", new[] { new MatrixCoordinates(0, 2), new MatrixCoordinates(0, 4), new MatrixCoordinates(6, 2), new MatrixCoordinates(6, 4) })
                     .Set("victoryCardIndex", 45).Set("gameOverCardIndex", 3)
                     .Set("playerFieldBounds", new List<Collider> { playerField, hostField })
                     .Set("aIPlayers", new[] { player, host })
                     .Set("utilityShelves", new List<UtilityShelf> { Shelf("PlayerShelf", -2), Shelf("HostShelf", 8) });
+                game.transform.position = new Vector3(0, 0, 3);
             }
             Engine.Frame();
             return game;

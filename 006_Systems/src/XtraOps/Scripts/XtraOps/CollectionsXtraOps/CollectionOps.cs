@@ -164,13 +164,14 @@ namespace XtraOps
             return result.ToArray();
         }
 
-        /// <summary>Lays the 2D points on the ground: (x, y) becomes (x, 0, y).</summary>
+        /// <summary>Each 2D point as a Vector3, as Unity converts a Vector2: (x, y) becomes (x, y, 0); callers rotate the plane into place
+        /// (GameLogic's field, the fires and the shelves each apply their own rotation).</summary>
         public static Vector3[,] Convert_2DVector2Array_To_2DVector3Array(this Vector2[,] _matrix)
         {
             var result = new Vector3[_matrix.GetLength(0), _matrix.GetLength(1)];
             for (int r = 0; r < result.GetLength(0); r++)
                 for (int c = 0; c < result.GetLength(1); c++)
-                    result[r, c] = new Vector3(_matrix[r, c].x, 0f, _matrix[r, c].y);
+                    result[r, c] = _matrix[r, c];
             return result;
         }
 
