@@ -74,10 +74,20 @@ namespace Selsarex
                     }));
                 new GameObject("Dialogue").AddComponent<Dialogue>();
                 new GameObject("ShopDeck").AddComponent<ShopDeck>();
-                new GameObject("DoorLockedSequence").AddComponent<DoorLockedSequence>();
+                var door = Interactable("Door", "DOOR\nLocked.", new Vector3(0, 1, -10));   // the exit: locked (the gag), opened by the key
+                door.OnUse.AddListener(door.gameObject.AddComponent<DoorLockedSequence>().Set("_lookFromLocalPoint", new Vector3(0, 0.5f, 3)).DoorLocked_Sequence);
                 var sequence = new GameObject("TutorialSequence").AddComponent<TutorialSequence>();
                 sequence.transform.position = exitStation.transform.position;   // the intro starts when the player's camera is back at the exit
                 BuildTitleScreen(sequence);
+                Interactable("Host Seat", "HOST", host.transform.position + Vector3.up, sequence.OnUse_HostGI);
+                game.OnPlayerVictory = new UnityEvent();
+                game.OnPlayerVictory.AddListener(sequence.PlayerVictory_Sequence);
+                game.OnPlayerDefeat = new UnityEvent();
+                game.OnPlayerDefeat.AddListener(sequence.PlayerDefeat_Sequence);
+                game.OnNextTurn = new UnityEvent();   // the scripted events, checked at each turn
+                foreach (UnityAction check in new UnityAction[] { sequence.CheckFireMusicSequence, sequence.CheckSirenMusicSequence, sequence.CheckLowBatterySequence,
+                    sequence.CheckFinalPhaseMusicSequence, sequence.CheckFinalGambitSequence })
+                    game.OnNextTurn.AddListener(check);
                 ScenePlaceholders(boot);
             }
         }
@@ -150,6 +160,7 @@ namespace Selsarex
         {
             var host = new GameObject("Host");
             host.transform.position = new Vector3(0, 0, 8);
+            Child(host, "Body").AddComponent<MeshRenderer>().sharedMaterials = new[] { new Material("Host Body") };   // burns away when the Host loses
             var rig = Rig(host, "CinematicRig");
             return host.AddComponent<AIPlayer>()
                 .Set("teamNumber", 2).Set("fieldBounds", _field).Set("cinematicRig", rig);

@@ -124,5 +124,19 @@ namespace Selsarex.Tests
             Assert.True(Engine.RunUntil(() => game.MostRecentCardFlipped != card, 3000), RunningCoroutines());
             Assert.True(game.MostRecentCardFlipped.IsOwnedByPlayerNumber(2) || game.MostRecentCardFlipped.IsMutualCard);
         }
+
+        [Fact]
+        public void Victory_TheHostBurns_TheOutcomeIsSaved_AndTheTitleComesBackWithTheVictorySetPiece()
+        {
+            var game = DealtRound();
+            Boot.Type("gl_ending victory");
+            Boot.Type("cutscn_play 3");   // Event_PlayerVictory, as the Host's tower card calls it
+            Assert.True(RunPressing(() => GameLogic.Instance != game && GameLogic.Instance != null, 5000), RunningCoroutines());   // back to scene 0
+            Assert.True(RunPressing(() => TitleButton("Start Game")?.gameObject.activeInHierarchy == true, 3000), RunningCoroutines());
+            Assert.NotNull(GameObject.Find("Title Screen Victory Set Piece(Clone)"));
+
+            typeof(SaveData).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            Assert.True(SaveData.Instance.Solo_RejectedFinalDeal);   // read back from the file, as the next start does
+        }
     }
 }
