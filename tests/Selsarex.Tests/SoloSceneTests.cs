@@ -94,11 +94,26 @@ namespace Selsarex.Tests
         }
 
         [Fact]
-        public void ConsoleCommands_GiveAndHold_OnTheTable()
+        public void ConsoleCommands_OnTheDealtTable()
         {
-            Title();
+            var game = DealtRound();
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
             Assert.Contains("Gave P2 utility: Hatchet", Boot.Type("give 2 hatchet"));
-            Assert.Equal(UtilityType.Hatchet, GameLogic.Instance.GetPlayerNumberUtilityShelf(2).Lockers[0, 0].StoredUtility.UtilityType);
+            Assert.Equal(UtilityType.Hatchet, game.GetPlayerNumberUtilityShelf(2).Lockers[0, 0].StoredUtility.UtilityType);
+
+            Boot.Type("hold spyglass");
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.Spyglass, 200));
+            Assert.Contains("Spyglass.allowStorage set to <color=#569CD6>False</color>", Boot.Type("ut_allowStorage false"));
+            Assert.Contains("Spyglass.allowDiscard set to <color=#569CD6>False</color>", Boot.Type("ut_allowDiscard false"));
+            Assert.Contains("Discarded held utility: Spyglass", Boot.Type("discard"));
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility == null, 10));
+            Assert.Contains("set to <color=#569CD6>True</color>", Boot.Type("smoothcam true"));
+            Assert.Contains("\"ai_showmemory\"</color> <color=#B5CEA8>2</color> set to", Boot.Type("ai_showmemory 2 true"));
+            Assert.Contains("\"ai_showscore\"</color> <color=#B5CEA8>2</color> set to", Boot.Type("ai_showscore 2 true"));
+
+            var lift = game.GetPlayerNumberUtilityShelf(1).UtilityLiftRef;
+            Assert.Contains("Calling delivery routine... (amount:<color=#B5CEA8>1</color>)", Boot.Type("delivery 1"));
+            Assert.True(Engine.RunUntil(() => lift.IsPresent && lift.ShelfSlot.StoredUtility != null, 1000), RunningCoroutines());   // the lift brings a utility
         }
 
         [Fact]
