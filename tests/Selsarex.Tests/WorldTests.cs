@@ -27,7 +27,9 @@ namespace Selsarex.Tests
             var prefab = Engine.Prefab("Acre Fire", p =>
             {
                 new GameObject("flames").AddComponent<ParticleSystem>().transform.SetParent(p.transform);
-                p.AddComponent<AudioSource>().clip = AudioClip.Create("fire", 44100 * 5, 1, 44100, false);
+                var loop = p.AddComponent<AudioSource>();   // a fire's loop: audible from wherever its random start falls
+                loop.clip = AudioClip.Create("fire", 44100 * 5, 1, 44100, false);
+                loop.loop = true;
             });
             ForestFireManager fires;
             using (Engine.DeferAwake()) fires = new GameObject("fires").AddComponent<ForestFireManager>().Set("acreFirePrefab", prefab);

@@ -346,7 +346,7 @@ namespace ZaltaTix {
             UtilityShelf ownShelf = PlayerUtilityShelf;
             ShelfSlot ownShelfSlot = null;
 
-            var legalUtility = SharedUtility.LegalUtilityTypes;
+            var legalUtility = SharedUtility.LegalUtilityTypes.CreateCopy();
             
             legalUtility.MoveElementToFront(UtilityType.Hatchet);
             legalUtility.MoveElementToFront(UtilityType.Arson);
@@ -354,8 +354,8 @@ namespace ZaltaTix {
             legalUtility.MoveElementToFront(UtilityType.Spyglass);
             legalUtility.MoveElementToFront(UtilityType.Water);
 
-            for (int i = 0; i < SharedUtility.LegalUtilityTypes.Length; i++) {
-                UtilityType utility = SharedUtility.LegalUtilityTypes[i];
+            for (int i = 0; i < legalUtility.Length; i++) {
+                UtilityType utility = legalUtility[i];
                 if (ownShelf.TryGetFirstLockerContainingUtility(ref ownShelfSlot, utility) && TryUseStoredUtility(ownShelfSlot.StoredUtility)) { 
                     ownShelfSlot.RemoveStoredUtility();
                     AddElab($"{nameof(TryCheckOwnInventory)}(): TRUE; {utility}");
