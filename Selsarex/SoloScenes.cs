@@ -74,8 +74,11 @@ namespace Selsarex
                     }));
                 new GameObject("Dialogue").AddComponent<Dialogue>();
                 new GameObject("ShopDeck").AddComponent<ShopDeck>();
-                var door = Interactable("Door", "DOOR\nLocked.", new Vector3(0, 1, -10));   // the exit: locked (the gag), opened by the key
-                door.OnUse.AddListener(door.gameObject.AddComponent<DoorLockedSequence>().Set("_lookFromLocalPoint", new Vector3(0, 0.5f, 3)).DoorLocked_Sequence);
+                var door = Interactable("Exit Door", "DOOR\nLocked.", new Vector3(0, 1, -10));   // the exit: locked (the gag), opened by the key
+                var handle = Child(door.gameObject, "Handle");
+                handle.transform.localPosition = new Vector3(0.4f, 0, 0.1f);
+                door.OnUse.AddListener(door.gameObject.AddComponent<DoorLockedSequence>().Set("doorHandleRef", handle).Set("_lookFromLocalPoint", new Vector3(0, 0.5f, 2))
+                    .Set("dropHeight", 0.05f).Set("freq", 6f).Set("dampening", 3f).Set("axisInfluence", new Vector3(1, 0, 0)).DoorLocked_Sequence);
                 var sequence = new GameObject("TutorialSequence").AddComponent<TutorialSequence>();
                 sequence.transform.position = exitStation.transform.position;   // the intro starts when the player's camera is back at the exit
                 BuildTitleScreen(sequence);
@@ -110,7 +113,10 @@ namespace Selsarex
                 .Set("prop_tableDeck", Interactable("Table Deck", "DECK\nCut the deck.", new Vector3(0, 0.2f, -1.2f), _sequence.CutShuffle_Sequence, false).gameObject);
             var victorySetPiece = Engine.Prefab("Title Screen Victory Set Piece", p =>
                 Child(p, "roadSign.003").AddComponent<MeshRenderer>().sharedMaterials = new[] { new Material("Road Sign") });
-            _sequence.Set("dealStackOnFrames", new[] { 6, 12, 18, 24, 30, 36, 42 })   // the Host's deal animation puts down a column on each
+            var tableTop = new GameObject("Table Top").AddComponent<BoxCollider>();   // under the cards: where the cut stacks are put down
+            tableTop.transform.position = new Vector3(0, -0.1f, 3);
+            tableTop.size = new Vector3(8, 0.1f, 8);
+            _sequence.Set("tableCollider", tableTop).Set("dealStackOnFrames", new[] { 6, 12, 18, 24, 30, 36, 42 })   // the Host's deal animation puts down a column on each
                 .Set("titleScreenUI", canvas).Set("titleScreenVictory_setPiece", victorySetPiece).Set("tRedEye", redEye).Set("OnStartMultiplayer_RT_End", multiplayerEnd);
         }
 
@@ -371,7 +377,7 @@ namespace Selsarex
         /// <summary>Fills each serialized reference _component leaves empty (fields of the project's classes) with a blank
         /// placeholder: a scene object of a project type the scene holds (when _inScene), else a child object named after the
         /// field holding the component (001's components too), a blank one-second clip, a named material, a ScriptableObject,
-        /// an empty array or list, a new UnityEvent or AudioSFX.</summary>
+        /// an empty array or list, a new UnityEvent, AudioSFX or other serializable class.</summary>
         public static T Placeholders<T>(T _component, bool _inScene = false) where T : Component
         {
             for (var type = _component.GetType(); type != null && IsProject(type); type = type.BaseType)
@@ -410,6 +416,7 @@ namespace Selsarex
                 if (typeof(Graphic).IsAssignableFrom(made)) element.AddComponent<RectTransform>();
                 var component = element.AddComponent(made);
                 if (component is Renderer renderer) renderer.sharedMaterials = new[] { new Material(_name) };
+                if (component is Collider collider) collider.isTrigger = true;   // a blank stand-in: clicks go through it
                 if (component is Button button)
                 {
                     button.gameObject.AddComponent<UnityEngine.EventSystems.EventTrigger>();
@@ -426,6 +433,8 @@ namespace Selsarex
             if (_type.IsArray) return _type.GetArrayRank() == 1 ? Array.CreateInstance(_type.GetElementType(), 0) : null;
             if (_type.IsGenericType && _type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(_type);
             if (typeof(UnityEventBase).IsAssignableFrom(_type) && !_type.IsAbstract) return Activator.CreateInstance(_type);
+            if (_type.IsClass && _type.IsSerializable && !_type.IsAbstract)   // Unity never leaves one null, with or without a parameterless constructor
+                return _type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(_type) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(_type);
             return null;
         }
         #endregion

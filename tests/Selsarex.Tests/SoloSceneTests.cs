@@ -153,5 +153,44 @@ namespace Selsarex.Tests
             typeof(SaveData).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             Assert.True(SaveData.Instance.Solo_RejectedFinalDeal);   // read back from the file, as the next start does
         }
+
+        [Fact]
+        public void Host_TakesItsTurn_OnEachDifficulty()
+        {
+            var game = DealtRound();
+            var host = game.AIPlayers[1];
+            for (int preset = 0; preset < 3; preset++)
+            {
+                Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+                host.SetDifficultyPreset(preset);
+                foreach (var locker in game.GetPlayerNumberUtilityShelf(2).Lockers) locker.RemoveStoredUtility();   // the card choice, not the Host's utilities
+                var before = game.MostRecentCardFlipped;
+                game.NextTurn();   // the player passes: the Host's turn
+                Assert.True(Engine.RunUntil(() => game.MostRecentCardFlipped != before && game.MostRecentCardFlipped.IsOwnedByPlayerNumber(2), 3000), $"{preset} " + RunningCoroutines());
+            }
+        }
+
+        [Fact]
+        public void HoldingStart_RestartsTheGame()
+        {
+            var game = DealtRound();
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.Escape], 1f);
+            Assert.True(Engine.RunUntil(() => GameLogic.Instance != game && GameLogic.Instance != null, 500), RunningCoroutines());   // scene 0 again
+        }
+
+        [Fact]
+        public void LockedDoor_ThePlayerLooksAtItsHandle_ThenBackAtTheExit()
+        {
+            var game = DealtRound();
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            NewPlayerController.Instance.LookAtExit();
+            Engine.Frames(game.CameraLookAwaitTicks);
+            var handle = GameObject.Find("Exit Door").transform.Find("Handle");
+            Click(handle.parent);
+            Assert.True(Engine.RunUntil(() => Vector3.Distance(NewPlayerController.Instance.transform.position, handle.position + new Vector3(0, 0.5f, 2)) < 0.1f, 200));
+            Assert.False(NewPlayerController.Instance.InputAllowed);
+            Assert.True(Engine.RunUntil(() => NewPlayerController.Instance.InputAllowed, 500));   // the gag over, back at the exit
+        }
     }
 }
