@@ -137,7 +137,7 @@ namespace Selsarex
             screen.AddComponent<Canvas>();
             screen.SetActive(false);
             var popup = Engine.Prefab("Deposit Text", p => { p.AddComponent<RectTransform>(); Ui<TextMeshProUGUI>(p, "Text"); });
-            var pool = Child(screen, "Deposit Text Pool").AddComponent<GameObjectPool>().Set("prefab", popup).Set("size", 2);
+            var pool = Child(screen, "Deposit Text Pool").AddComponent<GameObjectPool>().Set("prefab", popup).Set("size", 8);
             var counter = Ui<UIScoreCounter>(screen, "Score Counter").Set("tmpUGUI", Ui<TextMeshProUGUI>(screen, "Score")).Set("tmpPool", pool);
             var sound = Child(screen, "Notification SFX").AddComponent<AudioSFXSource>();
             return screen.AddComponent<UINotification>()
@@ -365,6 +365,8 @@ namespace Selsarex
             [typeof(Graphic)] = typeof(Image), [typeof(Behaviour)] = typeof(Light),
         };
 
+        static bool IsProjectOrXtraOps(Type _type) => IsProject(_type) || _type.Namespace?.StartsWith("XtraOps") == true;
+
         static bool IsProject(Type _type) => _type.Assembly == typeof(DebugConsole).Assembly || _type.Assembly == typeof(GameLogic).Assembly;
 
         /// <summary>Fills the empty serialized references of every project component in the loaded scene (see Placeholders).</summary>
@@ -433,7 +435,7 @@ namespace Selsarex
             if (_type.IsArray) return _type.GetArrayRank() == 1 ? Array.CreateInstance(_type.GetElementType(), 0) : null;
             if (_type.IsGenericType && _type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(_type);
             if (typeof(UnityEventBase).IsAssignableFrom(_type) && !_type.IsAbstract) return Activator.CreateInstance(_type);
-            if (_type.IsClass && _type.IsSerializable && !_type.IsAbstract)   // Unity never leaves one null, with or without a parameterless constructor
+            if (_type.IsClass && _type.IsSerializable && !_type.IsAbstract && !_type.IsGenericType && IsProjectOrXtraOps(_type))   // Unity never leaves one null
                 return _type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(_type) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(_type);
             return null;
         }
