@@ -84,6 +84,14 @@ namespace Selsarex.Tests
         static Button TitleButton(string _name) => Object.FindObjectsOfType<Button>(true).FirstOrDefault(b => b.name == "(Button) " + _name);
 
         [Fact]
+        public void TitleScreen_Multiplayer_FadesOut_ThenTheNextSceneLoads()
+        {
+            Title();
+            TitleButton("Multiplayer").onClick.Invoke();
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 1, 1000), RunningCoroutines());   // where the online scenes begin
+        }
+
+        [Fact]
         public void TitleScreen_ExitButtonQuits()
         {
             Title();
