@@ -205,7 +205,9 @@ namespace Selsarex
                 e.AddListener(new UnityAction<InputAction.CallbackContext>(handler));
             }
             var exit = Child(go, "(Canvas) Restart Game").AddComponent<ExitGameController>();
-            controller.Set("cursorCamera", camera).Set("exitGameController", exit)
+            var volume = go.AddComponent<UnityEngine.Rendering.Volume>();   // the post-processing the endings darken
+            volume.profile.Add<UnityEngine.Rendering.Universal.Vignette>();
+            controller.Set("cursorCamera", camera).Set("exitGameController", exit).Set("volume", volume)
                 .Set("titleCamera", Station("Title Camera", new Vector3(0, 8, -12), new Vector3(0, 2, 0)))
                 .Set("titleCameraAlt", Station("Title Camera Alt", new Vector3(4, 8, -12), new Vector3(0, 2, 0)))
                 .Set("fieldCamera", Station("Field Camera", new Vector3(0, 6, -4), new Vector3(0, 0, 3)))
