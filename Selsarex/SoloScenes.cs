@@ -72,7 +72,9 @@ namespace Selsarex
                         loop.clip = AudioClip.Create("Fire Loop", 44100 * 10, 1, 44100, false);
                         loop.loop = true;
                     }));
-                new GameObject("Dialogue").AddComponent<Dialogue>();
+                var dialogueBox = new GameObject("(Canvas) Dialogue");   // the Host's text box: a canvas in front of the camera
+                dialogueBox.AddComponent<Canvas>();
+                dialogueBox.AddComponent<Dialogue>();
                 new GameObject("ShopDeck").AddComponent<ShopDeck>();
                 var door = Interactable("Exit Door", "DOOR\nLocked.", new Vector3(0, 1, -10));   // the exit: locked (the gag), opened by the key
                 var handle = Child(door.gameObject, "Handle");
