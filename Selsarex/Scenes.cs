@@ -19,9 +19,11 @@ namespace Selsarex
     {
         public static void Register()
         {
-            SceneManager.RegisterScene("Boot", BuildBoot);
+            // 0: the game's first scene, where every SceneLoadClean(0) returns (003 after an ending or a restart, 002 from
+            // its menus): the persistent objects, then the title screen over the solo table (Selsarex/SoloScenes.cs).
+            SceneManager.RegisterScene("Selsarex", () => { BuildBoot(); SoloScenes.BuildSolo(); });
             OnlineScenes.Register();                                      // 1 OnlineMenu, 2 OnlineRoom, 3 error (Selsarex/OnlineScenes.cs)
-            // The solo game's scenes (003: the title screen and the solo table) are registered here, after the online ones.
+            SceneManager.RegisterScene("Boot", BuildBoot);                // the persistent objects alone, loaded by name
         }
 
         /// <summary>The first scene: the persistent objects of the game.</summary>

@@ -1,0 +1,449 @@
+// The solo scene, as the start builds it (no scene files): the title screen and the table where the player plays
+// against the AI Host are one scene (TutorialSequence turns the title screen into the game in place). The builder
+// creates the objects the scene holds and wires their serialized fields; art and sounds are blank placeholders
+// (Placeholders fills every serialized engine reference a component leaves empty with a named blank object).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Object = UnityEngine.Object;
+using BraleDor;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using XtraOps.Types;
+using ZaltaTix;
+
+namespace Selsarex
+{
+    public static class SoloScenes
+    {
+        /// <summary>The input actions of the player's PlayerInput, each handed to NewPlayerController's handler of that name.</summary>
+        static readonly (string action, InputActionType type, string binding)[] playerActions =
+        {
+            ("Use", InputActionType.Button, "<Mouse>/leftButton"), ("Cursor", InputActionType.Value, "<Mouse>/position"),
+            ("Move", InputActionType.Value, "<Keyboard>/arrows"), ("Start", InputActionType.Button, "<Keyboard>/escape"),
+        };
+
+        /// <summary>The solo scene: the title screen over the table, the player, the Host, their shelves, the deck and the sequences.</summary>
+        public static void BuildSolo()
+        {
+            var boot = new HashSet<MonoBehaviour>(Object.FindObjectsOfType<MonoBehaviour>(true));
+            using (Engine.DeferAwake())
+            {
+                var table = new GameObject("Table");
+                Collider playerField = Box(table, "PlayerField", new Vector3(0, 0, 1.5f), new Vector3(8, 2, 4));
+                Collider hostField = Box(table, "HostField", new Vector3(0, 0, 4.5f), new Vector3(8, 2, 4));
+
+                var host = BuildHost(hostField);
+                var player = new GameObject("Player (AI seat)").AddComponent<AIPlayer>()
+                    .Set("teamNumber", 1).Set("moveOnTurn", (byte)1).Set("fieldBounds", playerField);
+                player.Set("cinematicRig", Rig(player.gameObject, "Player CinematicRig"));
+
+                var playerShelf = Shelf("PlayerShelf", new Vector3(-6, 0, -1));
+                var hostShelf = Shelf("HostShelf", new Vector3(0, 0, 9));
+                var lift = Lift(playerShelf);
+                Interactable("Trash Bin", "DISCARD UTILITY", new Vector3(-4, 0, -2.5f));
+                Lift(hostShelf);
+
+                var game = new GameObject("GameLogic").AddComponent<GameLogic>()
+                    .Set("cardDeck", new GameObject("CardDeck").AddComponent<CardDeck>().Set("acreCardPrefab", CardPrefab()))
+                    .Set("cardOffset", new Vector2(1, 1)).Set("fieldRotation", new Vector3(90, 0, 0))   // 7 x 7 cards on the table, rows along z
+                    .Set("openingCardPositions", new[] { new MatrixCoordinates(0, 2), new MatrixCoordinates(0, 4), new MatrixCoordinates(6, 2), new MatrixCoordinates(6, 4) })
+                    .Set("victoryCardIndex", 45).Set("gameOverCardIndex", 3)
+                    .Set("playerFieldBounds", new List<Collider> { playerField, hostField })
+                    .Set("aIPlayers", new[] { player, host })
+                    .Set("utilityShelves", new List<UtilityShelf> { playerShelf, hostShelf });
+                game.transform.position = new Vector3(0, 0, 3);   // the field's centre: the player's rows 0-3 (z 0-3), the Host's 3-6
+
+                var exitStation = Station("Exit Camera", new Vector3(0, 3, -4), new Vector3(0, 2, -10));
+                var controller = BuildPlayer(lift, exitStation).Set("cinematicRig", player.CinematicRig);
+                new GameObject("ForestFireManager").AddComponent<ForestFireManager>()   // the field's fires, spawned at Start around the player's tower card
+                    .Set("setupOnStart", true).Set("originAcreIndex", 3).Set("fireOffset", new Vector2(1, 1))
+                    .Set("acreFirePrefab", Engine.Prefab("Acre Fire", f =>
+                    {
+                        f.AddComponent<ParticleSystem>();
+                        var loop = f.AddComponent<AudioSource>();
+                        loop.clip = AudioClip.Create("Fire Loop", 44100 * 10, 1, 44100, false);
+                        loop.loop = true;
+                    }));
+                var dialogueBox = new GameObject("(Canvas) Dialogue");   // the Host's text box: a canvas in front of the camera
+                dialogueBox.AddComponent<Canvas>();
+                dialogueBox.AddComponent<Dialogue>();
+                new GameObject("ShopDeck").AddComponent<ShopDeck>();
+                var door = Interactable("Exit Door", "DOOR\nLocked.", new Vector3(0, 1, -10));   // the exit: locked (the gag), opened by the key
+                var handle = Child(door.gameObject, "Handle");
+                handle.transform.localPosition = new Vector3(0.4f, 0, 0.1f);
+                door.OnUse.AddListener(door.gameObject.AddComponent<DoorLockedSequence>().Set("doorHandleRef", handle).Set("_lookFromLocalPoint", new Vector3(0, 0.5f, 2))
+                    .Set("dropHeight", 0.05f).Set("freq", 6f).Set("dampening", 3f).Set("axisInfluence", new Vector3(1, 0, 0)).DoorLocked_Sequence);
+                var sequence = new GameObject("TutorialSequence").AddComponent<TutorialSequence>()   // the tower's fall starts 5 s into its sound
+                    .Set("pvs_sfxTowerFall", new AudioSFX { audioClip = AudioClip.Create("Tower Fall", 44100 * 8, 1, 44100, false) });
+                sequence.transform.position = exitStation.transform.position;   // the intro starts when the player's camera is back at the exit
+                BuildTitleScreen(sequence);
+                Interactable("Host Seat", "HOST", host.transform.position + Vector3.up, sequence.OnUse_HostGI);
+                game.OnPlayerVictory = new UnityEvent();
+                game.OnPlayerVictory.AddListener(sequence.PlayerVictory_Sequence);
+                game.OnPlayerDefeat = new UnityEvent();
+                game.OnPlayerDefeat.AddListener(sequence.PlayerDefeat_Sequence);
+                game.OnNextTurn = new UnityEvent();   // the scripted events, checked at each turn
+                foreach (UnityAction check in new UnityAction[] { sequence.CheckFireMusicSequence, sequence.CheckSirenMusicSequence, sequence.CheckLowBatterySequence,
+                    sequence.CheckFinalPhaseMusicSequence, sequence.CheckFinalGambitSequence })
+                    game.OnNextTurn.AddListener(check);
+                ScenePlaceholders(boot);
+            }
+        }
+
+        /// <summary>The title screen's canvas and its buttons: start game, multiplayer (at its end the online scenes load:
+        /// the first of them follows this scene in build order) and exit.</summary>
+        static void BuildTitleScreen(TutorialSequence _sequence)
+        {
+            var canvas = new GameObject("(Canvas) Title Screen").AddComponent<Canvas>();
+            canvas.gameObject.SetActive(false);   // shown by InitializeTitleScreen
+            Button("Start Game", canvas.gameObject).onClick.AddListener(_sequence.Title_StartGame);
+            Button("Multiplayer", canvas.gameObject).onClick.AddListener(_sequence.StartMultiplayer);
+            Button("Exit Game", canvas.gameObject).onClick.AddListener(_sequence.Title_ExitGame);
+            var multiplayerEnd = new UnityEvent();
+            multiplayerEnd.AddListener(() => SceneManager.LoadScene(1));
+            var redEye = new GameObject("tRedEye");
+            redEye.AddComponent<AudioSource>();
+            _sequence.Set("uiNotification", BuildNotification(Glyphs()))
+                .Set("tableTrigger", Interactable("Table Trigger", "TABLE\nPut the deck down.", new Vector3(0, 0.2f, -1.2f), null, false).gameObject)
+                .Set("prop_tableDeck", Interactable("Table Deck", "DECK\nCut the deck.", new Vector3(0, 0.2f, -1.2f), _sequence.CutShuffle_Sequence, false).gameObject);
+            var victorySetPiece = Engine.Prefab("Title Screen Victory Set Piece", p =>
+                Child(p, "roadSign.003").AddComponent<MeshRenderer>().sharedMaterials = new[] { new Material("Road Sign") });
+            var tableTop = new GameObject("Table Top").AddComponent<BoxCollider>();   // under the cards: where the cut stacks are put down
+            tableTop.transform.position = new Vector3(0, -0.1f, 3);
+            tableTop.size = new Vector3(8, 0.1f, 8);
+            _sequence.Set("tableCollider", tableTop).Set("dealStackOnFrames", new[] { 6, 12, 18, 24, 30, 36, 42 })   // the Host's deal animation puts down a column on each
+                .Set("titleScreenUI", canvas).Set("titleScreenVictory_setPiece", victorySetPiece).Set("tRedEye", redEye).Set("OnStartMultiplayer_RT_End", multiplayerEnd);
+        }
+
+        /// <summary>The input glyphs the prompts inject: the Use action's key on each device.</summary>
+        static InputActionGlyphsTable Glyphs()
+        {
+            var table = ScriptableObject.CreateInstance<InputActionGlyphsTable>().Set("inputGlyphInjectionCommands", new[] { "InputGlyph.Use" });
+            table.InputDeviceGlyphs["Use.Keyboard"] = "[E]";
+            table.InputDeviceGlyphs["Use.Mouse"] = "[LMB]";
+            table.InputDeviceGlyphs["Use.XInput"] = "(A)";
+            return table;
+        }
+
+        /// <summary>The title's notification screen (unlocks, pity level, the utility-credit score counter with its pool of deposit texts).</summary>
+        static UINotification BuildNotification(InputActionGlyphsTable _glyphs)
+        {
+            var screen = new GameObject("(Canvas) Notification");
+            screen.AddComponent<Canvas>();
+            screen.SetActive(false);
+            var popup = Engine.Prefab("Deposit Text", p => { p.AddComponent<RectTransform>(); Ui<TextMeshProUGUI>(p, "Text"); });
+            var pool = Child(screen, "Deposit Text Pool").AddComponent<GameObjectPool>().Set("prefab", popup).Set("size", 8);
+            var counter = Ui<UIScoreCounter>(screen, "Score Counter").Set("tmpUGUI", Ui<TextMeshProUGUI>(screen, "Score")).Set("tmpPool", pool);
+            var sound = Child(screen, "Notification SFX").AddComponent<AudioSFXSource>();
+            return screen.AddComponent<UINotification>()
+                .Set("sfxSrcNotification", sound).Set("tmpNotification", Ui<TextMeshProUGUI>(Ui<RectTransform>(screen, "Message Panel").gameObject, "Message"))
+                .Set("tmpInputPrompt", Ui<TextMeshProUGUI>(screen, "Prompt")).Set("imgBlackout", Ui<Image>(screen, "Blackout"))
+                .Set("inputActionGlyphsTable", _glyphs).Set("uiScoreCounter", counter)
+                .Set("backgrounds", Enumerable.Range(0, 3).Select(i => Ui<Image>(screen, $"Background {i}").gameObject).ToArray());
+        }
+
+        static T Ui<T>(GameObject _parent, string _name) where T : Component
+        {
+            var go = Child(_parent, _name);
+            go.AddComponent<RectTransform>();
+            return go.TryGetComponent(out T existing) ? existing : go.AddComponent<T>();
+        }
+
+        static Button Button(string _name, GameObject _parent)
+        {
+            var button = Child(_parent, "(Button) " + _name).AddComponent<Button>();
+            Child(button.gameObject, "Text (TMP)").AddComponent<TextMeshProUGUI>().text = _name;
+            return button;
+        }
+
+        /// <summary>The Host: its AIPlayer seat and the CinematicRig that plays its animations.</summary>
+        static AIPlayer BuildHost(Collider _field)
+        {
+            var host = new GameObject("Host");
+            host.transform.position = new Vector3(0, 0, 8);
+            Child(host, "Body").AddComponent<MeshRenderer>().sharedMaterials = new[] { new Material("Host Body") };   // burns away when the Host loses
+            var rig = Rig(host, "CinematicRig");
+            return host.AddComponent<AIPlayer>()
+                .Set("teamNumber", 2).Set("fieldBounds", _field).Set("cinematicRig", rig);
+        }
+
+        /// <summary>A cinematic rig (root, head, hands) whose Animator plays its numbered animations (blank one-second states, no SFX queued).</summary>
+        static CinematicRig Rig(GameObject _owner, string _name)
+        {
+            var rig = Child(_owner, _name);
+            var animations = Enumerable.Range(0, 16).Select(i => new AnimationClipSfxQueue_KVP { key = $"anim_{i:00}", value = new AnimationClipSfxQueue[0] }).ToArray();
+            return rig.AddComponent<CinematicRig>()
+                .Set("root", Child(rig, "Root").transform).Set("head", Child(rig, "Head").transform)
+                .Set("handR", Child(rig, "HandR").transform).Set("handL", Child(rig, "HandL").transform)
+                .Set("animator", rig.AddComponent<Animator>()).Set("props", new[] { Child(rig, "Prop") })
+                .Set("animationClipSfxQueue_KVPs", animations);
+        }
+
+        /// <summary>The player: the camera with NewPlayerController, its PlayerInput and the restart UI.</summary>
+        static NewPlayerController BuildPlayer(UtilityLift _lift, Camera _exitStation)
+        {
+            var go = new GameObject("Player Camera");
+            go.transform.position = new Vector3(0, 6, -4);
+            go.transform.LookAt(new Vector3(0, 0, 3));
+            var camera = go.AddComponent<Camera>();
+            var input = go.AddComponent<PlayerInput>();
+            var controller = go.AddComponent<NewPlayerController>();
+            var asset = ScriptableObject.CreateInstance<InputActionAsset>();
+            var map = asset.AddActionMap("Player");
+            foreach (var (action, type, binding) in playerActions) map.AddAction(action, type, binding);
+            map.FindAction("Use").AddBinding("<Keyboard>/e");
+            input.actions = asset;
+            foreach (var e in input.actionEvents)
+            {
+                var handler = (Action<InputAction.CallbackContext>)Delegate.CreateDelegate(typeof(Action<InputAction.CallbackContext>), controller,
+                    "Input_" + e.actionName.Substring(e.actionName.IndexOf('/') + 1));
+                e.AddListener(new UnityAction<InputAction.CallbackContext>(handler));
+            }
+            var exit = Child(go, "(Canvas) Restart Game").AddComponent<ExitGameController>();
+            var volume = go.AddComponent<UnityEngine.Rendering.Volume>();   // the post-processing the endings darken
+            volume.profile.Add<UnityEngine.Rendering.Universal.Vignette>();
+            controller.Set("cursorCamera", camera).Set("exitGameController", exit).Set("volume", volume)
+                .Set("titleCamera", Station("Title Camera", new Vector3(0, 8, -12), new Vector3(0, 2, 0)))
+                .Set("titleCameraAlt", Station("Title Camera Alt", new Vector3(4, 8, -12), new Vector3(0, 2, 0)))
+                .Set("fieldCamera", Station("Field Camera", new Vector3(0, 6, -4), new Vector3(0, 0, 3)))
+                .Set("utilityShelfCamera", Station("Utility Shelf Camera", new Vector3(-5, 4, -4), new Vector3(-5, 0, -1)))
+                .Set("utilityLiftCamera", Station("Utility Lift Camera", new Vector3(-5, 4, -4), new Vector3(-6, 0, -2.5f)))
+                .Set("exitCamera", _exitStation);
+            return controller;
+        }
+
+        /// <summary>A station the player's camera moves to: a disabled camera placed and aimed.</summary>
+        static Camera Station(string _name, Vector3 _position, Vector3 _lookAt)
+        {
+            var station = new GameObject(_name).AddComponent<Camera>();
+            station.enabled = false;
+            station.transform.position = _position;
+            station.transform.LookAt(_lookAt);
+            return station;
+        }
+
+        /// <summary>The deck's card: a card mesh with its two material slots, the highlight, its gamepad focus and outline.</summary>
+        public static GameObject CardPrefab() => Engine.Prefab("AcreCard", card =>
+        {
+            card.AddComponent<MeshRenderer>().sharedMaterials = new[] { new Material("Card Back"), new Material("Card Face") };
+            var highlight = Child(card, "Highlight");
+            highlight.AddComponent<SpriteRenderer>();
+            card.AddComponent<BoxCollider>().size = new Vector3(0.7f, 0.05f, 0.9f);
+            card.AddComponent<GamepadNav>();
+            var outline = card.AddComponent<Outline>();
+            var acreCard = card.AddComponent<AcreCard>();
+            Placeholders(acreCard
+                .Set("giDoubleDown", CardButton(card, "Double Down", new Vector3(-0.25f, 0.3f, -0.3f), acreCard.CinematicDoubleDown))
+                .Set("giStand", CardButton(card, "Stand", new Vector3(0.25f, 0.3f, -0.3f), acreCard.CinematicStand))
+                .Set("_lookFromLocalPoint", new Vector3(0.5f, 2.5f, -2f)).Set("peer_lookFromLocalPoint", new Vector3(0, 1.5f, -1f))   // the camera's view of a flip
+                .Set("doubleDownResultText", ResultText(card))
+                .Set("highlight", highlight)
+                .Set("outlineFlashing", card.AddComponent<OutlineFlashing>().Set("outlineRef", outline)));
+        });
+
+        /// <summary>The text of the GenericInteractables a utility reacts to (its validDesc), by type.</summary>
+        static readonly Dictionary<UtilityType, string> validDescs = new Dictionary<UtilityType, string>
+        {
+            [UtilityType.X_Deck] = "TABLE", [UtilityType.X_Key] = "DOOR", [UtilityType.X_FiremanMask] = "MASK",
+        };
+
+        /// <summary>The shaking text over a card that shows a double down's payout (STAND, SINGLE, JACKPOT, BUST ...).</summary>
+        static TextMeshPro ResultText(GameObject _card)
+        {
+            var go = Child(_card, "Double Down Result Text");
+            var rect = go.AddComponent<RectTransform>();
+            var text = go.AddComponent<TextMeshPro>();
+            go.AddComponent<UIShake>().Set("ui_target", rect);
+            return text;
+        }
+
+        /// <summary>One of a card's two double-down buttons (inactive until the card prompts), over the card's near edge.</summary>
+        static GenericInteractable CardButton(GameObject _card, string _name, Vector3 _localPosition, UnityAction _onUse)
+        {
+            var button = Child(_card, $"(Button) {_name}");
+            button.transform.localPosition = _localPosition;
+            button.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.1f, 0.2f);
+            button.AddComponent<GamepadNav>();
+            var interactable = button.AddComponent<GenericInteractable>().Set("_desc", _name.ToUpper());
+            interactable.OnUse = new UnityEvent();
+            interactable.OnUse.AddListener(_onUse);
+            interactable.State = UseState.Inactive;   // shown, enabled and made ready by the card's prompt
+            interactable.enabled = false;
+            return interactable;
+        }
+
+        static GameObject UtilityPrefab(UtilityType _type) => Engine.Prefab(_type.ToString(), u =>
+        {
+            u.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
+            Placeholders(u.AddComponent<Utility>().Set("utilityType", _type).Set("_desc", _type.ToString().Replace("X_", "").ToUpper())
+                .Set("validDesc", validDescs.TryGetValue(_type, out var valid) ? valid : ""));
+        });
+
+        /// <summary>A clickable thing of the scene: a GenericInteractable with its text and a collider, its OnUse handing on to _onUse.</summary>
+        static GenericInteractable Interactable(string _name, string _desc, Vector3 _position, UnityAction _onUse = null, bool _active = true)
+        {
+            var go = new GameObject(_name);
+            go.transform.position = _position;
+            go.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
+            var interactable = go.AddComponent<GenericInteractable>().Set("_desc", _desc).Set("_state", UseState.Ready);
+            interactable.OnUse = new UnityEvent();
+            if (_onUse != null) interactable.OnUse.AddListener(_onUse);
+            go.SetActive(_active);
+            return interactable;
+        }
+
+        /// <summary>A player's shelf of 2 x 3 lockers (spawned at Start) and the prefabs of each UtilityType it delivers.</summary>
+        public static UtilityShelf Shelf(string _name, Vector3 _position)
+        {
+            var locker = Engine.Prefab("Locker", l =>
+            {
+                l.AddComponent<BoxCollider>();
+                l.AddComponent<GamepadNav>();
+                Placeholders(l.AddComponent<ShelfSlot>().Set("doorModel", Child(l, "Door")));
+            });
+            var prefabs = new UtilityShelf.UtilityPrefabs
+            {
+                Barrel = UtilityPrefab(UtilityType.X_BearTrap), Chainsaw = UtilityPrefab(UtilityType.Hatchet), Spyglass = UtilityPrefab(UtilityType.Spyglass),
+                Water = UtilityPrefab(UtilityType.Water), Cuffs = UtilityPrefab(UtilityType.Crowbar), Arson = UtilityPrefab(UtilityType.Arson),
+                Key = UtilityPrefab(UtilityType.X_Key), Deck = UtilityPrefab(UtilityType.X_Deck), FiremanMask = UtilityPrefab(UtilityType.X_FiremanMask),
+            };
+            var shelf = new GameObject(_name).AddComponent<UtilityShelf>()
+                .Set("ShelfSlotPrefab", locker).Set("utilityPrefabs", prefabs)
+                .Set("shelfDimensions", new Vector2(3, 2)).Set("shelfSpacing", new Vector2(1, 1));
+            shelf.transform.position = _position;
+            return Placeholders(shelf);
+        }
+
+        /// <summary>A shelf's delivery lift: its own locker (the utility rides in it), the dismiss button, the false wall and the
+        /// interior's two materials; closed below the shelf, open beside its lockers (lockers lie in a 3 x 2 grid from the shelf's position along x and z).</summary>
+        static UtilityLift Lift(UtilityShelf _shelf)
+        {
+            var go = Child(_shelf.gameObject, "UtilityLift");
+            var lift = go.AddComponent<UtilityLift>();
+            var locker = Child(go, "Lift Locker");
+            locker.AddComponent<BoxCollider>();
+            locker.AddComponent<GamepadNav>();
+            locker.AddComponent<ShelfSlot>().Set("doorModel", Child(locker, "Door"));
+            var dismiss = Child(go, "Dismiss Button");
+            dismiss.transform.localPosition = new Vector3(0, 0.6f, 0);
+            dismiss.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.2f, 0.3f);
+            var button = dismiss.AddComponent<GenericInteractable>();
+            button.OnUse = new UnityEvent();
+            button.OnUse.AddListener(lift.Dismiss);
+            var renderer = Child(go, "Interior").AddComponent<MeshRenderer>();
+            var baseMat = new Material("Lift Interior");
+            renderer.sharedMaterials = new[] { baseMat };
+            return lift.Set("shelfSlot", locker.GetComponent<ShelfSlot>()).Set("dismissButton", button)
+                .Set("positionClosed", new Vector3(0, -3, -1.5f)).Set("positionOpen", new Vector3(0, 0, -1.5f))
+                .Set("mainRenderer", renderer).Set("baseMat", baseMat).Set("darkMat", new Material("Lift Interior Dark"));
+        }
+
+        static Collider Box(GameObject _parent, string _name, Vector3 _position, Vector3 _size)
+        {
+            var box = Child(_parent, _name).AddComponent<BoxCollider>();
+            box.transform.position = _position;
+            box.size = _size;
+            box.isTrigger = true;   // a player's half of the field: clicks go through it to the cards
+            return box;
+        }
+
+        static GameObject Child(GameObject _parent, string _name)
+        {
+            var child = new GameObject(_name);
+            child.transform.SetParent(_parent.transform, false);
+            return child;
+        }
+
+        #region Placeholders
+        /// <summary>Engine types that are abstract in a field's declaration, and the concrete placeholder added for them.</summary>
+        static readonly Dictionary<Type, Type> concrete = new Dictionary<Type, Type>
+        {
+            [typeof(Renderer)] = typeof(MeshRenderer), [typeof(Collider)] = typeof(BoxCollider), [typeof(TMP_Text)] = typeof(TextMeshProUGUI),
+            [typeof(Graphic)] = typeof(Image), [typeof(Behaviour)] = typeof(Light),
+        };
+
+        static bool IsProjectOrXtraOps(Type _type) => IsProject(_type) || _type.Namespace?.StartsWith("XtraOps") == true;
+
+        static bool IsProject(Type _type) => _type.Assembly == typeof(DebugConsole).Assembly || _type.Assembly == typeof(GameLogic).Assembly;
+
+        /// <summary>Fills the empty serialized references of every project component in the loaded scene (see Placeholders).</summary>
+        static void ScenePlaceholders(HashSet<MonoBehaviour> _boot)
+        {
+            foreach (var component in Object.FindObjectsOfType<MonoBehaviour>(true).Where(c => IsProject(c.GetType()) && !_boot.Contains(c)).ToArray())
+                Placeholders(component, true);
+        }
+
+        /// <summary>Fills each serialized reference _component leaves empty (fields of the project's classes) with a blank
+        /// placeholder: a scene object of a project type the scene holds (when _inScene), else a child object named after the
+        /// field holding the component (001's components too), a blank one-second clip, a named material, a ScriptableObject,
+        /// an empty array or list, a new UnityEvent, AudioSFX or other serializable class.</summary>
+        public static T Placeholders<T>(T _component, bool _inScene = false) where T : Component
+        {
+            for (var type = _component.GetType(); type != null && IsProject(type); type = type.BaseType)
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (field.IsInitOnly || field.IsNotSerialized || (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null)) continue;
+                    object current = field.GetValue(_component);
+                    if (current is AudioSFX sfx && sfx.audioClip == null) sfx.audioClip = Clip(field.Name);
+                    if (current is Object o ? o != null : current != null) continue;
+                    var value = Placeholder(_component.gameObject, field.Name, field.FieldType, _inScene);
+                    if (value != null) field.SetValue(_component, value);
+                }
+            return _component;
+        }
+
+        static AudioClip Clip(string _name) => AudioClip.Create(_name, 44100, 1, 44100, false);
+
+        static object Placeholder(GameObject _owner, string _name, Type _type, bool _inScene)
+        {
+            if (_type == typeof(GameObject)) return Child(_owner, _name);
+            if (_type == typeof(Transform)) return Child(_owner, _name).transform;
+            if (_type == typeof(RectTransform)) return Child(_owner, _name).AddComponent<RectTransform>();
+            if (typeof(Component).IsAssignableFrom(_type))
+            {
+                if (IsProject(_type))
+                {
+                    var found = _inScene ? Object.FindObjectOfType(_type, true) : null;
+                    if (found != null || _type.Assembly != typeof(DebugConsole).Assembly || _type.IsAbstract) return found;
+                    var holder = Child(_owner, _name);
+                    holder.AddComponent<RectTransform>();   // most of 001's components placed by a scene are UI
+                    return Placeholders((Component)holder.AddComponent(_type), _inScene);
+                }
+                var made = concrete.TryGetValue(_type, out var c) ? c : _type;
+                if (made.IsAbstract || made.IsInterface) return null;
+                var element = Child(Child(_owner, _name + " (parent)"), _name);   // code may switch a UI element's parent
+                if (typeof(Graphic).IsAssignableFrom(made)) element.AddComponent<RectTransform>();
+                var component = element.AddComponent(made);
+                if (component is Renderer renderer) renderer.sharedMaterials = new[] { new Material(_name) };
+                if (component is Collider collider) collider.isTrigger = true;   // a blank stand-in: clicks go through it
+                if (component is Button button)
+                {
+                    button.gameObject.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+                    Child(button.gameObject, "Text").AddComponent<Text>();
+                    Child(button.gameObject, "Text (TMP)").AddComponent<TextMeshProUGUI>();
+                }
+                return component;
+            }
+            if (typeof(ScriptableObject).IsAssignableFrom(_type) && !_type.IsAbstract) return ScriptableObject.CreateInstance(_type);
+            if (_type == typeof(AudioClip)) return Clip(_name);
+            if (_type == typeof(Material)) return new Material(_name);
+            if (_type == typeof(AudioSFX)) return new AudioSFX { audioClip = Clip(_name) };
+            if (_type == typeof(string)) return "";
+            if (_type.IsArray) return _type.GetArrayRank() == 1 ? Array.CreateInstance(_type.GetElementType(), 0) : null;
+            if (_type.IsGenericType && _type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(_type);
+            if (typeof(UnityEventBase).IsAssignableFrom(_type) && !_type.IsAbstract) return Activator.CreateInstance(_type);
+            if (_type.IsClass && _type.IsSerializable && !_type.IsAbstract && !_type.IsGenericType && IsProjectOrXtraOps(_type))   // Unity never leaves one null
+                return _type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(_type) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(_type);
+            return null;
+        }
+        #endregion
+    }
+}

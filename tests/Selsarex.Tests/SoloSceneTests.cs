@@ -1,0 +1,205 @@
+using System.Linq;
+using BraleDor;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using ZaltaTix;
+using Xunit;
+
+namespace Selsarex.Tests
+{
+    /// <summary>003 through the solo scene the start builds (build index 0): title screen, round against the Host, endings.</summary>
+    public class SoloSceneTests : EngineTest
+    {
+        /// <summary>A first start: no saved progress (the file is removed and the loaded copy forgotten).</summary>
+        public SoloSceneTests()
+        {
+            System.IO.File.Delete(System.IO.Path.Combine(Application.persistentDataPath, "SaveData.json"));
+            typeof(SaveData).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        }
+
+        /// <summary>Loads scene 0 as the start does and runs until the title screen shows (past the first start's notifications).</summary>
+        static TutorialSequence Title()
+        {
+            GameLogic.Ending = GameLogic.Endings.None;   // as a new process starts
+            Boot.Load();
+            SceneManager.LoadScene(0);
+            Assert.True(RunPressing(() => TitleButton("Start Game")?.gameObject.activeInHierarchy == true, 3000), RunningCoroutines());
+            return TutorialSequence.Instance;
+        }
+
+        /// <summary>Runs frames until the condition holds, the player pressing Use (E) every second (continuing prompts and dialogue).</summary>
+        static bool RunPressing(System.Func<bool> _condition, int _maxFrames) => Engine.RunUntil(() =>
+        {
+            if (Time.frameCount % 25 == 0) InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.E], Time.frameCount % 50 == 0 ? 1f : 0f);
+            return _condition();
+        }, _maxFrames);
+
+        static string RunningCoroutines()
+        {
+            var list = (System.Collections.IList)typeof(Engine).GetField("coroutines", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            var sb = new System.Text.StringBuilder();
+            foreach (var c in list)
+            {
+                var t = c.GetType(); var f = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                var stack = (System.Collections.IEnumerable)t.GetField("stack", f).GetValue(c);
+                sb.Append($"[{t.GetField("owner", f).GetValue(c)} {t.GetField("done", f).GetValue(c)} {t.GetField("waitingOn", f).GetValue(c)}: ");
+                foreach (var e in stack) sb.Append(e.GetType().Name + "@" + e.GetType().GetField("<>1__state", f | System.Reflection.BindingFlags.Public)?.GetValue(e) + " < ");
+                sb.Append("] ");
+            }
+            return Application.persistentDataPath + " " + sb.ToString();
+        }
+
+        /// <summary>Once the player has input, the player points the cursor at _target and presses Use (E) (the Use action, raycast from the player's camera).</summary>
+        static void Click(Component _target)
+        {
+            Assert.True(Engine.RunUntil(() => NewPlayerController.Instance.InputAllowed, 500), "no input");
+            NewPlayerController.Instance.SetCursorToWorldPoint(_target.transform.position);
+            InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.E], 0f);
+            Engine.Frame();
+            InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.E], 1f);
+            Engine.Frame();
+            InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.E], 0f);
+            Engine.Frame();
+        }
+
+        /// <summary>From the title: starts the game, takes the deck the lift brings and throws it in the bin (the tutorial's short way), the Host deals.</summary>
+        static GameLogic DealtRound()
+        {
+            Title();
+            TitleButton("Start Game").onClick.Invoke();
+            var lift = GameLogic.Instance.GetPlayerNumberUtilityShelf(1).UtilityLiftRef;
+            Assert.True(RunPressing(() => lift.ShelfSlot.StoredUtility != null && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());
+            Click(lift.ShelfSlot.StoredUtility);
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility != null, 300), RunningCoroutines());
+            Assert.Equal(UtilityType.X_Deck, Utility.HeldUtility.UtilityType);
+            var bin = Object.FindObjectsOfType<GenericInteractable>().First(g => g.Desc == "DISCARD UTILITY");
+            Click(bin);
+            Assert.True(RunPressing(() => GameLogic.Instance.FieldCards.Length == 49, 5000), RunningCoroutines());
+            return GameLogic.Instance;
+        }
+
+        static Button TitleButton(string _name) => Object.FindObjectsOfType<Button>(true).FirstOrDefault(b => b.name == "(Button) " + _name);
+
+        [Fact]
+        public void TitleScreen_Multiplayer_FadesOut_ThenTheNextSceneLoads()
+        {
+            Title();
+            TitleButton("Multiplayer").onClick.Invoke();
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 1, 1000), RunningCoroutines());   // where the online scenes begin
+        }
+
+        [Fact]
+        public void TitleScreen_ExitButtonQuits()
+        {
+            Title();
+            Assert.NotNull(GameLogic.Instance.GetPlayerNumberUtilityShelf(2).Lockers[0, 0]);   // the table behind the title is set
+            TitleButton("Exit Game").onClick.Invoke();
+            Engine.Frame();
+            Assert.True(Engine.QuitRequested);
+        }
+
+        [Fact]
+        public void ConsoleCommands_OnTheDealtTable()
+        {
+            var game = DealtRound();
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            Assert.Contains("Gave P2 utility: Hatchet", Boot.Type("give 2 hatchet"));
+            Assert.Equal(UtilityType.Hatchet, game.GetPlayerNumberUtilityShelf(2).Lockers[0, 0].StoredUtility.UtilityType);
+
+            Boot.Type("hold spyglass");
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.Spyglass, 200));
+            Assert.Contains("Spyglass.allowStorage set to <color=#569CD6>False</color>", Boot.Type("ut_allowStorage false"));
+            Assert.Contains("Spyglass.allowDiscard set to <color=#569CD6>False</color>", Boot.Type("ut_allowDiscard false"));
+            Assert.Contains("Discarded held utility: Spyglass", Boot.Type("discard"));
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility == null, 10));
+            Assert.Contains("set to <color=#569CD6>True</color>", Boot.Type("smoothcam true"));
+            Assert.Contains("\"ai_showmemory\"</color> <color=#B5CEA8>2</color> set to", Boot.Type("ai_showmemory 2 true"));
+            Assert.Contains("\"ai_showscore\"</color> <color=#B5CEA8>2</color> set to", Boot.Type("ai_showscore 2 true"));
+
+            var lift = game.GetPlayerNumberUtilityShelf(1).UtilityLiftRef;
+            Assert.Contains("Calling delivery routine... (amount:<color=#B5CEA8>1</color>)", Boot.Type("delivery 1"));
+            Assert.True(Engine.RunUntil(() => lift.IsPresent && lift.ShelfSlot.StoredUtility != null, 1000), RunningCoroutines());   // the lift brings a utility
+        }
+
+        [Fact]
+        public void StartGame_TheDeckIsThrownAway_HostDealsTheBoard()
+        {
+            DealtRound();
+            Assert.True(GameLogic.Instance.FieldCards[6, 3].IsVictoryCard() && GameLogic.Instance.FieldCards[0, 3].IsGameOverCard());
+        }
+
+        [Fact]
+        public void Player_FlipsABlankThroughInput_Stands_ThenTheHostTakesItsTurn()
+        {
+            var game = DealtRound();
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            var card = game.GetAvailableFieldCards()[0];
+            card.SetAcreEvent(AcreCard.AcreEvents.Nothing);
+            Click(card);
+            Assert.True(Engine.RunUntil(() => game.MostRecentCardFlipped == card, 500), RunningCoroutines());
+            var stand = card.transform.Find("(Button) Stand").GetComponent<GenericInteractable>();
+            Assert.True(Engine.RunUntil(() => stand.State == UseState.Ready, 500), RunningCoroutines());   // a blank: double down or stand?
+            Click(stand);
+            Assert.True(Engine.RunUntil(() => game.CurrentTurnPlayerNumber == 2, 1000), RunningCoroutines());
+            Assert.True(Engine.RunUntil(() => game.MostRecentCardFlipped != card, 3000), RunningCoroutines());
+            Assert.True(game.MostRecentCardFlipped.IsOwnedByPlayerNumber(2) || game.MostRecentCardFlipped.IsMutualCard);
+        }
+
+        [Fact]
+        public void Victory_TheHostBurns_TheWinIsSaved_AndTheLiftBringsTheKey()
+        {
+            var game = DealtRound();
+            int won = SaveData.Instance.Solo_Fair_GamesTaken + SaveData.Instance.Solo_Normal_GamesTaken + SaveData.Instance.Solo_Pity_GamesTaken;
+            Boot.Type("gl_ending victory");
+            Boot.Type("cutscn_play 3");   // Event_PlayerVictory, as the Host's tower card calls it
+            var lift = game.GetPlayerNumberUtilityShelf(1).UtilityLiftRef;
+            Assert.True(RunPressing(() => lift.IsPresent && lift.ShelfSlot.StoredUtility != null, 5000), RunningCoroutines());
+            Assert.Equal(UtilityType.X_Key, lift.ShelfSlot.StoredUtility.UtilityType);   // the key to the exit door
+
+            typeof(SaveData).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            Assert.Equal(won + 1, SaveData.Instance.Solo_Fair_GamesTaken + SaveData.Instance.Solo_Normal_GamesTaken + SaveData.Instance.Solo_Pity_GamesTaken);   // read back from the file, as the next start does
+        }
+
+        [Fact]
+        public void Host_TakesItsTurn_OnEachDifficulty()
+        {
+            var game = DealtRound();
+            var host = game.AIPlayers[1];
+            for (int preset = 0; preset < 3; preset++)
+            {
+                Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+                host.SetDifficultyPreset(preset);
+                foreach (var locker in game.GetPlayerNumberUtilityShelf(2).Lockers) locker.RemoveStoredUtility();   // the card choice, not the Host's utilities
+                var before = game.MostRecentCardFlipped;
+                game.NextTurn();   // the player passes: the Host's turn
+                Assert.True(Engine.RunUntil(() => game.MostRecentCardFlipped != before && game.MostRecentCardFlipped.IsOwnedByPlayerNumber(2), 3000), $"{preset} " + RunningCoroutines());
+            }
+        }
+
+        [Fact]
+        public void HoldingStart_RestartsTheGame()
+        {
+            var game = DealtRound();
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.Escape], 1f);
+            Assert.True(Engine.RunUntil(() => GameLogic.Instance != game && GameLogic.Instance != null, 500), RunningCoroutines());   // scene 0 again
+        }
+
+        [Fact]
+        public void LockedDoor_ThePlayerLooksAtItsHandle_ThenBackAtTheExit()
+        {
+            var game = DealtRound();
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            NewPlayerController.Instance.LookAtExit();
+            Engine.Frames(game.CameraLookAwaitTicks);
+            var handle = GameObject.Find("Exit Door").transform.Find("Handle");
+            Click(handle.parent);
+            Assert.True(Engine.RunUntil(() => Vector3.Distance(NewPlayerController.Instance.transform.position, handle.position + new Vector3(0, 0.5f, 2)) < 0.1f, 200));
+            Assert.False(NewPlayerController.Instance.InputAllowed);
+            Assert.True(Engine.RunUntil(() => NewPlayerController.Instance.InputAllowed, 500));   // the gag over, back at the exit
+        }
+    }
+}
