@@ -218,19 +218,22 @@ namespace Selsarex.Tests
         }
 
         [Fact]
-        public void Match_PlayedToGameSet_TheCinematicAndThePayoutRule()
+        public void Match_PlayedToGameSet_TheCinematicAndTheSaveData()
         {
-            UIMenuRoomSetup room = HostRoom();
-            foreach (AIPlayer cpu in GameLogic.Instance.AIPlayers) cpu.Set("useUtilities", false);   // a CPU that only flips cards
-            int credits = SaveData.Instance.UtilityCredits;
-            GameLogic logic = StartMatch(room);
+            string savePath = System.IO.Path.Combine(Application.persistentDataPath, "SaveData.json");
+            if (System.IO.File.Exists(savePath)) System.IO.File.Delete(savePath);  // a new player's save
+            typeof(SaveData).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            GameLogic logic = StartMatch(HostRoom());                             // the CPUs use their utilities
             int frames = 0;
             while (!logic.GameSet && frames++ < 20000) { PlayHostTurn(logic); Engine.Frame(); }
             Assert.True(logic.GameSet);
-            Assert.True(CinematicManager.TryGetUCSPayout(out _, false) == logic.IsLocalClientTeamAlive);   // the last place earns nothing
             var banner = OnlineScenes.Get<TMPro.TextMeshPro>(TurnIndicator.Instance, "turnIndicatorText");
             Assert.True(Engine.RunUntil(() => banner.text.ToUpperInvariant().Contains("GAME SET"), 3000), banner.text);   // the game set cinematic
-            if (!logic.IsLocalClientTeamAlive) Assert.Equal(credits, SaveData.Instance.UtilityCredits);
+            Engine.RunFor(5);
+            // A lone host (fewer than two players connected at half-time) earns no credits and takes no games, win or lose.
+            Assert.False(CinematicManager.TryGetUCSPayout(out _, false));
+            typeof(SaveData).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            Assert.Equal((0, (ushort)0), (SaveData.Instance.UtilityCredits, SaveData.Instance.OnlineVS_GamesTaken));   // the save as the next start reads it
         }
 
         [Fact]
