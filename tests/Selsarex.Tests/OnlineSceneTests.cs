@@ -217,6 +217,75 @@ namespace Selsarex.Tests
             Assert.True(Engine.RunUntil(() => hatchet == null, 1500));            // used up
         }
 
+        /// <summary>A utility given to the host (mp_give) that the host fetches from its locker into its hand.</summary>
+        static Utility HoldGiven(GameLogic _logic, string _utility)
+        {
+            Boot.Type($"mp_give 1 {_utility}");
+            Locker locker = _logic.GetPlayerNumberUtilityShelf(1).Lockers[0, 0];
+            Assert.True(Engine.RunUntil(() => locker.StoredUtility != null && _logic.IsClientInputAllowed(0), 500));
+            Utility utility = locker.StoredUtility;
+            locker.Use();
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility == utility && _logic.IsClientInputAllowed(0), 500));
+            return utility;
+        }
+
+        static AcreCard Unburnt(GameLogic _logic) => _logic.FieldCards.Cast<AcreCard>().First(c => !c.IsOnFire && !c.IsTowerCard && c.IsOwnedByPlayerNumber(2));
+
+        [Fact]
+        public void Match_TheHostsSpyglassPeeksAtACardAndIsUsedUp()
+        {
+            GameLogic logic = StartMatch(HostRoom());
+            Utility spyglass = HoldGiven(logic, "Spyglass");
+            AcreCard target = Unburnt(logic);
+            spyglass.ActionRequest_TryExecute(logic.MatrixCoordsOfAcreCard(target), 1);
+            Assert.True(Engine.RunUntil(() => spyglass == null, 1500));
+            Assert.False(target.IsOnFire);
+            Assert.True(Engine.RunUntil(() => logic.IsPlayersTurn(1) && logic.IsClientInputAllowed(0), 1500));   // the peek is no move: the host still plays
+        }
+
+        [Fact]
+        public void Match_TheHostsArsonSetsACardOnFire()
+        {
+            GameLogic logic = StartMatch(HostRoom());
+            Utility arson = HoldGiven(logic, "Arson");
+            AcreCard target = Unburnt(logic);
+            arson.ActionRequest_TryExecute(logic.MatrixCoordsOfAcreCard(target), 1);
+            Assert.True(Engine.RunUntil(() => target.IsOnFire && arson == null, 3000));
+        }
+
+        [Fact]
+        public void Match_TheHostsWaterPutsOutABurningCard()
+        {
+            GameLogic logic = StartMatch(HostRoom());
+            AcreCard burnt = null;
+            for (int i = 0; i < 2; i++)                                           // the opening card, then one water may put out
+            {
+                burnt = logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1));
+                burnt.SetAcreEvent(AcreCard.AcreEvents.Redraw);                  // the host goes again
+                burnt.Use();
+                Assert.True(Engine.RunUntil(() => burnt.IsOnFire && logic.IsClientInputAllowed(0), 500));
+                if (logic.OngoingDoubleDownPrompt) burnt.ActionRequest_TryStand();
+                Assert.True(Engine.RunUntil(() => !logic.OngoingDoubleDownPrompt && logic.IsPlayersTurn(1) && logic.IsClientInputAllowed(0), 500));
+            }
+            Utility water = HoldGiven(logic, "Water");
+            water.ActionRequest_TryExecute(logic.MatrixCoordsOfAcreCard(burnt), 1);
+            Assert.True(Engine.RunUntil(() => !burnt.IsOnFire && water == null, 1500));
+        }
+
+        [Fact]
+        public void Match_TheHostsCrowbarStealsFromTheCpusLocker()
+        {
+            GameLogic logic = StartMatch(HostRoom());
+            Boot.Type("mp_give 2 Water");
+            Locker theirs = logic.GetPlayerNumberUtilityShelf(2).Lockers[0, 0];
+            Assert.True(Engine.RunUntil(() => theirs.StoredUtility != null, 500));
+            Utility loot = theirs.StoredUtility;
+            Utility crowbar = HoldGiven(logic, "Crowbar");
+            crowbar.ActionRequest_TryExecute(new XtraOps.Types.MatrixCoordinates(0, 2), 1);     // (locker index, player number)
+            Assert.True(Engine.RunUntil(() => crowbar == null && theirs.StoredUtility == null, 1500));
+            Assert.True(Engine.RunUntil(() => logic.GetPlayerNumberUtilityShelf(1).Lockers.Cast<Locker>().Any(l => l.StoredUtility == loot) || Utility.HeldUtility == loot, 1500));
+        }
+
         [Fact]
         public void Match_PlayedToGameSet_TheCinematicAndTheSaveData()
         {
