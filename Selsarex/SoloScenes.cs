@@ -214,7 +214,7 @@ namespace Selsarex
                 .Set("titleCamera", Station("Title Camera", new Vector3(0, 8, -12), new Vector3(0, 2, 0)))
                 .Set("titleCameraAlt", Station("Title Camera Alt", new Vector3(4, 8, -12), new Vector3(0, 2, 0)))
                 .Set("fieldCamera", Station("Field Camera", new Vector3(0, 6, -4), new Vector3(0, 0, 3)))
-                .Set("utilityShelfCamera", Station("Utility Shelf Camera", new Vector3(-5, 4, -4), new Vector3(-5, 0, -1)))
+                .Set("utilityShelfCamera", Station("Utility Shelf Camera", new Vector3(-5, 1.5f, -5), new Vector3(-5, 0.5f, -1)))
                 .Set("utilityLiftCamera", Station("Utility Lift Camera", new Vector3(-5, 4, -4), new Vector3(-6, 0, -2.5f)))
                 .Set("exitCamera", _exitStation);
             return controller;

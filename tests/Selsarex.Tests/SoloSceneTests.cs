@@ -201,5 +201,21 @@ namespace Selsarex.Tests
             Assert.False(NewPlayerController.Instance.InputAllowed);
             Assert.True(Engine.RunUntil(() => NewPlayerController.Instance.InputAllowed, 500));   // the gag over, back at the exit
         }
+
+        [Fact]
+        public void HeldUtility_StoredInALockerByClick_ThenTakenBack()
+        {
+            var game = DealtRound();
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            Boot.Type("hold hatchet");
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.Hatchet, 200));
+            var locker = game.GetPlayerNumberUtilityShelf(1).Lockers[0, 0];
+            NewPlayerController.Instance.LookAtUtilityShelf();
+            Engine.Frames(game.CameraLookAwaitTicks);
+            Click(locker);
+            Assert.True(Engine.RunUntil(() => locker.StoredUtility?.UtilityType == UtilityType.Hatchet && Utility.HeldUtility == null, 500), RunningCoroutines());
+            Click(locker);
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.Hatchet && locker.StoredUtility == null, 500), RunningCoroutines());
+        }
     }
 }
