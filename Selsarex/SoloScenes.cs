@@ -283,9 +283,22 @@ namespace Selsarex
         static GameObject UtilityPrefab(UtilityType _type) => Engine.Prefab(_type.ToString(), u =>
         {
             u.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
+            var metaData = new XtraOps.UDictionary<string, string>();   // where its cinematic looks and moves it, how long
+            foreach (var (_, key, value) in utilityMetaData.Where(m => m.type == _type)) metaData[key] = value;
             Placeholders(u.AddComponent<Utility>().Set("utilityType", _type).Set("_desc", _type.ToString().Replace("X_", "").ToUpper())
-                .Set("validDesc", validDescs.TryGetValue(_type, out var valid) ? valid : ""));
+                .Set("validDesc", validDescs.TryGetValue(_type, out var valid) ? valid : "").Set("metaData", metaData)
+                .Set("audioSFXes", Enumerable.Range(0, 3).Select(i => new AudioSFX { audioClip = Clip($"{_type} {i}") }).ToArray()));
         });
+
+        /// <summary>The utilities' cinematic data by type: the key turned in the exit door's handle (door at (0, 1, -10), handle 0.4 right).</summary>
+        static readonly (UtilityType type, string key, string value)[] utilityMetaData =
+        {
+            (UtilityType.X_Key, "keyUnlock_lookAtPoint", "(0.4, 1, -10)"), (UtilityType.X_Key, "keyUnlock_lookFromLocalPoint", "(0, 0.5, 2)"),
+            (UtilityType.X_Key, "keyUnlock_initialPosition", "(0.4, 1, -9.5)"), (UtilityType.X_Key, "keyUnlock_finalPosition", "(0.4, 1, -9.85)"),
+            (UtilityType.X_Key, "keyUnlock_initialRotation", "(0, 0, 0)"), (UtilityType.X_Key, "keyUnlock_finalRotation", "(0, 0, 90)"),
+            (UtilityType.X_Key, "keyUnlock_insertLoopIterations", "25"), (UtilityType.X_Key, "keyUnlock_insertDeltatimeFactor", "5"),
+            (UtilityType.X_Key, "keyUnlock_turnLoopIterations", "25"), (UtilityType.X_Key, "keyUnlock_turnDeltatimeFactor", "5"),
+        };
 
         /// <summary>A clickable thing of the scene: a GenericInteractable with its text and a collider, its OnUse handing on to _onUse.</summary>
         static GenericInteractable Interactable(string _name, string _desc, Vector3 _position, UnityAction _onUse = null, bool _active = true)

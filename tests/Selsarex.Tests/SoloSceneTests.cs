@@ -149,7 +149,7 @@ namespace Selsarex.Tests
         }
 
         [Fact]
-        public void Victory_TheHostBurns_TheWinIsSaved_AndTheLiftBringsTheKey()
+        public void Victory_TheWinIsSaved_TheKeyOpensTheExit_TheVictoryTitleShows()
         {
             var game = DealtRound();
             int won = SaveData.Instance.Solo_Fair_GamesTaken + SaveData.Instance.Solo_Normal_GamesTaken + SaveData.Instance.Solo_Pity_GamesTaken;
@@ -158,6 +158,13 @@ namespace Selsarex.Tests
             var lift = game.GetPlayerNumberUtilityShelf(1).UtilityLiftRef;
             Assert.True(RunPressing(() => lift.IsPresent && lift.ShelfSlot.StoredUtility != null, 5000), RunningCoroutines());
             Assert.Equal(UtilityType.X_Key, lift.ShelfSlot.StoredUtility.UtilityType);   // the key to the exit door
+            Click(lift.ShelfSlot.StoredUtility);
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.X_Key, 500), RunningCoroutines());
+            NewPlayerController.Instance.LookAtExit();
+            Engine.Frames(game.CameraLookAwaitTicks);
+            Click(GameObject.Find("Exit Door").transform);
+            Assert.True(Engine.RunUntil(() => GameLogic.Instance != game && GameLogic.Instance != null, 5000), RunningCoroutines());   // scene 0 again
+            Assert.True(RunPressing(() => GameObject.Find("Title Screen Victory Set Piece(Clone)")?.activeInHierarchy == true && TitleButton("Start Game").gameObject.activeInHierarchy, 20000), RunningCoroutines());   // the victory title
 
             typeof(SaveData).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             Assert.Equal(won + 1, SaveData.Instance.Solo_Fair_GamesTaken + SaveData.Instance.Solo_Normal_GamesTaken + SaveData.Instance.Solo_Pity_GamesTaken);   // read back from the file, as the next start does
