@@ -179,11 +179,15 @@ namespace Selsarex
         static CinematicRig Rig(GameObject _owner, string _name)
         {
             var rig = Child(_owner, _name);
+            var redEyes = Child(rig, "(Prop) Red Eyes");   // the spyglass peek's prop, shown by the Host's peek
+            redEyes.AddComponent<SpriteRenderer>();
+            redEyes.AddComponent<AudioSource>();
+            redEyes.SetActive(false);
             var animations = Enumerable.Range(0, 16).Select(i => new AnimationClipSfxQueue_KVP { key = $"anim_{i:00}", value = new AnimationClipSfxQueue[0] }).ToArray();
             return rig.AddComponent<CinematicRig>()
                 .Set("root", Child(rig, "Root").transform).Set("head", Child(rig, "Head").transform)
                 .Set("handR", Child(rig, "HandR").transform).Set("handL", Child(rig, "HandL").transform)
-                .Set("animator", rig.AddComponent<Animator>()).Set("props", new[] { Child(rig, "Prop") })
+                .Set("animator", rig.AddComponent<Animator>()).Set("props", new[] { redEyes })
                 .Set("animationClipSfxQueue_KVPs", animations);
         }
 

@@ -224,5 +224,19 @@ namespace Selsarex.Tests
             Click(locker);
             Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.Hatchet && locker.StoredUtility == null, 500), RunningCoroutines());
         }
+
+        [Fact]
+        public void Host_UsesItsSpyglass_ThenItsTurnGoesOn()
+        {
+            var game = DealtRound();
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            Boot.Type("give 1 crowbar");   // a crowbar the player could steal with: the Host peeks at any hidden card
+            Boot.Type("give 2 spyglass");
+            var locker = game.GetPlayerNumberUtilityShelf(2).Lockers[0, 0];
+            var before = game.MostRecentCardFlipped;
+            game.NextTurn();   // the player passes: the Host's turn
+            Assert.True(Engine.RunUntil(() => locker.StoredUtility == null, 1000), RunningCoroutines());
+            Assert.True(Engine.RunUntil(() => game.MostRecentCardFlipped != before && game.MostRecentCardFlipped.IsOwnedByPlayerNumber(2), 3000), RunningCoroutines());   // the peek over, it flips
+        }
     }
 }
