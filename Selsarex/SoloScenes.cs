@@ -183,11 +183,15 @@ namespace Selsarex
             redEyes.AddComponent<SpriteRenderer>();
             redEyes.AddComponent<AudioSource>();
             redEyes.SetActive(false);
+            var metaData = new XtraOps.UDictionary<string, string>();   // where its cinematics stand and look
+            foreach (var (key, value) in new[] { ("taptap_lookAtPoint", "(0, 0.8, 0)"), ("taptap_lookFromLocalPoint", "(0, 1.2, 1.5)"),
+                ("useHatchet_rootPosition", "(0, 0, -1.5)"), ("useHatchet_rootRotation", "(0, 0, 0)") })
+                metaData[key] = value;
             var animations = Enumerable.Range(0, 16).Select(i => new AnimationClipSfxQueue_KVP { key = $"anim_{i:00}", value = new AnimationClipSfxQueue[0] }).ToArray();
             return rig.AddComponent<CinematicRig>()
                 .Set("root", Child(rig, "Root").transform).Set("head", Child(rig, "Head").transform)
                 .Set("handR", Child(rig, "HandR").transform).Set("handL", Child(rig, "HandL").transform)
-                .Set("animator", rig.AddComponent<Animator>()).Set("props", new[] { redEyes })
+                .Set("animator", rig.AddComponent<Animator>()).Set("props", new[] { redEyes }).Set("metaData", metaData)
                 .Set("animationClipSfxQueue_KVPs", animations);
         }
 

@@ -238,5 +238,31 @@ namespace Selsarex.Tests
             Assert.True(Engine.RunUntil(() => locker.StoredUtility == null, 1000), RunningCoroutines());
             Assert.True(Engine.RunUntil(() => game.MostRecentCardFlipped != before && game.MostRecentCardFlipped.IsOwnedByPlayerNumber(2), 3000), RunningCoroutines());   // the peek over, it flips
         }
+
+        [Fact]
+        public void Player_PeeksAtACardWithTheSpyglass()
+        {
+            var game = DealtRound();
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            Boot.Type("hold spyglass");
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.Spyglass, 200));
+            var card = game.GetAvailableFieldCards()[0];
+            Click(card);
+            Assert.True(Engine.RunUntil(() => card.IsPeering, 300), RunningCoroutines());
+            Assert.True(Engine.RunUntil(() => !card.IsPeering && Utility.HeldUtility == null && NewPlayerController.Instance.InputAllowed, 1000), RunningCoroutines());
+            Assert.Equal(1, game.CurrentTurnPlayerNumber);   // a peek, not a flip: still the player's turn
+        }
+
+        [Fact]
+        public void Player_StrikesACardWithTheHatchet()
+        {
+            var game = DealtRound();
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            Boot.Type("hold hatchet");
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.Hatchet, 200));
+            var card = game.GetAvailableFieldCards()[0];
+            Click(card);
+            Assert.True(Engine.RunUntil(() => card.StruckByHatchet && Utility.HeldUtility == null, 1500), RunningCoroutines());
+        }
     }
 }
