@@ -264,5 +264,21 @@ namespace Selsarex.Tests
             Click(card);
             Assert.True(Engine.RunUntil(() => card.StruckByHatchet && Utility.HeldUtility == null, 1500), RunningCoroutines());
         }
+
+        [Fact]
+        public void Defeat_TheLiftBringsTheFiremanMask_RefusedInTheBin_TheGameStartsAgain()
+        {
+            var game = DealtRound();
+            Boot.Type("cutscn_play 4");   // Event_PlayerDefeat, as the player's tower card calls it
+            var lift = game.GetPlayerNumberUtilityShelf(1).UtilityLiftRef;
+            Assert.True(RunPressing(() => lift.IsPresent && lift.ShelfSlot.StoredUtility != null, 8000), RunningCoroutines());
+            Assert.Equal(UtilityType.X_FiremanMask, lift.ShelfSlot.StoredUtility.UtilityType);
+            Click(lift.ShelfSlot.StoredUtility);
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.X_FiremanMask, 500), RunningCoroutines());
+            Assert.True(RunPressing(() => NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());   // the Host's offer told
+            Click(Object.FindObjectsOfType<GenericInteractable>().First(g => g.Desc == "DISCARD UTILITY"));   // the player refuses the mask
+            Assert.True(RunPressing(() => GameLogic.Instance != game && GameLogic.Instance != null, 20000), $"{GameLogic.Ending} " + RunningCoroutines());   // scene 0 again
+            Assert.Equal(GameLogic.Endings.Defeat_Refuse, GameLogic.Ending);
+        }
     }
 }
