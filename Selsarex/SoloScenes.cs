@@ -59,6 +59,7 @@ namespace Selsarex
                     .Set("playerFieldBounds", new List<Collider> { playerField, hostField })
                     .Set("aIPlayers", new[] { player, host })
                     .Set("utilityShelves", new List<UtilityShelf> { playerShelf, hostShelf });
+                Child(game.gameObject, "(Particle Plane)");   // the table top the arson's gasoline splashes on
                 game.transform.position = new Vector3(0, 0, 3);   // the field's centre: the player's rows 0-3 (z 0-3), the Host's 3-6
 
                 var exitStation = Station("Exit Camera", new Vector3(0, 3, -4), new Vector3(0, 2, -10));
@@ -185,7 +186,17 @@ namespace Selsarex
             redEyes.SetActive(false);
             var metaData = new XtraOps.UDictionary<string, string>();   // where its cinematics stand and look
             foreach (var (key, value) in new[] { ("taptap_lookAtPoint", "(0, 0.8, 0)"), ("taptap_lookFromLocalPoint", "(0, 1.2, 1.5)"),
-                ("useHatchet_rootPosition", "(0, 0, -1.5)"), ("useHatchet_rootRotation", "(0, 0, 0)") })
+                ("useHatchet_rootPosition", "(0, 0, -1.5)"), ("useHatchet_rootRotation", "(0, 0, 0)"),
+                ("useArson_rootPosition", "(0, 0, -1.5)"), ("useArson_rootRotation", "(0, 0, 0)"),
+                ("useArson_handRPositionOffset", "(0, 0, 0)"), ("useArson_handRRotationOffset", "(0, 0, 0)"),
+                ("useArson_handLPositionOffset", "(0, 0, 0)"), ("useArson_handLRotationOffset", "(0, 0, 0)"),
+                ("useArson_matchstick_handRPositionOffset", "(0, 0, 0)"), ("useArson_matchstick_handRRotationOffset", "(0, 0, 0)"),
+                ("useArson_visibleFrame", "5"), ("useArson_changeHandsFrame", "10"), ("useArson_gasolineVFX_frame", "15"),
+                ("useArson_changeHandsLRFrame", "20"), ("useArson_invisibleFrame", "25"), ("useArson_matchstickToss_frame", "30"),
+                ("useArson_matchstickTossHeight", "0.5"), ("useArson_matchstickToss_duration", "20"),
+                ("useArson_cam1_lookAtPoint", "(0, 0.8, 0)"), ("useArson_cam1_lookFromPoint", "(0, 1.2, 1.5)"),
+                ("useArson_cam2_lookAtPoint", "(0, 0, 0)"), ("useArson_cam2_lookFromPoint", "(0, 1.5, 1)"),
+                ("useWater_pinPullFrame", "10"), ("useWater_pinPullDistance", "0.1"), ("useWater_releaseFrame", "20"), ("useWater_spoonDropDistance", "0.2") })
                 metaData[key] = value;
             var animations = Enumerable.Range(0, 16).Select(i => new AnimationClipSfxQueue_KVP { key = $"anim_{i:00}", value = new AnimationClipSfxQueue[0] }).ToArray();
             return rig.AddComponent<CinematicRig>()
@@ -248,7 +259,10 @@ namespace Selsarex
             card.AddComponent<GamepadNav>();
             var outline = card.AddComponent<Outline>();
             var acreCard = card.AddComponent<AcreCard>();
-            Placeholders(acreCard
+            var burner = Child(card, "Burner Card");   // the burning copy of the card, shown when it burns
+            burner.AddComponent<MeshRenderer>().sharedMaterials = new[] { new Material("Card Burner") };
+            burner.SetActive(false);
+            Placeholders(acreCard.Set("burnerCard", burner)
                 .Set("giDoubleDown", CardButton(card, "Double Down", new Vector3(-0.25f, 0.3f, -0.3f), acreCard.CinematicDoubleDown))
                 .Set("giStand", CardButton(card, "Stand", new Vector3(0.25f, 0.3f, -0.3f), acreCard.CinematicStand))
                 .Set("_lookFromLocalPoint", new Vector3(0.5f, 2.5f, -2f)).Set("peer_lookFromLocalPoint", new Vector3(0, 1.5f, -1f))   // the camera's view of a flip
@@ -295,8 +309,17 @@ namespace Selsarex
             foreach (var (_, key, value) in utilityMetaData.Where(m => m.type == _type)) metaData[key] = value;
             Placeholders(u.AddComponent<Utility>().Set("utilityType", _type).Set("_desc", _type.ToString().Replace("X_", "").ToUpper())
                 .Set("validDesc", validDescs.TryGetValue(_type, out var valid) ? valid : "").Set("metaData", metaData)
-                .Set("audioSFXes", Enumerable.Range(0, 3).Select(i => new AudioSFX { audioClip = Clip($"{_type} {i}") }).ToArray()));
+                .Set("audioSFXes", Enumerable.Range(0, 6).Select(i => new AudioSFX { audioClip = Clip($"{_type} {i}") }).ToArray())
+                .Set("_particleSystems", new[] { Child(u, "(VFX) Spill").AddComponent<ParticleSystem>(), Child(u, "(VFX) Flame").AddComponent<ParticleSystem>() })
+                .Set("additionalObjects", new[] { Matchstick(u), Child(u, "(Prop) Spoon") }));   // the arson's gasoline and match (the water's pin), the water's spoon
         });
+
+        static GameObject Matchstick(GameObject _utility)
+        {
+            var match = Child(_utility, "(Prop) Matchstick");
+            match.AddComponent<MeshRenderer>().sharedMaterials = new[] { new Material("Matchstick") };
+            return match;
+        }
 
         /// <summary>The utilities' cinematic data by type: the key turned in the exit door's handle (door at (0, 1, -10), handle 0.4 right).</summary>
         static readonly (UtilityType type, string key, string value)[] utilityMetaData =
@@ -306,6 +329,7 @@ namespace Selsarex
             (UtilityType.X_Key, "keyUnlock_initialRotation", "(0, 0, 0)"), (UtilityType.X_Key, "keyUnlock_finalRotation", "(0, 0, 90)"),
             (UtilityType.X_Key, "keyUnlock_insertLoopIterations", "25"), (UtilityType.X_Key, "keyUnlock_insertDeltatimeFactor", "5"),
             (UtilityType.X_Key, "keyUnlock_turnLoopIterations", "25"), (UtilityType.X_Key, "keyUnlock_turnDeltatimeFactor", "5"),
+            (UtilityType.Water, "buriedLocalPosition", "(0, 0, 0)"), (UtilityType.Water, "buriedRotation", "(0, 0, 0)"),
         };
 
         /// <summary>A clickable thing of the scene: a GenericInteractable with its text and a collider, its OnUse handing on to _onUse.</summary>

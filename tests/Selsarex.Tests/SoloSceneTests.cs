@@ -280,5 +280,22 @@ namespace Selsarex.Tests
             Assert.True(RunPressing(() => GameLogic.Instance != game && GameLogic.Instance != null, 20000), $"{GameLogic.Ending} " + RunningCoroutines());   // scene 0 again
             Assert.Equal(GameLogic.Endings.Defeat_Refuse, GameLogic.Ending);
         }
+
+        [Fact]
+        public void Player_SetsACardOnFire_ThenPutsItOutWithWater()
+        {
+            var game = DealtRound();
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            Boot.Type("hold arson");
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.Arson, 200));
+            var card = game.FieldCards.Cast<AcreCard>().First(c => !c.IsOpeningCard && !c.IsTowerCard && !c.IsOnFire && c.IsOwnedByPlayerNumber(1));   // water puts out no opening card
+            Click(card);
+            Assert.True(Engine.RunUntil(() => card.IsOnFire && Utility.HeldUtility == null, 1500), RunningCoroutines());
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            Boot.Type("hold water");
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.Water, 200));
+            Click(card);
+            Assert.True(Engine.RunUntil(() => !card.IsOnFire && Utility.HeldUtility == null, 1500), RunningCoroutines());
+        }
     }
 }
