@@ -149,7 +149,7 @@ namespace Selsarex.Tests
         }
 
         [Fact]
-        public void Victory_TheHostBurns_TheWinIsSaved_AndTheLiftBringsTheKey()
+        public void Victory_TheWinIsSaved_TheKeyOpensTheExit_TheVictoryTitleShows()
         {
             var game = DealtRound();
             int won = SaveData.Instance.Solo_Fair_GamesTaken + SaveData.Instance.Solo_Normal_GamesTaken + SaveData.Instance.Solo_Pity_GamesTaken;
@@ -158,6 +158,13 @@ namespace Selsarex.Tests
             var lift = game.GetPlayerNumberUtilityShelf(1).UtilityLiftRef;
             Assert.True(RunPressing(() => lift.IsPresent && lift.ShelfSlot.StoredUtility != null, 5000), RunningCoroutines());
             Assert.Equal(UtilityType.X_Key, lift.ShelfSlot.StoredUtility.UtilityType);   // the key to the exit door
+            Click(lift.ShelfSlot.StoredUtility);
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.X_Key, 500), RunningCoroutines());
+            NewPlayerController.Instance.LookAtExit();
+            Engine.Frames(game.CameraLookAwaitTicks);
+            Click(GameObject.Find("Exit Door").transform);
+            Assert.True(Engine.RunUntil(() => GameLogic.Instance != game && GameLogic.Instance != null, 5000), RunningCoroutines());   // scene 0 again
+            Assert.True(RunPressing(() => GameObject.Find("Title Screen Victory Set Piece(Clone)")?.activeInHierarchy == true && TitleButton("Start Game").gameObject.activeInHierarchy, 20000), RunningCoroutines());   // the victory title
 
             typeof(SaveData).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             Assert.Equal(won + 1, SaveData.Instance.Solo_Fair_GamesTaken + SaveData.Instance.Solo_Normal_GamesTaken + SaveData.Instance.Solo_Pity_GamesTaken);   // read back from the file, as the next start does
@@ -200,6 +207,95 @@ namespace Selsarex.Tests
             Assert.True(Engine.RunUntil(() => Vector3.Distance(NewPlayerController.Instance.transform.position, handle.position + new Vector3(0, 0.5f, 2)) < 0.1f, 200));
             Assert.False(NewPlayerController.Instance.InputAllowed);
             Assert.True(Engine.RunUntil(() => NewPlayerController.Instance.InputAllowed, 500));   // the gag over, back at the exit
+        }
+
+        [Fact]
+        public void HeldUtility_StoredInALockerByClick_ThenTakenBack()
+        {
+            var game = DealtRound();
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            Boot.Type("hold hatchet");
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.Hatchet, 200));
+            var locker = game.GetPlayerNumberUtilityShelf(1).Lockers[0, 0];
+            NewPlayerController.Instance.LookAtUtilityShelf();
+            Engine.Frames(game.CameraLookAwaitTicks);
+            Click(locker);
+            Assert.True(Engine.RunUntil(() => locker.StoredUtility?.UtilityType == UtilityType.Hatchet && Utility.HeldUtility == null, 500), RunningCoroutines());
+            Click(locker);
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.Hatchet && locker.StoredUtility == null, 500), RunningCoroutines());
+        }
+
+        [Fact]
+        public void Host_UsesItsSpyglass_ThenItsTurnGoesOn()
+        {
+            var game = DealtRound();
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            Boot.Type("give 1 crowbar");   // a crowbar the player could steal with: the Host peeks at any hidden card
+            Boot.Type("give 2 spyglass");
+            var locker = game.GetPlayerNumberUtilityShelf(2).Lockers[0, 0];
+            var before = game.MostRecentCardFlipped;
+            game.NextTurn();   // the player passes: the Host's turn
+            Assert.True(Engine.RunUntil(() => locker.StoredUtility == null, 1000), RunningCoroutines());
+            Assert.True(Engine.RunUntil(() => game.MostRecentCardFlipped != before && game.MostRecentCardFlipped.IsOwnedByPlayerNumber(2), 3000), RunningCoroutines());   // the peek over, it flips
+        }
+
+        [Fact]
+        public void Player_PeeksAtACardWithTheSpyglass()
+        {
+            var game = DealtRound();
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            Boot.Type("hold spyglass");
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.Spyglass, 200));
+            var card = game.GetAvailableFieldCards()[0];
+            Click(card);
+            Assert.True(Engine.RunUntil(() => card.IsPeering, 300), RunningCoroutines());
+            Assert.True(Engine.RunUntil(() => !card.IsPeering && Utility.HeldUtility == null && NewPlayerController.Instance.InputAllowed, 1000), RunningCoroutines());
+            Assert.Equal(1, game.CurrentTurnPlayerNumber);   // a peek, not a flip: still the player's turn
+        }
+
+        [Fact]
+        public void Player_StrikesACardWithTheHatchet()
+        {
+            var game = DealtRound();
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            Boot.Type("hold hatchet");
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.Hatchet, 200));
+            var card = game.GetAvailableFieldCards()[0];
+            Click(card);
+            Assert.True(Engine.RunUntil(() => card.StruckByHatchet && Utility.HeldUtility == null, 1500), RunningCoroutines());
+        }
+
+        [Fact]
+        public void Defeat_TheLiftBringsTheFiremanMask_RefusedInTheBin_TheGameStartsAgain()
+        {
+            var game = DealtRound();
+            Boot.Type("cutscn_play 4");   // Event_PlayerDefeat, as the player's tower card calls it
+            var lift = game.GetPlayerNumberUtilityShelf(1).UtilityLiftRef;
+            Assert.True(RunPressing(() => lift.IsPresent && lift.ShelfSlot.StoredUtility != null, 8000), RunningCoroutines());
+            Assert.Equal(UtilityType.X_FiremanMask, lift.ShelfSlot.StoredUtility.UtilityType);
+            Click(lift.ShelfSlot.StoredUtility);
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.X_FiremanMask, 500), RunningCoroutines());
+            Assert.True(RunPressing(() => NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());   // the Host's offer told
+            Click(Object.FindObjectsOfType<GenericInteractable>().First(g => g.Desc == "DISCARD UTILITY"));   // the player refuses the mask
+            Assert.True(RunPressing(() => GameLogic.Instance != game && GameLogic.Instance != null, 20000), $"{GameLogic.Ending} " + RunningCoroutines());   // scene 0 again
+            Assert.Equal(GameLogic.Endings.Defeat_Refuse, GameLogic.Ending);
+        }
+
+        [Fact]
+        public void Player_SetsACardOnFire_ThenPutsItOutWithWater()
+        {
+            var game = DealtRound();
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            Boot.Type("hold arson");
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.Arson, 200));
+            var card = game.FieldCards.Cast<AcreCard>().First(c => !c.IsOpeningCard && !c.IsTowerCard && !c.IsOnFire && c.IsOwnedByPlayerNumber(1));   // water puts out no opening card
+            Click(card);
+            Assert.True(Engine.RunUntil(() => card.IsOnFire && Utility.HeldUtility == null, 1500), RunningCoroutines());
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            Boot.Type("hold water");
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.Water, 200));
+            Click(card);
+            Assert.True(Engine.RunUntil(() => !card.IsOnFire && Utility.HeldUtility == null, 1500), RunningCoroutines());
         }
     }
 }
