@@ -30,6 +30,17 @@ namespace Selsarex.Tests
             return ReadBack();
         }
 
+        /// <summary>Frames run until the save file (written on the thread pool) holds what _check asks for; then the save as the next start reads it.</summary>
+        static SaveData ReadBackOnceSaved(System.Func<SaveData, bool> _check)
+        {
+            Assert.True(Engine.RunUntil(() =>
+            {
+                try { var saved = Newtonsoft.Json.JsonConvert.DeserializeObject<SaveData>(File.ReadAllText(SavePath)); return saved != null && _check(saved); }
+                catch (System.Exception) { return false; }   // not written yet, or being written
+            }, 100));
+            return ReadBack();
+        }
+
         /// <summary>The save as the next start reads it from its file.</summary>
         static SaveData ReadBack()
         {
@@ -103,21 +114,21 @@ namespace Selsarex.Tests
 
             game.SetCurrentDifficulty((int)GameLogic.Difficulty.Fair);
             ts.PlayerVictory_Sequence();
-            Assert.True(Engine.RunUntil(() => (save = ReadBack()).Solo_Fair_GamesTaken == 1, 100));
+            save = ReadBackOnceSaved(x => x.Solo_Fair_GamesTaken == 1);
             Assert.Equal(0, save.UtilityCredits);
 
             TitleScreenShownScore();
             game.SetCurrentDifficulty((int)GameLogic.Difficulty.Normal);
             ts.PlayerVictory_Sequence();
             Assert.Equal(1 + 28, TutorialSequence.GetUtilityCreditScore());  // the held utility and the player's 28 unburned cards
-            Assert.True(Engine.RunUntil(() => (save = ReadBack()).Solo_Normal_GamesTaken == 1, 100));
+            save = ReadBackOnceSaved(x => x.Solo_Normal_GamesTaken == 1);
             Assert.Equal(29, save.UtilityCredits);
 
             TitleScreenShownScore();
             save.NotifShown_PityModeLevelIncrease = true;
             game.SetCurrentDifficulty((int)GameLogic.Difficulty.Pity);
             ts.PlayerVictory_Sequence();
-            Assert.True(Engine.RunUntil(() => (save = ReadBack()).Solo_Pity_GamesTaken == 1, 100));
+            save = ReadBackOnceSaved(x => x.Solo_Pity_GamesTaken == 1);
             Assert.Equal((1, 29, 58), (save.Solo_Pity_GamesTaken_BEST, save.Solo_Pity_CreditsEarned_BEST, save.UtilityCredits));
             Assert.False(save.NotifShown_PityModeLevelIncrease);              // the title screen tells the new level
             Assert.Equal((1, 1), (save.Solo_Fair_GamesTaken, save.Solo_Normal_GamesTaken));
