@@ -319,7 +319,7 @@ namespace Selsarex.Tests
         {
             GameLogic logic = StartMatch(HostRoom());
             var pause = Object.FindObjectOfType<DalmeTia.UIPauseMenu>(true);
-            pause.AllowPauseMenu = true;                                          // as the match intro does once the cards are dealt
+            Assert.True(pause.AllowPauseMenu);                                    // the match intro allowed it once the cards were dealt
             pause.RestartGame_StartTask();
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == OnlineScenes.Error, 400));
             Assert.False(NetworkManager.Singleton != null && NetworkManager.Singleton.IsListening);
@@ -333,5 +333,52 @@ namespace Selsarex.Tests
             NetworkManager.Singleton.Shutdown();
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == OnlineScenes.Error, 100));
         }
-    }
+
+        [Fact]
+        public void Match_FourSeats_TheCpusCrowbarSpyglassAndArsonKeepTheTurnsGoing()
+        {
+            UIMenuRoomSetup room = HostRoom();
+            room.Edit_PlayerCount();                                              // 2 -> 4 seats: the host and three CPUs
+            room.MatchSettings_TryCloseMenu();
+            Engine.Frames(50);
+            GameLogic logic = StartMatch(room);
+            string[] kinds = { "Crowbar", "Spyglass", "Arson" };
+            for (int p = 2; p <= 4; p++)                                          // each CPU holds one and gets only that kind
+            {
+                Boot.Type($"mp_enforceutility {p} {kinds[p - 2]}");
+                Boot.Type($"mp_give {p} {kinds[p - 2]}");
+            }
+            Locker[] lockers = Enumerable.Range(2, 3).Select(p => logic.GetPlayerNumberUtilityShelf(p).Lockers[0, 0]).ToArray();
+            Assert.True(Engine.RunUntil(() => lockers.All(l => l.StoredUtility != null), 500));
+            Utility[] given = lockers.Select(l => l.StoredUtility).ToArray();
+            var playedAfter = new System.Collections.Generic.HashSet<int>();     // CPUs whose turn ended once the given utilities were used
+            int frames = 0, last = logic.CurrentTurnPlayerNumber;
+            while (!logic.GameSet && playedAfter.Count < 3 && frames++ < 20000)
+            {
+                PlayHostTurn(logic);
+                Engine.Frame();
+                if (logic.CurrentTurnPlayerNumber != last && given.All(u => u == null) && last > 1) playedAfter.Add(last);
+                last = logic.CurrentTurnPlayerNumber;
+            }
+            Assert.True(given.All(u => u == null));                               // all used
+            Assert.Equal(3, playedAfter.Count);                                   // and every CPU played a turn after
+        }
+    
+        [Fact]
+        public void Match_TheIntroPlaysAtTheStartAndLiftsTheCountdownsBlackout()
+        {
+            UIMenuRoomSetup room = HostRoom();
+            OnlineScenes.Get<Button>(OnlineScenes.Get<object>(room, "uicfgRSM"), "btnStart").onClick.Invoke();
+            GameLogic logic = GameLogic.Instance;
+            GameObject blackout = CameraController.Instance.UIBlackout.transform.parent.gameObject;
+            Assert.True(Engine.RunUntil(() => logic.OngoingSequence == "INTRO", 1000));   // the countdown ends on black, the intro begins
+            Assert.True(blackout.activeInHierarchy);
+            Assert.False(logic.IsClientInputAllowed(0) || CameraController.Instance.AllowPauseMenu);
+            Assert.True(Engine.RunUntil(() => !logic.AnyOngoingSequence, 3000));
+            Assert.False(blackout.activeInHierarchy);                             // lifted
+            Assert.True(CameraController.Instance.AllowPauseMenu);
+            Assert.All(logic.FieldCards.Cast<AcreCard>(), c => Assert.True(c.gameObject.activeSelf));   // the dealer dealt the field
+            Assert.True(Engine.RunUntil(() => logic.IsPlayersTurn(1) && logic.IsClientInputAllowed(0), 100));   // then the first turn
+        }
+}
 }

@@ -445,6 +445,22 @@ namespace DalmeTia
         {
             if (!IsHost) ApplySetupValues(_settings);
             Setup_Client(_deckSeed);
+            Intro_ReadyUp_Async().Forget();
+        }
+
+        /// <summary>Every client plays the match intro (it lifts the countdown's blackout once the cards are dealt), then is ready for the first turn.</summary>
+        async UniTaskVoid Intro_ReadyUp_Async()
+        {
+            try
+            {
+                CinematicManager.Instance.OnlineVs_Intro(PlayerCount);
+                while (AnyOngoingSequence)
+                    if (await UniTaskOps.Yield_WhileAlive(destroyCancellationToken, this, PlayerLoopTiming.FixedUpdate)) return;
+            }
+            catch (Exception e)
+            {
+                LogError($"{e}");
+            }
             NetworkCustomUtilities.Instance.ClientIsReady_NTSRpg();
         }
 
@@ -491,7 +507,7 @@ namespace DalmeTia
         [ServerOnly]
         async UniTaskVoid StartMatch_Server()
         {
-            await NetworkCustomUtilities.AwaitClientsReady_Async(5f, 15f, false, nameof(StartMatch_Server));
+            await NetworkCustomUtilities.AwaitClientsReady_Async(40f, 60f, false, nameof(StartMatch_Server));   // every client plays the intro first
             NextTurn_Server(false);
         }
 

@@ -47,6 +47,7 @@ namespace DalmeTia
 
 
                 // CinematicRig
+                AIPlayer _aiPlayer = GameLogic.Instance.IsCurrentPlayerAIPlayer() ? GameLogic.Instance.GetCurrentAIPlayer() : null;   // the burning card may pass the turn on before this ends
                 CinematicRig _cinematicRig = GameLogic.Instance.GetCurrentAIPlayer().CinematicRig;
 
 
@@ -389,9 +390,9 @@ namespace DalmeTia
                 _cinematicRig.PlayAnimation((int)ALL_ANIMATIONS.IDLE1);
 
                 // if its the server and the AI's move, continue with ending the AI's turn
-                if (IsServer && GameLogic.Instance.IsCurrentPlayerAIPlayer())
+                if (IsServer && _aiPlayer != null)
                 {
-                    AI_UtilityFunctionRoutineComplete(
+                    _aiPlayer.OnceUtilityFunctionComplete(
                             _isTurnExpired: true
                         );
                 }
