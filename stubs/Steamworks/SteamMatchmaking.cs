@@ -1,6 +1,7 @@
 // Stand-in for Facepunch.Steamworks' SteamMatchmaking and SteamFriends (the package is not available
 // here): lobbies are created, listed and joined in the in-process back end, and its events are raised
-// as Steam would. There are no friends, invites or overlay; avatars are absent.
+// as Steam would. There are no friends, invites or overlay; the local stand-in user's avatar is a blank
+// placeholder image of Steam's sizes (32, 64 and 184 pixels square), other users have none.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -68,8 +69,11 @@ namespace Steamworks
         /// <summary>There is no Steam overlay here: no invite can be sent.</summary>
         public static void OpenGameInviteOverlay(SteamId lobbyId) { }
 
-        public static Task<Image?> GetSmallAvatarAsync(SteamId steamid) => Task.FromResult<Image?>(null);
-        public static Task<Image?> GetMediumAvatarAsync(SteamId steamid) => Task.FromResult<Image?>(null);
-        public static Task<Image?> GetLargeAvatarAsync(SteamId steamid) => Task.FromResult<Image?>(null);
+        public static Task<Image?> GetSmallAvatarAsync(SteamId steamid) => Avatar(steamid, 32);
+        public static Task<Image?> GetMediumAvatarAsync(SteamId steamid) => Avatar(steamid, 64);
+        public static Task<Image?> GetLargeAvatarAsync(SteamId steamid) => Avatar(steamid, 184);
+
+        static Task<Image?> Avatar(SteamId steamid, uint size) => Task.FromResult(steamid.Value == SteamBackend.LocalUser
+            ? new Image { Width = size, Height = size, Data = new byte[size * size * 4] } : (Image?)null);
     }
 }

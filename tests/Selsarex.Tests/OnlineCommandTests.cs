@@ -67,5 +67,30 @@ namespace Selsarex.Tests
             T("mp_enforceutility 1");                                             // back to the room's utility pool
             Assert.Equal(string.Empty, shelf.EnforceUtility);
         }
+
+        [Fact]
+        public void WearSteamAvatar_TheRigsMaskAndShirtShowASteamUsersAvatar()
+        {
+            GameLogic logic = OnlineHost.Match();
+            CinematicRig host = logic.GetPlayerNumberAIPlayer(1).CinematicRig, cpu = logic.GetPlayerNumberAIPlayer(2).CinematicRig;
+            GameObject Mask(CinematicRig _rig) => OnlineScenes.Get<GameObject>(_rig, "imageMaskobj");
+            var shirt = OnlineScenes.Get<UnityEngine.Rendering.Universal.DecalProjector>(cpu, "decalProjector");
+            ulong user = Steamworks.SteamClient.SteamId.Value;
+
+            Assert.Contains("Invalid avatar size", T("mp_wearMaskSteamAvatar 1 huge"));
+            T("mp_wearMaskSteamAvatar 1 large");                                  // the host's own Steam avatar on the host's mask
+            Assert.True(Mask(host).activeSelf);
+            Assert.Equal(184, Mask(host).GetComponent<Renderer>().material.GetTexture("_BaseMap").width);
+
+            T("mp_wearMaskSteamIdAvatar 2 " + user + " small");                  // a given Steam user's avatar on the CPU's mask
+            Assert.True(Mask(cpu).activeSelf);
+            Assert.Equal(32, Mask(cpu).GetComponent<Renderer>().material.GetTexture("_BaseMap").width);
+
+            Assert.Contains("Failed to fetch", T("mp_wearShirtSteamIdAvatar 2 76561190000000999 medium"));   // a user with no avatar here
+            Assert.False(shirt.gameObject.activeSelf);
+            T("mp_wearShirtSteamIdAvatar 2 " + user + " medium");
+            Assert.True(shirt.gameObject.activeSelf);
+            Assert.Equal(64, shirt.material.GetTexture("Base_Map").width);
+        }
     }
 }
