@@ -3,6 +3,7 @@ using BraleDor;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
+using XtraOps;
 using Xunit.Abstractions;
 
 namespace Selsarex.Tests
@@ -91,6 +92,26 @@ namespace Selsarex.Tests
             T("mp_wearShirtSteamIdAvatar 2 " + user + " medium");
             Assert.True(shirt.gameObject.activeSelf);
             Assert.Equal(64, shirt.material.GetTexture("Base_Map").width);
+        }
+
+        [Fact]
+        public void SteamKeyboard_TheLobbyCodeKeyboardsPositionAndTheOverlayThatStaysShut()
+        {
+            UIMenuOnlineVS menu = OnlineHost.Menu();
+            SteamKeyboard keyboard = Object.FindObjectOfType<SteamKeyboard>();
+            Assert.Contains("'top' not provided", T("steam_kbPos 3"));
+            Assert.Equal((0, 0), (OnlineScenes.Get<int>(keyboard, "posLeft"), OnlineScenes.Get<int>(keyboard, "posTop")));
+            T("steam_kbPos 3 4");
+            Assert.Equal((3, 4), (OnlineScenes.Get<int>(keyboard, "posLeft"), OnlineScenes.Get<int>(keyboard, "posTop")));
+            Assert.Contains("False", T("steam_isBigPictureMode"));
+            string shown = T("steam_openFloatKb");                               // outside Big Picture mode Steam shows no keyboard
+            Assert.Contains("success:    " + false.Colored(), shown);
+            Assert.Contains("left:       " + 3.Colored(), shown);
+            Assert.Contains("ShowGamepadTextInput()", T("steam_openKb"));
+            Assert.Equal(string.Empty, OnlineScenes.Get<TMPro.TMP_InputField>(menu, "tmpDodoCode").text);
+
+            OnlineHost.Room(menu);                                                // the room has no text field, hence no keyboard
+            Assert.Contains("No instance of SteamKeyboard found!", T("steam_kbPos 1 1"));
         }
     }
 }

@@ -14,15 +14,21 @@ namespace Selsarex.Tests
     /// by the online menu's host button, and its match started by the host's ready button.</summary>
     static class OnlineHost
     {
-        /// <summary>Loads the online menu, hosts a Steam lobby and waits until the room has taken the host in.</summary>
-        public static UIMenuRoomSetup Room()
+        /// <summary>Loads the online menu (scene 1) as the start's first scene leads to it.</summary>
+        public static UIMenuOnlineVS Menu()
         {
             Boot.Load();
             Steamworks.SteamBackend.Reset();
             UnityEngine.Random.InitState(10);                                    // the same deal every run
             SceneManager.LoadScene(System.Array.IndexOf(Ops.GetAllSceneNames(), OnlineScenes.OnlineMenu));
             Engine.Frame();
-            OnlineScenes.Get<Button>(Object.FindObjectOfType<UIMenuOnlineVS>(), "lobbyStart").onClick.Invoke();
+            return Object.FindObjectOfType<UIMenuOnlineVS>();
+        }
+
+        /// <summary>Hosts a Steam lobby from the online menu (its host button; the menu is loaded if none is given) and waits until the room has taken the host in.</summary>
+        public static UIMenuRoomSetup Room(UIMenuOnlineVS _menu = null)
+        {
+            OnlineScenes.Get<Button>(_menu ?? Menu(), "lobbyStart").onClick.Invoke();
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == OnlineScenes.Room && NetworkManager.Singleton.IsHost, 200));
             var room = Object.FindObjectOfType<UIMenuRoomSetup>();
             Assert.True(Engine.RunUntil(() => StartButton(room).gameObject.activeInHierarchy, 1000));
