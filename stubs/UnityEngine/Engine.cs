@@ -167,6 +167,7 @@ namespace UnityEngine.StandIn
         }
         internal static void EndOfFrameStep()
         {
+            foreach (var mb in Running()) Message(mb, "OnGUI", null);        // the GUI pass of rendering (GUI draws nothing here)
             ResumeCoroutines(c => c.waitingOn is WaitForEndOfFrame);
             var due = destroyLater.Where(d => d.time <= Time.timeD).ToList();
             foreach (var d in due) { destroyLater.Remove(d); destroyAtEndOfFrame.Add(d.obj); }
