@@ -94,7 +94,9 @@ namespace Selsarex.Tests
         {
             UIMenuOnlineVS menu = OnlineHost.Menu();
             SteamKeyboard keyboard = Object.FindObjectOfType<SteamKeyboard>();
-            Assert.Contains("'top' not provided", Boot.Type("steam_kbPos 3"));
+            string usage = Boot.Type("steam_kbPos 3");
+            Assert.Contains("'top' not provided", usage);
+            Assert.Contains("Set Steam keyboard position.", usage);                 // the usage names the command as typed
             Assert.Equal((0, 0), (OnlineScenes.Get<int>(keyboard, "posLeft"), OnlineScenes.Get<int>(keyboard, "posTop")));
             Boot.Type("steam_kbPos 3 4");
             Assert.Equal((3, 4), (OnlineScenes.Get<int>(keyboard, "posLeft"), OnlineScenes.Get<int>(keyboard, "posTop")));

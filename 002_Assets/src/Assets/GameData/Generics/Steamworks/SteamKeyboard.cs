@@ -98,7 +98,7 @@ namespace BraleDor
 					return;
 				}
 
-				string alias = "steam_keyboardPos";
+				string alias = "steam_kbPos";
 				string CommandInfo()
 				{
 					string currentIntVarStr = XtraOps.StrOps.Qt($"({SKBInstance?.posLeft},{SKBInstance?.posTop})");
