@@ -35,9 +35,11 @@ namespace Selsarex.Tests
         {
             Assert.True(Engine.RunUntil(() =>
             {
-                try { var saved = Newtonsoft.Json.JsonConvert.DeserializeObject<SaveData>(File.ReadAllText(SavePath)); return saved != null && _check(saved); }
-                catch (System.Exception) { return false; }   // not written yet, or being written
-            }, 100));
+                try { var saved = Newtonsoft.Json.JsonConvert.DeserializeObject<SaveData>(File.ReadAllText(SavePath)); if (saved != null && _check(saved)) return true; }
+                catch (System.Exception) { }                 // not written yet, or being written
+                System.Threading.Thread.Sleep(2);            // the thread pool writes in wall-clock time; a frame takes almost none
+                return false;
+            }, 1000));
             return ReadBack();
         }
 
