@@ -1,7 +1,9 @@
 // Stand-in for Unity Netcode for GameObjects' NetworkManager (the package is not served here): this
 // process is the host (server and local client 0) or a lone server; no transport reaches another
 // machine, so a client started here finds no server and stops. Connection approval runs the project's
-// callback for the host's own connection, as Netcode does (the host cannot be declined).
+// callback for the host's own connection, as Netcode does (the host cannot be declined). A client of another
+// process reaches this server as a RemoteClient (RemoteClient.cs): its connection request goes through the same
+// approval callback and gets the next client id.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -116,6 +118,7 @@ namespace Unity.Netcode
             if (clientId == ServerClientId) { Debug.LogWarning("Disconnecting the local server-host client is not allowed. Use NetworkManager.Shutdown instead."); return; }
             if (!connectedClients.Remove(clientId)) return;
             connectedClientsIds.Remove(clientId);
+            if (remoteClients.Remove(clientId, out var remote)) remote.Disconnected(reason ?? string.Empty);
             foreach (var obj in SpawnManager.SpawnedObjects.Values.Where(o => o.OwnerClientId == clientId).ToList())
                 obj.OwnerClientId = ServerClientId;
             OnClientDisconnectCallback?.Invoke(clientId);
@@ -129,6 +132,8 @@ namespace Unity.Netcode
                 if (obj != null) obj.Despawn(!obj.IsSceneObject);
             SpawnManager.SpawnedObjects.Clear();
             IsServer = IsHost = IsClient = IsConnectedClient = IsListening = false;
+            foreach (var remote in remoteClients.Values) remote.Disconnected(string.Empty);
+            remoteClients.Clear();
             connectedClientsIds.Clear();
             connectedClients.Clear();
             if (wasClient) OnClientStopped?.Invoke(wasHost);
@@ -140,6 +145,41 @@ namespace Unity.Netcode
             connectedClientsIds.Add(clientId);
             connectedClients[clientId] = new NetworkClient { ClientId = clientId };
         }
+
+        #region Clients of other processes
+        ulong nextClientId = ServerClientId + 1;
+        readonly Dictionary<ulong, RemoteClient> remoteClients = new Dictionary<ulong, RemoteClient>();
+
+        /// <summary>The server takes a connection request from a client of another process (its payload is that
+        /// client's NetworkConfig.ConnectionData). The request gets the next client id; the approval callback decides.
+        /// Approved, the client is connected and OnClientConnectedCallback is raised; declined, the client is told the
+        /// reason and stays out.</summary>
+        internal void ApproveRemoteConnection(RemoteClient _client, byte[] _payload)
+        {
+            if (!IsServer) throw new NotServerException("Only a server takes client connections.");
+            _client.ClientId = nextClientId++;
+            var response = new ConnectionApprovalResponse { Approved = !NetworkConfig.ConnectionApproval };
+            if (NetworkConfig.ConnectionApproval && ConnectionApprovalCallback != null)
+                ConnectionApprovalCallback(new ConnectionApprovalRequest { ClientNetworkId = _client.ClientId, Payload = _payload }, response);
+            if (!response.Approved) { _client.Disconnected(response.Reason ?? string.Empty); return; }
+            remoteClients[_client.ClientId] = _client;
+            AddClient(_client.ClientId);
+            _client.Connected();
+            OnClientConnectedCallback?.Invoke(_client.ClientId);
+        }
+
+        /// <summary>A client of another process left (shut down, lost its connection): the server drops it.</summary>
+        internal void RemoteClientLeft(RemoteClient _client)
+        {
+            if (!remoteClients.Remove(_client.ClientId)) return;
+            connectedClients.Remove(_client.ClientId);
+            connectedClientsIds.Remove(_client.ClientId);
+            foreach (var obj in SpawnManager.SpawnedObjects.Values.Where(o => o.OwnerClientId == _client.ClientId).ToList())
+                obj.OwnerClientId = ServerClientId;
+            _client.Disconnected(string.Empty);
+            OnClientDisconnectCallback?.Invoke(_client.ClientId);
+        }
+        #endregion
 
         /// <summary>The NetworkObjects already placed in the loaded scenes are spawned when the server starts.</summary>
         void SpawnSceneObjects()

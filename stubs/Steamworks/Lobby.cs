@@ -53,7 +53,13 @@ namespace Steamworks.Data
             SteamMatchmaking.RaiseGameCreated(this, 0, 0, steamServer);
         }
 
-        public bool SendChatString(string message) => State != null && State.Members.Contains(SteamClient.SteamId.Value);
+        /// <summary>Sends a chat message to the lobby: every member (the sender too) receives it.</summary>
+        public bool SendChatString(string message)
+        {
+            if (State == null || !State.Members.Contains(SteamClient.SteamId.Value)) return false;
+            SteamMatchmaking.RaiseChatMessage(this, new Friend(SteamClient.SteamId), message);
+            return true;
+        }
 
         /// <summary>Asks for the lobby's data; the in-process back end answers at once.</summary>
         public bool Refresh()
@@ -65,27 +71,36 @@ namespace Steamworks.Data
 
         public Task<RoomEnter> Join()
         {
-            var state = State;
-            if (state == null) return Task.FromResult(RoomEnter.DoesntExist);
-            ulong me = SteamClient.SteamId.Value;
-            if (!state.Members.Contains(me))
-            {
-                if (!state.Joinable) return Task.FromResult(RoomEnter.NotAllowed);
-                if (state.MaxMembers > 0 && state.Members.Count >= state.MaxMembers) return Task.FromResult(RoomEnter.Full);
-                state.Members.Add(me);
-                SteamMatchmaking.RaiseMemberJoined(this, new Friend(me));
-            }
-            SteamMatchmaking.RaiseEntered(this);
-            return Task.FromResult(RoomEnter.Success);
+            RoomEnter entered = Enter(SteamClient.SteamId.Value);
+            if (entered == RoomEnter.Success) SteamMatchmaking.RaiseEntered(this);
+            return Task.FromResult(entered);
         }
 
-        public void Leave()
+        public void Leave() => Exit(SteamClient.SteamId.Value);
+
+        /// <summary>The user enters the lobby (the local user, or another user from their own game); the members are told.</summary>
+        internal RoomEnter Enter(ulong _user)
         {
             var state = State;
-            if (state == null || !state.Members.Remove(SteamClient.SteamId.Value)) return;
-            SteamMatchmaking.RaiseMemberLeave(this, new Friend(SteamClient.SteamId));
+            if (state == null) return RoomEnter.DoesntExist;
+            if (!state.Members.Contains(_user))
+            {
+                if (!state.Joinable) return RoomEnter.NotAllowed;
+                if (state.MaxMembers > 0 && state.Members.Count >= state.MaxMembers) return RoomEnter.Full;
+                state.Members.Add(_user);
+                SteamMatchmaking.RaiseMemberJoined(this, new Friend(_user));
+            }
+            return RoomEnter.Success;
+        }
+
+        /// <summary>The user leaves the lobby; the last one out closes it, the owner's leaving hands it on.</summary>
+        internal void Exit(ulong _user)
+        {
+            var state = State;
+            if (state == null || !state.Members.Remove(_user)) return;
+            SteamMatchmaking.RaiseMemberLeave(this, new Friend(_user));
             if (state.Members.Count == 0) SteamBackend.Lobbies.Remove(Id.Value);
-            else if (state.Owner == SteamClient.SteamId.Value) state.Owner = state.Members[0];
+            else if (state.Owner == _user) state.Owner = state.Members[0];
         }
 
         public override string ToString() => Id.ToString();

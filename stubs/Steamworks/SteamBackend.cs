@@ -1,6 +1,7 @@
 // The in-process Steam back end of the Steamworks stand-ins (Facepunch.Steamworks is not available
-// here): the local stand-in user (named after the OS user) and the lobbies created in this process with
-// their data, members and settings. Nothing reaches a Steam server.
+// here): the local stand-in user (named after the OS user), other users (players in their own game, who
+// join and leave lobbies from there) and the lobbies created in this process with their data, members and
+// settings. Nothing reaches a Steam server.
 using System;
 using System.Collections.Generic;
 
@@ -24,13 +25,33 @@ namespace Steamworks
 
         internal static readonly Dictionary<ulong, LobbyState> Lobbies = new Dictionary<ulong, LobbyState>();
 
-        public static string NameOf(SteamId id) => id.Value == LocalUser ? Environment.UserName : "[unknown]";
+        static ulong nextUser = LocalUser + 1;
+        static readonly Dictionary<ulong, string> users = new Dictionary<ulong, string>();
+
+        public static string NameOf(SteamId id) => id.Value == LocalUser ? Environment.UserName : users.TryGetValue(id.Value, out var name) ? name : "[unknown]";
+
+        /// <summary>Another Steam user, playing in their own game: a new id under that persona name.</summary>
+        public static SteamId AddUser(string name)
+        {
+            users[nextUser] = name;
+            return nextUser++;
+        }
+
+        /// <summary>Another user joins the lobby from their game (as Lobby.Join does for the local user).</summary>
+        public static RoomEnter JoinLobby(Data.Lobby lobby, SteamId user) => lobby.Enter(user.Value);
+
+        /// <summary>Another user leaves the lobby from their game.</summary>
+        public static void LeaveLobby(Data.Lobby lobby, SteamId user) => lobby.Exit(user.Value);
 
         internal static ulong NewLobbyId() => nextLobbyId++;
 
         internal static LobbyState Get(ulong lobbyId) => Lobbies.TryGetValue(lobbyId, out var state) ? state : null;
 
         /// <summary>Forgets every lobby (a new session of the stand-in).</summary>
-        public static void Reset() => Lobbies.Clear();
+        public static void Reset()
+        {
+            Lobbies.Clear();
+            users.Clear();
+        }
     }
 }

@@ -18,6 +18,7 @@ namespace Steamworks
         public static event Action<Lobby, Friend, Friend> OnLobbyMemberKicked;
         public static event Action<Lobby, uint, ushort, SteamId> OnLobbyGameCreated;
         public static event Action<Lobby> OnLobbyDataChanged;
+        public static event Action<Lobby, Friend, string> OnChatMessage;
 
         public static Task<Lobby?> CreateLobbyAsync(int maxMembers = 100)
         {
@@ -38,6 +39,7 @@ namespace Steamworks
         internal static void RaiseMemberLeave(Lobby lobby, Friend friend) => OnLobbyMemberLeave?.Invoke(lobby, friend);
         internal static void RaiseGameCreated(Lobby lobby, uint ip, ushort port, SteamId server) => OnLobbyGameCreated?.Invoke(lobby, ip, port, server);
         internal static void RaiseDataChanged(Lobby lobby) => OnLobbyDataChanged?.Invoke(lobby);
+        internal static void RaiseChatMessage(Lobby lobby, Friend friend, string message) => OnChatMessage?.Invoke(lobby, friend, message);
     }
 
     /// <summary>A search over the listed lobbies of the back end.</summary>

@@ -25,7 +25,7 @@ namespace Selsarex.Tests
     {
         static readonly int MenuIndex = System.Array.IndexOf(Ops.GetAllSceneNames(), OnlineScenes.OnlineMenu);
 
-        static UIMenuOnlineVS OnlineMenu()
+        internal static UIMenuOnlineVS OnlineMenu()
         {
             Boot.Load();
             SteamBackend.Reset();
@@ -36,7 +36,7 @@ namespace Selsarex.Tests
         }
 
         /// <summary>Hosts a Steam lobby from the online menu (its host button) and waits until the room has taken the host in.</summary>
-        static UIMenuRoomSetup HostRoom()
+        internal static UIMenuRoomSetup HostRoom()
         {
             UIMenuOnlineVS menu = OnlineMenu();
             OnlineScenes.Get<Button>(menu, "lobbyStart").onClick.Invoke();
@@ -47,7 +47,7 @@ namespace Selsarex.Tests
         }
 
         /// <summary>The host readies up: the countdown runs and the match is dealt; returns when it is the host's turn.</summary>
-        static GameLogic StartMatch(UIMenuRoomSetup _room)
+        internal static GameLogic StartMatch(UIMenuRoomSetup _room)
         {
             OnlineScenes.Get<Button>(OnlineScenes.Get<object>(_room, "uicfgRSM"), "btnStart").onClick.Invoke();
             GameLogic logic = GameLogic.Instance;
@@ -56,7 +56,7 @@ namespace Selsarex.Tests
         }
 
         /// <summary>The host's move when it may act: a utility the lift brought goes into the first empty locker, else a card is flipped.</summary>
-        static void PlayHostTurn(GameLogic _logic)
+        internal static void PlayHostTurn(GameLogic _logic)
         {
             if (!_logic.IsPlayersTurn(1) || !_logic.IsClientInputAllowed(0)) return;
             UtilityShelf shelf = _logic.GetPlayerNumberUtilityShelf(1);
