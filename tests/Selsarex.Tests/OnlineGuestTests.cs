@@ -10,6 +10,9 @@ using Xunit;
 
 namespace Selsarex.Tests
 {
+    using AcreCard = DalmeTia.AcreCard;
+    using GameLogic = DalmeTia.GameLogic;
+
     using DalmeTia;
 
     /// <summary>002_Assets: a second player, in their own game, joins the room the host opened through the online scenes:
@@ -64,6 +67,52 @@ namespace Selsarex.Tests
             Assert.False(NetworkCustomUtilities.Instance.IsPlayerConnected(2));                       // the seat is free again: the CPU's
             Assert.Equal("CPU2", NetworkCustomUtilities.Instance.GetPlayerNumberPlayerName(2));
             Assert.True(Engine.RunUntil(() => roster.ListButtons.Count == 1, 100));
+        }
+    
+        /// <summary>The guest's game: ready whenever the server waits for it; on its turn, with input allowed, it stands on a
+        /// double-down prompt or flips a card it may flip, its own tower last until half the field is burnt, then first (it gives
+        /// up). A delivery it leaves to the turn timer, which hands it to the CPU.</summary>
+        static void PlayGuestTurn(GameLogic _logic, RemoteClient _guest)
+        {
+            if (!_guest.IsConnectedClient) return;
+            if (NetworkCustomUtilities.Instance.UnreadyClients.Contains(_guest.ClientId)) _guest.SendServerRpc(NetworkCustomUtilities.Instance, "ClientIsReady_ServerRpc");
+            if (!_logic.IsPlayersTurn(2) || _logic.IsCurrentPlayerAIPlayer() || !_logic.IsClientInputAllowed(_guest.ClientId)
+                || NetworkCustomUtilities.Instance.IsClientRequestPending(_guest.ClientId) || _logic.OngoingDelivery) return;
+            bool givesUp = _logic.GetCountOfRemainingFieldCards() <= _logic.FieldCards.Length / 2;
+            if (_logic.OngoingDoubleDownPrompt)
+                _guest.SendServerRpc(_logic, givesUp ? "DoubleDownCard_ActionRequest_ServerRpc" : "StandCard_ActionRequest_ServerRpc", _logic.MatrixCoordsOfAcreCard(_logic.MostRecentCardFlipped));
+            else if (_logic.FieldCards.Cast<AcreCard>().Where(c => c.ValidateRequest_Use(2)).OrderBy(c => c.IsTowerCard != givesUp).FirstOrDefault() is AcreCard card)
+                _guest.SendServerRpc(_logic, "FlipCard_ActionRequest_ServerRpc", _logic.MatrixCoordsOfAcreCard(card));
+        }
+
+        [Fact]
+        public void Match_TwoPlayersToGameSet_TheWinnerIsPaidAndCountsTheGame()
+        {
+            string savePath = System.IO.Path.Combine(Application.persistentDataPath, "SaveData.json");
+            if (System.IO.File.Exists(savePath)) System.IO.File.Delete(savePath);  // a new player's save
+            typeof(SaveData).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            UIMenuRoomSetup room = OnlineSceneTests.HostRoom();
+            RemoteClient guest = JoinRoom("Guest", out _);
+            room.Edit_TurnTimer();                                                // a turn timer: what the guest leaves undone, the CPU plays
+            room.MatchSettings_TryCloseMenu();
+            Engine.Frames(50);
+            guest.SendServerRpc(room, "ClientIsReady_ServerRpc");                 // the guest readies up, then the host
+            OnlineScenes.Get<Button>(OnlineScenes.Get<object>(room, "uicfgRSM"), "btnStart").onClick.Invoke();
+            GameLogic logic = GameLogic.Instance;
+            int frames = 0;
+            while ((logic.GameSet || logic.FieldCards.Length == 0) && frames++ < 3000) { PlayGuestTurn(logic, guest); Engine.Frame(); }
+            while (!logic.GameSet && frames++ < 20000) { OnlineSceneTests.PlayHostTurn(logic); PlayGuestTurn(logic, guest); Engine.Frame(); }
+            Assert.True(logic.GameSet);
+            Assert.True(logic.IsLocalClientTeamAlive);                            // the host won
+            Assert.True(guest.IsConnectedClient);                                 // two players connected at half-time and to the end
+
+            SaveData saved = null;                                                // the save as the next start reads it (written on the thread pool)
+            Assert.True(Engine.RunUntil(() =>
+            {
+                try { saved = Newtonsoft.Json.JsonConvert.DeserializeObject<SaveData>(System.IO.File.ReadAllText(savePath)); return saved?.UtilityCredits > 0; }
+                catch (System.Exception) { return false; }
+            }, 1000));
+            Assert.Equal(1, saved.OnlineVS_GamesTaken);                           // the connected players less the winner's side
         }
     }
 }

@@ -55,7 +55,7 @@ namespace Selsarex.Tests
             return logic;
         }
 
-        /// <summary>The host's move when it may act: a utility the lift brought goes into the first empty locker, else a card is flipped.</summary>
+        /// <summary>The host's move when it may act: a utility the lift brought goes into the first empty locker, else a card is flipped (its tower only when nothing else is left).</summary>
         internal static void PlayHostTurn(GameLogic _logic)
         {
             if (!_logic.IsPlayersTurn(1) || !_logic.IsClientInputAllowed(0)) return;
@@ -64,7 +64,7 @@ namespace Selsarex.Tests
             if (_logic.OngoingDoubleDownPrompt) _logic.MostRecentCardFlipped.ActionRequest_TryStand();
             else if (Utility.HeldUtility != null) shelf.Lockers.Cast<Locker>().FirstOrDefault(l => l.StoredUtility == null)?.Use();
             else if (delivered != null) delivered.Use();
-            else _logic.FieldCards.Cast<AcreCard>().FirstOrDefault(c => c.ValidateRequest_Use(1))?.Use();
+            else _logic.FieldCards.Cast<AcreCard>().Where(c => c.ValidateRequest_Use(1)).OrderBy(c => c.IsTowerCard).FirstOrDefault()?.Use();   // its own tower last
         }
 
         [Fact]

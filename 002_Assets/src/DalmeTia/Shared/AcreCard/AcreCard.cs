@@ -300,10 +300,10 @@ namespace DalmeTia
         void PromptDoubleDown()
         {
             GameLogic.Instance.BeginDoubleDownPrompt();
+            if (NetworkOps.IsServer()) GameLogic.Instance.SetClientInputState(GameLogic.Instance.CurrentTurnClientId, true);   // the server takes the answer of the current player (the CPU's, or a player's on any client)
             if (GameLogic.Instance.IsCurrentPlayerAIPlayer())
             {
                 if (!NetworkOps.IsServer()) return;
-                GameLogic.Instance.SetClientInputState(GameLogic.Instance.CurrentTurnClientId, true);   // the CPU may answer, as a player may
                 GameLogic.Instance.GetCurrentAIPlayer().HandleDoubleDown();
                 return;
             }
