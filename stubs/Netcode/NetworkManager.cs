@@ -167,18 +167,6 @@ namespace Unity.Netcode
             _client.Connected();
             OnClientConnectedCallback?.Invoke(_client.ClientId);
         }
-
-        /// <summary>A client of another process left (shut down, lost its connection): the server drops it.</summary>
-        internal void RemoteClientLeft(RemoteClient _client)
-        {
-            if (!remoteClients.Remove(_client.ClientId)) return;
-            connectedClients.Remove(_client.ClientId);
-            connectedClientsIds.Remove(_client.ClientId);
-            foreach (var obj in SpawnManager.SpawnedObjects.Values.Where(o => o.OwnerClientId == _client.ClientId).ToList())
-                obj.OwnerClientId = ServerClientId;
-            _client.Disconnected(string.Empty);
-            OnClientDisconnectCallback?.Invoke(_client.ClientId);
-        }
         #endregion
 
         /// <summary>The NetworkObjects already placed in the loaded scenes are spawned when the server starts.</summary>

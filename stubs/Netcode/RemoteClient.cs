@@ -1,8 +1,8 @@
 // Stand-in for a Netcode client running in another process, as the server in this process sees it (the
 // package is not served here and no transport reaches another machine). What that client's game sends the
-// server through the transport is handed over here: its connection request with its payload, its ServerRpcs
-// (run on the server with its client id as the sender, as Netcode delivers them) and its leaving. Its own
-// scenes and ClientRpcs are not run: that process is not this one.
+// server through the transport is handed over here: its connection request with its payload and its
+// ServerRpcs (run on the server with its client id as the sender, as Netcode delivers them). Its own scenes
+// and ClientRpcs are not run: that process is not this one.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -11,20 +11,16 @@ namespace Unity.Netcode
 {
     public class RemoteClient
     {
-        readonly NetworkManager server;
-
         /// <summary>The id the server gave the connection.</summary>
         public ulong ClientId { get; internal set; }
         public bool IsConnectedClient { get; private set; }
         /// <summary>The reason the server gave when it declined or disconnected this client (empty when none).</summary>
         public string DisconnectReason { get; private set; } = string.Empty;
 
-        RemoteClient(NetworkManager _server) => server = _server;
-
         /// <summary>The client starts and asks the server to connect, sending <paramref name="_payload"/> as its connection data.</summary>
         public static RemoteClient Connect(NetworkManager _server, byte[] _payload)
         {
-            var client = new RemoteClient(_server);
+            var client = new RemoteClient();
             _server.ApproveRemoteConnection(client, _payload);
             return client;
         }
@@ -61,8 +57,5 @@ namespace Unity.Netcode
             }
             method.Invoke(_target, args);
         }
-
-        /// <summary>The client shuts down (or loses its connection): the server sees it disconnect.</summary>
-        public void Shutdown() => server.RemoteClientLeft(this);
     }
 }

@@ -1,6 +1,6 @@
 // The in-process Steam back end of the Steamworks stand-ins (Facepunch.Steamworks is not available
 // here): the local stand-in user (named after the OS user), other users (players in their own game, who
-// join and leave lobbies from there) and the lobbies created in this process with their data, members and
+// join lobbies from there) and the lobbies created in this process with their data, members and
 // settings. Nothing reaches a Steam server.
 using System;
 using System.Collections.Generic;
@@ -39,9 +39,6 @@ namespace Steamworks
 
         /// <summary>Another user joins the lobby from their game (as Lobby.Join does for the local user).</summary>
         public static RoomEnter JoinLobby(Data.Lobby lobby, SteamId user) => lobby.Enter(user.Value);
-
-        /// <summary>Another user leaves the lobby from their game.</summary>
-        public static void LeaveLobby(Data.Lobby lobby, SteamId user) => lobby.Exit(user.Value);
 
         internal static ulong NewLobbyId() => nextLobbyId++;
 
