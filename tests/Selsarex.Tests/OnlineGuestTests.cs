@@ -106,12 +106,13 @@ namespace Selsarex.Tests
             Assert.True(logic.IsLocalClientTeamAlive);                            // the host won
             Assert.True(guest.IsConnectedClient);                                 // two players connected at half-time and to the end
 
+            Assert.True(Engine.RunUntil(() => SaveData.Instance.UtilityCredits > 0, 500));   // the game set cinematic pays
             SaveData saved = null;                                                // the save as the next start reads it (written on the thread pool)
-            Assert.True(Engine.RunUntil(() =>
+            Assert.True(System.Threading.SpinWait.SpinUntil(() =>
             {
                 try { saved = Newtonsoft.Json.JsonConvert.DeserializeObject<SaveData>(System.IO.File.ReadAllText(savePath)); return saved?.UtilityCredits > 0; }
                 catch (System.Exception) { return false; }
-            }, 1000));
+            }, 10000));
             Assert.Equal(1, saved.OnlineVS_GamesTaken);                           // the connected players less the winner's side
         }
     }
