@@ -1,0 +1,119 @@
+using System.Linq;
+using BraleDor;
+using Steamworks;
+using Unity.Netcode;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using XtraOps;
+using Xunit;
+
+namespace Selsarex.Tests
+{
+    using AcreCard = DalmeTia.AcreCard;
+    using GameLogic = DalmeTia.GameLogic;
+
+    using DalmeTia;
+
+    /// <summary>002_Assets: a second player, in their own game, joins the room the host opened through the online scenes:
+    /// the player joins the host's Steam lobby and their client connects to the host (Netcode's RemoteClient).</summary>
+    public class OnlineGuestTests : EngineTest
+    {
+        /// <summary>A Steam user joins the host's lobby from their game and their client connects with its payload (their Steam id).</summary>
+        static RemoteClient JoinRoom(string _name, out SteamId _steamId)
+        {
+            _steamId = SteamBackend.AddUser(_name);
+            Assert.Equal(RoomEnter.Success, SteamBackend.JoinLobby(SteamLobby.Instance.currentLobby.Value, _steamId));
+            var guest = RemoteClient.Connect(NetworkManager.Singleton, new RequestPayloadInfo(0, _steamId, GameConfig.BuildVersion).ToBytes());
+            Assert.True(guest.IsConnectedClient, guest.DisconnectReason);
+            return guest;
+        }
+
+        static Button RosterKickButton(UIScrollViewList _roster, int _line)
+        {
+            GameObject kick = null;
+            Assert.True(Ops.TryFindObjectByNameRecursive(_roster.ListButtons[_line].gameObject, "(Button) Kick", ref kick));
+            return kick.GetComponent<Button>();
+        }
+
+        [Fact]
+        public void Kick_TheHostKicksTheSecondPlayerFromTheRoster()
+        {
+            UIMenuRoomSetup room = OnlineSceneTests.HostRoom();
+            var roster = OnlineScenes.Get<UIScrollViewList>(room, "uiClientList");
+            RemoteClient guest = JoinRoom("Guest", out SteamId steamId);
+            Assert.True(Engine.RunUntil(() => roster.ListButtons.Count == 2, 100));                  // the roster lists the guest
+            Assert.Equal(2, NetworkCustomUtilities.Instance.GetClientIdPlayerNumber(guest.ClientId));
+            Assert.Equal("Guest", NetworkCustomUtilities.Instance.GetPlayerNumberPlayerName(2));
+            Assert.False(RosterKickButton(roster, 0).interactable);                                  // the host's own line: no kick
+
+            string chat = null;
+            void OnChat(Steamworks.Data.Lobby _lobby, Friend _from, string _message) => chat = _message;
+            SteamMatchmaking.OnChatMessage += OnChat;
+            try
+            {
+                RosterKickButton(roster, 1).onClick.Invoke();                                        // the confirmation opens
+                GameObject modal = OnlineScenes.Get<GameObject>(room, "kickPlayerModal");
+                Assert.True(modal.activeSelf);
+                Assert.Contains("Guest", OnlineScenes.Get<TMPro.TextMeshProUGUI>(room, "kickPlayerText").text);
+                modal.transform.Find("(Button) Yes").GetComponent<Button>().onClick.Invoke();
+                Assert.False(modal.activeSelf);
+            }
+            finally { SteamMatchmaking.OnChatMessage -= OnChat; }
+
+            Assert.False(guest.IsConnectedClient);
+            Assert.Equal($"{UIMenuError.DCReasons.Kicked}", guest.DisconnectReason);                 // what the guest's error screen shows
+            Assert.Equal($"kick {steamId.Value}", chat);                                              // the lobby is told
+            Assert.False(NetworkCustomUtilities.Instance.IsPlayerConnected(2));                       // the seat is free again: the CPU's
+            Assert.Equal("CPU2", NetworkCustomUtilities.Instance.GetPlayerNumberPlayerName(2));
+            Assert.True(Engine.RunUntil(() => roster.ListButtons.Count == 1, 100));
+        }
+    
+        /// <summary>The guest's game: ready whenever the server waits for it; on its turn, with input allowed, it stands on a
+        /// double-down prompt or flips a card it may flip, its own tower last until half the field is burnt, then first (it gives
+        /// up). A delivery it leaves to the turn timer, which hands it to the CPU.</summary>
+        static void PlayGuestTurn(GameLogic _logic, RemoteClient _guest)
+        {
+            if (!_guest.IsConnectedClient) return;
+            if (NetworkCustomUtilities.Instance.UnreadyClients.Contains(_guest.ClientId)) _guest.SendServerRpc(NetworkCustomUtilities.Instance, "ClientIsReady_ServerRpc");
+            if (!_logic.IsPlayersTurn(2) || _logic.IsCurrentPlayerAIPlayer() || !_logic.IsClientInputAllowed(_guest.ClientId)
+                || NetworkCustomUtilities.Instance.IsClientRequestPending(_guest.ClientId) || _logic.OngoingDelivery) return;
+            bool givesUp = _logic.GetCountOfRemainingFieldCards() <= _logic.FieldCards.Length / 2;
+            if (_logic.OngoingDoubleDownPrompt)
+                _guest.SendServerRpc(_logic, givesUp ? "DoubleDownCard_ActionRequest_ServerRpc" : "StandCard_ActionRequest_ServerRpc", _logic.MatrixCoordsOfAcreCard(_logic.MostRecentCardFlipped));
+            else if (_logic.FieldCards.Cast<AcreCard>().Where(c => c.ValidateRequest_Use(2)).OrderBy(c => c.IsTowerCard != givesUp).FirstOrDefault() is AcreCard card)
+                _guest.SendServerRpc(_logic, "FlipCard_ActionRequest_ServerRpc", _logic.MatrixCoordsOfAcreCard(card));
+        }
+
+        [Fact]
+        public void Match_TwoPlayersToGameSet_TheWinnerIsPaidAndCountsTheGame()
+        {
+            string savePath = System.IO.Path.Combine(Application.persistentDataPath, "SaveData.json");
+            if (System.IO.File.Exists(savePath)) System.IO.File.Delete(savePath);  // a new player's save
+            typeof(SaveData).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            UIMenuRoomSetup room = OnlineSceneTests.HostRoom();
+            RemoteClient guest = JoinRoom("Guest", out _);
+            room.Edit_TurnTimer();                                                // a turn timer: what the guest leaves undone, the CPU plays
+            room.MatchSettings_TryCloseMenu();
+            Engine.Frames(50);
+            guest.SendServerRpc(room, "ClientIsReady_ServerRpc");                 // the guest readies up, then the host
+            OnlineScenes.Get<Button>(OnlineScenes.Get<object>(room, "uicfgRSM"), "btnStart").onClick.Invoke();
+            GameLogic logic = GameLogic.Instance;
+            int frames = 0;
+            while ((logic.GameSet || logic.FieldCards.Length == 0) && frames++ < 3000) { PlayGuestTurn(logic, guest); Engine.Frame(); }
+            while (!logic.GameSet && frames++ < 20000) { OnlineSceneTests.PlayHostTurn(logic); PlayGuestTurn(logic, guest); Engine.Frame(); }
+            Assert.True(logic.GameSet);
+            Assert.True(logic.IsLocalClientTeamAlive);                            // the host won
+            Assert.True(guest.IsConnectedClient);                                 // two players connected at half-time and to the end
+
+            Assert.True(Engine.RunUntil(() => SaveData.Instance.UtilityCredits > 0, 500));   // the game set cinematic pays
+            SaveData saved = null;                                                // the save as the next start reads it (written on the thread pool)
+            Assert.True(System.Threading.SpinWait.SpinUntil(() =>
+            {
+                try { saved = Newtonsoft.Json.JsonConvert.DeserializeObject<SaveData>(System.IO.File.ReadAllText(savePath)); return saved?.UtilityCredits > 0; }
+                catch (System.Exception) { return false; }
+            }, 10000));
+            Assert.Equal(1, saved.OnlineVS_GamesTaken);                           // the connected players less the winner's side
+        }
+    }
+}
