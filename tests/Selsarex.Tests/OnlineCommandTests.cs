@@ -22,7 +22,7 @@ namespace Selsarex.Tests
         [Fact]
         public void TeamCheats_TheHostJoinsTheCpusTeamAndSharesItsLocker()
         {
-            GameLogic logic = OnlineHost.Match();
+            GameLogic logic = OnlineSceneTests.StartMatch(OnlineSceneTests.HostRoom());
             Boot.Type("mp_give 2 Hatchet");
             Locker theirs = logic.GetPlayerNumberUtilityShelf(2).Lockers[0, 0];
             Assert.True(Engine.RunUntil(() => theirs.StoredUtility != null && logic.IsClientInputAllowed(0), 500));
@@ -50,7 +50,7 @@ namespace Selsarex.Tests
         [Fact]
         public void EnforceUtility_TheLiftBringsTheHostOnlyTheChosenUtility()
         {
-            GameLogic logic = OnlineHost.Match();
+            GameLogic logic = OnlineSceneTests.StartMatch(OnlineSceneTests.HostRoom());
             UtilityShelf shelf = logic.GetPlayerNumberUtilityShelf(1);
             Assert.Contains("Invalid UtilityType", Boot.Type("mp_enforceutility 1 Shovel"));
             Assert.Equal(string.Empty, shelf.EnforceUtility);
@@ -67,7 +67,7 @@ namespace Selsarex.Tests
         [Fact]
         public void WearSteamAvatar_TheRigsMaskAndShirtShowASteamUsersAvatar()
         {
-            GameLogic logic = OnlineHost.Match();
+            GameLogic logic = OnlineSceneTests.StartMatch(OnlineSceneTests.HostRoom());
             CinematicRig host = logic.GetPlayerNumberAIPlayer(1).CinematicRig, cpu = logic.GetPlayerNumberAIPlayer(2).CinematicRig;
             GameObject Mask(CinematicRig _rig) => OnlineScenes.Get<GameObject>(_rig, "imageMaskobj");
             var shirt = OnlineScenes.Get<UnityEngine.Rendering.Universal.DecalProjector>(cpu, "decalProjector");
@@ -92,7 +92,7 @@ namespace Selsarex.Tests
         [Fact]
         public void SteamKeyboard_TheLobbyCodeKeyboardsPositionAndTheOverlayThatStaysShut()
         {
-            UIMenuOnlineVS menu = OnlineHost.Menu();
+            UIMenuOnlineVS menu = OnlineSceneTests.OnlineMenu();
             SteamKeyboard keyboard = Object.FindObjectOfType<SteamKeyboard>();
             string usage = Boot.Type("steam_kbPos 3");
             Assert.Contains("'top' not provided", usage);
@@ -107,14 +107,14 @@ namespace Selsarex.Tests
             Assert.Contains("ShowGamepadTextInput()", Boot.Type("steam_openKb"));
             Assert.Equal(string.Empty, OnlineScenes.Get<TMPro.TMP_InputField>(menu, "tmpDodoCode").text);
 
-            OnlineHost.Room(menu);                                                // the room has no text field, hence no keyboard
+            OnlineSceneTests.HostRoom(menu);                                                // the room has no text field, hence no keyboard
             Assert.Contains("No instance of SteamKeyboard found!", Boot.Type("steam_kbPos 1 1"));
         }
 
         [Fact]
         public void CpuMemoryAndSmoothCamera_TheOverlayLabelsWhatTheCpuSawAndTheCameraLerps()
         {
-            GameLogic logic = OnlineHost.Match();
+            GameLogic logic = OnlineSceneTests.StartMatch(OnlineSceneTests.HostRoom());
             AIPlayer cpu = logic.GetPlayerNumberAIPlayer(2);
             AcreCard seen = logic.FieldCards.Cast<AcreCard>().First(c => !c.IsOnFire && !c.IsTowerCard && c.IsOwnedByPlayerNumber(1));
             seen.SetAcreEvent(AcreCard.AcreEvents.Redraw);

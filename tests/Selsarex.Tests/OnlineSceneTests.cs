@@ -35,10 +35,10 @@ namespace Selsarex.Tests
             return Object.FindObjectOfType<UIMenuOnlineVS>();
         }
 
-        /// <summary>Hosts a Steam lobby from the online menu (its host button) and waits until the room has taken the host in.</summary>
-        internal static UIMenuRoomSetup HostRoom()
+        /// <summary>Hosts a Steam lobby from the online menu (its host button; the menu is loaded if none is given) and waits until the room has taken the host in.</summary>
+        internal static UIMenuRoomSetup HostRoom(UIMenuOnlineVS _menu = null)
         {
-            UIMenuOnlineVS menu = OnlineMenu();
+            UIMenuOnlineVS menu = _menu ?? OnlineMenu();
             OnlineScenes.Get<Button>(menu, "lobbyStart").onClick.Invoke();
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == OnlineScenes.Room && NetworkManager.Singleton.IsHost, 200));
             var room = Object.FindObjectOfType<UIMenuRoomSetup>();
