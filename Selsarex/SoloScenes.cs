@@ -46,7 +46,7 @@ namespace Selsarex
                 player.Set("cinematicRig", Rig(player.gameObject, "Player CinematicRig"));
 
                 var playerShelf = Shelf("PlayerShelf", new Vector3(-6, 0, -1));
-                var hostShelf = Shelf("HostShelf", new Vector3(0, 0, 9));
+                var hostShelf = Shelf("HostShelf", new Vector3(1.5f, 0, 9));   // beside the Host (behind it, its seat hid the lockers from the player)
                 var lift = Lift(playerShelf);
                 Interactable("Trash Bin", "DISCARD UTILITY", new Vector3(-4, 0, -2.5f));
                 Lift(hostShelf);
@@ -86,7 +86,7 @@ namespace Selsarex
                     .Set("pvs_sfxTowerFall", new AudioSFX { audioClip = AudioClip.Create("Tower Fall", 44100 * 8, 1, 44100, false) });
                 sequence.transform.position = exitStation.transform.position;   // the intro starts when the player's camera is back at the exit
                 BuildTitleScreen(sequence);
-                Interactable("Host Seat", "HOST", host.transform.position + Vector3.up, sequence.OnUse_HostGI);
+                var hostGI = Interactable("(GenericInteractable) Attack The Host", "HOST", host.transform.position + Vector3.up, sequence.OnUse_HostGI);   // named as the sequences find it
                 game.OnPlayerVictory = new UnityEvent();
                 game.OnPlayerVictory.AddListener(sequence.PlayerVictory_Sequence);
                 game.OnPlayerDefeat = new UnityEvent();
@@ -95,8 +95,20 @@ namespace Selsarex
                 foreach (UnityAction check in new UnityAction[] { sequence.CheckFireMusicSequence, sequence.CheckSirenMusicSequence, sequence.CheckLowBatterySequence,
                     sequence.CheckFinalPhaseMusicSequence, sequence.CheckFinalGambitSequence })
                     game.OnNextTurn.AddListener(check);
+                UtilityTargets(sequence, hostShelf, hostGI);
                 ScenePlaceholders(boot);
             }
+        }
+
+        /// <summary>What the player's utilities reach besides the cards: the Host's lockers, locked (a crowbar breaks one open);
+        /// the Host itself (its interactable takes a held utility: the spyglass's and the hatchet's events); on the defeat, the
+        /// fireman mask's target (shown by the defeat sequence, in view of the player's shelf) and the hatchet the Host then uses.</summary>
+        static void UtilityTargets(TutorialSequence _sequence, UtilityShelf _hostShelf, GenericInteractable _hostGI)
+        {
+            _hostShelf.Set("lockSlotsByDefault", true);
+            _hostGI.Set("allowUseWhileHoldingUtility", true);
+            _sequence.Set("gi_attackTheHostTrigger", _hostGI).Set("hatchetRef", UtilityPrefab(UtilityType.Hatchet))
+                .Set("gi_acceptDealTrigger", Interactable("Accept Deal Trigger", "MASK\nPut it on.", new Vector3(-6, 1.5f, -2.5f), null, false));
         }
 
         /// <summary>The title screen's canvas and its buttons: start game, multiplayer (at its end the online scenes load:
@@ -196,7 +208,10 @@ namespace Selsarex
                 ("useArson_matchstickTossHeight", "0.5"), ("useArson_matchstickToss_duration", "20"),
                 ("useArson_cam1_lookAtPoint", "(0, 0.8, 0)"), ("useArson_cam1_lookFromPoint", "(0, 1.2, 1.5)"),
                 ("useArson_cam2_lookAtPoint", "(0, 0, 0)"), ("useArson_cam2_lookFromPoint", "(0, 1.5, 1)"),
-                ("useWater_pinPullFrame", "10"), ("useWater_pinPullDistance", "0.1"), ("useWater_releaseFrame", "20"), ("useWater_spoonDropDistance", "0.2") })
+                ("useWater_pinPullFrame", "10"), ("useWater_pinPullDistance", "0.1"), ("useWater_releaseFrame", "20"), ("useWater_spoonDropDistance", "0.2"),
+                ("hatchetOnHost_lookFromLocalPoint", "(0, 0.5, -1.5)"), ("hatchetOnHost_buriedLocalPosition", "(0, 0, 0)"), ("hatchetOnHost_buriedRotation", "(0, 0, 0)"),
+                ("hatchetOnHost_rootObjectName", "Head"), ("hatchetOnHost_eLerpSteepness", "2"),   // the hatchet thrown into the Host's head
+                ("useMask_holdPosition", "(0, 0, 0.3)"), ("useMask_holdRotation", "(0, 0, 0)"), ("useMask_darkenQFrame", "30"), ("useMask_darkenDuration", "20") })   // the fireman mask put on
                 metaData[key] = value;
             var animations = Enumerable.Range(0, 16).Select(i => new AnimationClipSfxQueue_KVP { key = $"anim_{i:00}", value = new AnimationClipSfxQueue[0] }).ToArray();
             return rig.AddComponent<CinematicRig>()
@@ -263,8 +278,8 @@ namespace Selsarex
             burner.AddComponent<MeshRenderer>().sharedMaterials = new[] { new Material("Card Burner") };
             burner.SetActive(false);
             Placeholders(acreCard.Set("burnerCard", burner)
-                .Set("giDoubleDown", CardButton(card, "Double Down", new Vector3(-0.25f, 0.3f, -0.3f), acreCard.CinematicDoubleDown))
-                .Set("giStand", CardButton(card, "Stand", new Vector3(0.25f, 0.3f, -0.3f), acreCard.CinematicStand))
+                .Set("giDoubleDown", CardButton(card, "Double Down", new Vector3(-0.25f, 0.05f, -0.6f), acreCard.CinematicDoubleDown))
+                .Set("giStand", CardButton(card, "Stand", new Vector3(0.25f, 0.05f, -0.6f), acreCard.CinematicStand))
                 .Set("_lookFromLocalPoint", new Vector3(0.5f, 2.5f, -2f)).Set("peer_lookFromLocalPoint", new Vector3(0, 1.5f, -1f))   // the camera's view of a flip
                 .Set("doubleDownResultText", ResultText(card))
                 .Set("highlight", highlight)
@@ -287,7 +302,8 @@ namespace Selsarex
             return text;
         }
 
-        /// <summary>One of a card's two double-down buttons (inactive until the card prompts), over the card's near edge.</summary>
+        /// <summary>One of a card's two double-down buttons (inactive until the card prompts), low, before the card's near edge
+        /// (its collider stays after the Host's double down: over the card it stopped the player's utilities reaching the card).</summary>
         static GenericInteractable CardButton(GameObject _card, string _name, Vector3 _localPosition, UnityAction _onUse)
         {
             var button = Child(_card, $"(Button) {_name}");
@@ -330,6 +346,7 @@ namespace Selsarex
             (UtilityType.X_Key, "keyUnlock_insertLoopIterations", "25"), (UtilityType.X_Key, "keyUnlock_insertDeltatimeFactor", "5"),
             (UtilityType.X_Key, "keyUnlock_turnLoopIterations", "25"), (UtilityType.X_Key, "keyUnlock_turnDeltatimeFactor", "5"),
             (UtilityType.Water, "buriedLocalPosition", "(0, 0, 0)"), (UtilityType.Water, "buriedRotation", "(0, 0, 0)"),
+            (UtilityType.Hatchet, "validDesc_2", "HOST"), (UtilityType.Hatchet, "altDesc_2", "HOST\nStrike."),   // the hatchet used on the Host
         };
 
         /// <summary>A clickable thing of the scene: a GenericInteractable with its text and a collider, its OnUse handing on to _onUse.</summary>

@@ -18,6 +18,7 @@ namespace Selsarex.Tests
         {
             System.IO.File.Delete(System.IO.Path.Combine(Application.persistentDataPath, "SaveData.json"));
             typeof(SaveData).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            TutorialSequence.s_EventFlag_PlayerDefeatDialogue = false;   // as a new process has it: the first defeat brings the fireman mask
         }
 
         /// <summary>Loads scene 0 as the start does and runs until the title screen shows (past the first start's notifications).</summary>
@@ -296,6 +297,84 @@ namespace Selsarex.Tests
             Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.Water, 200));
             Click(card);
             Assert.True(Engine.RunUntil(() => !card.IsOnFire && Utility.HeldUtility == null, 1500), RunningCoroutines());
+        }
+
+        [Fact]
+        public void Player_BreaksTheHostsLockedLockerWithTheCrowbar_TakesWhatItHolds()
+        {
+            var game = DealtRound();
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            Boot.Type("give 2 hatchet");
+            var locker = game.GetPlayerNumberUtilityShelf(2).Lockers[0, 0];
+            Assert.True(locker.IsLocked && locker.StoredUtility?.UtilityType == UtilityType.Hatchet);
+            Boot.Type("hold crowbar");
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.Crowbar, 200));
+            Click(locker);
+            Assert.True(RunPressing(() => Utility.HeldUtility?.UtilityType == UtilityType.Hatchet && locker.StoredUtility == null, 2000), RunningCoroutines());
+            Assert.True(Engine.RunUntil(() => locker.IsLocked && NewPlayerController.Instance.InputAllowed, 1000), RunningCoroutines());   // locked again behind the theft
+        }
+
+        [Fact]
+        public void Player_SetsTheBearTrapOnTheHostsBurningCard_PeeksAtIt()
+        {
+            var game = DealtRound();
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            var before = game.MostRecentCardFlipped;
+            game.NextTurn();   // the player passes: the Host flips a card, which burns
+            Assert.True(RunPressing(() => game.MostRecentCardFlipped != before && game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed && !game.OngoingDelivery, 5000), RunningCoroutines());
+            var card = game.MostRecentCardFlipped;
+            Assert.True(card.IsOnFire && !card.IsTowerCard);
+            Boot.Type("hold x_beartrap");
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.X_BearTrap, 200));
+            Click(card);
+            Assert.True(Engine.RunUntil(() => card.IsPeering, 300), RunningCoroutines());
+            Assert.True(Engine.RunUntil(() => !card.IsPeering && Utility.HeldUtility == null && NewPlayerController.Instance.InputAllowed, 1000), RunningCoroutines());
+            Assert.Equal(1, game.CurrentTurnPlayerNumber);
+        }
+
+        [Fact]
+        public void Defeat_ThePlayerPutsOnTheFiremanMask_TheHostStrikes_TheMaskedTitleShows()
+        {
+            var game = DealtRound();
+            Boot.Type("cutscn_play 4");   // Event_PlayerDefeat, as the player's tower card calls it
+            var lift = game.GetPlayerNumberUtilityShelf(1).UtilityLiftRef;
+            Assert.True(RunPressing(() => lift.IsPresent && lift.ShelfSlot.StoredUtility != null, 8000), RunningCoroutines());
+            Click(lift.ShelfSlot.StoredUtility);
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.X_FiremanMask, 500), RunningCoroutines());
+            Assert.True(RunPressing(() => NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());   // the Host's offer told
+            Click(GameObject.Find("Accept Deal Trigger").transform);   // the player puts the mask on
+            Assert.True(Engine.RunUntil(() => GameLogic.Ending == GameLogic.Endings.Defeat_Accept, 1000), RunningCoroutines());
+            Assert.True(RunPressing(() => Time.timeScale < 0.01f, 3000), RunningCoroutines());   // the Host's hatchet strikes: time stands still for 5 s of real time
+            System.Threading.Thread.Sleep(5000);
+            Assert.True(RunPressing(() => GameLogic.Instance != game && GameLogic.Instance != null, 20000), RunningCoroutines());   // scene 0 again
+            Assert.True(RunPressing(() => TitleButton("Start Game").gameObject.activeInHierarchy && NewPlayerController.Instance.MaskUI.gameObject.activeInHierarchy, 20000), RunningCoroutines());   // the title seen through the mask
+            typeof(SaveData).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            Assert.Equal(game.CurrentDifficulty != GameLogic.Difficulty.Normal, SaveData.Instance.Solo_AcceptedFinalDeal);   // read back from the file
+        }
+
+        [Fact]
+        public void Player_UsesTheSpyglassOnTheHost_InANewRoundTheHatchet()
+        {
+            var game = DealtRound();
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            var host = GameObject.Find("(GenericInteractable) Attack The Host");
+            Boot.Type("hold spyglass");
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.Spyglass, 200));
+            Click(host.transform);
+            Assert.True(Engine.RunUntil(() => TutorialSequence.Instance.AnyOngoingSequence && !host.activeSelf, 300), RunningCoroutines());   // the Host's warning
+            Assert.True(RunPressing(() => !TutorialSequence.Instance.AnyOngoingSequence && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            Assert.Contains("EventFlag_SpyglassOnHost: <color=#569CD6>True", Boot.Type("cutscn_flags"));
+
+            game = DealtRound();   // the Host's interactable stays hidden for the round
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            host = GameObject.Find("(GenericInteractable) Attack The Host");
+            Boot.Type("hold hatchet");
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.Hatchet, 200));
+            var hatchet = Utility.HeldUtility;
+            Click(host.transform);
+            Assert.True(Engine.RunUntil(() => !host.activeSelf && !NewPlayerController.Instance.InputAllowed, 300), RunningCoroutines());   // thrown at the Host
+            Assert.True(RunPressing(() => hatchet == null && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());   // the Host's lines, the hatchet burnt away
+            Assert.Contains("EventFlag_HatchetOnHost: <color=#569CD6>True", Boot.Type("cutscn_flags"));
         }
     }
 }

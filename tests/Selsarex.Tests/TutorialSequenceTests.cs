@@ -33,11 +33,12 @@ namespace Selsarex.Tests
         /// <summary>Frames run until the save file (written on the thread pool) holds what _check asks for; then the save as the next start reads it.</summary>
         static SaveData ReadBackOnceSaved(System.Func<SaveData, bool> _check)
         {
-            Assert.True(Engine.RunUntil(() =>
+            bool Saved()
             {
                 try { var saved = Newtonsoft.Json.JsonConvert.DeserializeObject<SaveData>(File.ReadAllText(SavePath)); return saved != null && _check(saved); }
                 catch (System.Exception) { return false; }   // not written yet, or being written
-            }, 100));
+            }
+            Assert.True(Engine.RunUntil(Saved, 100) || System.Threading.SpinWait.SpinUntil(Saved, 5000));   // a busy machine's thread pool may write later than 100 frames
             return ReadBack();
         }
 
