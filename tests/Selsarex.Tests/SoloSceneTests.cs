@@ -321,11 +321,13 @@ namespace Selsarex.Tests
             Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
             var before = game.MostRecentCardFlipped;
             game.NextTurn();   // the player passes: the Host flips a card, which burns
-            Assert.True(RunPressing(() => game.MostRecentCardFlipped != before && game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed && !game.OngoingDelivery, 5000), RunningCoroutines());
+            Assert.True(RunPressing(() => game.MostRecentCardFlipped != before && game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed && !game.OngoingDelivery && !game.IsUtilityLiftPresent, 5000), RunningCoroutines());
             var card = game.MostRecentCardFlipped;
             Assert.True(card.IsOnFire && !card.IsTowerCard);
             Boot.Type("hold x_beartrap");
             Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.X_BearTrap, 200));
+            NewPlayerController.Instance.LookAtField();   // from wherever the Host's turn left the camera
+            Engine.Frames(game.CameraLookAwaitTicks);
             Click(card);
             Assert.True(Engine.RunUntil(() => card.IsPeering, 300), RunningCoroutines());
             Assert.True(Engine.RunUntil(() => !card.IsPeering && Utility.HeldUtility == null && NewPlayerController.Instance.InputAllowed, 1000), RunningCoroutines());
