@@ -378,6 +378,7 @@ namespace Selsarex.Tests
             Assert.False(blackout.activeInHierarchy);                             // lifted
             Assert.True(CameraController.Instance.AllowPauseMenu);
             Assert.All(logic.FieldCards.Cast<AcreCard>(), c => Assert.True(c.gameObject.activeSelf));   // the dealer dealt the field
+            Assert.All(logic.FieldCards.Cast<AcreCard>().Where(c => c.IsOwnedByPlayerNumber(1)), c => Assert.True(CameraController.Instance.CursorCamera.TryGetWorldToScreenPoint(c.transform.position, out Vector3 _)));   // the host sees their cards from their seat
             Assert.True(Engine.RunUntil(() => logic.IsPlayersTurn(1) && logic.IsClientInputAllowed(0), 100));   // then the first turn
         }
 }
