@@ -114,14 +114,36 @@ namespace Selsarex
             redEye.AddComponent<AudioSource>();
             _sequence.Set("uiNotification", BuildNotification(Glyphs()))
                 .Set("tableTrigger", Interactable("Table Trigger", "TABLE\nPut the deck down.", new Vector3(0, 0.2f, -1.2f), null, false).gameObject)
-                .Set("prop_tableDeck", Interactable("Table Deck", "DECK\nCut the deck.", new Vector3(0, 0.2f, -1.2f), _sequence.CutShuffle_Sequence, false).gameObject);
+                .Set("prop_tableDeck", CutStacks(_sequence, Interactable("Table Deck", "DECK\nCut the deck.", new Vector3(0, 0.2f, -1.2f), _sequence.CutShuffle_Sequence, false).gameObject));
             var victorySetPiece = Engine.Prefab("Title Screen Victory Set Piece", p =>
                 Child(p, "roadSign.003").AddComponent<MeshRenderer>().sharedMaterials = new[] { new Material("Road Sign") });
             var tableTop = new GameObject("Table Top").AddComponent<BoxCollider>();   // under the cards: where the cut stacks are put down
-            tableTop.transform.position = new Vector3(0, -0.1f, 3);
-            tableTop.size = new Vector3(8, 0.1f, 8);
+            tableTop.transform.position = new Vector3(0, -0.1f, 2.5f);   // from the deck's place (z -1.2) to the Host's edge
+            tableTop.size = new Vector3(8, 0.1f, 9);
             _sequence.Set("tableCollider", tableTop).Set("dealStackOnFrames", new[] { 6, 12, 18, 24, 30, 36, 42 })   // the Host's deal animation puts down a column on each
                 .Set("titleScreenUI", canvas).Set("titleScreenVictory_setPiece", victorySetPiece).Set("tRedEye", redEye).Set("OnStartMultiplayer_RT_End", multiplayerEnd);
+        }
+
+        /// <summary>The deck cut: the deck on the table is three stacks the player drags (held Use) along the table to reorder
+        /// them (GrabStack), the Done button shown after the third reorder, and the frames of the Host's collect animation
+        /// on which it picks up each stack.</summary>
+        static GameObject CutStacks(TutorialSequence _sequence, GameObject _deck)
+        {
+            var stacks = new GameObject[3];
+            for (int i = 0; i < stacks.Length; i++)
+            {
+                var stack = stacks[i] = Child(_deck, $"Card Stack {i}");
+                stack.AddComponent<BoxCollider>().size = new Vector3(0.1f, 0.05f, 0.15f);   // narrower than the stacks' spread (0.125)
+                var grab = stack.AddComponent<GenericInteractable>().Set("_desc", "CARDS").Set("_state", UseState.Ready);
+                grab.OnUse = new UnityEvent();
+                grab.OnUse.AddListener(() => _sequence.GrabStack(stack));
+            }
+            var canvas = new GameObject("(Canvas) Cut Shuffle").AddComponent<Canvas>();
+            var done = Button("Done", canvas.gameObject);
+            done.onClick.AddListener(_sequence.CutShuffle_Done);
+            done.gameObject.SetActive(false);   // shown after the third reorder
+            _sequence.Set("cardStacks", stacks).Set("collectStackOnFrames", new[] { 10, 20, 30 }).Set("btn_cutShuffleDone", done.gameObject);
+            return _deck;
         }
 
         /// <summary>The input glyphs the prompts inject: the Use action's key on each device.</summary>
@@ -213,6 +235,7 @@ namespace Selsarex
             go.transform.position = new Vector3(0, 6, -4);
             go.transform.LookAt(new Vector3(0, 0, 3));
             var camera = go.AddComponent<Camera>();
+            camera.nearClipPlane = 0.01f;   // the deck cut looks at the stacks from 0.2 away
             var input = go.AddComponent<PlayerInput>();
             var controller = go.AddComponent<NewPlayerController>();
             var asset = ScriptableObject.CreateInstance<InputActionAsset>();

@@ -297,5 +297,54 @@ namespace Selsarex.Tests
             Click(card);
             Assert.True(Engine.RunUntil(() => !card.IsOnFire && Utility.HeldUtility == null, 1500), RunningCoroutines());
         }
+
+        /// <summary>With Use held on _stack, the player drags it along the table to _to and lets go.</summary>
+        static void Drag(GameObject _stack, Vector3 _to)
+        {
+            Assert.True(Engine.RunUntil(() => NewPlayerController.Instance.InputAllowed, 500), "no input");
+            NewPlayerController.Instance.SetCursorToWorldPoint(_stack.transform.position);
+            InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.E], 0f);
+            Engine.Frame();
+            InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.E], 1f);
+            Engine.Frames(3);
+            NewPlayerController.Instance.SetCursorToWorldPoint(_to);
+            Engine.Frames(3);
+            InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.E], 0f);
+            Engine.Frames(2);
+        }
+
+        [Fact]
+        public void DeckCut_TheDeckPutOnTheTable_ItsStacksReordered_TheHostCollectsThemAndDeals()
+        {
+            Title();
+            TitleButton("Start Game").onClick.Invoke();
+            var lift = GameLogic.Instance.GetPlayerNumberUtilityShelf(1).UtilityLiftRef;
+            Assert.True(RunPressing(() => lift.ShelfSlot.StoredUtility != null && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());
+            Click(lift.ShelfSlot.StoredUtility);
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.X_Deck, 300), RunningCoroutines());
+            NewPlayerController.Instance.LookAtField();
+            Engine.Frames(GameLogic.Instance.CameraLookAwaitTicks);
+            Click(GameObject.Find("Table Trigger").transform);   // the deck put on the table
+            var deck = GameObject.Find("Table Deck");
+            Assert.True(deck != null && Utility.HeldUtility == null);
+            NewPlayerController.Instance.SetCursorToWorldPoint(new Vector3(3, 0, 5));   // away from the deck while the Host speaks
+            Assert.True(RunPressing(() => !deck.GetComponent<Collider>().enabled && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());   // the cut begins
+            Engine.Frames(30);
+            var stacks = Enumerable.Range(0, 3).Select(i => deck.transform.Find($"Card Stack {i}").gameObject).ToArray();
+            var order = stacks.OrderBy(s => s.transform.position.x).ToArray();   // the three stacks laid out left to right
+            var done = TitleButton("Done");
+            for (int cut = 0; cut < 5; cut++)   // the leftmost stack put down right of the others
+            {
+                var left = stacks.OrderBy(s => s.transform.position.x).First();
+                Drag(left, stacks.OrderBy(s => s.transform.position.x).Last().transform.position + new Vector3(0.15f, 0, 0));
+                Engine.Frames(20);
+                Assert.Equal(cut >= 2, done.gameObject.activeInHierarchy);   // Done is offered after the third reorder
+            }
+            Assert.NotEqual(order, stacks.OrderBy(s => s.transform.position.x));
+            done.onClick.Invoke();
+            Assert.True(Engine.RunUntil(() => stacks.All(s => !s.activeInHierarchy), 500), RunningCoroutines());   // the Host collects them
+            Assert.True(RunPressing(() => GameLogic.Instance.FieldCards.Length == 49, 5000), RunningCoroutines());
+            Assert.True(RunPressing(() => GameLogic.Instance.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());   // five cuts or more: the game opens
+        }
     }
 }
