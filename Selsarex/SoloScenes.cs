@@ -76,7 +76,7 @@ namespace Selsarex
                 var dialogueBox = new GameObject("(Canvas) Dialogue");   // the Host's text box: a canvas in front of the camera
                 dialogueBox.AddComponent<Canvas>();
                 dialogueBox.AddComponent<Dialogue>();
-                new GameObject("ShopDeck").AddComponent<ShopDeck>();
+                Shop(new GameObject("ShopDeck").AddComponent<ShopDeck>());
                 var door = Interactable("Exit Door", "DOOR\nLocked.", new Vector3(0, 1, -10));   // the exit: locked (the gag), opened by the key
                 var handle = Child(door.gameObject, "Handle");
                 handle.transform.localPosition = new Vector3(0.4f, 0, 0.1f);
@@ -144,6 +144,55 @@ namespace Selsarex
             done.gameObject.SetActive(false);   // shown after the third reorder
             _sequence.Set("cardStacks", stacks).Set("collectStackOnFrames", new[] { 10, 20, 30 }).Set("btn_cutShuffleDone", done.gameObject);
             return _deck;
+        }
+
+        /// <summary>The pity shop (ShopDeck) on the table: its deck (burns in), three cards for sale drawn from it (the re-roll, then
+        /// random utilities; each with its result text, embers and burn material), the credit balance, the Done button, the
+        /// camera looking down on it (a card the cursor is on rises towards it) and each card's cost; bought cards line up nearer the player.</summary>
+        static void Shop(ShopDeck _shop)
+        {
+            _shop.transform.position = new Vector3(0.6f, 0.2f, -0.9f);
+            var deck = Interactable("Shop Table Deck", "DECK", new Vector3(0, 0.2f, -1.2f), null, false).gameObject;
+            var model = Child(deck, "Deck Model");
+            model.AddComponent<MeshRenderer>().sharedMaterials = new[] { new Material("Shop Deck") };
+            Child(model, "(VFX) Embers").AddComponent<ParticleSystem>();
+            var card = Engine.Prefab("Utility Card", c =>
+            {
+                c.transform.position = deck.transform.position;   // drawn from the deck
+                c.AddComponent<BoxCollider>().size = new Vector3(0.1f, 0.01f, 0.14f);   // narrower than the cards' spread (0.125)
+                c.AddComponent<MeshRenderer>().sharedMaterials = new[] { new Material("Card Back"), new Material("Card Face") };
+                c.AddComponent<GamepadNav>();
+                var result = Child(c, "(TMP) Result Text");
+                result.AddComponent<UIShake>().Set("ui_target", result.AddComponent<RectTransform>());
+                Child(result, "Text").AddComponent<TextMeshPro>().gameObject.SetActive(false);
+                Child(c, "(VFX) Embers").AddComponent<ParticleSystem>();
+                Child(c, "BurnMatRef").AddComponent<MeshRenderer>().sharedMaterials = new[] { new Material("Card Burn") };
+                Placeholders(c.AddComponent<GenericInteractable>().Set("_state", UseState.Ready));
+            });
+            var infoType = typeof(ShopDeck).GetNestedType("UtilityCardInfo", BindingFlags.NonPublic);
+            var infos = Activator.CreateInstance(typeof(XtraOps.UDictionary<,>).MakeGenericType(typeof(UtilityType), infoType));
+            var texts = new XtraOps.UDictionary<UtilityType, LocalizationManagerRuntime.Lowk>();
+            foreach (var type in new[] { UtilityType.X_Re_Roll, UtilityType.Hatchet, UtilityType.Spyglass, UtilityType.Water, UtilityType.Crowbar, UtilityType.Arson })
+            {
+                var info = Activator.CreateInstance(infoType);
+                infoType.GetField("UtilityType").SetValue(info, type);
+                infoType.GetField("material").SetValue(info, new Material($"Card {type}"));
+                infoType.GetField("Cost").SetValue(info, type == UtilityType.X_Re_Roll ? 9 : 12);
+                infos.GetType().GetProperty("Item").SetValue(infos, info, new object[] { type });
+                texts[type] = new LocalizationManagerRuntime.Lowk { TableName = "UI Text", EntryKeyName = $"ShopDeck.{type}" };
+            }
+            var balance = Child(_shop.gameObject, "Balance Text").AddComponent<TextMeshPro>();
+            balance.gameObject.SetActive(false);
+            var done = Interactable("Shop Done", "DONE", new Vector3(0.5f, 0.2f, -1.2f), _shop.Done, false);
+            done.transform.SetParent(_shop.transform);
+            _shop.Set("prop_tableDeck", deck).Set("deckModel", model).Set("burnMatRef", new Material("Burn"))
+                .Set("camRef", Station("Shop Camera", new Vector3(0.15f, 0.9f, -1.25f), new Vector3(0.15f, 0.2f, -1.2f)))
+                .Set("utilityCardPrefab", card.GetComponent<GenericInteractable>()).Set("utilityCardInfos", infos).Set("utilityCard_LKs", texts)
+                .Set("balanceText", balance).Set("giDone", done);
+            var purchased = _shop.GetType().GetField("purchasedCardsArrangement", BindingFlags.NonPublic | BindingFlags.Instance);
+            var arrangement = purchased.GetValue(_shop);
+            arrangement.Set("LocalRotation", new Vector3(0, 90, 0)).Set("CardOffset", 0.1f);   // a row along x
+            purchased.SetValue(_shop, arrangement);
         }
 
         /// <summary>The input glyphs the prompts inject: the Use action's key on each device.</summary>

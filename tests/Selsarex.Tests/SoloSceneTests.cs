@@ -346,5 +346,31 @@ namespace Selsarex.Tests
             Assert.True(RunPressing(() => GameLogic.Instance.FieldCards.Length == 49, 5000), RunningCoroutines());
             Assert.True(RunPressing(() => GameLogic.Instance.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());   // five cuts or more: the game opens
         }
+
+        [Fact]
+        public void PityShop_ThePlayerBuysAUtilityWithCredits_TheHostDeliversIt()
+        {
+            var game = DealtRound();
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            var lockers = game.GetPlayerNumberUtilityShelf(1).Lockers.Cast<ShelfSlot>();
+            int held = lockers.Count(l => l.StoredUtility != null);
+            SaveData.Instance.UtilityCredits = 20;
+            Boot.Type("cutscn_play 0");   // Event_ShopDeck: the Host opens the shop
+            var done = Object.FindObjectsOfType<GenericInteractable>(true).First(g => g.name == "Shop Done");
+            Assert.True(Engine.RunUntil(() => done.gameObject.activeInHierarchy && NewPlayerController.Instance.InputAllowed, 300), RunningCoroutines());
+            var cards = Object.FindObjectsOfType<GenericInteractable>().Where(g => g.name == "Utility Card(Clone)").OrderBy(g => g.transform.position.x).ToArray();
+            Assert.Equal(3, cards.Length);   // for sale: the re-roll, then two utilities
+            Assert.Contains("Buy - 9x", cards[0].Desc);
+            Click(cards[1]);
+            Assert.Equal(8, SaveData.Instance.UtilityCredits);   // a utility for 12 credits
+            Engine.Frames(400);   // the deal, the Host's hand, a new card drawn in its place
+            Assert.Equal(4, Object.FindObjectsOfType<GenericInteractable>().Count(g => g.name == "Utility Card(Clone)"));
+            Click(cards[0]);
+            Assert.Equal(8, SaveData.Instance.UtilityCredits);   // the re-roll costs 9: denied
+            Click(done);
+            var shop = Object.FindObjectOfType<ShopDeck>();
+            Assert.True(Engine.RunUntil(() => !shop.IsShopOpen && !shop.gameObject.activeSelf, 2000), RunningCoroutines());
+            Assert.Equal(held + 1, lockers.Count(l => l.StoredUtility != null));   // the bought utility in a locker
+        }
     }
 }

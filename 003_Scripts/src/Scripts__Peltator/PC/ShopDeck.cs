@@ -444,7 +444,7 @@ namespace ZaltaTix
             balanceText.gameObject.SetActive(true);
             WithdrawBalance(0);
             giDone.SetFocusState(0, true);
-            giDone.State = UseState.Busy;
+            giDone.State = UseState.Ready;
             giDone.gameObject.SetActive(true);
             var camTransf = NewPlayerController.Instance.CurrentRefCamera;
             NewPlayerController.Instance.LookAtPoint(camRef.transform.position +camRef.transform.forward , 
