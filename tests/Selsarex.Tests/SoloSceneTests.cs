@@ -372,5 +372,25 @@ namespace Selsarex.Tests
             Assert.True(Engine.RunUntil(() => !shop.IsShopOpen && !shop.gameObject.activeSelf, 2000), RunningCoroutines());
             Assert.Equal(held + 1, lockers.Count(l => l.StoredUtility != null));   // the bought utility in a locker
         }
+
+
+
+        [Fact]
+        public void Host_FlipsAUtilityCardPutOutBefore_ItsResultShows_TheTurnComesBack()
+        {
+            var game = DealtRound();
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            foreach (var locker in game.GetPlayerNumberUtilityShelf(2).Lockers) locker.RemoveStoredUtility();
+            game.NextTurn();   // the Host's turn: its cards are utility cards flipped and put out with water before (a shown result text is left hidden)
+            Assert.True(Engine.RunUntil(() => !NewPlayerController.Instance.InputAllowed, 100));
+            foreach (var card in game.GetAvailableFieldCards())
+            {
+                card.SetAcreEvent(AcreCard.AcreEvents.FoundUtility);
+                card.transform.Find("Double Down Result Text").gameObject.SetActive(false);
+            }
+            var before = game.MostRecentCardFlipped;
+            Assert.True(Engine.RunUntil(() => game.MostRecentCardFlipped != before, 3000), RunningCoroutines());
+            Assert.True(Engine.RunUntil(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());   // stand or double down, the Host's result shown
+        }
     }
 }
