@@ -86,7 +86,7 @@ namespace Selsarex
                     .Set("pvs_sfxTowerFall", new AudioSFX { audioClip = AudioClip.Create("Tower Fall", 44100 * 8, 1, 44100, false) });
                 sequence.transform.position = exitStation.transform.position;   // the intro starts when the player's camera is back at the exit
                 BuildTitleScreen(sequence);
-                Interactable("Host Seat", "HOST", host.transform.position + Vector3.up, sequence.OnUse_HostGI);
+                Interactable("(GenericInteractable) Attack The Host", "HOST", host.transform.position + Vector3.up, sequence.OnUse_HostGI);   // the name the spyglass-on-Host event finds it by
                 game.OnPlayerVictory = new UnityEvent();
                 game.OnPlayerVictory.AddListener(sequence.PlayerVictory_Sequence);
                 game.OnPlayerDefeat = new UnityEvent();

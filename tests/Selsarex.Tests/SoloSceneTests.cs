@@ -392,5 +392,20 @@ namespace Selsarex.Tests
             Assert.True(Engine.RunUntil(() => game.MostRecentCardFlipped != before, 3000), RunningCoroutines());
             Assert.True(Engine.RunUntil(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());   // stand or double down, the Host's result shown
         }
+
+        [Fact]
+        public void ScriptedEvents_LowBatteryAndSpyglassOnHost_TheHostSpeaks_ThenThePlayerGoesOn()
+        {
+            var game = DealtRound();
+            var sequence = TutorialSequence.Instance;
+            foreach (var (index, said) in new[] { (1, (System.Func<bool>)(() => TutorialSequence.s_EventFlag_LowBatteryDialogue)), (2, () => (bool)typeof(TutorialSequence).GetField("EventFlag_SpyglassOnHost", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(sequence)) })
+            {
+                Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed && !sequence.AnyOngoingSequence, 3000), RunningCoroutines());
+                Boot.Type("cutscn_play " + index);   // 1 Event_LowBattery, 2 Event_SpyglassOnHost
+                Assert.True(sequence.AnyOngoingSequence);
+                Assert.True(RunPressing(() => said() && !sequence.AnyOngoingSequence && NewPlayerController.Instance.InputAllowed, 3000), $"{index} " + RunningCoroutines());
+                Assert.Equal(1, game.CurrentTurnPlayerNumber);
+            }
+        }
     }
 }
