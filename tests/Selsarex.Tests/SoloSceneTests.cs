@@ -378,5 +378,112 @@ namespace Selsarex.Tests
             Assert.True(RunPressing(() => hatchet == null && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());   // the Host's lines, the hatchet burnt away
             Assert.Contains("EventFlag_HatchetOnHost: <color=#569CD6>True", Boot.Type("cutscn_flags"));
         }
+
+        /// <summary>With Use held on _stack, the player drags it along the table to _to and lets go.</summary>
+        static void Drag(GameObject _stack, Vector3 _to)
+        {
+            Assert.True(Engine.RunUntil(() => NewPlayerController.Instance.InputAllowed, 500), "no input");
+            NewPlayerController.Instance.SetCursorToWorldPoint(_stack.transform.position);
+            InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.E], 0f);
+            Engine.Frame();
+            InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.E], 1f);
+            Engine.Frames(3);
+            NewPlayerController.Instance.SetCursorToWorldPoint(_to);
+            Engine.Frames(3);
+            InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.E], 0f);
+            Engine.Frames(2);
+        }
+
+        [Fact]
+        public void DeckCut_TheDeckPutOnTheTable_ItsStacksReordered_TheHostCollectsThemAndDeals()
+        {
+            Title();
+            TitleButton("Start Game").onClick.Invoke();
+            var lift = GameLogic.Instance.GetPlayerNumberUtilityShelf(1).UtilityLiftRef;
+            Assert.True(RunPressing(() => lift.ShelfSlot.StoredUtility != null && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());
+            Click(lift.ShelfSlot.StoredUtility);
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.X_Deck, 300), RunningCoroutines());
+            NewPlayerController.Instance.LookAtField();
+            Engine.Frames(GameLogic.Instance.CameraLookAwaitTicks);
+            Click(GameObject.Find("Table Trigger").transform);   // the deck put on the table
+            var deck = GameObject.Find("Table Deck");
+            Assert.True(deck != null && Utility.HeldUtility == null);
+            NewPlayerController.Instance.SetCursorToWorldPoint(new Vector3(3, 0, 5));   // away from the deck while the Host speaks
+            Assert.True(RunPressing(() => !deck.GetComponent<Collider>().enabled && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());   // the cut begins
+            Engine.Frames(30);
+            var stacks = Enumerable.Range(0, 3).Select(i => deck.transform.Find($"Card Stack {i}").gameObject).ToArray();
+            var order = stacks.OrderBy(s => s.transform.position.x).ToArray();   // the three stacks laid out left to right
+            var done = TitleButton("Done");
+            for (int cut = 0; cut < 5; cut++)   // the leftmost stack put down right of the others
+            {
+                var left = stacks.OrderBy(s => s.transform.position.x).First();
+                Drag(left, stacks.OrderBy(s => s.transform.position.x).Last().transform.position + new Vector3(0.15f, 0, 0));
+                Engine.Frames(20);
+                Assert.Equal(cut >= 2, done.gameObject.activeInHierarchy);   // Done is offered after the third reorder
+            }
+            Assert.NotEqual(order, stacks.OrderBy(s => s.transform.position.x));
+            done.onClick.Invoke();
+            Assert.True(Engine.RunUntil(() => stacks.All(s => !s.activeInHierarchy), 500), RunningCoroutines());   // the Host collects them
+            Assert.True(RunPressing(() => GameLogic.Instance.FieldCards.Length == 49, 5000), RunningCoroutines());
+            Assert.True(RunPressing(() => GameLogic.Instance.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());   // five cuts or more: the game opens
+        }
+
+        [Fact]
+        public void PityShop_ThePlayerBuysAUtilityWithCredits_TheHostDeliversIt()
+        {
+            var game = DealtRound();
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            var lockers = game.GetPlayerNumberUtilityShelf(1).Lockers.Cast<ShelfSlot>();
+            int held = lockers.Count(l => l.StoredUtility != null);
+            SaveData.Instance.UtilityCredits = 20;
+            Boot.Type("cutscn_play 0");   // Event_ShopDeck: the Host opens the shop
+            var done = Object.FindObjectsOfType<GenericInteractable>(true).First(g => g.name == "Shop Done");
+            Assert.True(Engine.RunUntil(() => done.gameObject.activeInHierarchy && NewPlayerController.Instance.InputAllowed, 300), RunningCoroutines());
+            var cards = Object.FindObjectsOfType<GenericInteractable>().Where(g => g.name == "Utility Card(Clone)").OrderBy(g => g.transform.position.x).ToArray();
+            Assert.Equal(3, cards.Length);   // for sale: the re-roll, then two utilities
+            Assert.Contains("Buy - 9x", cards[0].Desc);
+            Click(cards[1]);
+            Assert.Equal(8, SaveData.Instance.UtilityCredits);   // a utility for 12 credits
+            Engine.Frames(400);   // the deal, the Host's hand, a new card drawn in its place
+            Assert.Equal(4, Object.FindObjectsOfType<GenericInteractable>().Count(g => g.name == "Utility Card(Clone)"));
+            Click(cards[0]);
+            Assert.Equal(8, SaveData.Instance.UtilityCredits);   // the re-roll costs 9: denied
+            Click(done);
+            var shop = Object.FindObjectOfType<ShopDeck>();
+            Assert.True(Engine.RunUntil(() => !shop.IsShopOpen && !shop.gameObject.activeSelf, 2000), RunningCoroutines());
+            Assert.Equal(held + 1, lockers.Count(l => l.StoredUtility != null));   // the bought utility in a locker
+        }
+
+
+
+        [Fact]
+        public void Host_FlipsAUtilityCardPutOutBefore_ItsResultShows_TheTurnComesBack()
+        {
+            var game = DealtRound();
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            foreach (var locker in game.GetPlayerNumberUtilityShelf(2).Lockers) locker.RemoveStoredUtility();
+            game.NextTurn();   // the Host's turn: its cards are utility cards flipped and put out with water before (a shown result text is left hidden)
+            Assert.True(Engine.RunUntil(() => !NewPlayerController.Instance.InputAllowed, 100));
+            foreach (var card in game.GetAvailableFieldCards())
+            {
+                card.SetAcreEvent(AcreCard.AcreEvents.FoundUtility);
+                card.transform.Find("Double Down Result Text").gameObject.SetActive(false);
+            }
+            var before = game.MostRecentCardFlipped;
+            Assert.True(Engine.RunUntil(() => game.MostRecentCardFlipped != before, 3000), RunningCoroutines());
+            Assert.True(Engine.RunUntil(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());   // stand or double down, the Host's result shown
+        }
+
+        [Fact]
+        public void ScriptedEvent_LowBattery_TheHostSpeaks_ThenThePlayerGoesOn()
+        {
+            var game = DealtRound();
+            var sequence = TutorialSequence.Instance;
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed && !sequence.AnyOngoingSequence, 3000), RunningCoroutines());
+            Boot.Type("cutscn_play 1");   // Event_LowBattery (the spyglass-on-Host event is played by the spyglass above)
+            Assert.True(sequence.AnyOngoingSequence);
+            Assert.True(RunPressing(() => TutorialSequence.s_EventFlag_LowBatteryDialogue && !sequence.AnyOngoingSequence && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            Assert.Equal(1, game.CurrentTurnPlayerNumber);
+        }
     }
 }
