@@ -266,17 +266,23 @@ namespace Selsarex.Tests
             Assert.True(Engine.RunUntil(() => card.StruckByHatchet && Utility.HeldUtility == null, 1500), RunningCoroutines());
         }
 
-        [Fact]
-        public void Defeat_TheLiftBringsTheFiremanMask_RefusedInTheBin_TheGameStartsAgain()
+        /// <summary>The player's defeat in a dealt round: the lift brings the fireman mask, the player takes it and hears the Host's offer.</summary>
+        static GameLogic DefeatMaskHeld()
         {
             var game = DealtRound();
             Boot.Type("cutscn_play 4");   // Event_PlayerDefeat, as the player's tower card calls it
             var lift = game.GetPlayerNumberUtilityShelf(1).UtilityLiftRef;
             Assert.True(RunPressing(() => lift.IsPresent && lift.ShelfSlot.StoredUtility != null, 8000), RunningCoroutines());
-            Assert.Equal(UtilityType.X_FiremanMask, lift.ShelfSlot.StoredUtility.UtilityType);
             Click(lift.ShelfSlot.StoredUtility);
             Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.X_FiremanMask, 500), RunningCoroutines());
             Assert.True(RunPressing(() => NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());   // the Host's offer told
+            return game;
+        }
+
+        [Fact]
+        public void Defeat_TheLiftBringsTheFiremanMask_RefusedInTheBin_TheGameStartsAgain()
+        {
+            var game = DefeatMaskHeld();
             Click(Object.FindObjectsOfType<GenericInteractable>().First(g => g.Desc == "DISCARD UTILITY"));   // the player refuses the mask
             Assert.True(RunPressing(() => GameLogic.Instance != game && GameLogic.Instance != null, 20000), $"{GameLogic.Ending} " + RunningCoroutines());   // scene 0 again
             Assert.Equal(GameLogic.Endings.Defeat_Refuse, GameLogic.Ending);
@@ -337,13 +343,7 @@ namespace Selsarex.Tests
         [Fact]
         public void Defeat_ThePlayerPutsOnTheFiremanMask_TheHostStrikes_TheMaskedTitleShows()
         {
-            var game = DealtRound();
-            Boot.Type("cutscn_play 4");   // Event_PlayerDefeat, as the player's tower card calls it
-            var lift = game.GetPlayerNumberUtilityShelf(1).UtilityLiftRef;
-            Assert.True(RunPressing(() => lift.IsPresent && lift.ShelfSlot.StoredUtility != null, 8000), RunningCoroutines());
-            Click(lift.ShelfSlot.StoredUtility);
-            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.X_FiremanMask, 500), RunningCoroutines());
-            Assert.True(RunPressing(() => NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());   // the Host's offer told
+            var game = DefeatMaskHeld();
             Click(GameObject.Find("Accept Deal Trigger").transform);   // the player puts the mask on
             Assert.True(Engine.RunUntil(() => GameLogic.Ending == GameLogic.Endings.Defeat_Accept, 1000), RunningCoroutines());
             Assert.True(RunPressing(() => Time.timeScale < 0.01f, 3000), RunningCoroutines());   // the Host's hatchet strikes: time stands still for 5 s of real time
