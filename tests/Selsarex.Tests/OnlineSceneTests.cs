@@ -381,5 +381,30 @@ namespace Selsarex.Tests
             Assert.All(logic.FieldCards.Cast<AcreCard>().Where(c => c.IsOwnedByPlayerNumber(1)), c => Assert.True(CameraController.Instance.CursorCamera.TryGetWorldToScreenPoint(c.transform.position, out Vector3 _)));   // the host sees their cards from their seat
             Assert.True(Engine.RunUntil(() => logic.IsPlayersTurn(1) && logic.IsClientInputAllowed(0), 100));   // then the first turn
         }
+
+        [Fact]
+        public void Match_FourSeats_ACpuFlipsItsTowerItsModelBurnsAwayAndTheOthersPlayOn()
+        {
+            UIMenuRoomSetup room = HostRoom();
+            room.Edit_PlayerCount();                                              // 2 -> 4 seats: the host and three CPUs
+            room.MatchSettings_TryCloseMenu();
+            Engine.Frames(50);
+            GameLogic logic = StartMatch(room);
+            foreach (AcreCard c in logic.FieldCards.Cast<AcreCard>().Where(c => c.IsOwnedByPlayerNumber(2) && !c.IsTowerCard))
+                c.IsOnFire = true;                                                // P2's side burned down to its tower: the CPU has only its tower left to flip
+            Renderer model = logic.GetPlayerNumberAIPlayer(2).GetComponentInChildren<Renderer>();
+            Assert.True(model.enabled);                                           // the intro burned the CPU's model in
+            int frames = 0;
+            while (logic.OngoingSequence != "PlayerDefeatSequence_RT" && frames++ < 3000) { PlayHostTurn(logic); Engine.Frame(); }
+            Assert.Equal(2, logic.CurrentTurnPlayerNumber);                       // the defeat cinematic plays on P2's turn
+            Assert.False(logic.IsPlayerIndexAlive(1) || logic.GameSet);
+            Assert.True(Engine.RunUntil(() => !logic.AnyOngoingSequence, 2000));
+            Assert.False(model.enabled);                                          // the CPU's model burned away
+            Assert.Contains("RETIRED", TurnIndicator.Instance.GetPlayerNumberNameTag(2).GetComponentInChildren<TMPro.TextMeshPro>().text);
+            Assert.True(Engine.RunUntil(() => logic.CurrentTurnPlayerNumber == 3, 200));   // the match goes on with the others
+            var seen = new System.Collections.Generic.SortedSet<int>();
+            Assert.True(Engine.RunUntil(() => { seen.Add(logic.CurrentTurnPlayerNumber); return logic.IsPlayersTurn(1); }, 5000));
+            Assert.Equal(new[] { 1, 3, 4 }, seen);                                // round to the host again: the turns pass P2 by
+        }
 }
 }

@@ -445,15 +445,16 @@ namespace DalmeTia
         {
             if (!IsHost) ApplySetupValues(_settings);
             Setup_Client(_deckSeed);
-            Intro_ReadyUp_Async().Forget();
+            Cinematic_ReadyUp_Async(() => CinematicManager.Instance.OnlineVs_Intro(PlayerCount)).Forget();
         }
 
-        /// <summary>Every client plays the match intro (it lifts the countdown's blackout once the cards are dealt), then is ready for the first turn.</summary>
-        async UniTaskVoid Intro_ReadyUp_Async()
+        /// <summary>Every client plays a cinematic the server waits for (the match intro: it lifts the countdown's blackout
+        /// once the cards are dealt; a player's defeat), then is ready for the next turn.</summary>
+        async UniTaskVoid Cinematic_ReadyUp_Async(Action _play)
         {
             try
             {
-                CinematicManager.Instance.OnlineVs_Intro(PlayerCount);
+                _play();
                 while (AnyOngoingSequence)
                     if (await UniTaskOps.Yield_WhileAlive(destroyCancellationToken, this, PlayerLoopTiming.FixedUpdate)) return;
             }
@@ -564,9 +565,8 @@ namespace DalmeTia
 
             if (_acreCard.IsTowerCard)
             {
-                PlayerEliminated_Server(Array.IndexOf(TowerCardPositions, MatrixCoordsOfAcreCard(_acreCard)) + 1);
                 ClearDoubleDownCardInfo();
-                NextTurn_Server(true);
+                PlayerEliminated_Server(Array.IndexOf(TowerCardPositions, MatrixCoordsOfAcreCard(_acreCard)) + 1).Forget();
                 return;
             }
             if (IsDoublingDown)
@@ -632,20 +632,24 @@ namespace DalmeTia
             if (!IsHost) SetDoubleDownCardInfo(_type, _struckByHatchet);
         }
 
-        /// <summary>Server: the player's tower burned; once one team is left standing the game is set.</summary>
+        /// <summary>Server: the player (whose turn it is: a tower stands in its own player's strip) flipped their tower; once one
+        /// team is left standing the game is set, else every client sees the player retire (their model burns away), then the turn passes.</summary>
         [ServerOnly]
-        void PlayerEliminated_Server(int _playerNumber)
+        async UniTaskVoid PlayerEliminated_Server(int _playerNumber)
         {
-            PlayerEliminated_ClientRpc((byte)_playerNumber);
             int teamsAlive = AIPlayers.Where(ai => IsPlayerIndexAlive(ai.PlayerIndex)).Select(ai => ai.TeamNumber).Distinct().Count();
-            if (teamsAlive <= 1) GameSet_ClientRpc();
+            PlayerEliminated_ClientRpc((byte)_playerNumber, teamsAlive > 1);
+            if (teamsAlive <= 1) { GameSet_ClientRpc(); return; }
+            await NetworkCustomUtilities.AwaitClientsReady_Async(20f, 40f, false, nameof(PlayerEliminated_Server));
+            NextTurn_Server(true);
         }
 
         [ClientRpc]
-        void PlayerEliminated_ClientRpc(byte _playerNumber)
+        void PlayerEliminated_ClientRpc(byte _playerNumber, bool _matchGoesOn)
         {
             if (!deathOrder.Contains(_playerNumber)) deathOrder.Add(_playerNumber);
             Log($"P{_playerNumber} ({NetworkCustomUtilities.Instance.GetPlayerNumberPlayerName(_playerNumber, -1)}) lost their tower!");
+            if (_matchGoesOn) Cinematic_ReadyUp_Async(() => CinematicManager.Instance.PlayerDefeatSequence()).Forget();
         }
 
         [ClientRpc]
