@@ -381,5 +381,33 @@ namespace Selsarex.Tests
             Assert.All(logic.FieldCards.Cast<AcreCard>().Where(c => c.IsOwnedByPlayerNumber(1)), c => Assert.True(CameraController.Instance.CursorCamera.TryGetWorldToScreenPoint(c.transform.position, out Vector3 _)));   // the host sees their cards from their seat
             Assert.True(Engine.RunUntil(() => logic.IsPlayersTurn(1) && logic.IsClientInputAllowed(0), 100));   // then the first turn
         }
+
+        [Fact]
+        public void RoomSetup_TheTeamsSetInTheRosterPlayTheMatch_TeammatesShareTheWin()
+        {
+            UIMenuRoomSetup room = HostRoom();
+            room.Edit_PlayerCount();                                              // 2 -> 4 seats
+            room.Edit_TeamCount();                                                // free for all -> 2v2: teams 1, 2, 1, 2 by turns
+            room.Edit_TableRows("-");                                             // the smallest table: a short match
+            for (int i = 0; i < 5; i++) room.Edit_TableColumns("-");
+            Assert.Equal("2v2", OnlineScenes.Get<TMPro.TextMeshProUGUI>(OnlineScenes.Get<object>(room, "cfgMSUI"), "uiTeamModeButtonText").text);
+            var roster = OnlineScenes.Get<UIScrollViewList>(room, "uiClientList");
+            Assert.True(Engine.RunUntil(() => roster.ListButtons.Count == 4, 100));   // a team battle lists every seat
+            Button TeamButton(int _playerNumber) => roster.ListButtons[_playerNumber - 1].transform.Find("(Button) Team").GetComponent<Button>();
+            TeamButton(1).onClick.Invoke();                                       // the host's own team: 1 -> 2
+            TeamButton(2).onClick.Invoke();                                       // a CPU seat's, as the host may: 2 -> random -> 1
+            TeamButton(2).onClick.Invoke();
+            Color Flag(int _playerNumber) => TeamButton(_playerNumber).transform.GetChild(0).GetComponent<Image>().color;
+            Assert.True(Engine.RunUntil(() => Flag(1) == Flag(4) && Flag(2) == Flag(3) && Flag(1) != Flag(2), 50));   // the roster's flags show the teams
+            GameLogic logic = StartMatch(room);
+            Assert.Equal(new[] { 2, 1, 1, 2 }, Enumerable.Range(1, 4).Select(logic.GetPlayerTeamNumber));   // the seats play in the teams set
+            Assert.True(logic.IsTeamBattle);
+            int frames = 0;
+            while (!logic.GameSet && frames++ < 30000) { PlayHostTurn(logic); Engine.Frame(); }
+            Assert.True(logic.GameSet);                                           // set once a whole team's towers burned
+            int[] winners = Enumerable.Range(1, 4).Where(p => logic.GetPlayerNumberRank(p) == 1).ToArray();
+            Assert.Equal(2, winners.Length);                                      // both of the team left win, a fallen teammate too
+            Assert.Equal(logic.GetPlayerTeamNumber(winners[0]), logic.GetPlayerTeamNumber(winners[1]));
+        }
 }
 }
