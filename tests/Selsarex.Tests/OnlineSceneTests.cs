@@ -434,5 +434,5 @@ namespace Selsarex.Tests
             Assert.Equal(2, winners.Length);                                      // both of the team left win, a fallen teammate too
             Assert.Equal(logic.GetPlayerTeamNumber(winners[0]), logic.GetPlayerTeamNumber(winners[1]));
         }
-}
+    }
 }
