@@ -96,6 +96,7 @@ namespace Selsarex
                     sequence.CheckFinalPhaseMusicSequence, sequence.CheckFinalGambitSequence })
                     game.OnNextTurn.AddListener(check);
                 UtilityTargets(sequence, hostShelf, hostGI);
+                RulesOverview(sequence);
                 ScenePlaceholders(boot);
             }
         }
@@ -109,6 +110,17 @@ namespace Selsarex
             _hostGI.Set("allowUseWhileHoldingUtility", true);
             _sequence.Set("gi_attackTheHostTrigger", _hostGI).Set("hatchetRef", UtilityPrefab(UtilityType.Hatchet))
                 .Set("gi_acceptDealTrigger", Interactable("Accept Deal Trigger", "MASK\nPut it on.", new Vector3(-6, 1.5f, -2.5f), null, false));
+        }
+
+        /// <summary>The rules the Host explains after a short deck cut: beside the field, where the camera looks, an example redraw
+        /// card and an example utility card; the fire extinguisher the Host puts out the player's example flip with.</summary>
+        static void RulesOverview(TutorialSequence _sequence)
+        {
+            var point = new GameObject("Rules Look At Point");
+            point.transform.position = new Vector3(4.5f, 0, 0.5f);
+            _sequence.Set("fireCardTutorial_LookAtPoint", point.transform).Set("fireExtinguisherRef", UtilityPrefab(UtilityType.Water))
+                .Set("exampleCard_Redraw", Interactable("Example Card Redraw", "REDRAW", new Vector3(4.2f, 0.05f, 0.5f)))
+                .Set("exampleCard_Utility", Interactable("Example Card Utility", "UTILITY", new Vector3(4.8f, 0.05f, 0.5f)));
         }
 
         /// <summary>The title screen's canvas and its buttons: start game, multiplayer (at its end the online scenes load:
@@ -378,7 +390,7 @@ namespace Selsarex
         /// (its collider stays after the Host's double down: over the card it stopped the player's utilities reaching the card).</summary>
         static GenericInteractable CardButton(GameObject _card, string _name, Vector3 _localPosition, UnityAction _onUse)
         {
-            var button = Child(_card, $"(Button) {_name}");
+            var button = Child(_card, $"(GenericInteractable) {_name} (1)");   // named as the rules tutorial finds it
             button.transform.localPosition = _localPosition;
             button.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.1f, 0.2f);
             button.AddComponent<GamepadNav>();

@@ -141,7 +141,7 @@ namespace Selsarex.Tests
             card.SetAcreEvent(AcreCard.AcreEvents.Nothing);
             Click(card);
             Assert.True(Engine.RunUntil(() => game.MostRecentCardFlipped == card, 500), RunningCoroutines());
-            var stand = card.transform.Find("(Button) Stand").GetComponent<GenericInteractable>();
+            var stand = card.transform.Find("(GenericInteractable) Stand (1)").GetComponent<GenericInteractable>();
             Assert.True(Engine.RunUntil(() => stand.State == UseState.Ready, 500), RunningCoroutines());   // a blank: double down or stand?
             Click(stand);
             Assert.True(Engine.RunUntil(() => game.CurrentTurnPlayerNumber == 2, 1000), RunningCoroutines());
@@ -394,8 +394,10 @@ namespace Selsarex.Tests
             Engine.Frames(2);
         }
 
-        [Fact]
-        public void DeckCut_TheDeckPutOnTheTable_ItsStacksReordered_TheHostCollectsThemAndDeals()
+        [Theory]
+        [InlineData(5)]
+        [InlineData(4)]   // fewer than five: the Host explains the rules first
+        public void DeckCut_TheDeckPutOnTheTable_ItsStacksReordered_TheHostCollectsThemAndDeals(int _reorders)
         {
             Title();
             TitleButton("Start Game").onClick.Invoke();
@@ -414,7 +416,7 @@ namespace Selsarex.Tests
             var stacks = Enumerable.Range(0, 3).Select(i => deck.transform.Find($"Card Stack {i}").gameObject).ToArray();
             var order = stacks.OrderBy(s => s.transform.position.x).ToArray();   // the three stacks laid out left to right
             var done = TitleButton("Done");
-            for (int cut = 0; cut < 5; cut++)   // the leftmost stack put down right of the others
+            for (int cut = 0; cut < _reorders; cut++)   // the leftmost stack put down right of the others
             {
                 var left = stacks.OrderBy(s => s.transform.position.x).First();
                 Drag(left, stacks.OrderBy(s => s.transform.position.x).Last().transform.position + new Vector3(0.15f, 0, 0));
@@ -425,7 +427,10 @@ namespace Selsarex.Tests
             done.onClick.Invoke();
             Assert.True(Engine.RunUntil(() => stacks.All(s => !s.activeInHierarchy), 500), RunningCoroutines());   // the Host collects them
             Assert.True(RunPressing(() => GameLogic.Instance.FieldCards.Length == 49, 5000), RunningCoroutines());
-            Assert.True(RunPressing(() => GameLogic.Instance.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());   // five cuts or more: the game opens
+            var opened = Object.FindObjectsOfType<TMPro.TextMeshPro>(true).Where(t => t.text == "-OPEN THE GAME-");
+            Assert.True(RunPressing(() => opened.Any() && GameLogic.Instance.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 8000), RunningCoroutines());   // the game opens
+            var example = GameLogic.Instance.MostRecentCardFlipped;   // the rules' example flip, put out by the Host (another card dealt in its place)
+            Assert.Equal(_reorders < 5, example != null && !GameLogic.Instance.FieldCards.Cast<AcreCard>().Contains(example));
         }
 
         [Fact]

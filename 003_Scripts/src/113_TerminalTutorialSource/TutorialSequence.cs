@@ -319,7 +319,7 @@ namespace ZaltaTix
 
         IEnumerator Rules_Sequence_RT()
         {
-            yield return null;
+            yield return TutorialNarrative_Sequence();
         }
 
         [Unused]
