@@ -97,6 +97,7 @@ namespace Selsarex
                     game.OnNextTurn.AddListener(check);
                 UtilityTargets(sequence, hostShelf, hostGI);
                 RulesOverview(sequence);
+                ScriptedEvents(sequence, game, host, controller);
                 ScenePlaceholders(boot);
             }
         }
@@ -121,6 +122,21 @@ namespace Selsarex
             _sequence.Set("fireCardTutorial_LookAtPoint", point.transform).Set("fireExtinguisherRef", UtilityPrefab(UtilityType.Water))
                 .Set("exampleCard_Redraw", Interactable("Example Card Redraw", "REDRAW", new Vector3(4.2f, 0.05f, 0.5f)))
                 .Set("exampleCard_Utility", Interactable("Example Card Utility", "UTILITY", new Vector3(4.8f, 0.05f, 0.5f)));
+        }
+
+        /// <summary>What starts the scripted events the turn checks do not: the lost-focus check loop, started again at each turn
+        /// (it counts the seconds the window is out of focus during the player's turn); the pity difficulty of the title's menu
+        /// under the player's camera ("???" until InitializeTitleScreen shows "Pity" in its place, once a normal game is won): it sets
+        /// the difficulty and the Host's preset, and the game then started opens with the pity intro.</summary>
+        static void ScriptedEvents(TutorialSequence _sequence, GameLogic _game, AIPlayer _host, NewPlayerController _controller)
+        {
+            _game.OnNextTurn.AddListener(_sequence.LostFocusUpdateTimeLoop_Start);
+            var menu = Child(_controller.gameObject, "(Canvas) Difficulty");
+            menu.AddComponent<Canvas>();
+            Button("??? (1)", menu);
+            var pity = Button("Pity", menu);
+            pity.gameObject.SetActive(false);
+            pity.onClick.AddListener(() => { _game.SetCurrentDifficulty((int)GameLogic.Difficulty.Pity); _host.SetDifficultyPreset((int)GameLogic.Difficulty.Pity); });
         }
 
         /// <summary>The title screen's canvas and its buttons: start game, multiplayer (at its end the online scenes load:

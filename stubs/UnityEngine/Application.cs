@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Application (Unity is not available here). The data folder (persistentDataPath,
 // consoleLogPath, PlayerPrefs) is the launch argument "-datapath DIR", else the environment variable
-// SELSAREX_DATA, else "SelsarexData" under the working folder. Quit ends the engine loop.
+// SELSAREX_DATA, else "SelsarexData" under the working folder. Quit ends the engine loop. The window has focus
+// until Engine.SetFocus(false) (the user switched to another window).
 using System;
 using System.IO;
 using UnityEngine.StandIn;
@@ -29,7 +30,7 @@ namespace UnityEngine
 
         public static bool isPlaying => true;
         public static bool isEditor => false;
-        public static bool isFocused => true;
+        public static bool isFocused { get; private set; } = true;
         public static bool isMobilePlatform => false;
         public static bool runInBackground { get; set; } = true;
         public static int targetFrameRate { get; set; } = -1;
@@ -90,6 +91,15 @@ namespace UnityEngine
         {
             logMessageReceived?.Invoke(text, stack, type);
             logMessageReceivedThreaded?.Invoke(text, stack, type);
+        }
+
+        /// <summary>The player's window gains or loses focus: isFocused changes, the running MonoBehaviours get OnApplicationFocus, then focusChanged fires.</summary>
+        internal static void SetFocus(bool focused)
+        {
+            if (isFocused == focused) return;
+            isFocused = focused;
+            foreach (var mb in Engine.Running()) Engine.Message(mb, "OnApplicationFocus", focused);
+            focusChanged?.Invoke(focused);
         }
 
         public static void Quit() => Quit(0);

@@ -123,6 +123,9 @@ namespace UnityEngine.StandIn
         /// <summary>Runs frames for the given seconds of game time.</summary>
         public static void RunFor(float seconds) { var end = Time.unscaledTimeD + seconds - 1e-6; RunUntil(() => Time.unscaledTimeD >= end); }
 
+        /// <summary>The user switches away from the player's window (false) or back to it (true), as the OS tells Unity.</summary>
+        public static void SetFocus(bool focused) => Application.SetFocus(focused);
+
         /// <summary>Destroys every object, scenes and pending work; time starts again. For a fresh start in one process.</summary>
         public static void Reset()
         {
@@ -133,6 +136,7 @@ namespace UnityEngine.StandIn
             Time.ResetTime();
             InputSystem.InputSystem.ResetStandIn();
             QuitRequested = false;
+            Application.SetFocus(true);
         }
 
         // The engine's own steps, placed in the default player loop (see PlayerLoop.cs).

@@ -490,5 +490,50 @@ namespace Selsarex.Tests
             Assert.True(RunPressing(() => TutorialSequence.s_EventFlag_LowBatteryDialogue && !sequence.AnyOngoingSequence && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
             Assert.Equal(1, game.CurrentTurnPlayerNumber);
         }
+
+        /// <summary>Late in a round the turn checks start the Host's scripted events: two thirds of the field burned, the siren
+        /// (the Host's turn waits for its line); one card left to the player at the player's turn, the final gambit; the window out
+        /// of focus for over five seconds of the player's turn, the lost-focus lines. Each ends with the player's turn going on.</summary>
+        [Fact]
+        public void ScriptedEvents_LateInTheRound_Siren_FinalGambit_LostFocus()
+        {
+            TutorialSequence.s_EventFlag_SirenDialogue = TutorialSequence.s_EventFlag_FinalGambitDialogue = TutorialSequence.s_EventFlag_LostFocusDialogue = false;   // as a new process has them
+            var game = DealtRound();
+            var sequence = TutorialSequence.Instance;
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed && !sequence.AnyOngoingSequence, 3000), RunningCoroutines());
+            foreach (var locker in game.GetPlayerNumberUtilityShelf(2).Lockers) locker.RemoveStoredUtility();   // the Host plays a card
+            var mine = game.GetFieldCardsWithinDomainOfPlayer(1).Where(c => !c.IsTowerCard && !c.IsOnFire).ToArray();
+            foreach (var card in mine.Skip(1).Concat(game.GetFieldCardsWithinDomainOfPlayer(2).Where(c => !c.IsTowerCard && !c.IsOnFire).Except(mine)))
+            {
+                if (game.GetBurnedCardCount() >= 34) break;   // all but one of the player's cards, then the Host's up to over two thirds
+                card.SetAcreEvent(AcreCard.AcreEvents.Null);   // flipped to burn, its effect aside
+                card.Flip();
+            }
+            Engine.Frames(100);
+            NewPlayerController.Instance.SetCursorToWorldPoint(new Vector3(6, 0, 3));   // off the table: the presses only answer the Host
+            game.NextTurn();   // the player passes
+            Assert.True(RunPressing(() => TutorialSequence.s_EventFlag_SirenDialogue && !sequence.AnyOngoingSequence, 3000), RunningCoroutines());
+            Assert.True(RunPressing(() => TutorialSequence.s_EventFlag_FinalGambitDialogue && game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());
+            Engine.SetFocus(false);   // the player switches to another window
+            Assert.True(RunPressing(() => TutorialSequence.s_EventFlag_LostFocusDialogue && !sequence.AnyOngoingSequence && NewPlayerController.Instance.InputAllowed, 1500), RunningCoroutines());
+            Assert.Equal(1, game.CurrentTurnPlayerNumber);
+        }
+
+        /// <summary>Once a normal game is won the title offers the pity difficulty; chosen, the game starts with the Host's pity intro
+        /// (no shop without credits), its deal, and the game opens.</summary>
+        [Fact]
+        public void ScriptedEvent_PityIntro_ThePityDifficultyChosenAtTheTitle_TheHostSpeaks_ThenTheGameOpens()
+        {
+            TutorialSequence.s_EventFlag_PityIntroDialogue = false;   // as a new process has it
+            SaveData.Instance.Solo_Normal_GamesTaken = 1;
+            SaveData.Instance.NotifShown_PityModeUnlocked = true;   // told at an earlier start
+            Title();
+            Assert.False(TitleButton("??? (1)").gameObject.activeInHierarchy);
+            TitleButton("Pity").onClick.Invoke();
+            TitleButton("Start Game").onClick.Invoke();
+            var opened = Object.FindObjectsOfType<TMPro.TextMeshPro>(true).Where(t => t.text == "-OPEN THE GAME-");
+            Assert.True(RunPressing(() => TutorialSequence.s_EventFlag_PityIntroDialogue && opened.Any() && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());
+            Assert.Equal((GameLogic.Difficulty.Pity, 49), (GameLogic.Instance.CurrentDifficulty, GameLogic.Instance.FieldCards.Length));
+        }
     }
 }
