@@ -96,6 +96,8 @@ namespace Selsarex
                     sequence.CheckFinalPhaseMusicSequence, sequence.CheckFinalGambitSequence })
                     game.OnNextTurn.AddListener(check);
                 UtilityTargets(sequence, hostShelf, hostGI);
+                RulesOverview(sequence);
+                ScriptedEvents(sequence, game, host, controller);
                 ScenePlaceholders(boot);
             }
         }
@@ -109,6 +111,32 @@ namespace Selsarex
             _hostGI.Set("allowUseWhileHoldingUtility", true);
             _sequence.Set("gi_attackTheHostTrigger", _hostGI).Set("hatchetRef", UtilityPrefab(UtilityType.Hatchet))
                 .Set("gi_acceptDealTrigger", Interactable("Accept Deal Trigger", "MASK\nPut it on.", new Vector3(-6, 1.5f, -2.5f), null, false));
+        }
+
+        /// <summary>The rules the Host explains after a short deck cut: beside the field, where the camera looks, an example redraw
+        /// card and an example utility card; the fire extinguisher the Host puts out the player's example flip with.</summary>
+        static void RulesOverview(TutorialSequence _sequence)
+        {
+            var point = new GameObject("Rules Look At Point");
+            point.transform.position = new Vector3(4.5f, 0, 0.5f);
+            _sequence.Set("fireCardTutorial_LookAtPoint", point.transform).Set("fireExtinguisherRef", UtilityPrefab(UtilityType.Water))
+                .Set("exampleCard_Redraw", Interactable("Example Card Redraw", "REDRAW", new Vector3(4.2f, 0.05f, 0.5f)))
+                .Set("exampleCard_Utility", Interactable("Example Card Utility", "UTILITY", new Vector3(4.8f, 0.05f, 0.5f)));
+        }
+
+        /// <summary>What starts the scripted events the turn checks do not: the lost-focus check loop, started again at each turn
+        /// (it counts the seconds the window is out of focus during the player's turn); the pity difficulty of the title's menu
+        /// under the player's camera ("???" until InitializeTitleScreen shows "Pity" in its place, once a normal game is won): it sets
+        /// the difficulty and the Host's preset, and the game then started opens with the pity intro.</summary>
+        static void ScriptedEvents(TutorialSequence _sequence, GameLogic _game, AIPlayer _host, NewPlayerController _controller)
+        {
+            _game.OnNextTurn.AddListener(_sequence.LostFocusUpdateTimeLoop_Start);
+            var menu = Child(_controller.gameObject, "(Canvas) Difficulty");
+            menu.AddComponent<Canvas>();
+            Button("??? (1)", menu);
+            var pity = Button("Pity", menu);
+            pity.gameObject.SetActive(false);
+            pity.onClick.AddListener(() => { _game.SetCurrentDifficulty((int)GameLogic.Difficulty.Pity); _host.SetDifficultyPreset((int)GameLogic.Difficulty.Pity); });
         }
 
         /// <summary>The title screen's canvas and its buttons: start game, multiplayer (at its end the online scenes load:
@@ -378,7 +406,7 @@ namespace Selsarex
         /// (its collider stays after the Host's double down: over the card it stopped the player's utilities reaching the card).</summary>
         static GenericInteractable CardButton(GameObject _card, string _name, Vector3 _localPosition, UnityAction _onUse)
         {
-            var button = Child(_card, $"(Button) {_name}");
+            var button = Child(_card, $"(GenericInteractable) {_name} (1)");   // named as the rules tutorial finds it
             button.transform.localPosition = _localPosition;
             button.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.1f, 0.2f);
             button.AddComponent<GamepadNav>();

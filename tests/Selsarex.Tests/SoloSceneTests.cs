@@ -141,7 +141,7 @@ namespace Selsarex.Tests
             card.SetAcreEvent(AcreCard.AcreEvents.Nothing);
             Click(card);
             Assert.True(Engine.RunUntil(() => game.MostRecentCardFlipped == card, 500), RunningCoroutines());
-            var stand = card.transform.Find("(Button) Stand").GetComponent<GenericInteractable>();
+            var stand = card.transform.Find("(GenericInteractable) Stand (1)").GetComponent<GenericInteractable>();
             Assert.True(Engine.RunUntil(() => stand.State == UseState.Ready, 500), RunningCoroutines());   // a blank: double down or stand?
             Click(stand);
             Assert.True(Engine.RunUntil(() => game.CurrentTurnPlayerNumber == 2, 1000), RunningCoroutines());
@@ -394,8 +394,10 @@ namespace Selsarex.Tests
             Engine.Frames(2);
         }
 
-        [Fact]
-        public void DeckCut_TheDeckPutOnTheTable_ItsStacksReordered_TheHostCollectsThemAndDeals()
+        [Theory]
+        [InlineData(5)]
+        [InlineData(4)]   // fewer than five: the Host explains the rules first
+        public void DeckCut_TheDeckPutOnTheTable_ItsStacksReordered_TheHostCollectsThemAndDeals(int _reorders)
         {
             Title();
             TitleButton("Start Game").onClick.Invoke();
@@ -414,7 +416,7 @@ namespace Selsarex.Tests
             var stacks = Enumerable.Range(0, 3).Select(i => deck.transform.Find($"Card Stack {i}").gameObject).ToArray();
             var order = stacks.OrderBy(s => s.transform.position.x).ToArray();   // the three stacks laid out left to right
             var done = TitleButton("Done");
-            for (int cut = 0; cut < 5; cut++)   // the leftmost stack put down right of the others
+            for (int cut = 0; cut < _reorders; cut++)   // the leftmost stack put down right of the others
             {
                 var left = stacks.OrderBy(s => s.transform.position.x).First();
                 Drag(left, stacks.OrderBy(s => s.transform.position.x).Last().transform.position + new Vector3(0.15f, 0, 0));
@@ -425,7 +427,10 @@ namespace Selsarex.Tests
             done.onClick.Invoke();
             Assert.True(Engine.RunUntil(() => stacks.All(s => !s.activeInHierarchy), 500), RunningCoroutines());   // the Host collects them
             Assert.True(RunPressing(() => GameLogic.Instance.FieldCards.Length == 49, 5000), RunningCoroutines());
-            Assert.True(RunPressing(() => GameLogic.Instance.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());   // five cuts or more: the game opens
+            var opened = Object.FindObjectsOfType<TMPro.TextMeshPro>(true).Where(t => t.text == "-OPEN THE GAME-");
+            Assert.True(RunPressing(() => opened.Any() && GameLogic.Instance.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 8000), RunningCoroutines());   // the game opens
+            var example = GameLogic.Instance.MostRecentCardFlipped;   // the rules' example flip, put out by the Host (another card dealt in its place)
+            Assert.Equal(_reorders < 5, example != null && !GameLogic.Instance.FieldCards.Cast<AcreCard>().Contains(example));
         }
 
         [Fact]
@@ -484,6 +489,51 @@ namespace Selsarex.Tests
             Assert.True(sequence.AnyOngoingSequence);
             Assert.True(RunPressing(() => TutorialSequence.s_EventFlag_LowBatteryDialogue && !sequence.AnyOngoingSequence && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
             Assert.Equal(1, game.CurrentTurnPlayerNumber);
+        }
+
+        /// <summary>Late in a round the turn checks start the Host's scripted events: two thirds of the field burned, the siren
+        /// (the Host's turn waits for its line); one card left to the player at the player's turn, the final gambit; the window out
+        /// of focus for over five seconds of the player's turn, the lost-focus lines. Each ends with the player's turn going on.</summary>
+        [Fact]
+        public void ScriptedEvents_LateInTheRound_Siren_FinalGambit_LostFocus()
+        {
+            TutorialSequence.s_EventFlag_SirenDialogue = TutorialSequence.s_EventFlag_FinalGambitDialogue = TutorialSequence.s_EventFlag_LostFocusDialogue = false;   // as a new process has them
+            var game = DealtRound();
+            var sequence = TutorialSequence.Instance;
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed && !sequence.AnyOngoingSequence, 3000), RunningCoroutines());
+            foreach (var locker in game.GetPlayerNumberUtilityShelf(2).Lockers) locker.RemoveStoredUtility();   // the Host plays a card
+            var mine = game.GetFieldCardsWithinDomainOfPlayer(1).Where(c => !c.IsTowerCard && !c.IsOnFire).ToArray();
+            foreach (var card in mine.Skip(1).Concat(game.GetFieldCardsWithinDomainOfPlayer(2).Where(c => !c.IsTowerCard && !c.IsOnFire).Except(mine)))
+            {
+                if (game.GetBurnedCardCount() >= 34) break;   // all but one of the player's cards, then the Host's up to over two thirds
+                card.SetAcreEvent(AcreCard.AcreEvents.Null);   // flipped to burn, its effect aside
+                card.Flip();
+            }
+            Engine.Frames(100);
+            NewPlayerController.Instance.SetCursorToWorldPoint(new Vector3(6, 0, 3));   // off the table: the presses only answer the Host
+            game.NextTurn();   // the player passes
+            Assert.True(RunPressing(() => TutorialSequence.s_EventFlag_SirenDialogue && !sequence.AnyOngoingSequence, 3000), RunningCoroutines());
+            Assert.True(RunPressing(() => TutorialSequence.s_EventFlag_FinalGambitDialogue && game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());
+            Engine.SetFocus(false);   // the player switches to another window
+            Assert.True(RunPressing(() => TutorialSequence.s_EventFlag_LostFocusDialogue && !sequence.AnyOngoingSequence && NewPlayerController.Instance.InputAllowed, 1500), RunningCoroutines());
+            Assert.Equal(1, game.CurrentTurnPlayerNumber);
+        }
+
+        /// <summary>Once a normal game is won the title offers the pity difficulty; chosen, the game starts with the Host's pity intro
+        /// (no shop without credits), its deal, and the game opens.</summary>
+        [Fact]
+        public void ScriptedEvent_PityIntro_ThePityDifficultyChosenAtTheTitle_TheHostSpeaks_ThenTheGameOpens()
+        {
+            TutorialSequence.s_EventFlag_PityIntroDialogue = false;   // as a new process has it
+            SaveData.Instance.Solo_Normal_GamesTaken = 1;
+            SaveData.Instance.NotifShown_PityModeUnlocked = true;   // told at an earlier start
+            Title();
+            Assert.False(TitleButton("??? (1)").gameObject.activeInHierarchy);
+            TitleButton("Pity").onClick.Invoke();
+            TitleButton("Start Game").onClick.Invoke();
+            var opened = Object.FindObjectsOfType<TMPro.TextMeshPro>(true).Where(t => t.text == "-OPEN THE GAME-");
+            Assert.True(RunPressing(() => TutorialSequence.s_EventFlag_PityIntroDialogue && opened.Any() && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());
+            Assert.Equal((GameLogic.Difficulty.Pity, 49), (GameLogic.Instance.CurrentDifficulty, GameLogic.Instance.FieldCards.Length));
         }
     }
 }
