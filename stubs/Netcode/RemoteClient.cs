@@ -1,6 +1,6 @@
 // Stand-in for a Netcode client running in another process, as the server in this process sees it (the
 // package is not served here and no transport reaches another machine). What that client's game sends the
-// server through the transport is handed over here: its connection request with its payload and its
+// server through the transport is handed over here: its connection request with its payload, its leaving and its
 // ServerRpcs (run on the server with its client id as the sender, as Netcode delivers them). Its own scenes
 // and ClientRpcs are not run: that process is not this one.
 using System;
@@ -20,9 +20,18 @@ namespace Unity.Netcode
         /// <summary>The client starts and asks the server to connect, sending <paramref name="_payload"/> as its connection data.</summary>
         public static RemoteClient Connect(NetworkManager _server, byte[] _payload)
         {
-            var client = new RemoteClient();
+            var client = new RemoteClient { server = _server };
             _server.ApproveRemoteConnection(client, _payload);
             return client;
+        }
+
+        NetworkManager server;
+
+        /// <summary>The client's game shuts its NetworkManager down (the player leaves): the server loses the connection and
+        /// is told as of any client that goes (OnClientDisconnectCallback).</summary>
+        public void Shutdown()
+        {
+            if (IsConnectedClient) server.DisconnectClient(ClientId);
         }
 
         internal void Connected() => IsConnectedClient = true;

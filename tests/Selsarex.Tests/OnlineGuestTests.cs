@@ -115,5 +115,36 @@ namespace Selsarex.Tests
             }, 10000));
             Assert.Equal(1, saved.OnlineVS_GamesTaken);                           // the connected players less the winner's side
         }
+
+        /// <summary>The guest leaves the match during the host's turn: as their turn begins every client sees the player become
+        /// CPU (their name tag then reads the CPU's); the CPU waits for the cinematic, then plays the seat.</summary>
+        [Fact]
+        public void Match_TheGuestLeaves_OnTheirTurnThePlayerBecomesCPUAndTheMatchGoesOn()
+        {
+            UIMenuRoomSetup room = OnlineSceneTests.HostRoom();
+            RemoteClient guest = JoinRoom("Guest", out _);
+            Engine.Frames(50);
+            guest.SendServerRpc(room, "ClientIsReady_ServerRpc");
+            OnlineScenes.Get<Button>(OnlineScenes.Get<object>(room, "uicfgRSM"), "btnStart").onClick.Invoke();
+            GameLogic logic = GameLogic.Instance;
+            int frames = 0;
+            while (!(logic.FieldCards.Length > 0 && logic.IsPlayersTurn(1) && logic.IsClientInputAllowed(0)) && frames++ < 3000) { PlayGuestTurn(logic, guest); Engine.Frame(); }
+            Assert.True(guest.IsConnectedClient && logic.IsPlayersTurn(1));      // after the intro, the host's turn
+            guest.Shutdown();                                                     // the guest leaves the match
+
+            while (!logic.IsPlayersTurn(2) && frames++ < 5000) { OnlineSceneTests.PlayHostTurn(logic); Engine.Frame(); }
+            Assert.True(logic.IsCurrentPlayerAIPlayer());
+            AcreCard lastFlipped = logic.MostRecentCardFlipped;
+            Assert.True(Engine.RunUntil(() => logic.OngoingSequence == "PlayerBecomeCPUSequence_Async", 50));   // every client sees the seat taken over
+            Assert.True(Engine.RunUntil(() => !logic.AnyOngoingSequence, 1000));
+            Assert.Same(lastFlipped, logic.MostRecentCardFlipped);                // the CPU waited for it
+            var tag = TurnIndicator.Instance.GetPlayerNumberNameTag(2);
+            Assert.Equal("CPU2", tag.transform.Find("NameTag Front").GetComponent<TMPro.TextMeshPro>().text);
+
+            while (logic.IsPlayersTurn(2) && frames++ < 8000) Engine.Frame();      // the CPU plays the seat
+            Assert.NotSame(lastFlipped, logic.MostRecentCardFlipped);
+            Assert.False(logic.GameSet);
+            Assert.True(logic.IsPlayersTurn(1));                                  // and the match goes on
+        }
     }
 }

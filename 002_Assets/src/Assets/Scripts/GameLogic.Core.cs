@@ -509,6 +509,7 @@ namespace DalmeTia
         async UniTaskVoid StartMatch_Server()
         {
             await NetworkCustomUtilities.AwaitClientsReady_Async(40f, 60f, false, nameof(StartMatch_Server));   // every client plays the intro first
+            _ = SeqCheck_PlayerBecomesCPU;                                        // notes who is connected as the first turn begins
             NextTurn_Server(false);
         }
 
@@ -519,7 +520,8 @@ namespace DalmeTia
             NetworkOps.ThrowIfNotServer(nameof(NextTurn_Server));
             if (gameSet) return;
 
-            if (_proceedWithNextPlayer || !IsPlayerIndexAlive(currentTurnIndex))
+            bool turnPasses = _proceedWithNextPlayer || !IsPlayerIndexAlive(currentTurnIndex);
+            if (turnPasses)
             {
                 do currentTurnIndex = (currentTurnIndex + 1) % PlayerCount;
                 while (!IsPlayerIndexAlive(currentTurnIndex));
@@ -531,8 +533,20 @@ namespace DalmeTia
             SyncClientInputState_STCsRpg();
             if (TurnIndicator.Instance != null) TurnIndicator.Instance.UpdateTurnIndicator_Next_STCRpc();
 
+            if (turnPasses && SeqCheck_PlayerBecomesCPU) PlayerBecomesCPU_Server().Forget();   // the player left since the last player's turn began
             if (IsCurrentPlayerAIPlayer())
                 GetCurrentAIPlayer().HandleTakeTurn();
+        }
+
+        /// <summary>Server: the player whose turn begins has left; every client sees the CPU take their seat over, and the CPU
+        /// waits for them (the turn is stalled) before it plays.</summary>
+        [ServerOnly]
+        async UniTaskVoid PlayerBecomesCPU_Server()
+        {
+            isTurnStalled = true;
+            Seq_PlayerBecomesCPU_STCRpc();
+            await NetworkCustomUtilities.AwaitClientsReady_Async(20f, 40f, false, nameof(PlayerBecomesCPU_Server));
+            isTurnStalled = false;
         }
 
         [ClientRpc]
