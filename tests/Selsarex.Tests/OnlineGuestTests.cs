@@ -115,5 +115,49 @@ namespace Selsarex.Tests
             }, 10000));
             Assert.Equal(1, saved.OnlineVS_GamesTaken);                           // the connected players less the winner's side
         }
+    
+
+        /// <summary>Runs frames (the guest readying up whenever the server waits for it) until the condition holds.</summary>
+        static bool RunUntil(RemoteClient _guest, System.Func<bool> _condition, int _maxFrames) => Engine.RunUntil(() =>
+        {
+            if (NetworkCustomUtilities.Instance.UnreadyClients.Contains(_guest.ClientId)) _guest.SendServerRpc(NetworkCustomUtilities.Instance, "ClientIsReady_ServerRpc");
+            return _condition();
+        }, _maxFrames);
+
+        [Fact]
+        public void Match_TheCpuFinishesAnAfkGuestsDeliveryOfTwoUtilitiesAndPassesTheTurn()
+        {
+            UIMenuRoomSetup room = OnlineSceneTests.HostRoom();
+            RemoteClient guest = JoinRoom("Guest", out _);
+            guest.SendServerRpc(room, "ClientIsReady_ServerRpc");
+            OnlineScenes.Get<Button>(OnlineScenes.Get<object>(room, "uicfgRSM"), "btnStart").onClick.Invoke();
+            GameLogic logic = GameLogic.Instance;
+            Assert.True(RunUntil(guest, () => !logic.GameSet && logic.IsPlayersTurn(1) && logic.IsClientInputAllowed(0), 3000));
+            AcreCard blank = logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1));
+            blank.SetAcreEvent(AcreCard.AcreEvents.Nothing);                     // the host's move: the guest's turn
+            blank.Use();
+
+            AcreCard GuestFlips(string _request, AcreCard.AcreEvents _event, System.Func<AcreCard, bool> _which)   // as the guest's cursor would
+            {
+                Assert.True(RunUntil(guest, () => logic.IsPlayersTurn(2) && logic.IsClientInputAllowed(guest.ClientId) && !NetworkCustomUtilities.Instance.IsClientRequestPending(guest.ClientId), 1000));
+                AcreCard card = logic.FieldCards.Cast<AcreCard>().First(_which);
+                card.SetAcreEvent(_event);                                        // forced, whatever the deal laid there
+                guest.SendServerRpc(logic, _request, logic.MatrixCoordsOfAcreCard(card));
+                return card;
+            }
+            const string flip = "FlipCard_ActionRequest_ServerRpc";
+            AcreCard first = GuestFlips(flip, AcreCard.AcreEvents.Redraw, c => c.ValidateRequest_Use(2) && c.IsDoubleDownAllowed());
+            Assert.True(RunUntil(guest, () => logic.OngoingDoubleDownPrompt, 500));
+            GuestFlips("DoubleDownCard_ActionRequest_ServerRpc", AcreCard.AcreEvents.Redraw, c => c == first);
+            Assert.True(RunUntil(guest, () => logic.IsDoublingDown, 500));
+            GuestFlips(flip, AcreCard.AcreEvents.FoundUtility, c => c.ValidateRequest_Use(2));   // redraw + utility: two utilities
+            UtilityShelf shelf = logic.GetPlayerNumberUtilityShelf(2);
+            Assert.True(RunUntil(guest, () => shelf.UtilityLiftRef.ShelfSlot.StoredUtility != null, 1000));
+
+            Assert.Contains("", Boot.Type("mp_afk"));                            // the guest leaves the lift alone: the CPU takes over
+            Assert.True(RunUntil(guest, () => logic.IsPlayersTurn(1) && !logic.OngoingDelivery, 3000));
+            Assert.Equal(2, shelf.Lockers.Cast<Locker>().Select(l => l.StoredUtility).Where(u => u != null).Distinct().Count());
+            Assert.DoesNotContain(Object.FindObjectsOfType<Utility>(), u => u.GetOwnerPlayerNumber() == -1);   // none left on the lift
+        }
     }
 }

@@ -696,6 +696,7 @@ namespace DalmeTia
                     // Wait until the utility is stored in a locker (a player may be taken over by the CPU meanwhile).
                     while (delivered != null && delivered.GetOwnerPlayerNumber() == -1)
                         if (await UniTaskOps.Yield_WhileAlive(destroyCancellationToken, this, PlayerLoopTiming.FixedUpdate)) return;
+                    lift.ShelfSlot.AI_RemoveStoredUtility();   // a CPU that took the player over stored it straight from the lift (GameLogic.PlayerDC_CheckAIPlayerTakeover)
                 }
 
                 DismissLift_ClientRpc((byte)playerNumber);
