@@ -334,14 +334,20 @@ namespace Selsarex.Tests
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == OnlineScenes.Error, 100));
         }
 
-        [Fact]
-        public void Match_FourSeats_TheCpusCrowbarSpyglassAndArsonKeepTheTurnsGoing()
+        /// <summary>A match of four seats, the host and three CPUs, set in the room's match settings; returns at the host's first turn.</summary>
+        static GameLogic FourSeatMatch()
         {
             UIMenuRoomSetup room = HostRoom();
             room.Edit_PlayerCount();                                              // 2 -> 4 seats: the host and three CPUs
             room.MatchSettings_TryCloseMenu();
             Engine.Frames(50);
-            GameLogic logic = StartMatch(room);
+            return StartMatch(room);
+        }
+
+        [Fact]
+        public void Match_FourSeats_TheCpusCrowbarSpyglassAndArsonKeepTheTurnsGoing()
+        {
+            GameLogic logic = FourSeatMatch();
             string[] kinds = { "Crowbar", "Spyglass", "Arson" };
             for (int p = 2; p <= 4; p++)                                          // each CPU holds one and gets only that kind
             {
@@ -385,11 +391,7 @@ namespace Selsarex.Tests
         [Fact]
         public void Match_FourSeats_ACpuFlipsItsTowerItsModelBurnsAwayAndTheOthersPlayOn()
         {
-            UIMenuRoomSetup room = HostRoom();
-            room.Edit_PlayerCount();                                              // 2 -> 4 seats: the host and three CPUs
-            room.MatchSettings_TryCloseMenu();
-            Engine.Frames(50);
-            GameLogic logic = StartMatch(room);
+            GameLogic logic = FourSeatMatch();
             foreach (AcreCard c in logic.FieldCards.Cast<AcreCard>().Where(c => c.IsOwnedByPlayerNumber(2) && !c.IsTowerCard))
                 c.IsOnFire = true;                                                // P2's side burned down to its tower: the CPU has only its tower left to flip
             Renderer model = logic.GetPlayerNumberAIPlayer(2).GetComponentInChildren<Renderer>();
