@@ -78,6 +78,12 @@ namespace Selsarex.Tests
             Assert.Equal(SteamLobby.Instance.DodoCode, lobby.GetData($"{SteamLobby.LobbyMetaDataKeys.DodoCode}"));
             Assert.Single(SteamMatchmaking.LobbyList.WithKeyValue($"{SteamLobby.LobbyMetaDataKeys.DodoCode}", SteamLobby.Instance.DodoCode).RequestAsync().Result);
             Assert.True(Engine.RunUntil(() => MusicManager.Instance.MusicAudioSource.clip?.name == "lobby", 300));   // the room's music
+            var buttons = OnlineScenes.Get<object>(room, "uicfgRSM");
+            OnlineScenes.Get<Button>(buttons, "btnLobbyCode").onClick.Invoke();
+            Assert.Equal(SteamLobby.Instance.DodoCode, GUIUtility.systemCopyBuffer);   // the room code, copied to share
+            Engine.RunFor(2.5f);                                                  // the lobby's data follows the room's visibility every 2 s once the lobby is up
+            OnlineScenes.Get<Button>(buttons, "btnVisibility").onClick.Invoke();  // public -> unlisted: the browser no longer lists it
+            Assert.True(Engine.RunUntil(() => lobby.GetData($"{SteamLobby.LobbyMetaDataKeys.Hidden}") == $"{true}", 150));
 
             var request = new NetworkManager.ConnectionApprovalRequest { ClientNetworkId = 5, Payload = new RequestPayloadInfo(0, 12345, GameConfig.BuildVersion).ToBytes() };
             var response = new NetworkManager.ConnectionApprovalResponse();
