@@ -61,6 +61,7 @@ namespace Selsarex
                     .Set("utilityShelves", new List<UtilityShelf> { playerShelf, hostShelf });
                 Child(game.gameObject, "(Particle Plane)");   // the table top the arson's gasoline splashes on
                 game.transform.position = new Vector3(0, 0, 3);   // the field's centre: the player's rows 0-3 (z 0-3), the Host's 3-6
+                game.Set("graveyardLocalPosition", new Vector3(4.5f, 0, 0));   // the graveyard stack beside the field (at the centre it lay under the middle column, where a click could hit it instead of the card)
 
                 var exitStation = Station("Exit Camera", new Vector3(0, 3, -4), new Vector3(0, 2, -10));
                 var controller = BuildPlayer(lift, exitStation).Set("cinematicRig", player.CinematicRig);
