@@ -12,6 +12,10 @@ namespace Steamworks
         /// <summary>The local stand-in user.</summary>
         public static SteamId SteamId => SteamBackend.LocalUser;
         public static string Name => SteamBackend.NameOf(SteamBackend.LocalUser);
+
+        /// <summary>Steam's callbacks wait for the callback pump, which Facepunch runs on the main thread's loop: they are
+        /// raised in a later frame, after the call that caused them has returned its result.</summary>
+        internal static void Dispatch(Action callback) => UnityEngine.StandIn.Engine.Post(callback);
     }
 
     public static class SteamUtils

@@ -1,7 +1,8 @@
 // Stand-in for Facepunch.Steamworks' SteamMatchmaking and SteamFriends (the package is not available
 // here): lobbies are created, listed and joined in the in-process back end, and its events are raised
-// as Steam would. There are no friends, invites or overlay; the local stand-in user's avatar is a blank
-// placeholder image of Steam's sizes (32, 64 and 184 pixels square), other users have none.
+// as Steam would (a new lobby's created/entered callbacks come from the callback pump in a later frame).
+// There are no friends, invites or overlay; the local stand-in user's avatar is a blank placeholder image
+// of Steam's sizes (32, 64 and 184 pixels square), other users have none.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,8 +29,11 @@ namespace Steamworks
             state.Members.Add(SteamClient.SteamId.Value);
             SteamBackend.Lobbies[id] = state;
             var lobby = new Lobby(id);
-            OnLobbyCreated?.Invoke(Result.OK, lobby);
-            OnLobbyEntered?.Invoke(lobby);
+            SteamClient.Dispatch(() =>
+            {
+                OnLobbyCreated?.Invoke(Result.OK, lobby);
+                OnLobbyEntered?.Invoke(lobby);
+            });
             return Task.FromResult<Lobby?>(lobby);
         }
 

@@ -77,6 +77,8 @@ namespace Selsarex.Tests
             Assert.Equal(GameConfig.BuildVersion, lobby.GetData($"{SteamLobby.LobbyMetaDataKeys.GameVersion}"));
             Assert.Equal(SteamLobby.Instance.DodoCode, lobby.GetData($"{SteamLobby.LobbyMetaDataKeys.DodoCode}"));
             Assert.Single(SteamMatchmaking.LobbyList.WithKeyValue($"{SteamLobby.LobbyMetaDataKeys.DodoCode}", SteamLobby.Instance.DodoCode).RequestAsync().Result);
+            Assert.Equal(lobby.Id, Assert.Single(SteamMatchmaking.LobbyList.WithKeyValue($"{SteamLobby.LobbyMetaDataKeys.Hidden}", $"{false}")   // the browser's list without a code
+                .WithKeyValue($"{SteamLobby.LobbyMetaDataKeys.GameVersion}", GameConfig.BuildVersion).RequestAsync().Result).Id);
             Assert.True(Engine.RunUntil(() => MusicManager.Instance.MusicAudioSource.clip?.name == "lobby", 300));   // the room's music
             var buttons = OnlineScenes.Get<object>(room, "uicfgRSM");
             OnlineScenes.Get<Button>(buttons, "btnLobbyCode").onClick.Invoke();
@@ -97,6 +99,7 @@ namespace Selsarex.Tests
         {
             UIMenuOnlineVS menu = OnlineMenu();
             Steamworks.Data.Lobby room = SteamMatchmaking.CreateLobbyAsync(4).Result.Value;   // a room in the lobby list
+            Engine.Frame();                                                       // its created callback (the menu's SteamLobby fills in its data) comes in the next frame
             string code = StrOps.ToBase33((uint)room.Id.Value);
             room.SetData($"{SteamLobby.LobbyMetaDataKeys.RoomName}", "Den");
             room.SetData($"{SteamLobby.LobbyMetaDataKeys.DodoCode}", code);
