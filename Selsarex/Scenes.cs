@@ -73,6 +73,19 @@ namespace Selsarex
         }
 
         /// <summary>The SFX pool: a pooled AudioSource prefab and the game's audio mixer with its groups and exposed parameters.</summary>
+        /// <summary>The rig data both games' CinematicRigs read: where the tap on the table and the arson look, and the
+        /// animation frames the arson's props show and move on.</summary>
+        internal static readonly (string, string)[] RigCinematicData = {
+            ("taptap_lookAtPoint", "(0, 0.8, 0)"), ("taptap_lookFromLocalPoint", "(0, 1.2, 1.5)"),
+            ("useArson_handRPositionOffset", "(0, 0, 0)"), ("useArson_handRRotationOffset", "(0, 0, 0)"),
+            ("useArson_handLPositionOffset", "(0, 0, 0)"), ("useArson_handLRotationOffset", "(0, 0, 0)"),
+            ("useArson_matchstick_handRPositionOffset", "(0, 0, 0)"), ("useArson_matchstick_handRRotationOffset", "(0, 0, 0)"),
+            ("useArson_visibleFrame", "5"), ("useArson_changeHandsFrame", "10"), ("useArson_gasolineVFX_frame", "15"),
+            ("useArson_changeHandsLRFrame", "20"), ("useArson_invisibleFrame", "25"), ("useArson_matchstickToss_frame", "30"),
+            ("useArson_matchstickTossHeight", "0.5"), ("useArson_matchstickToss_duration", "20"),
+            ("useArson_cam1_lookAtPoint", "(0, 0.8, 0)"), ("useArson_cam1_lookFromPoint", "(0, 1.2, 1.5)"),
+            ("useArson_cam2_lookAtPoint", "(0, 0, 0)"), ("useArson_cam2_lookFromPoint", "(0, 1.5, 1)") };
+
         internal static AudioMixerGroup BuildSFXSourcePool()
         {
             var exposed = new[] { "master.Volume", "music.Volume", "music.Lowpass", "sfx.Volume", "sfxDiegetic.Volume",

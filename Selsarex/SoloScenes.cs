@@ -297,21 +297,13 @@ namespace Selsarex
             redEyes.AddComponent<AudioSource>();
             redEyes.SetActive(false);
             var metaData = new XtraOps.UDictionary<string, string>();   // where its cinematics stand and look
-            foreach (var (key, value) in new[] { ("taptap_lookAtPoint", "(0, 0.8, 0)"), ("taptap_lookFromLocalPoint", "(0, 1.2, 1.5)"),
+            foreach (var (key, value) in Scenes.RigCinematicData.Concat(new[] {
                 ("useHatchet_rootPosition", "(0, 0, -1.5)"), ("useHatchet_rootRotation", "(0, 0, 0)"),
                 ("useArson_rootPosition", "(0, 0, -1.5)"), ("useArson_rootRotation", "(0, 0, 0)"),
-                ("useArson_handRPositionOffset", "(0, 0, 0)"), ("useArson_handRRotationOffset", "(0, 0, 0)"),
-                ("useArson_handLPositionOffset", "(0, 0, 0)"), ("useArson_handLRotationOffset", "(0, 0, 0)"),
-                ("useArson_matchstick_handRPositionOffset", "(0, 0, 0)"), ("useArson_matchstick_handRRotationOffset", "(0, 0, 0)"),
-                ("useArson_visibleFrame", "5"), ("useArson_changeHandsFrame", "10"), ("useArson_gasolineVFX_frame", "15"),
-                ("useArson_changeHandsLRFrame", "20"), ("useArson_invisibleFrame", "25"), ("useArson_matchstickToss_frame", "30"),
-                ("useArson_matchstickTossHeight", "0.5"), ("useArson_matchstickToss_duration", "20"),
-                ("useArson_cam1_lookAtPoint", "(0, 0.8, 0)"), ("useArson_cam1_lookFromPoint", "(0, 1.2, 1.5)"),
-                ("useArson_cam2_lookAtPoint", "(0, 0, 0)"), ("useArson_cam2_lookFromPoint", "(0, 1.5, 1)"),
                 ("useWater_pinPullFrame", "10"), ("useWater_pinPullDistance", "0.1"), ("useWater_releaseFrame", "20"), ("useWater_spoonDropDistance", "0.2"),
                 ("hatchetOnHost_lookFromLocalPoint", "(0, 0.5, -1.5)"), ("hatchetOnHost_buriedLocalPosition", "(0, 0, 0)"), ("hatchetOnHost_buriedRotation", "(0, 0, 0)"),
                 ("hatchetOnHost_rootObjectName", "Head"), ("hatchetOnHost_eLerpSteepness", "2"),   // the hatchet thrown into the Host's head
-                ("useMask_holdPosition", "(0, 0, 0.3)"), ("useMask_holdRotation", "(0, 0, 0)"), ("useMask_darkenQFrame", "30"), ("useMask_darkenDuration", "20") })   // the fireman mask put on
+                ("useMask_holdPosition", "(0, 0, 0.3)"), ("useMask_holdRotation", "(0, 0, 0)"), ("useMask_darkenQFrame", "30"), ("useMask_darkenDuration", "20") }))   // the fireman mask put on
                 metaData[key] = value;
             var animations = Enumerable.Range(0, 16).Select(i => new AnimationClipSfxQueue_KVP { key = $"anim_{i:00}", value = new AnimationClipSfxQueue[0] }).ToArray();
             return rig.AddComponent<CinematicRig>()
