@@ -3,11 +3,13 @@
 // enabled, each input update drives it as the package's default interaction does: a Button starts and
 // performs when a bound control reaches the press point and cancels on release; a Value starts and performs
 // when actuated, performs again on each change and cancels when back at rest; a PassThrough performs on
-// every change. Each step calls the started/performed/canceled listeners with a CallbackContext.
+// every change. Each step calls the started/performed/canceled listeners with a CallbackContext. A "2DVector"
+// composite (AddCompositeBinding(...).With("Up", path)...) is one Vector2 control made of its four parts.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine.InputSystem.Controls;
 using UnityEngine.InputSystem.Utilities;
 
 namespace UnityEngine.InputSystem
@@ -18,6 +20,7 @@ namespace UnityEngine.InputSystem
     public sealed class InputAction
     {
         readonly List<string> bindings = new List<string>();
+        readonly List<Vector2Composite> composites = new List<Vector2Composite>();
         object lastValue;
 
         public InputAction(string name = null, InputActionType type = InputActionType.Value, string binding = null)
@@ -41,10 +44,16 @@ namespace UnityEngine.InputSystem
         public event Action<CallbackContext> canceled;
 
         public InputAction AddBinding(string path) { bindings.Add(path); return this; }
+        public CompositeSyntax AddCompositeBinding(string composite)
+        {
+            var binding = new Vector2Composite();
+            composites.Add(binding);
+            return new CompositeSyntax(binding);
+        }
 
         /// <summary>The controls of the present devices that the bindings name.</summary>
-        public ReadOnlyArray<InputControl> controls => bindings.SelectMany(Resolve).Distinct().ToArray();
-        static IEnumerable<InputControl> Resolve(string path)
+        public ReadOnlyArray<InputControl> controls => bindings.SelectMany(Resolve).Concat(composites.Where(c => c.device != null)).Distinct().ToArray();
+        internal static IEnumerable<InputControl> Resolve(string path)
         {
             var parts = path.Trim().TrimStart('/').Split(new[] { '/' }, 2);
             if (parts.Length < 2) yield break;
@@ -128,6 +137,18 @@ namespace UnityEngine.InputSystem
                 }
         }
 
+        public readonly struct CompositeSyntax
+        {
+            readonly Vector2Composite composite;
+            internal CompositeSyntax(Vector2Composite composite) => this.composite = composite;
+            /// <summary>Binds a part ("Up", "Down", "Left", "Right") to a control path.</summary>
+            public CompositeSyntax With(string name, string binding)
+            {
+                composite.parts.Add((name.ToLowerInvariant(), binding));
+                return this;
+            }
+        }
+
         public readonly struct CallbackContext
         {
             internal CallbackContext(InputAction action, InputControl control, InputActionPhase phase)
@@ -189,5 +210,23 @@ namespace UnityEngine.InputSystem
         public void Disable() { foreach (var m in maps) m.Disable(); }
         public IEnumerator<InputAction> GetEnumerator() => maps.SelectMany(m => m).GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+}
+
+namespace UnityEngine.InputSystem.Controls
+{
+    /// <summary>A 2D vector composite: (right - left, up - down) of its parts' buttons, normalized as the package's
+    /// default mode does; it belongs to the device of its parts.</summary>
+    internal sealed class Vector2Composite : InputControl<Vector2>
+    {
+        internal readonly List<(string part, string path)> parts = new List<(string, string)>();
+        internal Vector2Composite() : base(null, "2DVector") { }
+        public override InputDevice device => Part("up").Concat(Part("down")).Concat(Part("left")).Concat(Part("right")).FirstOrDefault()?.device;
+        IEnumerable<InputControl> Part(string name) => parts.Where(p => p.part == name).SelectMany(p => InputAction.Resolve(p.path));
+        float Pressed(string name) => Part(name).Any(c => c.IsPressed()) ? 1f : 0f;
+        public override Vector2 ReadValue() => new Vector2(Pressed("right") - Pressed("left"), Pressed("up") - Pressed("down")).normalized;
+        public override object ReadValueAsObject() => ReadValue();
+        public override float EvaluateMagnitude() => ReadValue().magnitude;
+        internal override bool ChangedThisUpdate => parts.SelectMany(p => InputAction.Resolve(p.path)).Any(c => c.ChangedThisUpdate);
     }
 }

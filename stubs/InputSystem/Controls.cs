@@ -9,7 +9,7 @@ namespace UnityEngine.InputSystem
     {
         internal InputControl(InputDevice device, string name) { this.device = device; this.name = name; }
         public string name { get; }
-        public InputDevice device { get; }
+        public virtual InputDevice device { get; }
         public string path => $"/{device.name}/{name}";
         public override string ToString() => $"{GetType().Name}:{path}";
 
@@ -24,7 +24,7 @@ namespace UnityEngine.InputSystem
     {
         internal TValue value, previous;
         internal InputControl(InputDevice device, string name) : base(device, name) { }
-        public TValue ReadValue() => value;
+        public virtual TValue ReadValue() => value;
         public override object ReadValueAsObject() => value;
         internal override void BeginUpdate() => previous = value;
         internal override void Apply(object v) => value = v is TValue t ? t : (TValue)System.Convert.ChangeType(v, typeof(TValue));
