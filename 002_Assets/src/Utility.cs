@@ -7,6 +7,9 @@ using UnityEngine;
 using BraleDor;
 using XtraOps;
 using XtraOps.Types;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using static XtraOps.AsyncOps;
+#endif
 
 namespace DalmeTia
 {

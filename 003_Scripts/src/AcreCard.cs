@@ -5,20 +5,34 @@ using BraleDor;
 using ZaltaTix;
 using Cysharp.Threading.Tasks;
 using LocalizationManagerRuntime;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using MonkeyWrench.AudioPlus.Modules.SFXSourceSpawner;
+using QuickOutline;
+#endif
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.Events;
 using UnityEngine.Rendering;
 using UnityEngine.Rendering.Universal;
 using VInspector;
+#if UNRESOLVED_USINGS
+using VolumeSys;
+#endif
 using Object              = UnityEngine.Object;
 using Ops                 = XtraOps.Ops;
 using StrOps              = XtraOps.StrOps;
 using MaterialOps         = XtraOps.MaterialOps;
 using MathOps             = XtraOps.MathOps;
+#if UNRESOLVED_USINGS
+using VariableOps         = XtraOps.VariableOps;
+using VectorOps           = XtraOps.VectorOps;
+#endif
 using ColorOps            = XtraOps.ColorOps;
 using CollectionOps       = XtraOps.CollectionOps;
 using YieldOps            = XtraOps.YieldOps;
+#if UNRESOLVED_USINGS
+using GridOrientationStdDD = BraleDor.SH_GridNav.GridOrientationStdDD;
+#endif
 using DebugConsole        = BraleDor.DebugConsole;
 
 public class AcreCard : MonoBehaviour, IInteractable

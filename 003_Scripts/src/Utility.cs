@@ -3,11 +3,17 @@ using System.Collections.Generic;
 using System.Linq;
 using BraleDor;
 using ZaltaTix;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using ZaltaTix.Decorators;
+#endif
 using MyBox;
 using UnityEngine;
 using UnityEngine.Serialization;
 using XtraOps;
 using IInteractable = BraleDor.IInteractable;
+#if UNRESOLVED_USINGS
+using ToolTip = BraleDor.ToolTip;
+#endif
 
 /// <summary>
 /// Base class for usable objects in the game

@@ -6,6 +6,9 @@ using Cysharp.Threading.Tasks;
 using BraleDor;
 using Unity.Netcode;
 using TransformOps = XtraOps.TransformOps;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using static Unity.Collections.AllocatorManager;
+#endif
 
 
 

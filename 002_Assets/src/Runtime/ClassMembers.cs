@@ -222,6 +222,14 @@ namespace DalmeTia
                 case AcreEvent.FoundUtility:
                     cardDeckCountByType = CardDeck.CardSuitCount.Utilities;
                     break;
+#if OTHER_GAME_CODE // Left out: Assistance, Prevent and Advantage are another game's card events; AcreEvent has none.
+                case AcreEvent.Assistance:
+                    throw new NotSupportedException();
+                case AcreEvent.Prevent:
+                    throw new NotSupportedException();
+                case AcreEvent.Advantage:
+                    throw new NotSupportedException();
+#endif
                 default:
                     break;
             }

@@ -5,6 +5,9 @@ using System.Collections;
 using DalmeTia;
 using MyBox;
 using XtraOps;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using AssFist.Steamworks;
+#endif
 using System.Linq;
 using System.Collections.Generic;
 using System;

@@ -16,8 +16,14 @@ using MyBox;
 using static XtraOps.Ops;
 using static XtraOps.OpsVector3;
 using static XtraOps.AnimatorOps;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using static XtraOps.WaitOps;
+#endif
 using static XtraOps.MathOps;
 using static XtraOps.CollectionOps;
+#if UNRESOLVED_USINGS
+using static DalmeTia.Ops_Network;
+#endif
 namespace DalmeTia
 {
     public partial class Utility : NetworkBehaviour, IInteractable

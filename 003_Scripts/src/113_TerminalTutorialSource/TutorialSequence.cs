@@ -7,6 +7,9 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using VInspector;
 using XtraOps;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using MusicManager = ZaltaTix.MusicManager;
+#endif
 using Time = UnityEngine.Time;
 
 namespace ZaltaTix

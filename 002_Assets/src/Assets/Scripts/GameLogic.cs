@@ -1,8 +1,14 @@
 #define DEBUGMODE
 
 using System;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using QuickOutline;
+#endif
 using UnityEngine;
 using XtraOps;
+#if UNRESOLVED_USINGS
+using Arson.ChipScape.Gameboard;
+#endif
 using Unity.Netcode;
 using System.Linq;
 
@@ -11,10 +17,25 @@ using static XtraOps.CollectionOps;
 using Cysharp.Threading.Tasks;
 using BraleDor;
 using XtraOps.Types;
+#if UNRESOLVED_USINGS
+using XtraOps.Singletons;
+using DalmeTia.Helpers;
+using DalmeTia.Types;
+using static BraleDor.ArsonMath;
+#endif
 using static BraleDor.DebugConsole;
 using static XtraOps.OpsVector3;
+#if UNRESOLVED_USINGS
+using static XtraOps.OpsTransform;
+#endif
 using static XtraOps.NetworkOps;
+#if UNRESOLVED_USINGS
+using static DalmeTia.StackingHelpers;
+#endif
 
+#if UNRESOLVED_USINGS
+using CompactedHitResults = BraleDor.CompactedArrayTools.CompactedHitResults.CompactedHitResult;
+#endif
 
 namespace DalmeTia
 {

@@ -15,6 +15,9 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using UnityEngine.U2D;
+#endif
 
 using BraleDor;
 using DalmeTia;
@@ -22,6 +25,9 @@ using DalmeTia;
 using TMPro;
 using XtraOps;
 
+#if UNRESOLVED_USINGS
+using AssFist.Steamworks;
+#endif
 
 
 public partial class UIMenuRoomSetup : NetworkBehaviour
@@ -637,4 +643,14 @@ public partial class UIMenuRoomSetup : NetworkBehaviour
     [MustBeAssigned, SerializeField] Texture2D spriteFlag;
     [MustBeAssigned, SerializeField] Texture2D spriteFlagRandom;
 
+#if DUPLICATE_MEMBER // Left out: UIMenuRoomSetup declares clientsReady and countdownTimeRemaining in another part (Scripts/UIManager).
+    [ReadOnly, SerializeField]
+    [NetworkSynced]
+    private List<ulong> clientsReady;
+
+
+
+
+    [ReadOnly, SerializeField] ushort countdownTimeRemaining;
+#endif
 }

@@ -3,9 +3,15 @@ using System.Collections;
 using System.Linq;
 using BraleDor;
 using Cysharp.Threading.Tasks;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using PracticalAnimatorControl;
+#endif
 using UnityEngine;
 using UnityEngine.Rendering.Universal;
 using XtraOps;
+#if UNRESOLVED_USINGS
+using static BraleDor.BraleDorOps;
+#endif
 using static MusicManager;
 using static SaveData;
 using static Dialogue;
@@ -13,7 +19,13 @@ using static GameLogic;
 using static ZaltaTix.NewPlayerController;
 using static Utility;
 using static XtraOps.Ops;
+#if UNRESOLVED_USINGS
+using static XtraOps.XtraOps;
+#endif
 using System.Collections.Generic;
+#if UNRESOLVED_USINGS
+using EventFlag = GameLogic.EventFlag;
+#endif
 using Object = UnityEngine.Object;
 
 namespace ZaltaTix

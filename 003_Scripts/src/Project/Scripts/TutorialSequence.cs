@@ -10,6 +10,9 @@ using TMPro;
 using Cysharp.Threading.Tasks;
 using LocalizationManagerRuntime;
 using MyBox;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using QuickOutline;
+#endif
 using VInspector;
 using XtraOps;
 using static BraleDor.FInitUtils;

@@ -6,6 +6,9 @@ using ZaltaTix;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 using XtraOps;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using BoundingBox = ZaltaTix.BoundingBox;
+#endif
 using OutdatedAttribute = XtraOps.OutdatedAttribute;
 
 using BraleDor;

@@ -3,6 +3,9 @@ using System.Collections;
 using System.Linq;
 using System.Threading;
 using BraleDor;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using outeraxis.quickoutline;
+#endif
 using Cysharp.Threading.Tasks;
 using MyBox;
 using UnityEngine;

@@ -10,6 +10,9 @@ using LocalizationManagerRuntime;
 using MyBox;
 using TMPro;
 using UnityEngine;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using UnityEngine.Rendering.RenderGraphModule;
+#endif
 using VInspector;
 using XtraOps;
 using static XtraOps.StrOps;

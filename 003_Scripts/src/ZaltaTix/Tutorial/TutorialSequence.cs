@@ -9,6 +9,9 @@ using MyBox;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using UnityEngine.Experimental.Rendering;
+#endif
 using UnityEngine.Localization;
 using UnityEngine.Localization.Components;
 using UnityEngine.Localization.Settings;
@@ -623,6 +626,396 @@ namespace ZaltaTix
         }
 
         #region Dialogue
+#if DUPLICATE_MEMBER // Left out: lesser copies of members TutorialSequence declares twice; the built ones stand in SelsarexDriver_RT (PlayerDefeat_Sequence_RT; this one is mostly another game's board and portrait code) and BraleDor/ZaltaTix (PlayerDefeat_Sequence_Quick_RT).
+        IEnumerator PlayerDefeat_Sequence_RT()
+        {
+            CinematicRig otherCinematicRig = GameLogic.Instance.GetNextAIPlayer().CinematicRig;
+            GameObject tRedEye = (otherCinematicRig != null && otherCinematicRig.Props is { Count: > 0 }) ? otherCinematicRig.Props[0] : null;
+            
+            bool doOthers = s_EventFlag_PlayerDefeatRefuseExposition;
+            if (GameLogic.Instance.CurrentDifficulty == GameLogic.Difficulty.Pity)
+                doOthers = true;
+
+            #region Preemptive Camera Dolly
+            //Stop player.
+            NewPlayerController.Instance.SetInputState_None();
+
+            //Wait a while.
+            for (int i = 0; i < 100; ++i)
+            {
+                yield return YieldOps.FixedUpdate;
+            }
+            #endregion
+
+            NewPlayerController.Instance.LookAtField();
+
+            //Let camera lerp to position.
+            for (int i = 0; i < 75; ++i)
+            {
+                yield return YieldOps.FixedUpdate;
+            }
+
+
+            GameLogic.Instance.InitializeTurnIndicator("-REJECTED-");
+
+            //Flash the red, flash the dead...
+            if (NewPlayerController.Instance.PPVolume.profile.TryGet(out Vignette vignette))
+            {
+                vignette.active = true;
+            }
+
+
+            #region Music Fade - Reset Camera
+            {
+                float musicInitialVol = as_dramaticPulse.volume;
+                float viv = vignette.intensity.value;
+
+                for (int i = 0; i < 120; ++i)
+                {
+                    as_dramaticPulse.volume = Mathf.Lerp(musicInitialVol, 0f, i / (120f - 1f));
+                    vignette.intensity.value = Mathf.Lerp(viv, 0f, i / (120f - 1f));
+                    yield return YieldOps.FixedUpdate;
+                }
+
+                vignette.active = false;
+
+                as_dramaticPulse?.Stop();
+            }
+            #endregion
+
+            //Zoom!
+            #region Final Stare
+            {
+                NewPlayerController.Instance.LookAtPoint(pds_cam1LookAtPoint, pds_cam1LookFromPoint, 70, false, false);
+
+                //Let camera lerp to position.
+                for (int i = 0; i < 50; ++i)
+                {
+                    yield return YieldOps.FixedUpdate;
+                }
+            }
+            #endregion
+
+            //Say Final Words /////////////////////////////////////////////////////////////
+            dialogueInstance.SayHashed(Dialogue.DialogueHash._C43742DF);
+            while (dialogueInstance.IsSpeaking)
+                yield return YieldOps.FixedUpdate;
+
+            
+
+            yield return YieldOps.FixedUpdate;
+
+            #region BURNING TIME
+
+            {
+                UniTask asyncTaskLoadSFX;
+
+
+                //Load SFX
+                asyncTaskLoadSFX = pds_sfxFireManBurn.LoadAudioClip_Async(1);
+                while (!asyncTaskLoadSFX.Status.IsCompleted())
+                    yield return YieldOps.FixedUpdate;
+
+
+                var fireManSFX = SFXSourcePool.Instance.SpawnSFX(transform.position,
+                    pds_sfxFireManBurn, false, false, false, false, false);
+
+                pds_embersVFX.gameObject.SetActive(true);
+                pds_embersVFX.Play();
+
+                float pds_realTime = 0;
+                float pds_burnProgress = 0;
+
+                Vector3 redEyeIScale = tRedEye.transform.localScale;
+                for (float pds_time = 0;
+                     pds_time < pds_sfxFireManBurn.audioClip.length * Time.timeScale;
+                     pds_time += Time.deltaTime)
+                {
+                    pds_realTime = pds_time / Time.timeScale;
+                    pds_burnProgress = Mathf.Clamp(pds_realTime, pds_burnProgressStart,
+                                           pds_burnProgressStart + pds_burnProgressDuration) /
+                                       pds_burnProgressDuration;
+
+
+                    if ( otherCinematicRig is not null && otherCinematicRig.Shader is not null )
+                    {
+                        otherCinematicRig.Shader.SetProgress(Mathf.Lerp(pds_startingBurnProgress, 0f, pds_burnProgress));
+                    }
+
+                    if (pds_burnProgress >= 1f)
+                    {
+                        pds_embersVFX.Stop();
+                    }
+
+                    tRedEye.transform.localScale = Vector3.Lerp(redEyeIScale, (Vector3.zero), pds_burnProgress);
+                    Debug.Log($"pds_time: {pds_time} | pds_realTime: {pds_realTime} | burnProgress: {pds_burnProgress}");
+
+                    yield return null;
+                }
+
+                pds_embersVFX.Stop();
+                tRedEye.SetActive(false);
+
+                foreach ( var go in doOthers ? gameObjsToShake_Alt : gameObjsToShake )
+                    go.SetActive(true);
+
+
+                //////////////////////////////////////////////////////////////////////////////////////////////////////
+
+                if (doOthers)
+                {
+                    for (int i = 0; i < 50; ++i)
+                    {
+                        yield return YieldOps.FixedUpdate;
+                    }
+
+                    NewPlayerController.Instance.LookAtField();
+
+                    for (int i = 0; i < 50; ++i)
+                    {
+                        yield return YieldOps.FixedUpdate;
+                    }
+                }
+                else
+                {
+                    GameObject aiMainRig = null;
+
+                    try
+                    {
+                        CinematicRig aiCinRig =
+                            GameLogic.Instance.Opponent.gameObject.transform.root.gameObject.GetComponent<CinematicRig>();
+
+                        if (aiCinRig != null)
+                        {
+                            aiMainRig = aiCinRig.GetMainRig();
+
+                            NewPlayerController.Instance.SetInputState_None();
+
+                            NewPlayerController.Instance.LookAtPoint(aiMainRig.transform.position, 5f, 30f,
+                                false);
+                        }
+                    }
+                    catch
+                    {
+                    }
+
+                    for (int i = 0; i < 65; ++i)
+                    {
+                        yield return YieldOps.FixedUpdate;
+                    }
+
+                    if (aiMainRig != null)
+			        {
+                        Rigidbody aiRigidBody = aiMainRig.AddComponent<Rigidbody>() as Rigidbody;
+
+                        Collider coll = aiMainRig.GetComponent<Collider>();
+
+                        //Move inside collider...
+                        coll.gameObject.transform.SetPositionAndRotation(
+                            new Vector3(
+                                aiRigidBody.transform.position.x,
+                                aiRigidBody.transform.position.y + coll.bounds.extents.y,
+                                aiRigidBody.transform.position.z), Quaternion.identity);
+
+
+                        aiRigidBody.angularDrag = 0f;
+                        aiRigidBody.useGravity = false;
+
+                    
+                        for (int i = 0; i < 80; ++i)
+                        {
+                            aiMainRig.transform.localPosition -= Vector3.up * -0.02f;
+
+                            yield return YieldOps.FixedUpdate;
+                        }
+
+
+                        aiRigidBody.angularDrag = 0.05f;
+                        aiRigidBody.useGravity = true;
+
+                        Instantiate(prefab_WoodenPop, 
+                            new Vector3(
+                                aiRigidBody.transform.position.x,
+                                aiRigidBody.transform.position.y, 
+                                aiRigidBody.transform.position.z), Quaternion.Euler(-90, 0, 0));
+
+                        Rigidbody rb = Instantiate(prefab_WoodenLog, aiRigidBody.transform.position,
+                            Quaternion.identity) as Rigidbody;
+
+                        rb.AddRelativeForce(Vector3.up * 2000.0f);
+
+                        NewPlayerController.Instance.SetInputState_None();
+                    }
+                    else
+                    {
+                        DebugConsole.LogError("Couldn't find AI Card to destroy.");
+                    }
+
+                    for (int i = 0; i < 150; ++i)
+                    {
+                        yield return YieldOps.FixedUpdate;
+                    }
+                }
+            }
+            #endregion
+
+            #region Portrait Shuddering
+			{
+
+                PortraitPool pool = GameObject.Find("PlayersPortrait").GetComponent<PortraitPool>();
+                 while ( true )
+                {
+                    bool stillAssigned = false;
+
+                    foreach (PortraitPool.SPortraitPoolElement element in pool.Pool)
+                    {
+                        if (element.shaker == FlickerCardDisplay.Shaker)
+                        {
+                            stillAssigned = true;
+                            break;
+                        }
+                    }
+
+                    if (!stillAssigned)
+                        break;
+
+                    yield return null;
+                }
+
+
+            }
+            #endregion
+            Camera pCam = NewPlayerController.Instance.ThisCamera;
+            GameObject stuffHolder = Instantiate(prefab_StuffHolder_LaserBackgrounds, pCam.transform);
+			{
+
+                NewPlayerController.Instance.LookAtRotation(Quaternion.Lerp(pce_opponentTower.transform.rotation, 
+                    pce_playerTower.transform.rotation, 0.5f), 70, false);
+                yield return YieldOps.FixedUpdate;
+
+
+                //Prepare audio.
+                UniTask asyncTaskLoadSFX;
+
+				asyncTaskLoadSFX = sfxBurnBad.LoadAudioClip_Async(1);
+                while (!asyncTaskLoadSFX.Status.IsCompleted())
+                    yield return YieldOps.FixedUpdate;
+
+
+                Shader.SetGlobalFloat("_NightStars", 0.5f);
+
+
+
+                UniTask<Rigidbody> inspectCardTask = CardInspectionScriptOps.CreateInspectionObject(stuffHolder.transform.GetChild(0).gameObject, // opponent tower
+                    -autoSkip, false, evt_largeShake: true);
+                UniTask<Rigidbody> inspectCardTask2 = CardInspectionScriptOps.CreateInspectionObject(stuffHolder.transform.GetChild(1).gameObject, // player tower
+                    -autoSkip, true, evt_largeShake: true);
+
+                while (!inspectCardTask.Status.IsCompleted())
+                {
+                    yield return YieldOps.FixedUpdate;
+                }
+
+                while (!inspectCardTask2.Status.IsCompleted())
+                {
+                    yield return YieldOps.FixedUpdate;
+                }
+
+                GameObject redTowerMain = pce_playerTower.transform.GetChild(0).gameObject;
+                //Setup laser tubes.
+                {
+                    Transform ttFirstChild = redTowerMain.transform.GetChild(0);
+                    GameObject child = ttFirstChild ? ttFirstChild.gameObject : null;
+                    if (child == null || child.name != "LaserContainer")
+                    {
+                        List<GameObject> newChildren = new List<GameObject>();
+                        newChildren.Add(child);
+
+                        GameObject laserRepository = new GameObject("LaserContainer");
+                        laserRepository.transform.SetParent(redTowerMain.transform);
+                    
+                        for ( int j = 1; j < redTowerMain.transform.childCount; ++j )
+                        {
+                            newChildren.Add(redTowerMain.transform.GetChild(j).gameObject);
+
+                            redTowerMain.transform.GetChild(j).SetParent(laserRepository.transform);
+                        }
+
+
+                        if (newChildren.Count > 0)
+                        {
+                            GameObject buildLab = new GameObject("BuildLab");
+                            buildLab.transform.SetParent((pCam != null) ? pCam.transform : null);
+                            buildLab.AddComponent<HoldingGlue>();
+                            buildLab.GetComponent<HoldingGlue>().target = laserRepository;
+                            buildLab.GetComponent<HoldingGlue>().sync_position = false;
+                            buildLab.GetComponent<HoldingGlue>().sync_rotation = true;
+                        }
+
+
+                    }
+
+                }
+
+
+
+
+                //Make camera look at field. 
+                NewPlayerController.Instance.LookAtPoint(GameLogic.Instance.GamePieces[0].transform.position,
+                    NewPlayerController.Instance.ThisCamera.transform.position, 70, false);
+
+                //Wait a sec...
+                for (int i = 0; i < 75; ++i)
+                {
+                    yield return YieldOps.FixedUpdate;
+                }
+
+
+                stuffHolder.SetActive(false);
+            }
+
+            //Scene Switch here
+            {
+                bool doCutscene = false;
+
+                if (s_EventFlag_PlayerDefeatRefuseExposition)
+                    doCutscene = true; // Ending already seen!
+                else if (GameLogic.Instance.CurrentDifficulty == GameLogic.Difficulty.Pity)
+                    doCutscene = true;
+
+
+                GameObject giClipboard = GameObject.Find(GLOBAL_GAME_ITEMS + "/Equipment/Simulated Clipboard");
+                if (giClipboard != null)
+                    doCutscene = true;
+
+                if (!doCutscene)
+                {
+                    yield return StartCoroutine(PlayerDefeatAccept_Sequence_RT());
+                }
+                else
+                {
+                    yield return StartCoroutine(PlayerDefeatRefuse_Sequence_RT());
+                }
+            }
+
+            yield break;
+        }
+
+        IEnumerator PlayerDefeat_Sequence_Quick_RT()
+        {
+            //Zoom!
+            {
+                NewPlayerController.Instance.LookAtPoint(pds_cam1LookAtPoint, pds_cam1LookFromPoint, 70, false, false);
+
+                yield return YieldOps.FixedUpdate;
+            }
+
+            //Say Final Words /////////////////////////////////////////////////////////////
+            dialogueInstance.SayHashed(Dialogue.DialogueHash._C43742DF);
+            while (dialogueInstance.IsSpeaking)
+                yield return YieldOps.FixedUpdate;
+        }
+#endif
         #endregion
 
         #region Dialogue
@@ -630,6 +1023,98 @@ namespace ZaltaTix
         {
             StartCoroutine(PlayerDefeatAccept_Sequence_RT());
         }
+
+#if DUPLICATE_MEMBER // Left out: the lesser copy, mostly another game's board code; the built PlayerDefeatAccept_Sequence_RT stands in BraleDor/ZaltaTix.
+        IEnumerator PlayerDefeatAccept_Sequence_RT()
+        {
+            //Let other code finish processsing.
+            for (int i = 0; i < 15; ++i)
+            {
+                yield return YieldOps.FixedUpdate;
+            }
+
+            //Destroy playing card.
+            GameObject burntCard = GameLogic.Instance.CurrentCard;
+            GameLogic.Instance.CurrentCard = null;
+
+            BoardPos boardPos = burntCard.GetComponent<PlayingCard>().BoardPos;
+            int succesfulCard = burntCard.GetComponent<PlayingCard>().CardNum;
+
+            DeleteSaveFolder("Cachellet Tower Scene");
+            try
+            {
+                SaveData.Instance.Archive_Solo();
+            }
+            catch(Exception e)
+            {
+                BraleDor.DebugConsole.LogError($"{e}");
+            }
+
+            SaveData.Instance.Solo_LoseProgressInvalidation();
+            SaveData.Save();
+
+            GameLogic.Instance.BoardManager.FindCell(boardPos).
+                GetComponent<TileDisplay>().SetSprite(CardPlacementManager.pcm_loseCardIcons[succesfulCard]);
+
+            Destroy(burntCard);
+
+            DebugConsole.Log($"BoardPos: row{boardPos.Row}/col{boardPos.Column}");
+
+            UniTask<Rigidbody> inspectCardTask = CardInspectionScriptOps.CreateInspectionObject(
+                GameLogic.Instance.BoardManager.FindCell(boardPos), 
+                allowedTime: -1
+                );
+            while (!inspectCardTask.Status.IsCompleted())
+                yield return YieldOps.FixedUpdate;
+
+
+
+            Coroutine co1 = StartCoroutine(LookAtCurrentCard());
+
+
+            //Zoom out camera.
+            NewPlayerController.Instance.LookAtPoint(GameLogic.Instance.GetAllFields()[GameLogic.Instance.BoardManager.Columns / 2, GameLogic.Instance.BoardManager.Rows / 2].transform.position,
+                Vector3.zero, 70, false);
+
+
+
+
+
+            yield return null;
+
+
+            //Blackout the screen, then show the ending text.
+            {
+                int i;
+
+                ImgBlackout.transform.parent.gameObject.SetActive(true);
+
+                for (i = 0; i < 60 * 3; ++i)
+                    yield return null;
+
+
+                victoryUI_retail.gameObject.SetActive(true);
+
+                steamButton.gameObject.SetActive(false);
+                steamButton2.gameObject.SetActive(false);
+
+                tmpVictoryRetail_prompt.gameObject.GetComponent<RectTransform>().SetPositionX(0);
+                tmpVictoryRetail_prompt.horizontalAlignment = HorizontalAlignmentOptions.Right;
+
+                EventSystem.current.SetSelectedGameObject(null);
+
+                tmpVictoryRetail.color = Color.red;
+                for (i = 0; i < LK_Solo_EndingText_DefeatAccept.Length; ++i)
+                {
+                    string entryText = LK_Solo_EndingText_DefeatAccept[i].GetLocalizedString();
+                    yield return StartCoroutine(VictoryCard_TextShow(entryText));
+                }
+            }
+
+
+
+        }
+#endif
 
         public void PlayerDefeatRefuse_Sequence()
         {

@@ -1,6 +1,9 @@
 using BraleDor;
 using Cysharp.Threading.Tasks;
 using LocalizationManagerRuntime;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using QuickOutline;
+#endif
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,9 +15,16 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using XtraOps;
+#if UNRESOLVED_USINGS
+using XtraOps.UI;
+using static DalmeTia.NetworkSettings;
+#endif
 using Random = System.Random;
 
 using Member = Steamworks.Friend;
+#if UNRESOLVED_USINGS
+using MemberPerm = DalmeTia.PlayerPermissions;
+#endif
 using ResultEnum = Steamworks.Result;
 
 using DalmeTia;

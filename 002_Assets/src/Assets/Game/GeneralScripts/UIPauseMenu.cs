@@ -11,9 +11,15 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using VInspector;
 using XtraOps;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using XtraOps.UI;
+#endif
 using Math = System.Math;
 
 using ResultEnum = Steamworks.Result;
+#if UNRESOLVED_USINGS
+using MemberPerm = DalmeTia.PlayerPermissions;
+#endif
 using Image = UnityEngine.UI.Image;
 using Member = Steamworks.Friend;
 

@@ -1,4 +1,7 @@
 using BraleDor;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using Netcode.Extensions;
+#endif
 using System;
 using System.Collections.Generic;
 using Unity.Netcode;

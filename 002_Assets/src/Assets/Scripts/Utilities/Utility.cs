@@ -5,6 +5,9 @@ using System.Linq;
 using BraleDor;
 using Cysharp.Threading.Tasks;
 using MyBox;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using QuickOutline;
+#endif
 using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -95,12 +98,28 @@ namespace DalmeTia
         {
             switch (UtilityTypeSwitch)
             {
+#if OTHER_GAME_CODE // Left out: FlatsPass, SubdivisionPass, AirSupply and QuarantineZone are another game's utility types; UtilityType has none.
+                case UtilityType.FlatsPass:
+                    return CameraController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
+                
+                case UtilityType.SubdivisionPass:
+                    return CameraController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
+
+                case UtilityType.AirSupply:
+                    return CameraController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
+
+#endif
                 case UtilityType.Water:
                     return CameraController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
                 
                 case UtilityType.Crowbar:
                     return ControllerNav_TryCPUAutoTarget_wCrowbar();
 
+#if OTHER_GAME_CODE
+                case UtilityType.QuarantineZone:
+                    return CameraController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
+                
+#endif
                 case UtilityType.Arson:
                     return CameraController.Instance.ControllerNav_FallbackTarget_EmptyLocker();
                 

@@ -4,6 +4,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Cysharp.Threading.Tasks;
 using MyBox;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using Unity.Collections;
+#endif
 using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.UI;

@@ -7,6 +7,9 @@ using Cysharp.Threading.Tasks;
 using BraleDor;
 using DalmeTia;
 using TMPro;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using Unity.Collections;
+#endif
 using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -16,6 +19,9 @@ using XtraOps;
 using Ops = XtraOps.Ops;
 using MathOps = XtraOps.MathOps;
 using CollectionOps = XtraOps.CollectionOps;
+#if UNRESOLVED_USINGS
+using CoroutineOps = XtraOps.CoroutineOps;
+#endif
 using VInspector;
 using Random = UnityEngine.Random;
 using Object = UnityEngine.Object;

@@ -2,8 +2,14 @@ using BraleDor;
 using DalmeTia;
 using static DalmeTia.AcreCard;
 using static DalmeTia.AIPlayer;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using DalmeTia.Cards;
+#endif
 using Cysharp.Threading.Tasks;
 using MyBox;
+#if UNRESOLVED_USINGS
+using MyBox.EditorTools;
+#endif
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -16,8 +22,17 @@ using UnityEngine.UI;
 using XtraOps;
 using XtraOps.Types;
 using Steamworks;
+#if UNRESOLVED_USINGS
+using Debug = XtraOps.Debug;
+using Input = UnityEngine.Input;
+#endif
 using Image = UnityEngine.UI.Image;
 using Object = UnityEngine.Object;
+#if UNRESOLVED_USINGS
+using Player = DalmeTia.Player;
+using LorvotiaSteamUtils = SteamConnectionDemo.Scripts.NetcodeTransport_Steam.LorvotiaSteamUtils;
+using SteamLobby = DalmeTia.SteamConnectionLobby;
+#endif
 using DebugConsole = BraleDor.DebugConsole;
 
 /// <summary>
@@ -562,12 +577,26 @@ public partial class UIMenuRoomSetup : NetworkBehaviour
             if (uicfg_ecs.sfxTapeDeckStart.audioClip != null)
             {
                 SFXSourcePool.Instance.SpawnSFX(Vector3.zero, uicfg_ecs.sfxTapeDeckStart
+#if OTHER_SIGNATURE_ARGS // Left out: SFXSourcePool.SpawnSFX has no such parameters.
+                    , soloAudioSource: false
+                    , toggleLoopMode: false
+                    , manualVolumeMode: false
+                    , getAudibleDistAsRef: false
+                    , ignoreAudioSourceVolume: false
+#endif
                     , priority: 128);
             }
             // TapeDeck INSERT
             if (uicfg_ecs.sfxTapeDeckInsert.audioClip != null)
             {
                 SFXSourcePool.Instance.SpawnSFX(Vector3.zero, uicfg_ecs.sfxTapeDeckInsert
+#if OTHER_SIGNATURE_ARGS
+                    , soloAudioSource: false
+                    , toggleLoopMode: false
+                    , manualVolumeMode: false
+                    , getAudibleDistAsRef: false
+                    , ignoreAudioSourceVolume: false
+#endif
                     , priority: 128);
             }
             if (uicfg_ecs.sfxTapeDeckWindStop.audioClip != null)
@@ -577,6 +606,13 @@ public partial class UIMenuRoomSetup : NetworkBehaviour
                     {
                         await UniTask.WaitForSeconds(0.45f, delayTiming: PlayerLoopTiming.FixedUpdate);
                         SFXSourcePool.Instance.SpawnSFX(Vector3.zero, uicfg_ecs.sfxTapeDeckWindStop
+#if OTHER_SIGNATURE_ARGS
+                            , soloAudioSource: false
+                            , toggleLoopMode: false
+                            , manualVolumeMode: false
+                            , getAudibleDistAsRef: false
+                            , ignoreAudioSourceVolume: false
+#endif
                             , priority: 128);
                     }).Forget();
             }
@@ -592,11 +628,25 @@ public partial class UIMenuRoomSetup : NetworkBehaviour
                     if (uicfg_ecs.sfxTapeDeckFeed.audioClip != null)
                     {
                         uicfg_ecs.sfxTapeDeckFeed_as = SFXSourcePool.Instance.SpawnSFX(Vector3.zero, uicfg_ecs.sfxTapeDeckFeed
+#if OTHER_SIGNATURE_ARGS
+                        , soloAudioSource: false
+                        , toggleLoopMode: false
+                        , manualVolumeMode: false
+                        , getAudibleDistAsRef: false
+                        , ignoreAudioSourceVolume: false
+#endif
                         , priority: 128);
                 }
                     if (uicfg_ecs.sfxTapeDeckPowerOn.audioClip != null)
                     {
                         SFXSourcePool.Instance.SpawnSFX(Vector3.zero, uicfg_ecs.sfxTapeDeckPowerOn
+#if OTHER_SIGNATURE_ARGS
+                            , soloAudioSource: false
+                            , toggleLoopMode: false
+                            , manualVolumeMode: false
+                            , getAudibleDistAsRef: false
+                            , ignoreAudioSourceVolume: false
+#endif
                             , priority: 128);
                     }
                 }).Forget();

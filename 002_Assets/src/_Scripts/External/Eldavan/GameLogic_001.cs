@@ -1,17 +1,42 @@
 using Cysharp.Threading.Tasks;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using Netcode.Extensions;
+using QuickOutline;
+#endif
 using System;
 using System.Linq;
 using TMPro;
+#if UNRESOLVED_USINGS
+using Unity.Collections;
+#endif
 using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.Rendering;
+#if UNRESOLVED_USINGS
+using Utilities;
+#endif
 using XtraOps;
 using static DalmeTia.NetworkCustomUtilities;
+#if UNRESOLVED_USINGS
+using static BraleDor.AI;
+#endif
 using static BraleDor.DebugConsole;
+#if UNRESOLVED_USINGS
+using static BraleDor.HighPerformanceUpdates;
+using static XtraOps.ScriptingOps;
+using static XtraOps.AttributeOps;
+using static XtraOps.Math;
+#endif
 using static XtraOps.StrOps;
 using static XtraOps.ObjOps;
 using static XtraOps.NetworkOps;
+#if UNRESOLVED_USINGS
+using static XtraOps.PhysicsOps;
+#endif
 using static XtraOps.CollectionOps;
+#if UNRESOLVED_USINGS
+using static XtraOps.UiOps;
+#endif
 using BraleDor;
 
 namespace DalmeTia

@@ -4,6 +4,9 @@ using System;
 using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
 using BraleDor;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using QuickOutline;
+#endif
 using XtraOps;
 using MyBox;
 using UnityEngine;
@@ -227,6 +230,14 @@ namespace ZaltaTix
                         currentSFX.sfx,
                         currentSFX.audioMixerGroup,
                         
+#if OTHER_SIGNATURE_ARGS // Left out: SFXSourcePool.SpawnSFX has no such parameters.
+                        dotSpatializeSFX: false,
+                        parentToListener: false,
+                        parentToAimTarget: false,
+                        isUnimportant: false,
+                        
+                        forceRepool: true,
+#endif
                         
                         priority: 128,
                         volume: currentSFX.volume,

@@ -409,7 +409,15 @@ namespace ZaltaTix
             }
 
             AudioSource as_windDrone = SFXSourcePool.Instance.SpawnSFX(Vector3.zero,
+#if OTHER_SIGNATURE_ARGS // Left out: SFXSourcePool.SpawnSFX has no such parameters; the call below stands for it.
+                                                                       sfxWindDrone,
+                                                                       isLooping: false,
+                                                                       min3d: false,
+                                                                       isInMusicMixerGroup: false,
+                                                                       isInSfxDiegMixerGroup: false);
+#else
                                                                        sfxWindDrone);
+#endif
 
             float as_windDrone_vol_i = as_windDrone.volume;
             for (int i = 0; i < 100; i++)
@@ -487,7 +495,15 @@ namespace ZaltaTix
             //~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~
 
             AudioSource as_voices = SFXSourcePool.Instance.SpawnSFX(position: transform.position,
+#if OTHER_SIGNATURE_ARGS
+                                                    sfx: sfxVoices,
+                                                    isLooping: false,
+                                                    min3d: false,
+                                                    isInMusicMixerGroup: false,
+                                                    isInSfxDiegMixerGroup: false);
+#else
                                                     sfxVoices);
+#endif
 
             stopAudioSourcesOnStart.Add(as_voices);
 
@@ -517,7 +533,15 @@ namespace ZaltaTix
                 sfxVoices.audioClip.LoadAudioData();
 
                 as_voices = SFXSourcePool.Instance.SpawnSFX(position: transform.position,
+#if OTHER_SIGNATURE_ARGS
+                                                        sfx: sfxVoices,
+                                                        isLooping: false,
+                                                        min3d: false,
+                                                        isInMusicMixerGroup: false,
+                                                        isInSfxDiegMixerGroup: false);
+#else
                                                         sfxVoices);
+#endif
 
                 stopAudioSourcesOnStart.Add(as_voices);
             }
@@ -547,13 +571,29 @@ namespace ZaltaTix
             //~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~
 
             titleMusic = SFXSourcePool.Instance.SpawnSFX(position: Vector3.zero,
+#if OTHER_SIGNATURE_ARGS
+                                                         sfx: sfxTitleMusic,
+                                                         isLooping: false,
+                                                         min3d: false,
+                                                         isInMusicMixerGroup: false,
+                                                         isInSfxDiegMixerGroup: false);
+#else
                                                          sfxTitleMusic);
+#endif
 
             stopAudioSourcesOnStart.Add(titleMusic);
             //~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~
 
             sirenMusicInstance = SFXSourcePool.Instance.SpawnSFX(position: Vector3.zero,
+#if OTHER_SIGNATURE_ARGS
+                                                         sfx: sfxSirenMusic,
+                                                         isLooping: false,
+                                                         min3d: false,
+                                                         isInMusicMixerGroup: false,
+                                                         isInSfxDiegMixerGroup: false);
+#else
                                                          sfxSirenMusic);
+#endif
 
             #endregion
 
@@ -639,7 +679,15 @@ namespace ZaltaTix
             }
 
             AudioSource as_windDrone = SFXSourcePool.Instance.SpawnSFX(Vector3.zero,
+#if OTHER_SIGNATURE_ARGS
+                                                                       sfxWindDrone,
+                                                                       isLooping: false,
+                                                                       min3d: false,
+                                                                       isInMusicMixerGroup: false,
+                                                                       isInSfxDiegMixerGroup: false);
+#else
                                                                        sfxWindDrone);
+#endif
 
             float as_windDrone_vol_i = as_windDrone.volume;
             for (int i = 0; i < 100; i++)

@@ -15,6 +15,9 @@ using Cysharp.Threading.Tasks;
 using MyBox;
 
 using XtraOps;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using static XtraOps.Debugger;
+#endif
 
 using BraleDor;
 using LocalizationManagerRuntime;

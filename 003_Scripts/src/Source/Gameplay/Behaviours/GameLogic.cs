@@ -7,17 +7,27 @@ using UnityEngine;
 using UnityEngine.Events;
 using TMPro;
 using Cysharp.Threading.Tasks;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using QuickOutline;
+#endif
 using Random = UnityEngine.Random;
 using LocalizationManagerRuntime;
 
 using static UnityEngine.Mathf;
 using static BraleDor.DebugConsole;
+#if UNRESOLVED_USINGS
+using static BraleDor.FMath;
+using static XtraOps.ForestUtility;
+#endif
 using static XtraOps.CollectionOps;
 using static XtraOps.DebugOps;
 using static XtraOps.MathOps;
 using static XtraOps.Ops;
 using static XtraOps.UniTaskOps;
 using static XtraOps.YieldOps;
+#if UNRESOLVED_USINGS
+using static XtraOps.OpsRandom;
+#endif
 using static XtraOps.OpsVector3;
 
 using __UnityObject = UnityEngine.Object;

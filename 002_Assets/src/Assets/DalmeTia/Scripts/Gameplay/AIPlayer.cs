@@ -6,8 +6,14 @@ using System.Threading;
 using MyBox;
 using XtraOps;
 using UnityEngine;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using XtraOps.Effects;
+#endif
 using XtraOps.Types;
 using BraleDor;
+#if UNRESOLVED_USINGS
+using BraleDor.PlayerManagementRoot;
+#endif
 using Cysharp.Threading.Tasks;
 using System.Linq;
 using System.Text;
@@ -718,6 +724,10 @@ namespace DalmeTia
                 break;
 
                 // Land-Onkeep Utilities
+#if OTHER_GAME_CODE // Left out: UtilityType.Fire is another game's utility type; this game has none.
+                case UtilityType.Fire:
+                break;
+#endif
                 default: break;
             }
 

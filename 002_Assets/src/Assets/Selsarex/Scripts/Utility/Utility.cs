@@ -2,6 +2,9 @@ using System;
 using System.Linq;
 using System.Threading;
 using BraleDor;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using AssFist.Steamworks;
+#endif
 using Cysharp.Threading.Tasks;
 using MyBox;
 using Unity.Netcode;
@@ -77,6 +80,9 @@ namespace DalmeTia {
             }
         }
 
+#if DUPLICATE_MEMBER // Left out: Utility declares goAhead in another part (src/Utility.cs).
+        bool goAhead = false;
+#endif
         [ClientRpc]
         void GoAhead_ClientRpc(ClientRpcParams _clientRpcParams = default) { goAhead = true; }
         async UniTask AwaitServerGoAhead_Async() { while (!goAhead) { await UniTask.Yield(PlayerLoopTiming.FixedUpdate); } goAhead = false; }
@@ -86,6 +92,9 @@ namespace DalmeTia {
             get { return utilityType; }
         }
 
+#if DUPLICATE_MEMBER // Left out: Utility declares legalUtilityTypes_c in another part (src/Utility.cs).
+        static UtilityType[] legalUtilityTypes_c = null;
+#endif
         public static UtilityType[] LegalUtilityTypes {
             get { if (legalUtilityTypes_c != null) return legalUtilityTypes_c;
                 legalUtilityTypes_c = EnumOps.GetAllValues<UtilityType>()

@@ -13,6 +13,9 @@ using XtraOps.Types;
 using static XtraOps.DebugOps;
 using static XtraOps.CollectionOps;
 using Object = UnityEngine.Object;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using static DalmeTia.AcreCardAccessor;
+#endif
 using static XtraOps.NetworkOps;
 using MyBox;
 

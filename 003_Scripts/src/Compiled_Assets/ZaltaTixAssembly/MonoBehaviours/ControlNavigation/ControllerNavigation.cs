@@ -7,17 +7,30 @@ using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using TMPro;
 using System.Linq;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using UnityEngine.InputSystem.Users;
+#endif
 using BraleDor;
 using ZaltaTix;
 using static XtraOps.OpsVector2;
 using VInspector;
+#if UNRESOLVED_USINGS
+using VInspector.Libs;
+#endif
 using MyBox;
 using static XtraOps.DebugOps;
 using static XtraOps.StrOps;
+#if UNRESOLVED_USINGS
+using static XtraOps.ColorOps.Colors;
+using static XtraOps.StrOps.Arrows;
+#endif
 using static XtraOps.InputOps;
 using static XtraOps.ColorOps;
 using static XtraOps.Ops;
 using Cysharp.Threading.Tasks;
+#if UNRESOLVED_USINGS
+using XtraOps.UI;
+#endif
 
 [Obsolete("Use GamepadNav")]
 public class ControllerNavigation : MonoBehaviour {

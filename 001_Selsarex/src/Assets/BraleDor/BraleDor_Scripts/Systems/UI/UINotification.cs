@@ -15,10 +15,24 @@ using static XtraOps.LogOps;
 using Random = UnityEngine.Random;
 using System.Collections.Generic;
 using System;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using Dataspace;
+using Omnix.Localization;
+#endif
 using UnityEngine.Animations;
 using Object = UnityEngine.Object;
+#if UNRESOLVED_USINGS
+using Omnix.Global;
+using Omnix.Loboto;
+using Omnix.Paintball;
+using TS.PlayerMount;
+using TS.SaveDataSlotSystem;
+#endif
 using XtraOps;
 using static XtraOps.InputOps;
+#if UNRESOLVED_USINGS
+using XtraOps.PrefabInstantiator;
+#endif
 using Cysharp.Threading.Tasks;
 using UnityEngine.Rendering;
 

@@ -8,7 +8,14 @@ using VInspector;
 using static BraleDor.FInitUtils;
 
 //Namespaces make getters and setters on enums easier
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using static BraleDor.FocusState;
+using static BraleDor.PlayerAlly;
+#endif
 using static BraleDor.AcreEvent;
+#if UNRESOLVED_USINGS
+using static DalmeTia.UI_GameLog;
+#endif
 using BraleDor;
 
 namespace DalmeTia

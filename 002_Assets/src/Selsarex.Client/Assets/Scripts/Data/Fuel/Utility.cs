@@ -4,9 +4,18 @@ using System.Linq;
 using Unity.Netcode;
 using UnityEngine;
 using static XtraOps.AnimatorOps;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using static XtraOps.AudioAidsOps;
+#endif
 using static XtraOps.CollectionOps;
 using static XtraOps.MaterialOps;
+#if UNRESOLVED_USINGS
+using static XtraOps.NetOps;
+#endif
 using static XtraOps.Ops;
+#if UNRESOLVED_USINGS
+using static XtraOps.UtilOps;
+#endif
 
 
 namespace DalmeTia

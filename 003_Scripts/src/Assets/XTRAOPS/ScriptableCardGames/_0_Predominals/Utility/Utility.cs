@@ -7,6 +7,9 @@ using ZaltaTix;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Rendering.Universal;
+#if UNRESOLVED_USINGS // Left out: using directives for namespaces and types this build does not hold.
+using UnityEngine.SocialPlatforms;
+#endif
 using XtraOps;
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
@@ -180,6 +183,13 @@ public partial class Utility : MonoBehaviour, IInteractable
         additionalObjects[2].GetComponent<Renderer>().materials = COLORED_MATERIALS;
     }
 
+#if DUPLICATE_MEMBER // Left out: Utility declares UtilityFunction_Arson in another part (src/Utility.cs), the coroutine its callers start.
+    private void UtilityFunction_Arson(AcreCard _acreCard)
+    {
+        StartCoroutine(UtilityFunction_Arson_RT(_acreCard));
+    }
+#endif
+
     private bool Validate_Arson(AcreCard _acreCard)
     {
         if (_acreCard.IsOnFire) return false;
@@ -247,6 +257,50 @@ public partial class Utility : MonoBehaviour, IInteractable
         AI_UtilityFunctionRoutineComplete(true);
     }
 
+
+#if DUPLICATE_MEMBER // Left out: Utility declares AI_UtilityFunction_Arson_RT in another part (src/Utility.cs); Fireman_FieldCardMatchAction_FireMatchUsed_RT below took this copy's place.
+    private IEnumerator AI_UtilityFunction_Arson_RT(AcreCard _acreCard)
+    {
+        Log("AI_UtilityFunction_Arson_RT()");
+
+        NewPlayerController.Instance.LookAtField();
+
+        for (int i = 0; i < 10; i++)
+        {
+            yield return YieldOps.FixedUpdate;
+        }
+
+        _acreCard.Enable();
+        _acreCard.Use();
+
+
+        var cinematicRig = NewPlayerController.Instance.CinematicRig;
+
+        Vector3 FIELDCARD_ARSON_HOLD_POSITION;
+        if (!cinematicRig.TryGetMetaData("fieldCardArson_holdPosition", out FIELDCARD_ARSON_HOLD_POSITION))
+            yield break;
+
+        Vector3 FIELDCARD_ARSON_HOLD_ROTATION;
+        if (!cinematicRig.TryGetMetaData("fieldCardArson_holdRotation", out FIELDCARD_ARSON_HOLD_ROTATION))
+            yield break;
+
+        _acreCard.Enable();
+        cinematicRig.SmoothConstrainToHand(gameObject, FIELDCARD_ARSON_HOLD_POSITION, FIELDCARD_ARSON_HOLD_ROTATION);
+        cinematicRig.PlayAnimation(2);
+        while (cinematicRig.Animator.GetCurrentAnimatorStateInfo(0).IsName(cinematicRig.AnimationNames[2]))
+            yield return YieldOps.FixedUpdate;
+
+
+        for (var i = 0; i < 100; i++)
+        {
+            yield return YieldOps.FixedUpdate;
+        }
+
+        DiscardHeldUtility();
+
+        AI_UtilityFunctionRoutineComplete(true);
+    }
+#endif
 
     private IEnumerator Fireman_FieldCardMatchAction_FireMatchUsed_RT(AcreCard _acreCard)
     {
