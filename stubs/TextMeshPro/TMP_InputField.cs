@@ -1,7 +1,8 @@
 // Stand-in for TextMeshPro's TMP_InputField (the package is not available here). Setting the text fires
 // onValueChanged when it changes and shows it in the text component. Selecting the field activates it;
 // while it is focused, characters typed on the keyboard (Keyboard.onTextInput) are inserted at the caret,
-// and Enter submits: onSubmit, then the field deactivates and fires onEndEdit (as on deselection).
+// and Enter submits: onSubmit, then the field deactivates and fires onEndEdit (as on deselection). A field
+// activated during a frame (say, selected by another field's onEndEdit) takes keys from the next frame on.
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -17,7 +18,7 @@ namespace TMPro
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
 
         string textValue = "";
-        int anchor, focus;
+        int anchor, focus, activatedFrame = -1;
         Keyboard typingKeyboard;
 
         public TMP_Text textComponent { get; set; }
@@ -57,6 +58,7 @@ namespace TMPro
         {
             if (isFocused || !IsActive() || !IsInteractable()) return;
             isFocused = true;
+            activatedFrame = Time.frameCount;
             typingKeyboard = Keyboard.current;
             if (typingKeyboard != null) typingKeyboard.onTextInput += TypeCharacter;
             var es = EventSystem.current;
@@ -87,7 +89,7 @@ namespace TMPro
         protected virtual void LateUpdate()
         {
             var kb = Keyboard.current;
-            if (!isFocused || kb == null || !kb.enterKey.wasPressedThisFrame && !kb.numpadEnterKey.wasPressedThisFrame) return;
+            if (!isFocused || activatedFrame == Time.frameCount || kb == null || !kb.enterKey.wasPressedThisFrame && !kb.numpadEnterKey.wasPressedThisFrame) return;
             onSubmit.Invoke(textValue);
             DeactivateInputField();
         }
