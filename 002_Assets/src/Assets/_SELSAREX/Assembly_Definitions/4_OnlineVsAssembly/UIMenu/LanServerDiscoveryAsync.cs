@@ -5,12 +5,16 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using UnityEngine;
+using Unity.Netcode;
+using Unity.Netcode.Transports.UTP;
 using BraleDor;
+using DalmeTia;
 
 /// <summary>
 /// Finds the rooms hosted on the local network (it sits on the NetworkManager): sends one discovery request
 /// by UDP to the discovery port, as a broadcast or to this machine, and collects the answers that come back
 /// within <c>listenSeconds</c>. An answer is "name\nport"; the address is the one it came from.
+/// While the NetworkManager hosts, it answers each request that reaches the broadcast address with its room's name and port.
 /// </summary>
 public class LanServerDiscoveryAsync : MonoBehaviour
 {
@@ -18,10 +22,53 @@ public class LanServerDiscoveryAsync : MonoBehaviour
 
     [SerializeField] int discoveryPort = 47777;
     [SerializeField] float listenSeconds = 1f;
-    // Where a broadcast request goes: a setting, this machine's loopback range unless a scene points it at a LAN's broadcast address.
+    // Where a broadcast request goes (and where a hosted room listens for one): a setting, this machine's loopback range unless a scene points it at a LAN's broadcast address.
     [SerializeField] string broadcastAddress = "127.255.255.255";
 
     readonly List<ServerInfo> discoveredServerInfos = new();
+    UdpClient answerer;
+
+    void Awake()
+    {
+        NetworkManager networkManager = GetComponent<NetworkManager>();
+        networkManager.OnServerStarted += AnswerDiscoveryRequests;
+        networkManager.OnServerStopped += _ => answerer?.Dispose();
+    }
+
+    void OnDestroy() => answerer?.Dispose();
+
+    void AnswerDiscoveryRequests()
+    {
+        byte[] answer = Encoding.UTF8.GetBytes($"{NetworkCustomUtilities.Instance.ServerName}\n{GetComponent<UnityTransport>().ConnectionData.Port}");
+        try
+        {
+            answerer = new UdpClient(AddressFamily.InterNetwork);
+            answerer.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);     // other rooms hosted on this machine listen too
+            answerer.Client.Bind(new IPEndPoint(IPAddress.Parse(broadcastAddress), discoveryPort));
+        }
+        catch (SocketException e)
+        {
+            DebugConsole.LogWarning<LanServerDiscoveryAsync>($"Cannot answer discovery requests: {e.Message}");
+            return;
+        }
+        DebugConsole.Log<LanServerDiscoveryAsync>($"Answering LAN discovery requests on {broadcastAddress}:{discoveryPort}");
+        Answer(answerer, answer);
+    }
+
+    // Answers on a worker thread: no frame waits on the socket, and a request is answered between frames too.
+    static async void Answer(UdpClient _udp, byte[] _answer)
+    {
+        try
+        {
+            while (true)
+            {
+                UdpReceiveResult request = await _udp.ReceiveAsync().ConfigureAwait(false);
+                if (Encoding.UTF8.GetString(request.Buffer) == DiscoveryRequest)
+                    await _udp.SendAsync(_answer, _answer.Length, request.RemoteEndPoint).ConfigureAwait(false);
+            }
+        }
+        catch (Exception e) when (e is ObjectDisposedException || e is SocketException) { }     // the room closed
+    }
 
     public IEnumerator DiscoverLanServersAsync(bool useBroadcast)
     {
@@ -43,7 +90,7 @@ public class LanServerDiscoveryAsync : MonoBehaviour
             float endTime = Time.unscaledTime + listenSeconds;
             while (Time.unscaledTime < endTime)
             {
-                while (udp.Available > 0)
+                while (udp.Client.Poll(1000, SelectMode.SelectRead))     // each frame waits up to a millisecond for an answer
                 {
                     IPEndPoint sender = null;
                     string[] answer = Encoding.UTF8.GetString(udp.Receive(ref sender)).Split('\n');
