@@ -1,8 +1,15 @@
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using BraleDor;
 using Steamworks;
+using TMPro;
 using Unity.Netcode;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -33,6 +40,24 @@ namespace Selsarex.Tests
             SceneManager.LoadScene(System.Array.IndexOf(Ops.GetAllSceneNames(), OnlineScenes.OnlineMenu));
             Engine.Frame();
             return Object.FindObjectOfType<UIMenuOnlineVS>();
+        }
+
+        /// <summary>A control of the online menu by its name (one its code does not hold in a field).</summary>
+        internal static T Control<T>(UIMenuOnlineVS _menu, string _name) => _menu.transform.Find(_name).GetComponent<T>();
+
+        /// <summary>The player clicks a text field (selected and activated), types over its text (TMP selects it on focus) and presses Enter.</summary>
+        internal static void TypeInto(TMP_InputField _field, string _text)
+        {
+            EventSystem.current.SetSelectedGameObject(_field.gameObject);
+            _field.ActivateInputField();
+            _field.selectionAnchorPosition = 0;
+            _field.selectionFocusPosition = _field.text.Length;
+            foreach (char c in _text) InputSystem.QueueTextEvent(Keyboard.current, c);
+            Engine.Frame();
+            InputSystem.QueueDeltaStateEvent(Keyboard.current.enterKey, 1f);
+            Engine.Frame();
+            InputSystem.QueueDeltaStateEvent(Keyboard.current.enterKey, 0f);
+            Engine.Frame();
         }
 
         /// <summary>Hosts a Steam lobby from the online menu (its host button; the menu is loaded if none is given) and waits until the room has taken the host in.</summary>
@@ -106,6 +131,16 @@ namespace Selsarex.Tests
             room.SetData($"{SteamLobby.LobbyMetaDataKeys.GameVersion}", GameConfig.BuildVersion);
             var info = OnlineScenes.Get<TMPro.TextMeshProUGUI>(menu, "lobbyInfoOut");
             var browser = OnlineScenes.Get<UIScrollViewList>(menu, "lobbyBrowser");
+            var field = OnlineScenes.Get<TMP_InputField>(menu, "tmpDodoCode");
+            string[] Listed() => browser.ListButtons.Select(b => b.GetComponentInChildren<TextMeshProUGUI>().text).ToArray();
+            void Search(string _typed)                                           // the clear button, then the code typed into its field
+            {
+                Control<Button>(menu, "(Button) Clear Code").onClick.Invoke();
+                Engine.Frames(5);
+                TypeInto(field, _typed);
+                Engine.Frames(5);
+            }
+            GUIUtility.systemCopyBuffer = "";
 
             // The player finds the room by its code (typed in any case) and picks it; the room changes; the player joins.
             string Join(System.Action _roomChanges)
@@ -113,9 +148,7 @@ namespace Selsarex.Tests
                 room.SetJoinable_meta(true);
                 room.SetMaxMembers(4);
                 room.SetData($"{SteamLobby.LobbyMetaDataKeys.GameVersion}", GameConfig.BuildVersion);
-                menu.SetBrowserLobbyCode(code.ToLowerInvariant());
-                menu.UpdateLobbyBrowser();
-                Engine.Frames(5);
+                Search(code.ToLowerInvariant());
                 browser.ListButtons[0].onClick.Invoke();
                 _roomChanges();
                 OnlineScenes.Get<Button>(menu, "joinLobby_Start").onClick.Invoke();
@@ -128,21 +161,94 @@ namespace Selsarex.Tests
             Assert.Contains("ALREADY", Join(() => { }));                          // the stand-in's user made this room
             Assert.Contains("Den", OnlineScenes.Get<TMPro.TextMeshProUGUI>(menu, "tmpRoomName").text);   // the picked room's name
 
-            menu.SetBrowserLobbyCode("1O");                                        // no such code
-            menu.UpdateLobbyBrowser();
+            Search("1O");                                                         // no such code
+            Assert.Equal(new[] { "NOTHING HERE." }, Listed());
+
+            GUIUtility.systemCopyBuffer = $" {code}\n";                           // a code copied from a message: the field fills itself in when clicked
+            var clear = Control<Button>(menu, "(Button) Clear Code");
+            EventSystem.current.SetSelectedGameObject(clear.gameObject);        // the player clicks the clear button, then the field
+            clear.onClick.Invoke();
             Engine.Frames(5);
-            Assert.DoesNotContain(browser.ListButtons, b => b.GetComponentInChildren<TMPro.TextMeshProUGUI>().text.Contains("Den"));
+            Assert.Equal("", field.text);
+            EventSystem.current.SetSelectedGameObject(field.gameObject);
+            Assert.Equal(code, field.text);
+            TypeInto(field, "");
+            Engine.Frames(5);
+            Assert.Contains("Den", Assert.Single(Listed()));
         }
 
         [Fact]
-        public void HostLan_TheRoomOpensOnTheUnityTransport()
+        public void HostLan_TheRoomOpensOnTheUnityTransportAtThePortTyped()
         {
             UIMenuOnlineVS menu = OnlineMenu();
-            menu.Start_Server();
+            TypeInto(Control<TMP_InputField>(menu, "(TMP) Host Port"), "27016");
+            Control<Button>(menu, "(Button) LAN").onClick.Invoke();
+            Control<Button>(menu, "(Button) Host LAN").onClick.Invoke();
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == OnlineScenes.Room && NetworkManager.Singleton.IsHost, 200));
             Assert.True(NetworkCustomUtilities.Instance.IsUsingUnityTransport);
-            Assert.Equal(27015, NetworkManager.Singleton.GetComponent<Unity.Netcode.Transports.UTP.UnityTransport>().ConnectionData.Port);
+            Assert.Equal(27016, NetworkManager.Singleton.GetComponent<Unity.Netcode.Transports.UTP.UnityTransport>().ConnectionData.Port);
             Assert.Equal(1, NetworkCustomUtilities.Instance.LocalClientPlayerNumber);
+        }
+
+        [Fact]
+        public void LanBrowser_FindsTheRoomAnotherRunOfTheProgramHosts()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "selsarex-start-" + System.Guid.NewGuid().ToString("N"));
+            var start = new ProcessStartInfo(System.Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
+            { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+            foreach (string a in new[] { typeof(Scenes).Assembly.Location, "-datapath", data, "-devconsole", "1" }) start.ArgumentList.Add(a);
+            using Process other = Process.Start(start);
+            other.StandardInput.Write("map 1\nclick (Button) Host LAN\n");       // the other run hosts on LAN from its menu, then waits for more input
+            Task<bool> hosting = Task.Run(() =>
+            {
+                for (string line; (line = other.StandardOutput.ReadLine()) != null;)
+                    if (line.Contains("Answering LAN discovery requests")) return true;
+                return false;
+            });
+            Assert.True(hosting.Wait(60000) && hosting.Result);
+
+            UIMenuOnlineVS menu = OnlineMenu();
+            Control<Button>(menu, "(Button) Refresh LAN").onClick.Invoke();
+            var rooms = OnlineScenes.Get<UIScrollViewList>(menu, "_UIScrollViewList_LAN");
+            Button Found() => rooms.ListButtons.FirstOrDefault(b => b.GetComponentInChildren<TextMeshProUGUI>().text.EndsWith(":27015"));   // its name: its address and port
+            Assert.True(Engine.RunUntil(() => { Thread.Sleep(5); return Found() != null; }, 200));   // frames at a player's pace while the answer comes
+            Found().onClick.Invoke();
+            Assert.Equal("127.0.0.1\n27015", OnlineScenes.Get<TextMeshProUGUI>(menu, "tmpServerRoomSetupInfo").text);   // where it answered from, its port
+
+            other.StandardInput.Close();
+            other.StandardOutput.ReadToEnd();
+            other.WaitForExit();
+            Directory.Delete(data, true);
+        }
+
+        [Fact]
+        public void JoinByAddress_TheFieldsCheckWhatIsTypedAndTheClientFindsNoServer()
+        {
+            UIMenuOnlineVS menu = OnlineMenu();
+            var address = Control<TMP_InputField>(menu, "(TMP) Server IP");
+            var port = Control<TMP_InputField>(menu, "(TMP) Server Port");
+            TypeInto(address, "my house");
+            Assert.Equal("INVALID!", address.text);
+            Assert.NotSame(port.gameObject, EventSystem.current.currentSelectedGameObject);
+            TypeInto(address, "127.0.0.1");
+            Assert.Same(port.gameObject, EventSystem.current.currentSelectedGameObject);   // a valid address moves on to the port
+            TypeInto(port, "99999");
+            Assert.Equal("27015", port.text);                                     // no such port: the default
+            var join = Control<Button>(menu, "(Button) Join Address");
+            Assert.Same(join.gameObject, EventSystem.current.currentSelectedGameObject);
+            join.onClick.Invoke();
+            Assert.Equal(27015, NetworkManager.Singleton.GetComponent<Unity.Netcode.Transports.UTP.UnityTransport>().ConnectionData.Port);
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == OnlineScenes.Error, 200));   // no server in this process: the error screen
+        }
+
+        [Fact]
+        public void HostSteamLobby_AnUnlistedLobbyIsLeftOutOfTheBrowsersList()
+        {
+            UIMenuOnlineVS menu = OnlineMenu();
+            Control<Button>(menu, "(Button) Unlisted").onClick.Invoke();
+            HostRoom(menu);
+            var lobby = SteamLobby.Instance.currentLobby.Value;
+            Assert.True(Engine.RunUntil(() => lobby.GetData($"{SteamLobby.LobbyMetaDataKeys.Hidden}") == $"{true}", 150));
         }
 
         [Fact]
