@@ -814,8 +814,8 @@ public class AcreCard : MonoBehaviour, IInteractable
         }
         NewPlayerController.Instance.LookAtPoint(transform.position, transform.position + _tempLookFromLocalPoint, _fov - 10f, false);
         TMPro.TextMeshPro tmp = doubleDownResultText;
-        UIShake uiShake = tmp.gameObject.GetComponentInChildren<UIShake>(true);
-        RectTransform rect = tmp.gameObject.GetComponentInChildren<RectTransform>(true);
+        UIShake uiShake = tmp.gameObject.GetComponentInChildren<UIShake>();
+        RectTransform rect = tmp.gameObject.GetComponentInChildren<RectTransform>();
         Vector3 tempScale = rect.localScale, tempPos = rect.anchoredPosition3D, tempRot = rect.rotation.eulerAngles;
         (Vector3 tempAmp, Vector3 tempAmpZero) = (uiShake.Amplitude, Vector3.zero);
         rect.localScale = Vector3.one * 0.2f;
@@ -873,8 +873,8 @@ public class AcreCard : MonoBehaviour, IInteractable
         }
         NewPlayerController.Instance.LookAtPoint(transform.position, transform.position + _tempLookFromLocalPoint, _fov - 10f, false);
         TMPro.TextMeshPro tmp = doubleDownResultText;
-        UIShake uiShake = tmp.gameObject.GetComponentInChildren<UIShake>(true);
-        RectTransform rect = tmp.gameObject.GetComponentInChildren<RectTransform>(true);
+        UIShake uiShake = tmp.gameObject.GetComponentInChildren<UIShake>();
+        RectTransform rect = tmp.gameObject.GetComponentInChildren<RectTransform>();
         Vector3 tempScale = rect.localScale, tempPos = rect.anchoredPosition3D, tempRot = rect.rotation.eulerAngles;
         (Vector3 tempAmp, Vector3 tempAmpZero) = (uiShake.Amplitude, Vector3.zero);
         rect.localScale = Vector3.one * 0.2f;
@@ -952,8 +952,8 @@ public class AcreCard : MonoBehaviour, IInteractable
         }
         NewPlayerController.Instance.LookAtPoint(transform.position, transform.position + _tempLookFromLocalPoint, _fov - 10f, false);
         TMPro.TextMeshPro tmp = doubleDownResultText;
-        UIShake uiShake = tmp.gameObject.GetComponentInChildren<UIShake>(true);
-        RectTransform rect = tmp.gameObject.GetComponentInChildren<RectTransform>(true);
+        UIShake uiShake = tmp.gameObject.GetComponentInChildren<UIShake>();
+        RectTransform rect = tmp.gameObject.GetComponentInChildren<RectTransform>();
         Vector3 tempScale = rect.localScale, tempPos = rect.anchoredPosition3D, tempRot = rect.rotation.eulerAngles;
         (Vector3 tempAmp, Vector3 tempAmpZero) = (uiShake.Amplitude, Vector3.zero);
         rect.localScale = Vector3.one * 0.2f;
@@ -1010,8 +1010,8 @@ public class AcreCard : MonoBehaviour, IInteractable
         }
         NewPlayerController.Instance.LookAtPoint(transform.position, transform.position + _tempLookFromLocalPoint, _fov - 10f, false);
         TMPro.TextMeshPro tmp = doubleDownResultText;
-        UIShake uiShake = tmp.gameObject.GetComponentInChildren<UIShake>(true);
-        RectTransform rect = tmp.gameObject.GetComponentInChildren<RectTransform>(true);
+        UIShake uiShake = tmp.gameObject.GetComponentInChildren<UIShake>();
+        RectTransform rect = tmp.gameObject.GetComponentInChildren<RectTransform>();
         Vector3 tempScale = rect.localScale, tempPos = rect.anchoredPosition3D, tempRot = rect.rotation.eulerAngles;
         (Vector3 tempAmp, Vector3 tempAmpZero) = (uiShake.Amplitude, Vector3.zero);
         rect.localScale = Vector3.one * 0.2f;

@@ -102,17 +102,18 @@ namespace UnityEngine
             for (var t = transform; t != null; t = t.parent) yield return t.gameObject;
         }
 
+        // As in Unity, the object called on is always searched; its inactive children or parents only with includeInactive.
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
         public Component GetComponentInChildren(Type type, bool includeInactive = false) => GetComponentsInChildren(type, includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) =>
-            SelfAndDescendants().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.Live(type)).ToArray();
+            SelfAndDescendants().Where(g => includeInactive || g == this || g.activeInHierarchy).SelectMany(g => g.Live(type)).ToArray();
         public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
         public T GetComponentInParent<T>(bool includeInactive) => GetComponentsInParent<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInParent<T>(bool includeInactive = false) =>
-            SelfAndAncestors().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.Live(typeof(T))).Cast<T>().ToArray();
+            SelfAndAncestors().Where(g => includeInactive || g == this || g.activeInHierarchy).SelectMany(g => g.Live(typeof(T))).Cast<T>().ToArray();
         #endregion
 
         public static GameObject Find(string name) => Engine.FindGameObject(name);
