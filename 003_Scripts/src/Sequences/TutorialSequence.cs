@@ -382,7 +382,7 @@ namespace ZaltaTix
             {
                 while (!_token.IsCancellationRequested)
                 {
-                    EventSystem.current.SetSelectedGameObject(null);
+                    if (!DebugConsole.IsActive) EventSystem.current.SetSelectedGameObject(null);
                     if (await UniTaskOps.Yield_WhileAlive(_token, this, PlayerLoopTiming.Update, false)) return;
                 }
             }
