@@ -2026,10 +2026,11 @@ Application:
     {
         try
         {
-            foreach (var otherCam in Camera.allCameras)
+            var cameras     = Camera.allCameras;
+            foreach (var otherCam in cameras)
                 otherCam.enabled = false;
 
-            var cam         = Camera.allCameras[_index];
+            var cam         = cameras[_index];
             cam.enabled     = true;
             cam.tag         = "MainCamera";
         }
