@@ -440,7 +440,7 @@ public class SFXSourcePool : MonoBehaviour
     {
         return MathOps.LerpUnclamped(audiomixerUnityEditorMaxDb,
                                      audiomixerUnityEditorMinDb,
-                                     MathOps.Log10(_linearValue) / MathOps.Log10(MinLinearValue));
+                                     MathOps.Log10(Mathf.Max(_linearValue, MinLinearValue)) / MathOps.Log10(MinLinearValue));
     }
     public static float DecibelToLinear(float _db,
                                  float _minDb = audiomixerUnityEditorMinDb,
