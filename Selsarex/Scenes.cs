@@ -62,7 +62,8 @@ namespace Selsarex
                 .Set("debugCommandEvents", new DebugCommandEvent[0])
                 .Set("InputOut_UnityEvent", new UnityEvent<string>())
                 .Set("OnConsoleOpen", new UnityEvent())
-                .Set("OnConsoleClose", new UnityEvent());
+                .Set("OnConsoleClose", new UnityEvent())
+                .Set("liaCFG", new DebugConsole.LogInputActionsCFG { inputActionsAsset = SoloScenes.InputActions });
         }
 
         static TMP_InputField InputField(GameObject parent, string name, string textName)

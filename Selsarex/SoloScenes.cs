@@ -30,6 +30,19 @@ namespace Selsarex
             ("Move", InputActionType.Value, "<Keyboard>/arrows"), ("Start", InputActionType.Button, "<Keyboard>/escape"),
         };
 
+        /// <summary>The game's input actions asset (one for the game, as the project's asset is): the player's PlayerInput
+        /// uses it, and the dev console logs its actions (Scenes.BuildDebugConsole).</summary>
+        internal static readonly InputActionAsset InputActions = BuildInputActions();
+
+        static InputActionAsset BuildInputActions()
+        {
+            var asset = ScriptableObject.CreateInstance<InputActionAsset>();
+            var map = asset.AddActionMap("Player");
+            foreach (var (action, type, binding) in playerActions) map.AddAction(action, type, binding);
+            map.FindAction("Use").AddBinding("<Keyboard>/e");
+            return asset;
+        }
+
         /// <summary>The solo scene: the title screen over the table, the player, the Host, their shelves, the deck and the sequences.</summary>
         public static void BuildSolo()
         {
@@ -323,11 +336,7 @@ namespace Selsarex
             camera.nearClipPlane = 0.01f;   // the deck cut looks at the stacks from 0.2 away
             var input = go.AddComponent<PlayerInput>();
             var controller = go.AddComponent<NewPlayerController>();
-            var asset = ScriptableObject.CreateInstance<InputActionAsset>();
-            var map = asset.AddActionMap("Player");
-            foreach (var (action, type, binding) in playerActions) map.AddAction(action, type, binding);
-            map.FindAction("Use").AddBinding("<Keyboard>/e");
-            input.actions = asset;
+            input.actions = InputActions;
             foreach (var e in input.actionEvents)
             {
                 var handler = (Action<InputAction.CallbackContext>)Delegate.CreateDelegate(typeof(Action<InputAction.CallbackContext>), controller,
