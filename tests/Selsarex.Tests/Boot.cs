@@ -24,14 +24,15 @@ namespace Selsarex.Tests
             if (CommandManager.Commands.Count == 0) registerCommands.Invoke(null, null);
         }
 
-        /// <summary>Loads the boot scene (Selsarex/Scenes.cs), adds the given objects to it and runs its first frame.
+        /// <summary>Loads the boot scene (Selsarex/Scenes.cs), or the named scene ("Selsarex": scene 0 as the start loads
+        /// it), adds the given objects to it and runs its first frame.
         /// The game starts in English, the system language, whatever locale an earlier test chose.</summary>
-        public static void Load(Action addToScene = null)
+        public static void Load(Action addToScene = null, string scene = "Boot")
         {
             DevConsoleOn();
             LocalizationSettings.SelectedLocale = LocalizationSettings.AvailableLocales.GetLocale(new LocaleIdentifier("en"));
             if (SceneManager.sceneCountInBuildSettings == 0) Scenes.Register();
-            SceneManager.LoadScene("Boot");
+            SceneManager.LoadScene(scene);
             addToScene?.Invoke();
             Engine.Frame();
         }

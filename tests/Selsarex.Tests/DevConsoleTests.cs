@@ -10,6 +10,7 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 using XtraOps;
 using Xunit;
 
@@ -117,11 +118,16 @@ namespace Selsarex.Tests
         }
 
         [Fact]
-        public void ConsoleWindow_BackquoteTypingHistoryTabAndKeyBinds()
+        public void ConsoleWindow_FromTheStart_BackquoteTypingHistoryTabKeyBindsAndClose()
         {
-            Boot.Load();
+            SoloSceneTests.FirstStart();
+            GameLogic.Ending = GameLogic.Endings.None;                      // as a new process starts
+            Boot.Load(scene: "Selsarex");                                   // scene 0, as the start loads it
             var window = DebugConsole.Instance.DebugConsoleLogUI.gameObject;
             var input = window.GetComponentsInChildren<TMP_InputField>(true).Single(f => f.name == "(TMP) Debug Console Input");
+            var logs = new List<string>();
+            Application.LogCallback onLog = (text, stack, type) => logs.Add(text);
+            Application.logMessageReceived += onLog;
             void Press(Key key)
             {
                 InputSystem.QueueDeltaStateEvent(Keyboard.current[key], 1f);
@@ -129,26 +135,57 @@ namespace Selsarex.Tests
                 InputSystem.QueueDeltaStateEvent(Keyboard.current[key], 0f);
                 Engine.Frame();
             }
+            string Enter(string line)                                       // typed into the field, then Enter
+            {
+                DebugConsole.ClearLog();
+                foreach (char c in line) InputSystem.QueueTextEvent(Keyboard.current, c);
+                Engine.Frame();
+                Press(Key.Enter);
+                return Boot.ConsoleText();
+            }
+            try
+            {
+                Press(Key.Backquote);
+                Assert.True(window.activeSelf);
+                Assert.Same(input.gameObject, EventSystem.current.currentSelectedGameObject);
+                // the first start's notice mutes the game's sounds, the boosted group too (-80 dB, not NaN)
+                Assert.Contains("\"sfxDiegeticBoosted.Volume\"</color>: <color=#B5CEA8>-80</color>dB", Enter("mixervol"));
+                Assert.Equal("", input.text);
 
-            Press(Key.Backquote);
-            Assert.True(window.activeSelf);
-            Assert.Same(input.gameObject, EventSystem.current.currentSelectedGameObject);
-            foreach (char c in "echo typed") InputSystem.QueueTextEvent(Keyboard.current, c);
-            Engine.Frame();
-            Press(Key.Enter);
-            Assert.Contains("\ntyped\n", Boot.ConsoleText());
-            Assert.Equal("", input.text);
-            Press(Key.UpArrow);                                             // the last command again
-            Assert.Equal("echo typed", input.text);
-            input.text = "times";
-            Press(Key.Tab);                                                 // completed
-            Assert.Equal("timescale", input.text);
+                var start = UnityEngine.Object.FindObjectsOfType<Button>(true).Single(b => b.name == "(Button) Start Game");
+                // the title replaces the notice (whose waits are partly in real time, so the frames it takes vary); its
+                // fade-in clears the EventSystem's selection each frame, but not the open console's
+                Assert.True(Engine.RunUntil(() => start.gameObject.activeInHierarchy, 10000));
+                Engine.Frames(50);
+                Assert.Same(input.gameObject, EventSystem.current.currentSelectedGameObject);
+                var cameras = Camera.allCameras;
+                Assert.Contains("<color=#FFFFFF>> camera 1</color>", Enter("camera 1"));
+                Assert.Equal(new[] { cameras[1] }, Camera.allCameras);     // that camera alone, the main one
+                Assert.Same(cameras[1], Camera.main);
+                Assert.Contains("ERROR: Invalid camera index!", Enter("camera 99"));
+                Assert.Same(cameras[1], Camera.main);
 
-            Boot.Type("bind F1 \"echo bound\"");
-            EventSystem.current.SetSelectedGameObject(null);                // binds wait while an input field is selected
-            DebugConsole.ClearLog();
-            Press(Key.F1);
-            Assert.Contains("\nbound\n", Boot.ConsoleText());
+                Enter("dc_logInputActions true");                           // the game's actions, as the player presses them
+                InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.E], 1f);   // held: they are logged 4 times a second of real time
+                Assert.True(Engine.RunUntil(() => logs.Any(l => l.Contains("Player/Use: <color=#B5CEA8>1</color>")), 20000));
+                InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.E], 0f);
+                Press(Key.UpArrow);                                         // the last command again
+                Assert.Equal("dc_logInputActions true", input.text);
+                input.text = "times";
+                Press(Key.Tab);                                             // completed
+                Assert.Equal("timescale", input.text);
+
+                input.text = "";
+                Enter("bind F1 \"echo bound\"");
+                EventSystem.current.SetSelectedGameObject(null);            // binds wait while an input field is selected
+                DebugConsole.ClearLog();
+                Press(Key.F1);
+                Assert.Contains("\nbound\n", Boot.ConsoleText());
+                Press(Key.Backquote);                                       // closed
+                Assert.False(window.activeSelf);
+                Assert.DoesNotContain(logs, l => l.Contains("Exception"));
+            }
+            finally { Application.logMessageReceived -= onLog; }
         }
 
         [Fact]

@@ -13,8 +13,10 @@ namespace Selsarex.Tests
     /// <summary>003 through the solo scene the start builds (build index 0): title screen, round against the Host, endings.</summary>
     public class SoloSceneTests : EngineTest
     {
+        public SoloSceneTests() => FirstStart();
+
         /// <summary>A first start: no saved progress (the file is removed and the loaded copy forgotten).</summary>
-        public SoloSceneTests()
+        internal static void FirstStart()
         {
             System.IO.File.Delete(System.IO.Path.Combine(Application.persistentDataPath, "SaveData.json"));
             typeof(SaveData).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
