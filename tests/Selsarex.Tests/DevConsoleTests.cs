@@ -189,6 +189,17 @@ namespace Selsarex.Tests
         }
 
         [Fact]
+        public void ConsoleWindow_BackquoteStillOpensItWhenScene0ComesBack()
+        {
+            Boot.Load(scene: "Selsarex");
+            Boot.Type("map 0");                                             // as an ending's SceneLoadClean(0): a second console is built and goes
+            Engine.Frames(2);
+            InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.Backquote], 1f);
+            Engine.Frame();
+            Assert.True(DebugConsole.Instance.DebugConsoleLogUI.gameObject.activeSelf);
+        }
+
+        [Fact]
         public void Logging_PrefixesColoursFoldsRepeatsAndMutesTypes()
         {
             Boot.Load();

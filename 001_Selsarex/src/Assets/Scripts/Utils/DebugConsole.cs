@@ -412,7 +412,7 @@ public class DebugConsole : MonoBehaviour, IForceInitialize
     public void Init()
     {
         TrySetSingleton();
-        if (!GameConfig.IsDevConsoleEnabled()) return;
+        if (Instance != this || !GameConfig.IsDevConsoleEnabled()) return;
         UniTaskUpdate_Start();
     }
 
