@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Object (Unity is not available here): null semantics of destroyed objects,
 // Destroy at the end of the frame, DontDestroyOnLoad, Instantiate (clones a hierarchy and remaps its
-// references) and FindObjectOfType(s).
+// references; the copy's components then live as added ones: Awake/OnEnable, Start, Update ...) and FindObjectOfType(s).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -95,6 +95,7 @@ namespace UnityEngine
                 foreach (var pair in map)
                     if (pair.Key is Component src && !(src is Transform))
                         CopySerializedFields(src, pair.Value, map);
+                foreach (var c in map.Values.OfType<Component>().Where(c => !(c is Transform)).ToList()) Engine.ComponentAdded(c);
                 clone.name = srcGo.name + "(Clone)";
                 var t = clone.transform;
                 if (parent != null) t.SetParent(parent, false);
