@@ -23,11 +23,13 @@ namespace Selsarex
 {
     public static class SoloScenes
     {
-        /// <summary>The input actions of the player's PlayerInput, each handed to NewPlayerController's handler of that name.</summary>
+        /// <summary>The input actions of the player's PlayerInput, each handed to NewPlayerController's handler of that name
+        /// (Move: the arrows, bound in BuildPlayer; CursorJoystick: the gamepad's stick moves the focus between targets).</summary>
         static readonly (string action, InputActionType type, string binding)[] playerActions =
         {
             ("Use", InputActionType.Button, "<Mouse>/leftButton"), ("Cursor", InputActionType.Value, "<Mouse>/position"),
-            ("Move", InputActionType.Value, "<Keyboard>/arrows"), ("Start", InputActionType.Button, "<Keyboard>/escape"),
+            ("Move", InputActionType.Value, null), ("Start", InputActionType.Button, "<Keyboard>/escape"),
+            ("CursorJoystick", InputActionType.Value, "<Gamepad>/leftStick"),
         };
 
         /// <summary>The solo scene: the title screen over the table, the player, the Host, their shelves, the deck and the sequences.</summary>
@@ -327,6 +329,8 @@ namespace Selsarex
             var map = asset.AddActionMap("Player");
             foreach (var (action, type, binding) in playerActions) map.AddAction(action, type, binding);
             map.FindAction("Use").AddBinding("<Keyboard>/e");
+            map.FindAction("Move").AddCompositeBinding("2DVector").With("Up", "<Keyboard>/upArrow").With("Down", "<Keyboard>/downArrow")
+                .With("Left", "<Keyboard>/leftArrow").With("Right", "<Keyboard>/rightArrow");
             input.actions = asset;
             foreach (var e in input.actionEvents)
             {
@@ -334,6 +338,9 @@ namespace Selsarex
                     "Input_" + e.actionName.Substring(e.actionName.IndexOf('/') + 1));
                 e.AddListener(new UnityAction<InputAction.CallbackContext>(handler));
             }
+            var navigation = Child(go, "(Canvas) Navigation").AddComponent<Canvas>();   // the on-screen arrows that turn the view, shown with the player's navigation
+            controller.Set("NavigationUI", navigation).Set("UI_left", NavButton("Nav Left", navigation, controller.UI_NavLeft))
+                .Set("UI_right", NavButton("Nav Right", navigation, controller.UI_NavRight));
             var exit = Child(go, "(Canvas) Restart Game").AddComponent<ExitGameController>();
             var volume = go.AddComponent<UnityEngine.Rendering.Volume>();   // the post-processing the endings darken
             volume.profile.Add<UnityEngine.Rendering.Universal.Vignette>();
@@ -345,6 +352,16 @@ namespace Selsarex
                 .Set("utilityLiftCamera", Station("Utility Lift Camera", new Vector3(-5, 4, -4), new Vector3(-6, 0, -2.5f)))
                 .Set("exitCamera", _exitStation);
             return controller;
+        }
+
+        /// <summary>An on-screen arrow of the navigation: its text (set by the view it leads to) and the deselection it is reset with.</summary>
+        static Button NavButton(string _name, Canvas _navigation, UnityAction _onClick)
+        {
+            var button = Button(_name, _navigation.gameObject);
+            button.gameObject.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+            Child(button.gameObject, "Text").AddComponent<Text>();
+            button.onClick.AddListener(_onClick);
+            return button;
         }
 
         /// <summary>A station the player's camera moves to: a disabled camera placed and aimed.</summary>

@@ -58,12 +58,34 @@ namespace Selsarex.Tests
         {
             Assert.True(Engine.RunUntil(() => NewPlayerController.Instance.InputAllowed, 500), "no input");
             NewPlayerController.Instance.SetCursorToWorldPoint(_target.transform.position);
+            PressUse();
+        }
+
+        /// <summary>The player presses Use (E) and lets go.</summary>
+        static void PressUse()
+        {
             InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.E], 0f);
             Engine.Frame();
             InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.E], 1f);
             Engine.Frame();
             InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.E], 0f);
             Engine.Frame();
+        }
+
+        /// <summary>Once the player has input and the on-screen arrows show, the player presses the arrow key (Move) until the camera
+        /// heads for _station, then lets it get there.</summary>
+        static void Turn(Key _arrow, string _station)
+        {
+            for (int i = 0; i < 3 && NewPlayerController.Instance.CurrentRefCamera?.name != _station; i++)
+            {
+                Assert.True(Engine.RunUntil(() => NewPlayerController.Instance.InputAllowed && TitleButton("Nav Right").gameObject.activeInHierarchy, 500), "no navigation");
+                InputSystem.QueueDeltaStateEvent(Keyboard.current[_arrow], 1f);
+                Engine.Frame();
+                InputSystem.QueueDeltaStateEvent(Keyboard.current[_arrow], 0f);
+                Engine.Frame();
+            }
+            Assert.Equal(_station, NewPlayerController.Instance.CurrentRefCamera.name);
+            Engine.Frames(GameLogic.Instance.CameraLookAwaitTicks);
         }
 
         /// <summary>From the title: starts the game, takes the deck the lift brings and throws it in the bin (the tutorial's short way), the Host deals.</summary>
@@ -161,8 +183,7 @@ namespace Selsarex.Tests
             Assert.Equal(UtilityType.X_Key, lift.ShelfSlot.StoredUtility.UtilityType);   // the key to the exit door
             Click(lift.ShelfSlot.StoredUtility);
             Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.X_Key, 500), RunningCoroutines());
-            NewPlayerController.Instance.LookAtExit();
-            Engine.Frames(game.CameraLookAwaitTicks);
+            Turn(Key.RightArrow, "Exit Camera");
             Click(GameObject.Find("Exit Door").transform);
             Assert.True(Engine.RunUntil(() => GameLogic.Instance != game && GameLogic.Instance != null, 5000), RunningCoroutines());   // scene 0 again
             Assert.True(RunPressing(() => GameObject.Find("Title Screen Victory Set Piece(Clone)")?.activeInHierarchy == true && TitleButton("Start Game").gameObject.activeInHierarchy, 20000), RunningCoroutines());   // the victory title
@@ -201,13 +222,45 @@ namespace Selsarex.Tests
         {
             var game = DealtRound();
             Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
-            NewPlayerController.Instance.LookAtExit();
-            Engine.Frames(game.CameraLookAwaitTicks);
+            Turn(Key.RightArrow, "Exit Camera");
             var handle = GameObject.Find("Exit Door").transform.Find("Handle");
             Click(handle.parent);
             Assert.True(Engine.RunUntil(() => Vector3.Distance(NewPlayerController.Instance.transform.position, handle.position + new Vector3(0, 0.5f, 2)) < 0.1f, 200));
             Assert.False(NewPlayerController.Instance.InputAllowed);
             Assert.True(Engine.RunUntil(() => NewPlayerController.Instance.InputAllowed, 500));   // the gag over, back at the exit
+        }
+
+        [Fact]
+        public void Player_TurnsTheViewByTheOnScreenArrows()
+        {
+            var game = DealtRound();
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            foreach (var (arrow, station) in new[] { ("Nav Left", "Utility Shelf Camera"), ("Nav Right", "Field Camera"), ("Nav Right", "Exit Camera") })
+            {
+                Assert.True(Engine.RunUntil(() => TitleButton(arrow).gameObject.activeInHierarchy, 100), "no navigation");   // shown again after the turn
+                TitleButton(arrow).onClick.Invoke();
+                Assert.Equal(station, NewPlayerController.Instance.CurrentRefCamera.name);
+            }
+            Engine.Frames(game.CameraLookAwaitTicks);
+            Assert.True(Vector3.Distance(NewPlayerController.Instance.transform.position, GameObject.Find("Exit Camera").transform.position) < 0.1f);
+        }
+
+        [Fact]
+        public void Player_AimsAtACardWithTheGamepadStick_ThenUsesIt()
+        {
+            var game = DealtRound();
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            var card = game.GetAvailableFieldCards()[0];
+            card.SetAcreEvent(AcreCard.AcreEvents.Nothing);
+            NewPlayerController.Instance.SetCursorToWorldPoint(card.transform.position + new Vector3(-0.3f, 0, 0));   // just left of the card
+            var gamepad = InputSystem.AddDevice<Gamepad>();
+            InputSystem.QueueDeltaStateEvent(gamepad.leftStick, new Vector2(1, 0));
+            Engine.Frame();
+            InputSystem.QueueDeltaStateEvent(gamepad.leftStick, Vector2.zero);
+            Engine.Frames(2);
+            Assert.Same(card.gameObject, GamepadNav.currentFocus?.gameObject);   // the focus, and the cursor with it, on the card
+            PressUse();
+            Assert.True(Engine.RunUntil(() => game.MostRecentCardFlipped == card, 500), RunningCoroutines());
         }
 
         [Fact]
@@ -218,10 +271,10 @@ namespace Selsarex.Tests
             Boot.Type("hold hatchet");
             Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.Hatchet, 200));
             var locker = game.GetPlayerNumberUtilityShelf(1).Lockers[0, 0];
-            NewPlayerController.Instance.LookAtUtilityShelf();
-            Engine.Frames(game.CameraLookAwaitTicks);
+            Turn(Key.LeftArrow, "Utility Shelf Camera");
             Click(locker);
             Assert.True(Engine.RunUntil(() => locker.StoredUtility?.UtilityType == UtilityType.Hatchet && Utility.HeldUtility == null, 500), RunningCoroutines());
+            Assert.True(Engine.RunUntil(() => locker.State == UseState.Ready, 100));   // its door shut
             Click(locker);
             Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.Hatchet && locker.StoredUtility == null, 500), RunningCoroutines());
         }
@@ -332,8 +385,7 @@ namespace Selsarex.Tests
             Assert.True(card.IsOnFire && !card.IsTowerCard);
             Boot.Type("hold x_beartrap");
             Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.X_BearTrap, 200));
-            NewPlayerController.Instance.LookAtField();   // from wherever the Host's turn left the camera
-            Engine.Frames(game.CameraLookAwaitTicks);
+            Turn(Key.RightArrow, "Field Camera");   // from wherever the Host's turn left the camera
             Click(card);
             Assert.True(Engine.RunUntil(() => card.IsPeering, 300), RunningCoroutines());
             Assert.True(Engine.RunUntil(() => !card.IsPeering && Utility.HeldUtility == null && NewPlayerController.Instance.InputAllowed, 1000), RunningCoroutines());
@@ -405,8 +457,7 @@ namespace Selsarex.Tests
             Assert.True(RunPressing(() => lift.ShelfSlot.StoredUtility != null && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());
             Click(lift.ShelfSlot.StoredUtility);
             Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.X_Deck, 300), RunningCoroutines());
-            NewPlayerController.Instance.LookAtField();
-            Engine.Frames(GameLogic.Instance.CameraLookAwaitTicks);
+            Turn(Key.RightArrow, "Field Camera");
             Click(GameObject.Find("Table Trigger").transform);   // the deck put on the table
             var deck = GameObject.Find("Table Deck");
             Assert.True(deck != null && Utility.HeldUtility == null);
