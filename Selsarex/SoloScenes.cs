@@ -94,8 +94,8 @@ namespace Selsarex
                 game.OnPlayerVictory.AddListener(sequence.PlayerVictory_Sequence);
                 game.OnPlayerDefeat = new UnityEvent();
                 game.OnPlayerDefeat.AddListener(sequence.PlayerDefeat_Sequence);
-                game.OnNextTurn = new UnityEvent();   // the scripted events, checked at each turn
-                foreach (UnityAction check in new UnityAction[] { sequence.CheckFireMusicSequence, sequence.CheckSirenMusicSequence, sequence.CheckLowBatterySequence,
+                game.OnNextTurn = new UnityEvent();   // the scripted events, checked at each turn (NextTurn itself checks the fire music)
+                foreach (UnityAction check in new UnityAction[] { sequence.CheckSirenMusicSequence, sequence.CheckLowBatterySequence,
                     sequence.CheckFinalPhaseMusicSequence, sequence.CheckFinalGambitSequence })
                     game.OnNextTurn.AddListener(check);
                 UtilityTargets(sequence, hostShelf, hostGI);

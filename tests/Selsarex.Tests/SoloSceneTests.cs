@@ -167,6 +167,8 @@ namespace Selsarex.Tests
             Assert.True(Engine.RunUntil(() => stand.State == UseState.Ready, 500), RunningCoroutines());   // a blank: double down or stand?
             Click(stand);
             Assert.True(Engine.RunUntil(() => game.CurrentTurnPlayerNumber == 2, 1000), RunningCoroutines());
+            Assert.True(Engine.RunUntil(() => MusicManager.Instance.MusicAudioSource.isPlaying, 100), RunningCoroutines());   // the game's music starts with the turn,
+            Assert.Equal(0, MusicManager.Instance.GetQueueLength());   // queued once
             Assert.True(Engine.RunUntil(() => game.MostRecentCardFlipped != card, 3000), RunningCoroutines());
             Assert.True(game.MostRecentCardFlipped.IsOwnedByPlayerNumber(2) || game.MostRecentCardFlipped.IsMutualCard);
         }
