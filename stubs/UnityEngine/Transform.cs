@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Transform (Unity is not available here): parent/children, local and world
-// position, rotation and scale.
+// position, rotation (kept normalized) and scale.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.StandIn;
@@ -14,7 +14,9 @@ namespace UnityEngine
         readonly List<Transform> children = new List<Transform>();
 
         public Vector3 localPosition { get; set; } = Vector3.zero;
-        public Quaternion localRotation { get; set; } = Quaternion.identity;
+        Quaternion localRotationValue = Quaternion.identity;
+        /// <summary>Stored normalized, as Unity does (a rotation built from a slightly long quaternion does not grow with each use).</summary>
+        public Quaternion localRotation { get => localRotationValue; set => localRotationValue = Quaternion.Normalize(value); }
         public Vector3 localScale { get; set; } = Vector3.one;
         public bool hasChanged { get; set; }
 
