@@ -456,7 +456,7 @@ namespace Selsarex
             (UtilityType.X_Key, "keyUnlock_insertLoopIterations", "25"), (UtilityType.X_Key, "keyUnlock_insertDeltatimeFactor", "5"),
             (UtilityType.X_Key, "keyUnlock_turnLoopIterations", "25"), (UtilityType.X_Key, "keyUnlock_turnDeltatimeFactor", "5"),
             (UtilityType.Water, "buriedLocalPosition", "(0, 0, 0)"), (UtilityType.Water, "buriedRotation", "(0, 0, 0)"),
-            (UtilityType.Hatchet, "validDesc_2", "HOST"), (UtilityType.Hatchet, "altDesc_2", "HOST\nStrike."),   // the hatchet used on the Host
+            (UtilityType.Hatchet, "validDesc_2", "HatchetOnHost"), (UtilityType.Hatchet, "altDesc_2", "HOST\nStrike."),   // the hatchet used on the Host (whose text the sequence sets while it is held)
         };
 
         /// <summary>A clickable thing of the scene: a GenericInteractable with its text and a collider, its OnUse handing on to _onUse.</summary>

@@ -408,27 +408,38 @@ namespace Selsarex.Tests
             Assert.Equal(game.CurrentDifficulty != GameLogic.Difficulty.Normal, SaveData.Instance.Solo_AcceptedFinalDeal);   // read back from the file
         }
 
+        /// <summary>After a turn of the Host's that used its spyglass (its peek), the player uses the spyglass on the Host (its warning),
+        /// then, the spyglass thrown away, the hatchet: the Host's interactable shows while the player holds either, with its text.</summary>
         [Fact]
-        public void Player_UsesTheSpyglassOnTheHost_InANewRoundTheHatchet()
+        public void Player_UsesTheSpyglassThenTheHatchetOnTheHost_AfterTheHostsSpyglass()
         {
             var game = DealtRound();
             Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
-            var host = GameObject.Find("(GenericInteractable) Attack The Host");
+            Boot.Type("give 1 crowbar");   // the Host peeks at any hidden card
+            Boot.Type("give 2 spyglass");
+            var locker = game.GetPlayerNumberUtilityShelf(2).Lockers[0, 0];
+            NewPlayerController.Instance.SetCursorToWorldPoint(new Vector3(6, 0, 3));   // off the table: the presses only answer the Host
+            game.NextTurn();   // the player passes: the Host peeks with its spyglass, then flips
+            Assert.True(Engine.RunUntil(() => locker.StoredUtility == null, 1000), RunningCoroutines());
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed && !game.OngoingDelivery && !game.IsUtilityLiftPresent, 5000), RunningCoroutines());
+
+            var host = GameObject.Find("(GenericInteractable) Attack The Host").GetComponent<GenericInteractable>();
             Boot.Type("hold spyglass");
-            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.Spyglass, 200));
-            Click(host.transform);
-            Assert.True(Engine.RunUntil(() => TutorialSequence.Instance.AnyOngoingSequence && !host.activeSelf, 300), RunningCoroutines());   // the Host's warning
+            Assert.True(Engine.RunUntil(() => host.Desc == "InspectText.Utility.SpyglassOnHost", 50));
+            Click(host);
+            Assert.True(Engine.RunUntil(() => TutorialSequence.Instance.AnyOngoingSequence && !host.gameObject.activeSelf, 300), RunningCoroutines());   // the Host's warning
             Assert.True(RunPressing(() => !TutorialSequence.Instance.AnyOngoingSequence && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
             Assert.Contains("EventFlag_SpyglassOnHost: <color=#569CD6>True", Boot.Type("cutscn_flags"));
 
-            game = DealtRound();   // the Host's interactable stays hidden for the round
-            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
-            host = GameObject.Find("(GenericInteractable) Attack The Host");
+            Turn(Key.LeftArrow, "Utility Shelf Camera");
+            Click(Object.FindObjectsOfType<GenericInteractable>().First(g => g.Desc == "DISCARD UTILITY"));   // the spyglass thrown away
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility == null && host.gameObject.activeSelf, 300), RunningCoroutines());
+            Turn(Key.RightArrow, "Field Camera");
             Boot.Type("hold hatchet");
-            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.Hatchet, 200));
+            Assert.True(Engine.RunUntil(() => host.Desc == "InspectText.Utility.HatchetOnHost", 50));   // "Use the hatchet on the Host?"
             var hatchet = Utility.HeldUtility;
-            Click(host.transform);
-            Assert.True(Engine.RunUntil(() => !host.activeSelf && !NewPlayerController.Instance.InputAllowed, 300), RunningCoroutines());   // thrown at the Host
+            Click(host);
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility == null && !NewPlayerController.Instance.InputAllowed, 300), RunningCoroutines());   // thrown at the Host
             Assert.True(RunPressing(() => hatchet == null && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());   // the Host's lines, the hatchet burnt away
             Assert.Contains("EventFlag_HatchetOnHost: <color=#569CD6>True", Boot.Type("cutscn_flags"));
         }

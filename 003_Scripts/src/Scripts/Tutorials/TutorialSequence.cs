@@ -441,6 +441,7 @@ namespace ZaltaTix
 
         private async UniTaskVoid EventCheck_HostEventTrigger_Async(CancellationToken _token)
         {
+            UpdateLastClickedGenericInteractable(_token).Forget();
         }
         
         #region GI CALLBACKS
