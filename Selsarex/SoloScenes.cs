@@ -130,7 +130,7 @@ namespace Selsarex
         /// <summary>What starts the scripted events the turn checks do not: the lost-focus check loop, started again at each turn
         /// (it counts the seconds the window is out of focus during the player's turn); the pity difficulty of the title's menu
         /// under the player's camera ("???" until InitializeTitleScreen shows "Pity" in its place, once a normal game is won): it sets
-        /// the difficulty and the Host's preset, and the game then started opens with the pity intro.</summary>
+        /// the difficulty and the Host's preset, and the game then started opens with the pity intro; with it, the pity level's reset.</summary>
         static void ScriptedEvents(TutorialSequence _sequence, GameLogic _game, AIPlayer _host, NewPlayerController _controller)
         {
             _game.OnNextTurn.AddListener(_sequence.LostFocusUpdateTimeLoop_Start);
@@ -140,6 +140,7 @@ namespace Selsarex
             var pity = Button("Pity", menu);
             pity.gameObject.SetActive(false);
             pity.onClick.AddListener(() => { _game.SetCurrentDifficulty((int)GameLogic.Difficulty.Pity); _host.SetDifficultyPreset((int)GameLogic.Difficulty.Pity); });
+            Button("Reset Pity", pity.gameObject).onClick.AddListener(_sequence.ResetPityMode);   // beside it: the pity level back to 0, the title again
         }
 
         /// <summary>The title screen's canvas and its buttons: start game, multiplayer (at its end the online scenes load:

@@ -583,21 +583,37 @@ namespace Selsarex.Tests
             Assert.Equal(1, game.CurrentTurnPlayerNumber);
         }
 
-        /// <summary>Once a normal game is won the title offers the pity difficulty; chosen, the game starts with the Host's pity intro
-        /// (no shop without credits), its deal, and the game opens.</summary>
+        /// <summary>Once a normal game is won the title offers the pity difficulty; chosen, the game starts with the Host's pity intro,
+        /// its shop (the player holds credits) left with Done, its deal, and the game opens.</summary>
         [Fact]
         public void ScriptedEvent_PityIntro_ThePityDifficultyChosenAtTheTitle_TheHostSpeaks_ThenTheGameOpens()
         {
             TutorialSequence.s_EventFlag_PityIntroDialogue = false;   // as a new process has it
             SaveData.Instance.Solo_Normal_GamesTaken = 1;
             SaveData.Instance.NotifShown_PityModeUnlocked = true;   // told at an earlier start
+            SaveData.Instance.UtilityCredits = 28;
             Title();
             Assert.False(TitleButton("??? (1)").gameObject.activeInHierarchy);
             TitleButton("Pity").onClick.Invoke();
             TitleButton("Start Game").onClick.Invoke();
+            var done = Object.FindObjectsOfType<GenericInteractable>(true).First(g => g.name == "Shop Done");
+            Assert.True(RunPressing(() => done.gameObject.activeInHierarchy && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());   // the shop opens
+            Click(done);
             var opened = Object.FindObjectsOfType<TMPro.TextMeshPro>(true).Where(t => t.text == "-OPEN THE GAME-");
             Assert.True(RunPressing(() => TutorialSequence.s_EventFlag_PityIntroDialogue && opened.Any() && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());
             Assert.Equal((GameLogic.Difficulty.Pity, 49), (GameLogic.Instance.CurrentDifficulty, GameLogic.Instance.FieldCards.Length));
+        }
+
+        [Fact]
+        public void TitleScreen_ResetPity_ThePityLevelStartsAgain()
+        {
+            SaveData.Instance.Solo_Normal_GamesTaken = 1;
+            SaveData.Instance.NotifShown_PityModeUnlocked = SaveData.Instance.NotifShown_PityModeLevelIncrease = true;   // told at an earlier start
+            SaveData.Instance.Solo_Pity_GamesTaken = 3;
+            var sequence = Title();
+            TitleButton("Reset Pity").onClick.Invoke();   // shown with Pity
+            Assert.True(Engine.RunUntil(() => TutorialSequence.Instance != sequence && TutorialSequence.Instance != null, 100));   // the title again
+            Assert.Equal(0, SaveData.Instance.Solo_Pity_GamesTaken);
         }
     }
 }
