@@ -173,13 +173,29 @@ namespace Selsarex.Tests
             Assert.True(game.MostRecentCardFlipped.IsOwnedByPlayerNumber(2) || game.MostRecentCardFlipped.IsMutualCard);
         }
 
+        /// <summary>A win by play: the Host's cards burned down to its tower, the player flips a blank and stands; the Host, left with its
+        /// tower alone, flips it; the victory sequence follows by itself.</summary>
         [Fact]
-        public void Victory_TheWinIsSaved_TheKeyOpensTheExit_TheVictoryTitleShows()
+        public void Victory_TheHostFlipsItsTower_TheWinIsSaved_TheKeyOpensTheExit_TheVictoryTitleShows()
         {
             var game = DealtRound();
             int won = SaveData.Instance.Solo_Fair_GamesTaken + SaveData.Instance.Solo_Normal_GamesTaken + SaveData.Instance.Solo_Pity_GamesTaken;
-            Boot.Type("gl_ending victory");
-            Boot.Type("cutscn_play 3");   // Event_PlayerVictory, as the Host's tower card calls it
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            foreach (var locker in game.GetPlayerNumberUtilityShelf(2).Lockers) locker.RemoveStoredUtility();   // the Host plays a card
+            foreach (var card in game.GetFieldCardsWithinDomainOfPlayer(2).Where(c => !c.IsTowerCard && !c.IsOnFire).ToArray())
+            {
+                card.SetAcreEvent(AcreCard.AcreEvents.Null);   // flipped to burn, its effect aside
+                card.Flip();
+            }
+            Engine.Frames(100);
+            var mine = game.GetAvailableFieldCards()[0];
+            mine.SetAcreEvent(AcreCard.AcreEvents.Nothing);
+            Click(mine);
+            var stand = mine.transform.Find("(GenericInteractable) Stand (1)").GetComponent<GenericInteractable>();
+            Assert.True(Engine.RunUntil(() => stand.State == UseState.Ready, 500), RunningCoroutines());
+            Click(stand);
+            Assert.True(RunPressing(() => game.GameSet, 3000), RunningCoroutines());   // the Host flips its tower
+            Assert.True(game.FieldCards[6, 3].IsOnFire);
             var lift = game.GetPlayerNumberUtilityShelf(1).UtilityLiftRef;
             Assert.True(RunPressing(() => lift.IsPresent && lift.ShelfSlot.StoredUtility != null, 5000), RunningCoroutines());
             Assert.Equal(UtilityType.X_Key, lift.ShelfSlot.StoredUtility.UtilityType);   // the key to the exit door
