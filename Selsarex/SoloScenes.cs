@@ -23,11 +23,13 @@ namespace Selsarex
 {
     public static class SoloScenes
     {
-        /// <summary>The input actions of the player's PlayerInput, each handed to NewPlayerController's handler of that name.</summary>
+        /// <summary>The input actions of the player's PlayerInput, each handed to NewPlayerController's handler of that name
+        /// (Move: the arrows, bound in BuildInputActions; CursorJoystick: the gamepad's stick moves the focus between targets).</summary>
         static readonly (string action, InputActionType type, string binding)[] playerActions =
         {
             ("Use", InputActionType.Button, "<Mouse>/leftButton"), ("Cursor", InputActionType.Value, "<Mouse>/position"),
-            ("Move", InputActionType.Value, "<Keyboard>/arrows"), ("Start", InputActionType.Button, "<Keyboard>/escape"),
+            ("Move", InputActionType.Value, null), ("Start", InputActionType.Button, "<Keyboard>/escape"),
+            ("CursorJoystick", InputActionType.Value, "<Gamepad>/leftStick"),
         };
 
         /// <summary>The game's input actions asset (one for the game, as the project's asset is): the player's PlayerInput
@@ -40,6 +42,8 @@ namespace Selsarex
             var map = asset.AddActionMap("Player");
             foreach (var (action, type, binding) in playerActions) map.AddAction(action, type, binding);
             map.FindAction("Use").AddBinding("<Keyboard>/e");
+            map.FindAction("Move").AddCompositeBinding("2DVector").With("Up", "<Keyboard>/upArrow").With("Down", "<Keyboard>/downArrow")
+                .With("Left", "<Keyboard>/leftArrow").With("Right", "<Keyboard>/rightArrow");
             return asset;
         }
 
@@ -105,8 +109,8 @@ namespace Selsarex
                 game.OnPlayerVictory.AddListener(sequence.PlayerVictory_Sequence);
                 game.OnPlayerDefeat = new UnityEvent();
                 game.OnPlayerDefeat.AddListener(sequence.PlayerDefeat_Sequence);
-                game.OnNextTurn = new UnityEvent();   // the scripted events, checked at each turn
-                foreach (UnityAction check in new UnityAction[] { sequence.CheckFireMusicSequence, sequence.CheckSirenMusicSequence, sequence.CheckLowBatterySequence,
+                game.OnNextTurn = new UnityEvent();   // the scripted events, checked at each turn (NextTurn itself checks the fire music)
+                foreach (UnityAction check in new UnityAction[] { sequence.CheckSirenMusicSequence, sequence.CheckLowBatterySequence,
                     sequence.CheckFinalPhaseMusicSequence, sequence.CheckFinalGambitSequence })
                     game.OnNextTurn.AddListener(check);
                 UtilityTargets(sequence, hostShelf, hostGI);
@@ -141,7 +145,7 @@ namespace Selsarex
         /// <summary>What starts the scripted events the turn checks do not: the lost-focus check loop, started again at each turn
         /// (it counts the seconds the window is out of focus during the player's turn); the pity difficulty of the title's menu
         /// under the player's camera ("???" until InitializeTitleScreen shows "Pity" in its place, once a normal game is won): it sets
-        /// the difficulty and the Host's preset, and the game then started opens with the pity intro.</summary>
+        /// the difficulty and the Host's preset, and the game then started opens with the pity intro; with it, the pity level's reset.</summary>
         static void ScriptedEvents(TutorialSequence _sequence, GameLogic _game, AIPlayer _host, NewPlayerController _controller)
         {
             _game.OnNextTurn.AddListener(_sequence.LostFocusUpdateTimeLoop_Start);
@@ -151,6 +155,7 @@ namespace Selsarex
             var pity = Button("Pity", menu);
             pity.gameObject.SetActive(false);
             pity.onClick.AddListener(() => { _game.SetCurrentDifficulty((int)GameLogic.Difficulty.Pity); _host.SetDifficultyPreset((int)GameLogic.Difficulty.Pity); });
+            Button("Reset Pity", pity.gameObject).onClick.AddListener(_sequence.ResetPityMode);   // beside it: the pity level back to 0, the title again
         }
 
         /// <summary>The title screen's canvas and its buttons: start game, multiplayer (at its end the online scenes load:
@@ -343,6 +348,9 @@ namespace Selsarex
                     "Input_" + e.actionName.Substring(e.actionName.IndexOf('/') + 1));
                 e.AddListener(new UnityAction<InputAction.CallbackContext>(handler));
             }
+            var navigation = Child(go, "(Canvas) Navigation").AddComponent<Canvas>();   // the on-screen arrows that turn the view, shown with the player's navigation
+            controller.Set("NavigationUI", navigation).Set("UI_left", NavButton("Nav Left", navigation, controller.UI_NavLeft))
+                .Set("UI_right", NavButton("Nav Right", navigation, controller.UI_NavRight));
             var exit = Child(go, "(Canvas) Restart Game").AddComponent<ExitGameController>();
             var volume = go.AddComponent<UnityEngine.Rendering.Volume>();   // the post-processing the endings darken
             volume.profile.Add<UnityEngine.Rendering.Universal.Vignette>();
@@ -354,6 +362,16 @@ namespace Selsarex
                 .Set("utilityLiftCamera", Station("Utility Lift Camera", new Vector3(-5, 4, -4), new Vector3(-6, 0, -2.5f)))
                 .Set("exitCamera", _exitStation);
             return controller;
+        }
+
+        /// <summary>An on-screen arrow of the navigation: its text (set by the view it leads to) and the deselection it is reset with.</summary>
+        static Button NavButton(string _name, Canvas _navigation, UnityAction _onClick)
+        {
+            var button = Button(_name, _navigation.gameObject);
+            button.gameObject.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+            Child(button.gameObject, "Text").AddComponent<Text>();
+            button.onClick.AddListener(_onClick);
+            return button;
         }
 
         /// <summary>A station the player's camera moves to: a disabled camera placed and aimed.</summary>
@@ -448,7 +466,7 @@ namespace Selsarex
             (UtilityType.X_Key, "keyUnlock_insertLoopIterations", "25"), (UtilityType.X_Key, "keyUnlock_insertDeltatimeFactor", "5"),
             (UtilityType.X_Key, "keyUnlock_turnLoopIterations", "25"), (UtilityType.X_Key, "keyUnlock_turnDeltatimeFactor", "5"),
             (UtilityType.Water, "buriedLocalPosition", "(0, 0, 0)"), (UtilityType.Water, "buriedRotation", "(0, 0, 0)"),
-            (UtilityType.Hatchet, "validDesc_2", "HOST"), (UtilityType.Hatchet, "altDesc_2", "HOST\nStrike."),   // the hatchet used on the Host
+            (UtilityType.Hatchet, "validDesc_2", "HatchetOnHost"), (UtilityType.Hatchet, "altDesc_2", "HOST\nStrike."),   // the hatchet used on the Host (whose text the sequence sets while it is held)
         };
 
         /// <summary>A clickable thing of the scene: a GenericInteractable with its text and a collider, its OnUse handing on to _onUse.</summary>

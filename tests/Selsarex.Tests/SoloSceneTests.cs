@@ -60,12 +60,34 @@ namespace Selsarex.Tests
         {
             Assert.True(Engine.RunUntil(() => NewPlayerController.Instance.InputAllowed, 500), "no input");
             NewPlayerController.Instance.SetCursorToWorldPoint(_target.transform.position);
+            PressUse();
+        }
+
+        /// <summary>The player presses Use (E) and lets go.</summary>
+        static void PressUse()
+        {
             InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.E], 0f);
             Engine.Frame();
             InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.E], 1f);
             Engine.Frame();
             InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.E], 0f);
             Engine.Frame();
+        }
+
+        /// <summary>Once the player has input and the on-screen arrows show, the player presses the arrow key (Move) until the camera
+        /// heads for _station, then lets it get there.</summary>
+        static void Turn(Key _arrow, string _station)
+        {
+            for (int i = 0; i < 3 && NewPlayerController.Instance.CurrentRefCamera?.name != _station; i++)
+            {
+                Assert.True(Engine.RunUntil(() => NewPlayerController.Instance.InputAllowed && TitleButton("Nav Right").gameObject.activeInHierarchy, 500), "no navigation");
+                InputSystem.QueueDeltaStateEvent(Keyboard.current[_arrow], 1f);
+                Engine.Frame();
+                InputSystem.QueueDeltaStateEvent(Keyboard.current[_arrow], 0f);
+                Engine.Frame();
+            }
+            Assert.Equal(_station, NewPlayerController.Instance.CurrentRefCamera.name);
+            Engine.Frames(GameLogic.Instance.CameraLookAwaitTicks);
         }
 
         /// <summary>From the title: starts the game, takes the deck the lift brings and throws it in the bin (the tutorial's short way), the Host deals.</summary>
@@ -147,24 +169,41 @@ namespace Selsarex.Tests
             Assert.True(Engine.RunUntil(() => stand.State == UseState.Ready, 500), RunningCoroutines());   // a blank: double down or stand?
             Click(stand);
             Assert.True(Engine.RunUntil(() => game.CurrentTurnPlayerNumber == 2, 1000), RunningCoroutines());
+            Assert.True(Engine.RunUntil(() => MusicManager.Instance.MusicAudioSource.isPlaying, 100), RunningCoroutines());   // the game's music starts with the turn,
+            Assert.Equal(0, MusicManager.Instance.GetQueueLength());   // queued once
             Assert.True(Engine.RunUntil(() => game.MostRecentCardFlipped != card, 3000), RunningCoroutines());
             Assert.True(game.MostRecentCardFlipped.IsOwnedByPlayerNumber(2) || game.MostRecentCardFlipped.IsMutualCard);
         }
 
+        /// <summary>A win by play: the Host's cards burned down to its tower, the player flips a blank and stands; the Host, left with its
+        /// tower alone, flips it; the victory sequence follows by itself.</summary>
         [Fact]
-        public void Victory_TheWinIsSaved_TheKeyOpensTheExit_TheVictoryTitleShows()
+        public void Victory_TheHostFlipsItsTower_TheWinIsSaved_TheKeyOpensTheExit_TheVictoryTitleShows()
         {
             var game = DealtRound();
             int won = SaveData.Instance.Solo_Fair_GamesTaken + SaveData.Instance.Solo_Normal_GamesTaken + SaveData.Instance.Solo_Pity_GamesTaken;
-            Boot.Type("gl_ending victory");
-            Boot.Type("cutscn_play 3");   // Event_PlayerVictory, as the Host's tower card calls it
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            foreach (var locker in game.GetPlayerNumberUtilityShelf(2).Lockers) locker.RemoveStoredUtility();   // the Host plays a card
+            foreach (var card in game.GetFieldCardsWithinDomainOfPlayer(2).Where(c => !c.IsTowerCard && !c.IsOnFire).ToArray())
+            {
+                card.SetAcreEvent(AcreCard.AcreEvents.Null);   // flipped to burn, its effect aside
+                card.Flip();
+            }
+            Engine.Frames(100);
+            var mine = game.GetAvailableFieldCards()[0];
+            mine.SetAcreEvent(AcreCard.AcreEvents.Nothing);
+            Click(mine);
+            var stand = mine.transform.Find("(GenericInteractable) Stand (1)").GetComponent<GenericInteractable>();
+            Assert.True(Engine.RunUntil(() => stand.State == UseState.Ready, 500), RunningCoroutines());
+            Click(stand);
+            Assert.True(RunPressing(() => game.GameSet, 3000), RunningCoroutines());   // the Host flips its tower
+            Assert.True(game.FieldCards[6, 3].IsOnFire);
             var lift = game.GetPlayerNumberUtilityShelf(1).UtilityLiftRef;
             Assert.True(RunPressing(() => lift.IsPresent && lift.ShelfSlot.StoredUtility != null, 5000), RunningCoroutines());
             Assert.Equal(UtilityType.X_Key, lift.ShelfSlot.StoredUtility.UtilityType);   // the key to the exit door
             Click(lift.ShelfSlot.StoredUtility);
             Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.X_Key, 500), RunningCoroutines());
-            NewPlayerController.Instance.LookAtExit();
-            Engine.Frames(game.CameraLookAwaitTicks);
+            Turn(Key.RightArrow, "Exit Camera");
             Click(GameObject.Find("Exit Door").transform);
             Assert.True(Engine.RunUntil(() => GameLogic.Instance != game && GameLogic.Instance != null, 5000), RunningCoroutines());   // scene 0 again
             Assert.True(RunPressing(() => GameObject.Find("Title Screen Victory Set Piece(Clone)")?.activeInHierarchy == true && TitleButton("Start Game").gameObject.activeInHierarchy, 20000), RunningCoroutines());   // the victory title
@@ -203,13 +242,45 @@ namespace Selsarex.Tests
         {
             var game = DealtRound();
             Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
-            NewPlayerController.Instance.LookAtExit();
-            Engine.Frames(game.CameraLookAwaitTicks);
+            Turn(Key.RightArrow, "Exit Camera");
             var handle = GameObject.Find("Exit Door").transform.Find("Handle");
             Click(handle.parent);
             Assert.True(Engine.RunUntil(() => Vector3.Distance(NewPlayerController.Instance.transform.position, handle.position + new Vector3(0, 0.5f, 2)) < 0.1f, 200));
             Assert.False(NewPlayerController.Instance.InputAllowed);
             Assert.True(Engine.RunUntil(() => NewPlayerController.Instance.InputAllowed, 500));   // the gag over, back at the exit
+        }
+
+        [Fact]
+        public void Player_TurnsTheViewByTheOnScreenArrows()
+        {
+            var game = DealtRound();
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            foreach (var (arrow, station) in new[] { ("Nav Left", "Utility Shelf Camera"), ("Nav Right", "Field Camera"), ("Nav Right", "Exit Camera") })
+            {
+                Assert.True(Engine.RunUntil(() => TitleButton(arrow).gameObject.activeInHierarchy, 100), "no navigation");   // shown again after the turn
+                TitleButton(arrow).onClick.Invoke();
+                Assert.Equal(station, NewPlayerController.Instance.CurrentRefCamera.name);
+            }
+            Engine.Frames(game.CameraLookAwaitTicks);
+            Assert.True(Vector3.Distance(NewPlayerController.Instance.transform.position, GameObject.Find("Exit Camera").transform.position) < 0.1f);
+        }
+
+        [Fact]
+        public void Player_AimsAtACardWithTheGamepadStick_ThenUsesIt()
+        {
+            var game = DealtRound();
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
+            var card = game.GetAvailableFieldCards()[0];
+            card.SetAcreEvent(AcreCard.AcreEvents.Nothing);
+            NewPlayerController.Instance.SetCursorToWorldPoint(card.transform.position + new Vector3(-0.3f, 0, 0));   // just left of the card
+            var gamepad = InputSystem.AddDevice<Gamepad>();
+            InputSystem.QueueDeltaStateEvent(gamepad.leftStick, new Vector2(1, 0));
+            Engine.Frame();
+            InputSystem.QueueDeltaStateEvent(gamepad.leftStick, Vector2.zero);
+            Engine.Frames(2);
+            Assert.Same(card.gameObject, GamepadNav.currentFocus?.gameObject);   // the focus, and the cursor with it, on the card
+            PressUse();
+            Assert.True(Engine.RunUntil(() => game.MostRecentCardFlipped == card, 500), RunningCoroutines());
         }
 
         [Fact]
@@ -220,10 +291,10 @@ namespace Selsarex.Tests
             Boot.Type("hold hatchet");
             Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.Hatchet, 200));
             var locker = game.GetPlayerNumberUtilityShelf(1).Lockers[0, 0];
-            NewPlayerController.Instance.LookAtUtilityShelf();
-            Engine.Frames(game.CameraLookAwaitTicks);
+            Turn(Key.LeftArrow, "Utility Shelf Camera");
             Click(locker);
             Assert.True(Engine.RunUntil(() => locker.StoredUtility?.UtilityType == UtilityType.Hatchet && Utility.HeldUtility == null, 500), RunningCoroutines());
+            Assert.True(Engine.RunUntil(() => locker.State == UseState.Ready, 100));   // its door shut
             Click(locker);
             Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.Hatchet && locker.StoredUtility == null, 500), RunningCoroutines());
         }
@@ -334,8 +405,7 @@ namespace Selsarex.Tests
             Assert.True(card.IsOnFire && !card.IsTowerCard);
             Boot.Type("hold x_beartrap");
             Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.X_BearTrap, 200));
-            NewPlayerController.Instance.LookAtField();   // from wherever the Host's turn left the camera
-            Engine.Frames(game.CameraLookAwaitTicks);
+            Turn(Key.RightArrow, "Field Camera");   // from wherever the Host's turn left the camera
             Click(card);
             Assert.True(Engine.RunUntil(() => card.IsPeering, 300), RunningCoroutines());
             Assert.True(Engine.RunUntil(() => !card.IsPeering && Utility.HeldUtility == null && NewPlayerController.Instance.InputAllowed, 1000), RunningCoroutines());
@@ -356,27 +426,38 @@ namespace Selsarex.Tests
             Assert.Equal(game.CurrentDifficulty != GameLogic.Difficulty.Normal, SaveData.Instance.Solo_AcceptedFinalDeal);   // read back from the file
         }
 
+        /// <summary>After a turn of the Host's that used its spyglass (its peek), the player uses the spyglass on the Host (its warning),
+        /// then, the spyglass thrown away, the hatchet: the Host's interactable shows while the player holds either, with its text.</summary>
         [Fact]
-        public void Player_UsesTheSpyglassOnTheHost_InANewRoundTheHatchet()
+        public void Player_UsesTheSpyglassThenTheHatchetOnTheHost_AfterTheHostsSpyglass()
         {
             var game = DealtRound();
             Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
-            var host = GameObject.Find("(GenericInteractable) Attack The Host");
+            Boot.Type("give 1 crowbar");   // the Host peeks at any hidden card
+            Boot.Type("give 2 spyglass");
+            var locker = game.GetPlayerNumberUtilityShelf(2).Lockers[0, 0];
+            NewPlayerController.Instance.SetCursorToWorldPoint(new Vector3(6, 0, 3));   // off the table: the presses only answer the Host
+            game.NextTurn();   // the player passes: the Host peeks with its spyglass, then flips
+            Assert.True(Engine.RunUntil(() => locker.StoredUtility == null, 1000), RunningCoroutines());
+            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed && !game.OngoingDelivery && !game.IsUtilityLiftPresent, 5000), RunningCoroutines());
+
+            var host = GameObject.Find("(GenericInteractable) Attack The Host").GetComponent<GenericInteractable>();
             Boot.Type("hold spyglass");
-            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.Spyglass, 200));
-            Click(host.transform);
-            Assert.True(Engine.RunUntil(() => TutorialSequence.Instance.AnyOngoingSequence && !host.activeSelf, 300), RunningCoroutines());   // the Host's warning
+            Assert.True(Engine.RunUntil(() => host.Desc == "InspectText.Utility.SpyglassOnHost", 50));
+            Click(host);
+            Assert.True(Engine.RunUntil(() => TutorialSequence.Instance.AnyOngoingSequence && !host.gameObject.activeSelf, 300), RunningCoroutines());   // the Host's warning
             Assert.True(RunPressing(() => !TutorialSequence.Instance.AnyOngoingSequence && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
             Assert.Contains("EventFlag_SpyglassOnHost: <color=#569CD6>True", Boot.Type("cutscn_flags"));
 
-            game = DealtRound();   // the Host's interactable stays hidden for the round
-            Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
-            host = GameObject.Find("(GenericInteractable) Attack The Host");
+            Turn(Key.LeftArrow, "Utility Shelf Camera");
+            Click(Object.FindObjectsOfType<GenericInteractable>().First(g => g.Desc == "DISCARD UTILITY"));   // the spyglass thrown away
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility == null && host.gameObject.activeSelf, 300), RunningCoroutines());
+            Turn(Key.RightArrow, "Field Camera");
             Boot.Type("hold hatchet");
-            Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.Hatchet, 200));
+            Assert.True(Engine.RunUntil(() => host.Desc == "InspectText.Utility.HatchetOnHost", 50));   // "Use the hatchet on the Host?"
             var hatchet = Utility.HeldUtility;
-            Click(host.transform);
-            Assert.True(Engine.RunUntil(() => !host.activeSelf && !NewPlayerController.Instance.InputAllowed, 300), RunningCoroutines());   // thrown at the Host
+            Click(host);
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility == null && !NewPlayerController.Instance.InputAllowed, 300), RunningCoroutines());   // thrown at the Host
             Assert.True(RunPressing(() => hatchet == null && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());   // the Host's lines, the hatchet burnt away
             Assert.Contains("EventFlag_HatchetOnHost: <color=#569CD6>True", Boot.Type("cutscn_flags"));
         }
@@ -407,8 +488,7 @@ namespace Selsarex.Tests
             Assert.True(RunPressing(() => lift.ShelfSlot.StoredUtility != null && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());
             Click(lift.ShelfSlot.StoredUtility);
             Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.X_Deck, 300), RunningCoroutines());
-            NewPlayerController.Instance.LookAtField();
-            Engine.Frames(GameLogic.Instance.CameraLookAwaitTicks);
+            Turn(Key.RightArrow, "Field Camera");
             Click(GameObject.Find("Table Trigger").transform);   // the deck put on the table
             var deck = GameObject.Find("Table Deck");
             Assert.True(deck != null && Utility.HeldUtility == null);
@@ -521,21 +601,37 @@ namespace Selsarex.Tests
             Assert.Equal(1, game.CurrentTurnPlayerNumber);
         }
 
-        /// <summary>Once a normal game is won the title offers the pity difficulty; chosen, the game starts with the Host's pity intro
-        /// (no shop without credits), its deal, and the game opens.</summary>
+        /// <summary>Once a normal game is won the title offers the pity difficulty; chosen, the game starts with the Host's pity intro,
+        /// its shop (the player holds credits) left with Done, its deal, and the game opens.</summary>
         [Fact]
         public void ScriptedEvent_PityIntro_ThePityDifficultyChosenAtTheTitle_TheHostSpeaks_ThenTheGameOpens()
         {
             TutorialSequence.s_EventFlag_PityIntroDialogue = false;   // as a new process has it
             SaveData.Instance.Solo_Normal_GamesTaken = 1;
             SaveData.Instance.NotifShown_PityModeUnlocked = true;   // told at an earlier start
+            SaveData.Instance.UtilityCredits = 28;
             Title();
             Assert.False(TitleButton("??? (1)").gameObject.activeInHierarchy);
             TitleButton("Pity").onClick.Invoke();
             TitleButton("Start Game").onClick.Invoke();
+            var done = Object.FindObjectsOfType<GenericInteractable>(true).First(g => g.name == "Shop Done");
+            Assert.True(RunPressing(() => done.gameObject.activeInHierarchy && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());   // the shop opens
+            Click(done);
             var opened = Object.FindObjectsOfType<TMPro.TextMeshPro>(true).Where(t => t.text == "-OPEN THE GAME-");
             Assert.True(RunPressing(() => TutorialSequence.s_EventFlag_PityIntroDialogue && opened.Any() && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());
             Assert.Equal((GameLogic.Difficulty.Pity, 49), (GameLogic.Instance.CurrentDifficulty, GameLogic.Instance.FieldCards.Length));
+        }
+
+        [Fact]
+        public void TitleScreen_ResetPity_ThePityLevelStartsAgain()
+        {
+            SaveData.Instance.Solo_Normal_GamesTaken = 1;
+            SaveData.Instance.NotifShown_PityModeUnlocked = SaveData.Instance.NotifShown_PityModeLevelIncrease = true;   // told at an earlier start
+            SaveData.Instance.Solo_Pity_GamesTaken = 3;
+            var sequence = Title();
+            TitleButton("Reset Pity").onClick.Invoke();   // shown with Pity
+            Assert.True(Engine.RunUntil(() => TutorialSequence.Instance != sequence && TutorialSequence.Instance != null, 100));   // the title again
+            Assert.Equal(0, SaveData.Instance.Solo_Pity_GamesTaken);
         }
     }
 }
