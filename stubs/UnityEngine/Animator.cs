@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         public float length { get; set; } = 1f;
         public float frameRate { get; set; } = 60f;
-        public bool isLooping { get; set; }
     }
 
     public class RuntimeAnimatorController : Object
@@ -23,17 +22,12 @@ namespace UnityEngine
         internal string stateName;
         public float normalizedTime { get; internal set; }
         public float length { get; internal set; }
-        public float speed { get; internal set; }
-        public bool loop { get; internal set; }
-        public int shortNameHash => Animator.StringToHash(stateName ?? string.Empty);
-        public int fullPathHash => Animator.StringToHash("Base Layer." + (stateName ?? string.Empty));
         public bool IsName(string name) => name == stateName || name == "Base Layer." + stateName;
     }
 
     public struct AnimatorClipInfo
     {
         public AnimationClip clip { get; internal set; }
-        public float weight { get; internal set; }
     }
 
     public class Animator : Behaviour
@@ -73,8 +67,6 @@ namespace UnityEngine
 
         AnimationClip CurrentClip => runtimeAnimatorController?.animationClips.FirstOrDefault(c => c != null && c.name == current);
 
-        public void Play(string stateName) => Play(stateName, -1, 0f);
-        public void Play(string stateName, int layer) => Play(stateName, layer, 0f);
         public void Play(string stateName, int layer, float normalizedTime)
         {
             pending = stateName;
@@ -92,8 +84,6 @@ namespace UnityEngine
                 stateName = stateName,
                 length = length,
                 normalizedTime = length > 0f ? stateTime / length : 1f,
-                speed = speed,
-                loop = clip != null && clip.isLooping,
             };
         }
 
@@ -101,17 +91,7 @@ namespace UnityEngine
         {
             _ = stateName;
             var clip = CurrentClip;
-            return clip == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = clip, weight = 1f } };
-        }
-
-        public static int StringToHash(string name)
-        {
-            unchecked
-            {
-                int hash = 23;
-                foreach (char c in name) hash = hash * 31 + c;
-                return hash;
-            }
+            return clip == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = clip } };
         }
 
     }

@@ -23,10 +23,6 @@ namespace UnityEngine
 
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
-        public static event LogCallback logMessageReceivedThreaded;
-        public static event Action quitting;
-        public static event Func<bool> wantsToQuit;
-        public static event Action<bool> focusChanged;
 
         public static bool isPlaying => true;
         public static bool isEditor => false;
@@ -90,25 +86,21 @@ namespace UnityEngine
         internal static void RaiseLog(string text, string stack, LogType type)
         {
             logMessageReceived?.Invoke(text, stack, type);
-            logMessageReceivedThreaded?.Invoke(text, stack, type);
         }
 
-        /// <summary>The player's window gains or loses focus: isFocused changes, the running MonoBehaviours get OnApplicationFocus, then focusChanged fires.</summary>
+        /// <summary>The player's window gains or loses focus: isFocused changes, the running MonoBehaviours get OnApplicationFocus.</summary>
         internal static void SetFocus(bool focused)
         {
             if (isFocused == focused) return;
             isFocused = focused;
             foreach (var mb in Engine.Running()) Engine.Message(mb, "OnApplicationFocus", focused);
-            focusChanged?.Invoke(focused);
         }
 
         public static void Quit() => Quit(0);
         public static void Quit(int exitCode)
         {
             if (Engine.QuitRequested) return;
-            if (wantsToQuit != null) foreach (Func<bool> f in wantsToQuit.GetInvocationList()) if (!f()) return;
             foreach (var mb in Object.FindObjectsOfType<MonoBehaviour>(true)) Engine.Message(mb, "OnApplicationQuit", null);
-            quitting?.Invoke();
             Engine.QuitRequested = true;
             Environment.ExitCode = exitCode;
             PlayerPrefs.Save();

@@ -227,7 +227,6 @@ namespace UnityEngine.StandIn
             }
             finally { BuildingPrefab = was; }
         }
-        internal static bool IsPrefabAsset(GameObject go) => go.isPrefabAsset;
 
         internal static void ComponentAdded(Component c)
         {
@@ -392,10 +391,8 @@ namespace UnityEngine.StandIn
         }
 
         internal static void AddInvoke(MonoBehaviour mb, string method, float time, float rate) => invokes.Add((mb, method, Time.timeD + time, rate));
-        internal static void CancelInvoke(MonoBehaviour mb, string method) => invokes.RemoveAll(i => i.mb == (object)mb && (method == null || i.method == method));
         /// <summary>Work for the main thread's loop (as posted to Unity's synchronization context): it runs in a later Update phase.</summary>
         internal static void Post(Action work) => syncContext.Post(_ => work(), null);
-        internal static bool IsInvoking(MonoBehaviour mb, string method) => invokes.Any(i => i.mb == (object)mb && (method == null || i.method == method));
         static void RunInvokes()
         {
             foreach (var inv in invokes.Where(i => i.time <= Time.timeD).ToList())

@@ -12,12 +12,7 @@ namespace UnityEngine
         public TextAnchor alignment { get; set; }
         public int fontSize { get; set; }
     }
-    public class GUIContent
-    {
-        public string text { get; set; } = "";
-        public GUIContent() { }
-        public GUIContent(string text) => this.text = text;
-    }
+    public class GUIContent { }
     public static class GUI { public static void Label(Rect position, string text, GUIStyle style) { } public static void Label(Rect position, string text) { } }
     public static class GUILayout { public static void Label(string text) { } }
     public static class GUIUtility { public static string systemCopyBuffer { get; set; } = ""; }

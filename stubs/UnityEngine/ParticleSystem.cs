@@ -34,8 +34,6 @@ namespace UnityEngine
             public Color colorMin, colorMax;
             public MinMaxGradient(Color color) { colorMin = colorMax = color; }
             public MinMaxGradient(Color min, Color max) { colorMin = min; colorMax = max; }
-            public Color color { get => colorMax; set => colorMin = colorMax = value; }
-            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
         }
 
         public struct MinMaxCurve
@@ -43,7 +41,6 @@ namespace UnityEngine
             public float constantMin, constantMax;
             public MinMaxCurve(float constant) { constantMin = constantMax = constant; }
             public MinMaxCurve(float min, float max) { constantMin = min; constantMax = max; }
-            public float constant { get => constantMax; set => constantMin = constantMax = value; }
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
 
@@ -52,7 +49,6 @@ namespace UnityEngine
             public float time;
             public MinMaxCurve count;
             public int cycleCount;
-            public float repeatInterval;
             public float probability;
         }
 
@@ -68,7 +64,6 @@ namespace UnityEngine
         {
             readonly ParticleSystem system;
             internal EmissionModule(ParticleSystem system) => this.system = system;
-            public int burstCount => system.bursts.Length;
             public void SetBursts(Burst[] bursts) => system.bursts = (Burst[])bursts.Clone();
         }
 

@@ -16,8 +16,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(int buildIndex, string name, int handle) { this.buildIndex = buildIndex; this.name = name; handleValue = handle; }
         public int buildIndex { get; }
         public string name { get; }
-        public int handle => handleValue;
-        public bool isLoaded => IsValid();
         public bool IsValid() => handleValue != 0;
         public GameObject[] GetRootGameObjects() { var self = this; return Engine.LiveGameObjects().Where(g => g.transform.parent == null && g.scene == self).ToArray(); }
         public bool Equals(Scene other) => handleValue == other.handleValue;
@@ -34,19 +32,13 @@ namespace UnityEngine.SceneManagement
         static Scene active;
         static int nextHandle = 1;
 
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
-        public static event Action<Scene, Scene> activeSceneChanged;
-
         /// <summary>Stand-in only: registers the builder of the next scene in build order.</summary>
         public static void RegisterScene(string name, Action build) => builders.Add((name, build));
         internal static void ResetScenes() { pending.Clear(); active = default; }
 
         public static int sceneCountInBuildSettings => builders.Count;
         internal static string ScenePath(int index) => index >= 0 && index < builders.Count ? builders[index].name + ".unity" : "";
-        public static int sceneCount => active.IsValid() ? 1 : 0;
         public static Scene GetActiveScene() => active;
-        public static Scene GetSceneByBuildIndex(int index) => active.buildIndex == index ? active : default;
         public static void MoveGameObjectToScene(GameObject go, Scene scene) => go.scene = scene;
 
         static int IndexOf(string name)
@@ -57,7 +49,6 @@ namespace UnityEngine.SceneManagement
         }
         public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
         public static void LoadScene(string sceneName) => LoadScene(IndexOf(sceneName), LoadSceneMode.Single);
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => LoadScene(IndexOf(sceneName), mode);
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
         {
             if (Time.frameCount == 0 || !active.IsValid()) Load(sceneBuildIndex, mode);
@@ -65,7 +56,6 @@ namespace UnityEngine.SceneManagement
         }
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(IndexOf(sceneName), LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => LoadSceneAsync(IndexOf(sceneName), mode);
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode)
         {
             var op = new AsyncOperation { progress = 0.9f };
@@ -87,18 +77,12 @@ namespace UnityEngine.SceneManagement
         static void Load(int index, LoadSceneMode mode)
         {
             if (index < 0 || index >= builders.Count) throw new ArgumentException($"Scene with build index {index} couldn't be loaded because it has not been added to the build settings.");
-            var old = active;
             if (mode == LoadSceneMode.Single)
-            {
                 foreach (var go in Engine.LiveGameObjects().Where(g => g.transform.parent == null && g.scene != Engine.DontDestroyScene).ToList())
                     Engine.DestroyNow(go);
-                if (old.IsValid()) sceneUnloaded?.Invoke(old);
-            }
             active = new Scene(index, builders[index].name, nextHandle++);
             Time.LevelLoaded();
             using (Engine.DeferAwake()) builders[index].build?.Invoke();
-            sceneLoaded?.Invoke(active, mode);
-            activeSceneChanged?.Invoke(old, active);
         }
     }
 

@@ -1,4 +1,4 @@
-// Stand-ins for the Vector3.SmoothDamp overloads that take the frame's time (Unity is not available here):
+// Stand-in for the Vector3.SmoothDamp overload that takes the frame's time (Unity is not available here):
 // maxSpeed defaults to infinity and deltaTime to Time.deltaTime, as in Unity.
 namespace UnityEngine
 {
@@ -6,8 +6,6 @@ namespace UnityEngine
     {
         public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime) =>
             SmoothDamp(current, target, ref currentVelocity, smoothTime, Mathf.Infinity, Time.deltaTime);
-        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed) =>
-            SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
     }
 
 }

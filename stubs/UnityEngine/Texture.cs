@@ -4,14 +4,10 @@ namespace UnityEngine
     public class Texture : Object { public int width { get; set; } public int height { get; set; } }
     public class RenderTexture : Texture
     {
-        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
-        public int depth { get; set; }
+        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
         public int antiAliasing { get; set; } = 1;
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Repeat;
-        public bool IsCreated() => created;
-        public bool Create() => created = true;
-        public void Release() => created = false;
-        bool created;
+        public void Release() { }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's Texture2D and Sprite (Unity is not available here): a texture holds its size,
-// filter settings and raw pixel bytes; a sprite names the texture part it shows. Nothing is drawn.
+// filter settings and raw pixel bytes; a sprite is named after its texture. Nothing is drawn.
 namespace UnityEngine
 {
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
@@ -15,24 +15,16 @@ namespace UnityEngine
         {
             this.width = width;
             this.height = height;
-            format = textureFormat;
         }
 
-        public TextureFormat format { get; }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Repeat;
 
         public void LoadRawTextureData(byte[] data) => rawData = data == null ? new byte[0] : (byte[])data.Clone();
-        public byte[] GetRawTextureData() => (byte[])rawData.Clone();
         public void Apply() { }
     }
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture != null ? texture.name : "Sprite" };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { name = texture != null ? texture.name : "Sprite" };
     }
 }

@@ -10,19 +10,14 @@ namespace UnityEngine
 
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static int frameCount { get; private set; }
         public static float time => inFixedTimeStep ? (float)fixedTimeD : (float)timeD;
         public static float deltaTime => inFixedTimeStep ? fixedDeltaTime : frameDelta * timeScale;
         public static float unscaledDeltaTime => frameDelta;
-        public static float smoothDeltaTime => deltaTime;
         public static float unscaledTime => (float)unscaledTimeD;
         public static float fixedTime => (float)fixedTimeD;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
         public static float timeSinceLevelLoad => (float)(timeD - levelLoadTimeD);
         public static float realtimeSinceStartup => (float)unscaledTimeD;
-        public static double realtimeSinceStartupAsDouble => unscaledTimeD;
-        public static double timeAsDouble => timeD;
 
         internal static void Advance(float step)
         {

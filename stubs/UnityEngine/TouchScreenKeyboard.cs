@@ -5,9 +5,7 @@ namespace UnityEngine
     public class TouchScreenKeyboard
     {
         public static bool isSupported => false;
-        public string text { get; set; } = "";
-        public bool active { get; set; }
 
-        public static TouchScreenKeyboard Open(string text) => new TouchScreenKeyboard { text = text ?? "" };
+        public static TouchScreenKeyboard Open(string text) => new TouchScreenKeyboard();
     }
 }

@@ -9,10 +9,6 @@ namespace UnityEngine
         public int start;
         public int length;
 
-        public RangeInt(int start, int length) { this.start = start; this.length = length; }
-
-        public int end => start + length;
-
         public bool Equals(RangeInt other) => start == other.start && length == other.length;
         public override bool Equals(object other) => other is RangeInt r && Equals(r);
         public override int GetHashCode() => start.GetHashCode() ^ (length.GetHashCode() << 2);

@@ -11,14 +11,12 @@ namespace UnityEngine.Rendering
     public class VolumeParameter<T>
     {
         public T value;
-        public bool overrideState;
         public VolumeParameter(T value) => this.value = value;
     }
 
     public class ClampedFloatParameter : VolumeParameter<float>
     {
-        public float min, max;
-        public ClampedFloatParameter(float value, float min, float max) : base(value) { this.min = min; this.max = max; }
+        public ClampedFloatParameter(float value, float min, float max) : base(value) { }
     }
 
     public class VolumeComponent : ScriptableObject
@@ -47,7 +45,6 @@ namespace UnityEngine.Rendering
     public class Volume : Behaviour
     {
         public VolumeProfile profile { get; set; } = ScriptableObject.CreateInstance<VolumeProfile>();
-        public float weight { get; set; } = 1f;
     }
 }
 
@@ -56,7 +53,6 @@ namespace UnityEngine.Rendering.Universal
     public sealed class Vignette : VolumeComponent
     {
         public ClampedFloatParameter intensity = new ClampedFloatParameter(0f, 0f, 1f);
-        public ClampedFloatParameter smoothness = new ClampedFloatParameter(0.2f, 0.01f, 1f);
     }
 
     /// <summary>Stand-in for URP's decal projector: it holds the decal material it would project.</summary>
