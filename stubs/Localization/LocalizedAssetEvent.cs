@@ -14,17 +14,8 @@ namespace UnityEngine.Localization.Components
         [SerializeField] TEvent m_UpdateAsset = new TEvent();
         bool registered;
 
-        public TReference AssetReference
-        {
-            get => m_LocalizedAsset;
-            set
-            {
-                ClearChangeHandler();
-                m_LocalizedAsset = value;
-                if (isActiveAndEnabled) RegisterChangeHandler();
-            }
-        }
-        public TEvent OnUpdateAsset { get => m_UpdateAsset; set => m_UpdateAsset = value; }
+        public TReference AssetReference => m_LocalizedAsset;
+        public TEvent OnUpdateAsset => m_UpdateAsset;
 
         protected virtual void OnEnable() => RegisterChangeHandler();
         protected virtual void OnDisable() => ClearChangeHandler();

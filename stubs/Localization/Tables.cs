@@ -18,7 +18,6 @@ namespace UnityEngine.Localization.Tables
         public Type ReferenceType { get; private set; }
         public string Key { get; private set; }
         public long KeyId { get; private set; }
-        public static implicit operator TableEntryReference(string key) => new TableEntryReference { Key = key, ReferenceType = string.IsNullOrEmpty(key) ? Type.Empty : Type.Name };
         public static implicit operator TableEntryReference(long keyId) => new TableEntryReference { KeyId = keyId, ReferenceType = keyId == 0 ? Type.Empty : Type.Id };
         public override string ToString() => ReferenceType == Type.Id ? $"TableEntryReference({KeyId})" : $"TableEntryReference({Key})";
     }

@@ -1,5 +1,5 @@
 // Stand-in for Unity Netcode for GameObjects' NetworkManager (the package is not served here): this
-// process is the host (server and local client 0) or a lone server; no transport reaches another
+// process is the host (server and local client 0); no transport reaches another
 // machine, so a client started here finds no server and stops. Connection approval runs the project's
 // callback for the host's own connection, as Netcode does (the host cannot be declined). A client of another
 // process reaches this server as a RemoteClient (RemoteClient.cs): its connection request goes through the same
@@ -38,7 +38,6 @@ namespace Unity.Netcode
         public event Action<ulong> OnClientConnectedCallback;
         public event Action<ulong> OnClientDisconnectCallback;
         public event Action OnServerStarted;
-        public event Action OnClientStarted;
         /// <summary>Raised when the server stops; the argument tells whether it was also the host.</summary>
         public event Action<bool> OnServerStopped;
         /// <summary>Raised when the local client stops; the argument tells whether it was the host.</summary>
@@ -76,19 +75,7 @@ namespace Unity.Netcode
             IsConnectedClient = true;
             AddClient(ServerClientId);
             SpawnSceneObjects();
-            OnClientStarted?.Invoke();
             OnClientConnectedCallback?.Invoke(ServerClientId);
-            return true;
-        }
-
-        public bool StartServer()
-        {
-            if (IsListening) { Debug.LogWarning("Cannot start Server while an instance is already running"); return false; }
-            IsServer = IsListening = true;
-            LocalClientId = ServerClientId;
-            DisconnectReason = string.Empty;
-            OnServerStarted?.Invoke();
-            SpawnSceneObjects();
             return true;
         }
 
@@ -99,7 +86,6 @@ namespace Unity.Netcode
             if (IsListening) { Debug.LogWarning("Cannot start Client while an instance is already running"); return false; }
             IsClient = IsListening = true;
             DisconnectReason = string.Empty;
-            OnClientStarted?.Invoke();
             StartCoroutine(FailConnection());
             return true;
         }
@@ -143,7 +129,7 @@ namespace Unity.Netcode
         void AddClient(ulong clientId)
         {
             connectedClientsIds.Add(clientId);
-            connectedClients[clientId] = new NetworkClient { ClientId = clientId };
+            connectedClients[clientId] = new NetworkClient();
         }
 
         #region Clients of other processes
@@ -186,9 +172,7 @@ namespace Unity.Netcode
         {
             public bool Approved;
             public bool CreatePlayerObject;
-            public uint? PlayerPrefabHash;
             public Vector3? Position;
-            public Quaternion? Rotation;
             public bool Pending;
             public string Reason;
         }
@@ -202,10 +186,7 @@ namespace Unity.Netcode
         public NetworkTransport NetworkTransport;
     }
 
-    public class NetworkClient
-    {
-        public ulong ClientId;
-    }
+    public class NetworkClient { }
 
     public class NotServerException : Exception
     {

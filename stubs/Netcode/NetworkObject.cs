@@ -23,7 +23,6 @@ namespace Unity.Netcode
         NetworkManager networkManager;
 
         public void Spawn(bool destroyWithScene = false) => SpawnInternal(NetworkManager.ServerClientId, false);
-        public void SpawnWithOwnership(ulong clientId, bool destroyWithScene = false) => SpawnInternal(clientId, false);
 
         internal void SpawnAsSceneObject(NetworkManager manager)
         {
@@ -56,8 +55,6 @@ namespace Unity.Netcode
                 behaviour.OnNetworkDespawn();
             if (destroy) Destroy(gameObject);
         }
-
-        public void ChangeOwnership(ulong newOwnerClientId) => OwnerClientId = newOwnerClientId;
 
         internal override void OnDestroyInternal()
         {

@@ -13,11 +13,7 @@ namespace Steamworks.Data
 
         SteamBackend.LobbyState State => SteamBackend.Get(Id.Value);
 
-        public Friend Owner
-        {
-            get => new Friend(State?.Owner ?? 0);
-            set { if (State != null) State.Owner = value.Id; }
-        }
+        public Friend Owner => new Friend(State?.Owner ?? 0);
         public IEnumerable<Friend> Members => (State?.Members ?? new List<ulong>()).Select(m => new Friend(m)).ToList();
         public int MemberCount => State?.Members.Count ?? 0;
         public int MaxMembers
@@ -35,21 +31,17 @@ namespace Steamworks.Data
             SteamMatchmaking.RaiseDataChanged(this);
             return true;
         }
-        public bool DeleteData(string key) => State != null && IsOwnedByMe && State.Data.Remove(key);
 
         bool IsOwnedByMe => State != null && State.Owner == SteamClient.SteamId.Value;
-        public bool IsOwnedBy(SteamId k) => State != null && State.Owner == k.Value;
 
         public bool SetPublic() { if (!IsOwnedByMe) return false; State.Listed = true; return true; }
         public bool SetPrivate() { if (!IsOwnedByMe) return false; State.Listed = false; return true; }
         public bool SetInvisible() { if (!IsOwnedByMe) return false; State.Listed = false; return true; }
-        public bool SetFriendsOnly() { if (!IsOwnedByMe) return false; State.Listed = false; return true; }
         public bool SetJoinable(bool b) { if (!IsOwnedByMe) return false; State.Joinable = b; return true; }
 
         public void SetGameServer(SteamId steamServer)
         {
             if (!IsOwnedByMe) return;
-            State.GameServer = steamServer.Value;
             SteamMatchmaking.RaiseGameCreated(this, 0, 0, steamServer);
         }
 

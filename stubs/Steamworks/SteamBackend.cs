@@ -20,7 +20,6 @@ namespace Steamworks
             public int MaxMembers;
             public bool Joinable = true;
             public bool Listed = true;
-            public ulong GameServer;
         }
 
         internal static readonly Dictionary<ulong, LobbyState> Lobbies = new Dictionary<ulong, LobbyState>();

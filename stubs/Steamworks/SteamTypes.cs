@@ -9,7 +9,6 @@ namespace Steamworks
         public ulong Value;
         public static implicit operator SteamId(ulong value) => new SteamId { Value = value };
         public static implicit operator ulong(SteamId value) => value.Value;
-        public bool IsValid => Value != 0;
         public bool Equals(SteamId other) => Value == other.Value;
         public override bool Equals(object obj) => obj is SteamId other && Equals(other);
         public override int GetHashCode() => Value.GetHashCode();
