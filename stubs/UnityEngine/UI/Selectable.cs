@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.UI's Selectable, Navigation and ColorBlock (Unity is not available here):
 // selection goes through the current EventSystem; a move event navigates to the explicit neighbour, or
-// (automatic) to the nearest enabled, interactable Selectable in that direction. Nothing is drawn.
+// (automatic) to the nearest enabled, interactable Selectable in that direction; a left pointer press selects it. Nothing is drawn.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
@@ -33,7 +33,7 @@ namespace UnityEngine.UI
         };
     }
 
-    public class Selectable : UIBehaviour, ISelectHandler, IDeselectHandler, IMoveHandler
+    public class Selectable : UIBehaviour, ISelectHandler, IDeselectHandler, IMoveHandler, IPointerDownHandler
     {
         static readonly List<Selectable> enabledSelectables = new List<Selectable>();
 
@@ -49,6 +49,7 @@ namespace UnityEngine.UI
         }
         public virtual void OnSelect(BaseEventData eventData) { }
         public virtual void OnDeselect(BaseEventData eventData) { }
+        public virtual void OnPointerDown(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left && IsInteractable()) Select(); }
 
         public virtual void OnMove(AxisEventData eventData)
         {
