@@ -600,7 +600,7 @@ public partial class UIMenuRoomSetup : NetworkBehaviour
 
     #region Match Settings
 
-    (SetupInfo setupInfo, DateTime validDateTime) setupInfo_c;
+    (SetupInfo setupInfo, float validTime) setupInfo_c;
 
     [Tooltip("(a.k.a SetupInfo)\n")]
     [SerializeField, Separator] SetupInfo matchSettings;

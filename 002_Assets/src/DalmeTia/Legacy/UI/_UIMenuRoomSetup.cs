@@ -643,7 +643,7 @@ public partial class UIMenuRoomSetup : NetworkBehaviour
     {
         NetworkOps.ThrowIfNotServer(nameof(SyncSetupInfo));
 
-        if (DateTime.Now < setupInfo_c.Item2.AddMilliseconds(1000 / _frequency)) { return; }
+        if (Time.realtimeSinceStartup < setupInfo_c.Item2 + 1f / _frequency) { return; }
 
         if (IsInSteamLobby())
         {
@@ -653,7 +653,7 @@ public partial class UIMenuRoomSetup : NetworkBehaviour
         // A) clean
 
         if (setupInfo_c.Item1 == matchSettings) { return; } // no edit
-        setupInfo_c.Item2 = DateTime.Now;
+        setupInfo_c.Item2 = Time.realtimeSinceStartup;
         SetupInfo_UpdateSteamMetaData(setupInfo_c.Item1, matchSettings);
 
         // B) dirty
