@@ -57,7 +57,7 @@ namespace Selsarex.Tests
             Boot.Type("mp_enforceutility 1 Crowbar");
             AcreCard card = logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1));
             card.SetAcreEvent(AcreCard.AcreEvents.FoundUtility);
-            card.Use();
+            OnlineSceneTests.Click(card);
             Assert.True(Engine.RunUntil(() => shelf.UtilityLiftRef.ShelfSlot.StoredUtility != null, 1000));
             Assert.Equal(UtilityType.Crowbar, shelf.UtilityLiftRef.ShelfSlot.StoredUtility.UtilityType);
             Boot.Type("mp_enforceutility 1");                                 // back to the room's utility pool

@@ -93,9 +93,7 @@ namespace Selsarex.Tests
             typeof(SaveData).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             UIMenuRoomSetup room = OnlineSceneTests.HostRoom();
             RemoteClient guest = JoinRoom("Guest", out _);
-            room.Edit_TurnTimer();                                                // a turn timer: what the guest leaves undone, the CPU plays
-            room.MatchSettings_TryCloseMenu();
-            Engine.Frames(50);
+            OnlineSceneTests.MatchSettings(room, "Turn Timer");                   // a turn timer: what the guest leaves undone, the CPU plays
             guest.SendServerRpc(room, "ClientIsReady_ServerRpc");                 // the guest readies up, then the host
             OnlineScenes.Get<Button>(OnlineScenes.Get<object>(room, "uicfgRSM"), "btnStart").onClick.Invoke();
             GameLogic logic = GameLogic.Instance;
@@ -165,7 +163,7 @@ namespace Selsarex.Tests
             Assert.True(RunUntil(guest, () => !logic.GameSet && logic.IsPlayersTurn(1) && logic.IsClientInputAllowed(0), 3000));
             AcreCard blank = logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1));
             blank.SetAcreEvent(AcreCard.AcreEvents.Nothing);                     // the host's move: the guest's turn
-            blank.Use();
+            OnlineSceneTests.Click(blank);
 
             AcreCard GuestFlips(string _request, AcreCard.AcreEvents _event, System.Func<AcreCard, bool> _which)   // as the guest's cursor would
             {

@@ -3,6 +3,8 @@ using BraleDor;
 using Steamworks;
 using Unity.Netcode;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -55,16 +57,76 @@ namespace Selsarex.Tests
             return logic;
         }
 
-        /// <summary>The host's move when it may act: a utility the lift brought goes into the first empty locker, else a card is flipped (its tower only when nothing else is left).</summary>
+        /// <summary>The host's move when it may act, by clicks: it stands when a double down is offered; a utility the lift brought goes,
+        /// with the view turned to the shelf, into the first empty locker; else a card the game offers is flipped (its tower only when nothing else is left).</summary>
         internal static void PlayHostTurn(GameLogic _logic)
         {
             if (!_logic.IsPlayersTurn(1) || !_logic.IsClientInputAllowed(0)) return;
             UtilityShelf shelf = _logic.GetPlayerNumberUtilityShelf(1);
-            Utility delivered = shelf.UtilityLiftRef.ShelfSlot.StoredUtility;
-            if (_logic.OngoingDoubleDownPrompt) _logic.MostRecentCardFlipped.ActionRequest_TryStand();
-            else if (Utility.HeldUtility != null) shelf.Lockers.Cast<Locker>().FirstOrDefault(l => l.StoredUtility == null)?.Use();
-            else if (delivered != null) delivered.Use();
-            else _logic.FieldCards.Cast<AcreCard>().Where(c => c.ValidateRequest_Use(1)).OrderBy(c => c.IsTowerCard).FirstOrDefault()?.Use();   // its own tower last
+            Component target = _logic.OngoingDoubleDownPrompt ? OnlineScenes.Get<GenericInteractable>(_logic.MostRecentCardFlipped, "giStand")
+                : Utility.HeldUtility != null ? shelf.Lockers.Cast<Locker>().FirstOrDefault(l => l.StoredUtility == null)
+                : (Component)shelf.UtilityLiftRef.ShelfSlot.StoredUtility
+                ?? _logic.FieldCards.Cast<AcreCard>().Where(c => c.State == UseState.Ready && c.ValidateRequest_Use(1)).OrderBy(c => c.IsTowerCard).FirstOrDefault();   // a card offered, its own tower last
+            if (target == null) return;
+            if (!_logic.OngoingDoubleDownPrompt) Turn(target is AcreCard ? "fieldCamera" : "utilityShelfCamera");
+            Click(target);
+        }
+
+        /// <summary>Once the host may act and the view has stopped moving, the host points the mouse at _target (its point on the screen
+        /// of the player's camera) and clicks: the room's Use action raycasts from the camera (a ready interactable, or a held utility's target).</summary>
+        internal static void Click(Component _target)
+        {
+            CameraController camera = CameraController.Instance;
+            Vector3 last = default;
+            Engine.RunUntil(() =>
+            {
+                Vector3 now = camera.transform.position;
+                bool still = (now - last).sqrMagnitude < 1e-8f;
+                last = now;
+                return still && camera.InputAllowed && (Utility.HeldUtility != null || !(_target.GetComponent<IInteractable>() is IInteractable i) || i.State == UseState.Ready);
+            }, 500);
+            InputSystem.QueueDeltaStateEvent(Mouse.current.position, (Vector2)camera.CursorCamera.WorldToScreenPoint(_target.transform.position));
+            InputSystem.QueueDeltaStateEvent(Mouse.current.leftButton, 1f);
+            Engine.Frame();
+            InputSystem.QueueDeltaStateEvent(Mouse.current.leftButton, 0f);
+            Engine.Frame();
+        }
+
+        /// <summary>The host turns the view with the left arrow (field, shelf, exit, field ...) until the player's camera looks from the
+        /// named station of CameraController ("fieldCamera", "utilityShelfCamera").</summary>
+        internal static void Turn(string _station)
+        {
+            CameraController camera = CameraController.Instance;
+            Camera station = OnlineScenes.Get<Camera>(camera, _station);
+            GameObject navigation = OnlineScenes.Get<Canvas>(camera, "NavigationUI").gameObject;
+            for (int i = 0; i < 4 && camera.CurrentRefCamera != station; i++)
+            {
+                Engine.RunUntil(() => camera.InputAllowed && navigation.activeInHierarchy, 500);
+                InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.LeftArrow], 1f);
+                Engine.Frame();
+                InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.LeftArrow], 0f);
+                Engine.Frame();
+            }
+        }
+
+        /// <summary>The host clicks a UI button (a pointer click through the EventSystem: a shown, interactable button calls its onClick).</summary>
+        internal static void Press(Button _button)
+        {
+            Assert.True(_button.gameObject.activeInHierarchy, $"{_button.name} is hidden");
+            ExecuteEvents.Execute(_button.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        }
+
+        /// <summary>The button of that name ("Players", "Done" ...) in a menu or an editor.</summary>
+        internal static Button MenuButton(GameObject _menu, string _name) => _menu.GetComponentsInChildren<Button>(true).First(b => b.name == $"(Button) {_name}");
+
+        /// <summary>The host opens the match settings with the room menu's button, presses the named settings' buttons and closes the
+        /// menu with Done, which applies the settings.</summary>
+        internal static void MatchSettings(UIMenuRoomSetup _room, params string[] _buttons)
+        {
+            Press(OnlineScenes.Get<Button>(OnlineScenes.Get<object>(_room, "uicfgRSM"), "btnMatchSettings"));
+            GameObject menu = OnlineScenes.Get<GameObject>(OnlineScenes.Get<object>(_room, "cfgMSUI"), "Menu");
+            foreach (string name in _buttons.Append("Done")) Press(MenuButton(menu, name));
+            Assert.True(Engine.RunUntil(() => OnlineScenes.Get<Button>(OnlineScenes.Get<object>(_room, "uicfgRSM"), "btnStart").gameObject.activeInHierarchy, 100));
         }
 
         [Fact]
@@ -146,20 +208,48 @@ namespace Selsarex.Tests
         }
 
         [Fact]
-        public void RoomSetup_TheHostsSettingsAreTheMatchsSettings()
+        public void RoomSetup_TheHostsSettingsAreTheMatchsAndTheLobbysSettings()
         {
             UIMenuRoomSetup room = HostRoom();
-            room.Edit_PlayerCount();                                              // 2 -> 4 seats
-            room.Edit_CPULevel();
-            room.Edit_TableRows("-");
-            room.Edit_TableColumns("-");
-            room.Edit_TurnTimer();
-            room.Edit_CardSuits_Utilities(1);
-            room.Edit_UtilityPool("Hatchet odds up");
-            room.MatchSettings_TryCloseMenu();                                    // closing the settings menu applies them
-            Engine.Frames(50);
+            object roomMenu = OnlineScenes.Get<object>(room, "uicfgRSM");
+            GameObject menu = OnlineScenes.Get<GameObject>(OnlineScenes.Get<object>(room, "cfgMSUI"), "Menu");
+            Press(OnlineScenes.Get<Button>(roomMenu, "btnMatchSettings"));
+            Assert.True(menu.activeInHierarchy && !OnlineScenes.Get<Button>(roomMenu, "btnStart").gameObject.activeInHierarchy);   // in the room menu's place
+            foreach (string setting in new[] { "Players", "CPU Level", "Team Mode", "Rows -", "Columns -", "Turn Timer" })
+                Press(MenuButton(menu, setting));                                 // 4 seats, the next CPU level, 2v2, a smaller table, 15 s turns
+
+            GameObject suits = OnlineScenes.Get<GameObject>(OnlineScenes.Get<object>(room, "uicfg_ecs"), "modal");
+            int Utilities() => OnlineScenes.Get<UIMenuRoomSetup.SetupInfo>(room, "matchSettings").cardSuitCount.Utilities;
+            Press(MenuButton(menu, "Card Suits"));
+            Button more = MenuButton(suits, "Utilities +");
+            Assert.True(Engine.RunUntil(() => more.interactable, 100));          // the tape deck has flickered in
+            int utilities = Utilities();
+            InputSystem.QueueDeltaStateEvent(Mouse.current.leftButton, 1f);      // pressed on the button and held: it repeats
+            Engine.Frame();
+            ExecuteEvents.Execute(more.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+            Engine.RunFor(1f);
+            InputSystem.QueueDeltaStateEvent(Mouse.current.leftButton, 0f);
+            Press(more);
+            Assert.True(Utilities() >= utilities + 3, $"{utilities} -> {Utilities()}");
+            Press(MenuButton(suits, "Close"));
+            Assert.True(Engine.RunUntil(() => !suits.activeSelf, 300));
+
+            GameObject pool = OnlineScenes.Get<GameObject>(OnlineScenes.Get<object>(room, "uicfg_eup"), "modal");
+            Press(MenuButton(menu, "Utility Pool"));
+            Button hatchets = MenuButton(pool, "Hatchet odds up");
+            Assert.True(Engine.RunUntil(() => hatchets.interactable, 100));
+            Press(hatchets);
+            Press(MenuButton(pool, "Close"));
+            Assert.True(Engine.RunUntil(() => !pool.activeSelf, 300));
+            Press(MenuButton(menu, "Done"));                                      // applies them
+            Engine.RunFor(1.5f);                                                  // the lobby's data follows within a second
             GameLogic.MatchSettings settings = GameLogic.Instance.GetSetupValues;
             Assert.Equal(4, settings.PlayerCount);
+            var lobby = SteamLobby.Instance.currentLobby.Value;
+            string Data(SteamLobby.LobbyMetaDataKeys _key) => lobby.GetData($"{_key}");   // what the lobby browser shows of the room
+            Assert.Equal(("2", $"{settings.fieldSize:XY}", "15", $"{(byte)settings.CPULevel}", settings.cardSuitCount.AsString(), settings.utilityPoolConfig.AsString()),
+                (Data(SteamLobby.LobbyMetaDataKeys.SI_TeamCount), Data(SteamLobby.LobbyMetaDataKeys.SI_TableSize), Data(SteamLobby.LobbyMetaDataKeys.SI_TurnTimer),
+                Data(SteamLobby.LobbyMetaDataKeys.SI_CPULv), Data(SteamLobby.LobbyMetaDataKeys.SI_CardSuitCounts), Data(SteamLobby.LobbyMetaDataKeys.SI_UtilityPoolConfig)));
             GameLogic logic = StartMatch(room);
             Assert.Equal(4, logic.PlayerCount);
             Assert.Equal(settings.fieldSize.Rows * settings.fieldSize.Columns, logic.FieldCards.Length);
@@ -177,7 +267,7 @@ namespace Selsarex.Tests
             var banner = OnlineScenes.Get<TMPro.TextMeshPro>(TurnIndicator.Instance, "turnIndicatorText");
             Assert.True(Engine.RunUntil(() => banner.text.ToUpperInvariant().Contains("YOUR TURN"), 200), banner.text);   // the turn indicator
             AcreCard card = logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1));
-            card.Use();
+            Click(card);
             Assert.True(Engine.RunUntil(() => card.IsOnFire, 300));
             int frames = 0;
             while (!logic.IsPlayersTurn(2) && frames++ < 3000) { PlayHostTurn(logic); Engine.Frame(); }
@@ -192,17 +282,17 @@ namespace Selsarex.Tests
             GameLogic logic = StartMatch(HostRoom());
             AcreCard opener = logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1));
             opener.SetAcreEvent(AcreCard.AcreEvents.Redraw);                     // a shared card: no bet, the host goes again
-            opener.Use();
+            Click(opener);
             Assert.True(Engine.RunUntil(() => opener.IsOnFire && logic.IsPlayersTurn(1) && logic.IsClientInputAllowed(0), 500));
             AcreCard first = logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1) && c.IsDoubleDownAllowed());
             first.SetAcreEvent(AcreCard.AcreEvents.Redraw);                      // the deal's cards, as the seed laid them
-            first.Use();
+            Click(first);
             Assert.True(Engine.RunUntil(() => logic.OngoingDoubleDownPrompt && logic.IsClientInputAllowed(0), 500));
-            first.ActionRequest_TryDoubleDown();                                  // the prompt's double-down button
+            Click(OnlineScenes.Get<GenericInteractable>(first, "giDoubleDown"));  // the prompt over the card
             Assert.True(Engine.RunUntil(() => logic.IsDoublingDown && logic.IsClientInputAllowed(0), 500));
             AcreCard second = logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1));
             second.SetAcreEvent(AcreCard.AcreEvents.FoundUtility);
-            second.Use();                                                         // redraw + utility: the bet pays two utilities
+            Click(second);                                                        // redraw + utility: the bet pays two utilities
             UtilityLift lift = logic.GetPlayerNumberUtilityShelf(1).UtilityLiftRef;
             Assert.True(Engine.RunUntil(() => lift.ShelfSlot.StoredUtility != null, 1000));
             Assert.True(logic.OngoingDelivery && !logic.IsDoublingDown);
@@ -216,25 +306,28 @@ namespace Selsarex.Tests
             Locker locker = logic.GetPlayerNumberUtilityShelf(1).Lockers[0, 0];
             Assert.True(Engine.RunUntil(() => locker.StoredUtility != null, 300));
             Utility hatchet = locker.StoredUtility;
-            Assert.True(Engine.RunUntil(() => logic.IsClientInputAllowed(0), 300));
-            locker.Use();                                                         // the host opens the locker and takes the hatchet
+            Turn("utilityShelfCamera");                                           // the host turns to the shelf, opens the locker and takes the hatchet
+            Click(locker);
             Assert.True(Engine.RunUntil(() => Utility.HeldUtility == hatchet, 500));
-            Assert.True(Engine.RunUntil(() => logic.IsClientInputAllowed(0), 500));
             AcreCard target = logic.FieldCards.Cast<AcreCard>().First(c => !c.IsOnFire && !c.IsTowerCard && c.IsOwnedByPlayerNumber(2));
-            hatchet.ActionRequest_TryExecute(logic.MatrixCoordsOfAcreCard(target), 1);
+            Turn("fieldCamera");                                                  // and back to the field, where it strikes a card
+            Click(target);
             Assert.True(Engine.RunUntil(() => target.StruckByHatchet || target.IsOnFire, 1500));
             Assert.True(Engine.RunUntil(() => hatchet == null, 1500));            // used up
         }
 
-        /// <summary>A utility given to the host (mp_give) that the host fetches from its locker into its hand.</summary>
+        /// <summary>A utility given to the host (mp_give) that the host fetches from its locker into its hand (turned to the shelf), then
+        /// turned back to the field.</summary>
         static Utility HoldGiven(GameLogic _logic, string _utility)
         {
             Boot.Type($"mp_give 1 {_utility}");
             Locker locker = _logic.GetPlayerNumberUtilityShelf(1).Lockers[0, 0];
             Assert.True(Engine.RunUntil(() => locker.StoredUtility != null && _logic.IsClientInputAllowed(0), 500));
             Utility utility = locker.StoredUtility;
-            locker.Use();
+            Turn("utilityShelfCamera");
+            Click(locker);
             Assert.True(Engine.RunUntil(() => Utility.HeldUtility == utility && _logic.IsClientInputAllowed(0), 500));
+            Turn("fieldCamera");
             return utility;
         }
 
@@ -246,7 +339,7 @@ namespace Selsarex.Tests
             GameLogic logic = StartMatch(HostRoom());
             Utility spyglass = HoldGiven(logic, "Spyglass");
             AcreCard target = Unburnt(logic);
-            spyglass.ActionRequest_TryExecute(logic.MatrixCoordsOfAcreCard(target), 1);
+            Click(target);
             Assert.True(Engine.RunUntil(() => spyglass == null, 1500));
             Assert.False(target.IsOnFire);
             Assert.True(Engine.RunUntil(() => logic.IsPlayersTurn(1) && logic.IsClientInputAllowed(0), 1500));   // the peek is no move: the host still plays
@@ -258,7 +351,7 @@ namespace Selsarex.Tests
             GameLogic logic = StartMatch(HostRoom());
             Utility arson = HoldGiven(logic, "Arson");
             AcreCard target = Unburnt(logic);
-            arson.ActionRequest_TryExecute(logic.MatrixCoordsOfAcreCard(target), 1);
+            Click(target);
             Assert.True(Engine.RunUntil(() => target.IsOnFire && arson == null, 3000));
         }
 
@@ -271,13 +364,13 @@ namespace Selsarex.Tests
             {
                 burnt = logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1));
                 burnt.SetAcreEvent(AcreCard.AcreEvents.Redraw);                  // the host goes again
-                burnt.Use();
+                Click(burnt);
                 Assert.True(Engine.RunUntil(() => burnt.IsOnFire && logic.IsClientInputAllowed(0), 500));
-                if (logic.OngoingDoubleDownPrompt) burnt.ActionRequest_TryStand();
+                if (logic.OngoingDoubleDownPrompt) Click(OnlineScenes.Get<GenericInteractable>(burnt, "giStand"));
                 Assert.True(Engine.RunUntil(() => !logic.OngoingDoubleDownPrompt && logic.IsPlayersTurn(1) && logic.IsClientInputAllowed(0), 500));
             }
             Utility water = HoldGiven(logic, "Water");
-            water.ActionRequest_TryExecute(logic.MatrixCoordsOfAcreCard(burnt), 1);
+            Click(burnt);
             Assert.True(Engine.RunUntil(() => !burnt.IsOnFire && water == null, 1500));
         }
 
@@ -290,24 +383,29 @@ namespace Selsarex.Tests
             Assert.True(Engine.RunUntil(() => theirs.StoredUtility != null, 500));
             Utility loot = theirs.StoredUtility;
             Utility crowbar = HoldGiven(logic, "Crowbar");
-            crowbar.ActionRequest_TryExecute(new XtraOps.Types.MatrixCoordinates(0, 2), 1);     // (locker index, player number)
+            Click(theirs);                                                        // across the table, behind the CPU's seat
             Assert.True(Engine.RunUntil(() => crowbar == null && theirs.StoredUtility == null, 1500));
             Assert.True(Engine.RunUntil(() => logic.GetPlayerNumberUtilityShelf(1).Lockers.Cast<Locker>().Any(l => l.StoredUtility == loot) || Utility.HeldUtility == loot, 1500));
         }
 
         [Fact]
-        public void Match_PlayedToGameSet_TheCinematicAndTheSaveData()
+        public void Match_TheHostLosesToGameSet_TheCinematicTheRoomMenuAgainAndTheSaveData()
         {
             string savePath = System.IO.Path.Combine(Application.persistentDataPath, "SaveData.json");
             if (System.IO.File.Exists(savePath)) System.IO.File.Delete(savePath);  // a new player's save
             typeof(SaveData).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-            GameLogic logic = StartMatch(HostRoom());                             // the CPUs use their utilities
+            UIMenuRoomSetup room = HostRoom();
+            GameLogic logic = StartMatch(room);
+            foreach (AcreCard c in logic.FieldCards.Cast<AcreCard>().Where(c => c.IsOwnedByPlayerNumber(1) && !c.IsTowerCard && c.State != UseState.Ready))
+                c.IsOnFire = true;                                                // the host's side burned down to its tower and the cards offered now: the host flips its tower at last and loses
             int frames = 0;
-            while (!logic.GameSet && frames++ < 20000) { PlayHostTurn(logic); Engine.Frame(); }
-            Assert.True(logic.GameSet);
+            while (!logic.GameSet && frames++ < 5000) { PlayHostTurn(logic); Engine.Frame(); }
+            Assert.True(logic.GameSet && !logic.IsLocalClientTeamAlive);
             var banner = OnlineScenes.Get<TMPro.TextMeshPro>(TurnIndicator.Instance, "turnIndicatorText");
             Assert.True(Engine.RunUntil(() => banner.text.ToUpperInvariant().Contains("GAME SET"), 3000), banner.text);   // the game set cinematic
-            Engine.RunFor(5);
+            var message = CameraController.Instance.UIBlackout.transform.parent.Find("(TMP) Message").GetComponent<TMPro.TextMeshProUGUI>();
+            Assert.True(Engine.RunUntil(() => message.text.Contains("YOU LOST"), 3000), message.text);   // the defeat's message on the blackout
+            Assert.True(Engine.RunUntil(() => OnlineScenes.Get<Button>(OnlineScenes.Get<object>(room, "uicfgRSM"), "btnStart").gameObject.activeInHierarchy, 3000));   // then the room menu again
             // A lone host (fewer than two players connected at half-time) earns no credits and takes no games, win or lose.
             Assert.False(CinematicManager.TryGetUCSPayout(out _, false));
             typeof(SaveData).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
@@ -324,12 +422,22 @@ namespace Selsarex.Tests
         }
 
         [Fact]
-        public void PauseMenu_HoldingQuitLeavesTheMatchForTheErrorScreenThenTheTitle()
+        public void PauseMenu_HoldingEscapeFillsTheQuit_TheExitButtonLeavesTheMatchForTheErrorScreenThenTheTitle()
         {
             GameLogic logic = StartMatch(HostRoom());
             var pause = Object.FindObjectOfType<DalmeTia.UIPauseMenu>(true);
             Assert.True(pause.AllowPauseMenu);                                    // the match intro allowed it once the cards were dealt
-            pause.RestartGame_StartTask();
+            var slider = OnlineScenes.Get<Slider>(pause, "exitGameSlider");
+            InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.Escape], 1f);   // Start held: the quit fills over three seconds
+            Engine.RunFor(1f);
+            Assert.True(slider.gameObject.activeInHierarchy && slider.value > 0.2f, $"{slider.value}");
+            InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.Escape], 0f);   // let go before it is full: the match goes on
+            Engine.RunFor(3f);
+            Assert.Equal((0f, OnlineScenes.Room), (slider.value, SceneManager.GetActiveScene().name));
+            var exit = OnlineScenes.Get<Button>(pause, "restartGameButton");
+            InputSystem.QueueDeltaStateEvent(Mouse.current.position, new Vector2(100f, 1000f));   // the mouse in the top left corner shows the exit button
+            Assert.True(Engine.RunUntil(() => exit.gameObject.activeInHierarchy, 100));
+            Press(exit);
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == OnlineScenes.Error, 400));
             Assert.False(NetworkManager.Singleton != null && NetworkManager.Singleton.IsListening);
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 0, 3000));
@@ -347,9 +455,7 @@ namespace Selsarex.Tests
         static GameLogic FourSeatMatch()
         {
             UIMenuRoomSetup room = HostRoom();
-            room.Edit_PlayerCount();                                              // 2 -> 4 seats: the host and three CPUs
-            room.MatchSettings_TryCloseMenu();
-            Engine.Frames(50);
+            MatchSettings(room, "Players");                                       // 2 -> 4 seats: the host and three CPUs
             return StartMatch(room);
         }
 
@@ -422,10 +528,7 @@ namespace Selsarex.Tests
         public void RoomSetup_TheTeamsSetInTheRosterPlayTheMatch_TeammatesShareTheWin()
         {
             UIMenuRoomSetup room = HostRoom();
-            room.Edit_PlayerCount();                                              // 2 -> 4 seats
-            room.Edit_TeamCount();                                                // free for all -> 2v2: teams 1, 2, 1, 2 by turns
-            room.Edit_TableRows("-");                                             // the smallest table: a short match
-            for (int i = 0; i < 5; i++) room.Edit_TableColumns("-");
+            MatchSettings(room, "Players", "Team Mode", "Rows -", "Columns -", "Columns -", "Columns -", "Columns -", "Columns -");   // 4 seats, 2v2 (teams 1, 2, 1, 2 by turns), the smallest table: a short match
             Assert.Equal("2v2", OnlineScenes.Get<TMPro.TextMeshProUGUI>(OnlineScenes.Get<object>(room, "cfgMSUI"), "uiTeamModeButtonText").text);
             var roster = OnlineScenes.Get<UIScrollViewList>(room, "uiClientList");
             Assert.True(Engine.RunUntil(() => roster.ListButtons.Count == 4, 100));   // a team battle lists every seat

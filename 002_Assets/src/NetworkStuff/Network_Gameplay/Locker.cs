@@ -294,7 +294,7 @@ namespace DalmeTia
                 return false;
             }
 
-            if (State != UseState.Inactive)
+            if (State != UseState.Ready)
             {
                 LogError($"{logBase} DENIED: Locker.UseState Inactive!");
                 return false;
@@ -306,7 +306,7 @@ namespace DalmeTia
         {
             Utility.HeldUtility?.DropThisUtility(true);
             Utility.SetHeldUtility(NetworkCustomUtilities.NetworkManagerSingleton.SpawnManager.SpawnedObjects[_utilityNetworkObjectId].GetComponent<Utility>());
-            State = UseState.Inactive;
+            State = UseState.Ready;
             Cinematic_Store(Utility.HeldUtility);
         }
         #endregion
@@ -388,7 +388,7 @@ namespace DalmeTia
 
         public bool TryStoreUtility(Utility _utility, bool _ignoreLocks = false)
         {
-            if (State != UseState.Inactive)
+            if (State != UseState.Ready)
                 return false;
 
             if (!_ignoreLocks && IsLocked)
@@ -408,7 +408,7 @@ namespace DalmeTia
             _utility.DropThisUtility(true);
             SetStoredUtility(_utility);
             SyncStoredUtilityPosition();
-            _utility.State = UseState.Inactive;
+            _utility.State = UseState.Ready;
 
             if (IsAjar) Close();
 
@@ -478,7 +478,7 @@ namespace DalmeTia
                 doorModel.transform.localEulerAngles = rotationOpen;
 
                 SetAjarState(true);
-                State = UseState.Inactive;
+                State = UseState.Ready;
             }
             catch (Exception _ex)
             {
@@ -535,7 +535,7 @@ namespace DalmeTia
                 doorModel.transform.localEulerAngles = rotationClosed;
 
                 SetAjarState(false);
-                State = UseState.Inactive;
+                State = UseState.Ready;
             }
             catch (Exception _ex)
             {
