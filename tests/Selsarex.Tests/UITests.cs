@@ -35,8 +35,10 @@ namespace Selsarex.Tests
                 .Set("depositSFX", Sfx("deposit")).Set("tickSFX", Sfx("tick")).Set("prefix", "$");
         }
 
+        /// <summary>A glyph table, with the keyboard as the device in use (an earlier test may have left the mouse).</summary>
         static InputActionGlyphsTable Glyphs()
         {
+            InputOps.TryUpdateCurrentInputDeviceType(Keyboard.current);
             var table = ScriptableObject.CreateInstance<InputActionGlyphsTable>().Set("inputGlyphInjectionCommands", new[] { "InputGlyph.Use" });
             table.InputDeviceGlyphs["Use.Keyboard"] = "[E]";
             table.InputDeviceGlyphs["Use.XInput"] = "(A)";
