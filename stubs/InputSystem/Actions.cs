@@ -83,9 +83,6 @@ namespace UnityEngine.InputSystem
             InputSystem.enabledActions.Remove(this);
         }
 
-        public TValue ReadValue<TValue>() where TValue : struct => activeControl is InputControl<TValue> c ? c.ReadValue() : default;
-        public object ReadValueAsObject() => activeControl?.ReadValueAsObject();
-
         /// <summary>One input update: follows the most actuated bound control (on a tie, one that changed).</summary>
         internal void Process()
         {
@@ -158,9 +155,7 @@ namespace UnityEngine.InputSystem
             public InputAction action { get; }
             public InputControl control { get; }
             public InputActionPhase phase { get; }
-            public bool started => phase == InputActionPhase.Started;
             public bool performed => phase == InputActionPhase.Performed;
-            public bool canceled => phase == InputActionPhase.Canceled;
             public TValue ReadValue<TValue>() where TValue : struct => control is InputControl<TValue> c && phase != InputActionPhase.Canceled ? c.ReadValue() : default;
             public override string ToString() => $"{{ action={action} phase={phase} control={control} }}";
         }
@@ -171,7 +166,6 @@ namespace UnityEngine.InputSystem
         readonly List<InputAction> actionList = new List<InputAction>();
         public InputActionMap(string name = null) => this.name = name;
         public string name { get; }
-        public ReadOnlyArray<InputAction> actions => actionList.ToArray();
 
         public InputAction AddAction(string name, InputActionType type = InputActionType.Value, string binding = null)
         {
@@ -199,15 +193,6 @@ namespace UnityEngine.InputSystem
             return map;
         }
         public InputActionMap FindActionMap(string nameOrId) => maps.FirstOrDefault(m => string.Equals(m.name, nameOrId, StringComparison.OrdinalIgnoreCase));
-        /// <summary>"Map/Action" or an action name searched in every map.</summary>
-        public InputAction FindAction(string actionNameOrId)
-        {
-            int slash = actionNameOrId.IndexOf('/');
-            if (slash >= 0) return FindActionMap(actionNameOrId.Substring(0, slash))?.FindAction(actionNameOrId.Substring(slash + 1));
-            return maps.Select(m => m.FindAction(actionNameOrId)).FirstOrDefault(a => a != null);
-        }
-        public void Enable() { foreach (var m in maps) m.Enable(); }
-        public void Disable() { foreach (var m in maps) m.Disable(); }
         public IEnumerator<InputAction> GetEnumerator() => maps.SelectMany(m => m).GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }

@@ -1,6 +1,6 @@
 // Stand-in for the Input System's controls (the package is not available here): each control holds its
 // value; InputSystem.Update applies the queued state events once a frame, before Update, and a button
-// remembers whether it went down or up in that update (wasPressedThisFrame / wasReleasedThisFrame).
+// remembers whether it went down in that update (wasPressedThisFrame).
 using UnityEngine.InputSystem.Controls;
 
 namespace UnityEngine.InputSystem
@@ -44,20 +44,18 @@ namespace UnityEngine.InputSystem.Controls
 {
     public class ButtonControl : InputControl<float>
     {
-        bool pressedIn, releasedIn;
+        bool pressedIn;
         internal ButtonControl(InputDevice device, string name) : base(device, name) { }
         public bool isPressed => value >= InputControlExtensions.DefaultButtonPressPoint;
         public bool wasPressedThisFrame => pressedIn;
-        public bool wasReleasedThisFrame => releasedIn;
         public override float EvaluateMagnitude() => Mathf.Abs(value);
 
-        internal override void BeginUpdate() { base.BeginUpdate(); pressedIn = releasedIn = false; }
+        internal override void BeginUpdate() { base.BeginUpdate(); pressedIn = false; }
         internal override void Apply(object v)
         {
             bool was = isPressed;
             value = v is bool b ? (b ? 1f : 0f) : System.Convert.ToSingle(v);
             if (!was && isPressed) pressedIn = true;
-            if (was && !isPressed) releasedIn = true;
         }
     }
 

@@ -121,37 +121,14 @@ namespace UnityEngine.InputSystem
         public static Gamepad current { get { InputSystem.EnsureStarted(); return currentValue; } }
         public Gamepad()
         {
-            buttonSouth = Add(new ButtonControl(this, "buttonSouth"));
-            buttonEast = Add(new ButtonControl(this, "buttonEast"));
-            buttonWest = Add(new ButtonControl(this, "buttonWest"));
-            buttonNorth = Add(new ButtonControl(this, "buttonNorth"));
-            startButton = Add(new ButtonControl(this, "start"));
-            selectButton = Add(new ButtonControl(this, "select"));
-            leftShoulder = Add(new ButtonControl(this, "leftShoulder"));
-            rightShoulder = Add(new ButtonControl(this, "rightShoulder"));
-            leftTrigger = Add(new ButtonControl(this, "leftTrigger"));
-            rightTrigger = Add(new ButtonControl(this, "rightTrigger"));
-            leftStickButton = Add(new ButtonControl(this, "leftStickPress"));
-            rightStickButton = Add(new ButtonControl(this, "rightStickPress"));
-            dpad = Add(new Vector2Control(this, "dpad"));
+            foreach (var button in new[] { "buttonSouth", "buttonEast", "buttonWest", "buttonNorth", "start", "select",
+                "leftShoulder", "rightShoulder", "leftTrigger", "rightTrigger", "leftStickPress", "rightStickPress" })
+                Add(new ButtonControl(this, button));
+            Add(new Vector2Control(this, "dpad"));
             leftStick = Add(new Vector2Control(this, "leftStick"));
-            rightStick = Add(new Vector2Control(this, "rightStick"));
+            Add(new Vector2Control(this, "rightStick"));
         }
-        public ButtonControl buttonSouth { get; }
-        public ButtonControl buttonEast { get; }
-        public ButtonControl buttonWest { get; }
-        public ButtonControl buttonNorth { get; }
-        public ButtonControl startButton { get; }
-        public ButtonControl selectButton { get; }
-        public ButtonControl leftShoulder { get; }
-        public ButtonControl rightShoulder { get; }
-        public ButtonControl leftTrigger { get; }
-        public ButtonControl rightTrigger { get; }
-        public ButtonControl leftStickButton { get; }
-        public ButtonControl rightStickButton { get; }
-        public Vector2Control dpad { get; }
         public Vector2Control leftStick { get; }
-        public Vector2Control rightStick { get; }
         public override void MakeCurrent() => currentValue = this;
         internal override void OnRemoved() { if (currentValue == this) currentValue = null; }
     }

@@ -1,8 +1,8 @@
 // Stand-in for the Input System's PlayerInput (the package is not available here). While enabled it
-// enables its current action map (the default map, else the first) and hands each action step on: with
-// InvokeUnityEvents to the ActionEvent of that action (where the project's Input_*(CallbackContext)
-// handlers are added), with InvokeCSharpEvents to onActionTriggered. Assigning `actions` makes one
-// ActionEvent per action, as the package's inspector does. Message-sending behaviours are not stood in for.
+// enables its action map (the default map, else the first) and, with InvokeUnityEvents (the default),
+// hands each action step to the ActionEvent of that action (where the project's Input_*(CallbackContext)
+// handlers are added). Assigning `actions` makes one ActionEvent per action, as the package's inspector
+// does. The other notification behaviours (messages, C# events) are not stood in for.
 using System;
 using System.Linq;
 using UnityEngine.Events;
@@ -30,12 +30,10 @@ namespace UnityEngine.InputSystem
 
         public PlayerNotifications notificationBehavior { get; set; } = PlayerNotifications.InvokeUnityEvents;
         public string defaultActionMap { get; set; }
-        public event Action<InputAction.CallbackContext> onActionTriggered;
-        public ReadOnlyArray<ActionEvent> actionEvents { get => events; set => events = value.ToArray(); }
+        public ReadOnlyArray<ActionEvent> actionEvents => events;
 
         public InputActionAsset actions
         {
-            get => actionsValue;
             set
             {
                 bool was = listening;
@@ -47,18 +45,6 @@ namespace UnityEngine.InputSystem
                 if (was) Listen();
             }
         }
-        public InputActionMap currentActionMap
-        {
-            get => currentMap;
-            set
-            {
-                bool was = listening;
-                Stop();
-                currentMap = value;
-                if (was) Listen();
-            }
-        }
-        public void SwitchCurrentActionMap(string mapNameOrId) => currentActionMap = actionsValue?.FindActionMap(mapNameOrId);
 
         void Listen()
         {
@@ -80,8 +66,6 @@ namespace UnityEngine.InputSystem
         {
             if (notificationBehavior == PlayerNotifications.InvokeUnityEvents)
                 events.FirstOrDefault(e => e.actionId == context.action.id.ToString())?.Invoke(context);
-            else if (notificationBehavior == PlayerNotifications.InvokeCSharpEvents)
-                onActionTriggered?.Invoke(context);
         }
 
         void OnEnable() => Listen();

@@ -10,8 +10,6 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
-        public Transform transform => collider?.transform;
     }
 
     public class Collider : Component
@@ -26,7 +24,6 @@ namespace UnityEngine
     {
         public Vector3 velocity { get; set; }
         public bool useGravity { get; set; } = true;
-        public bool isKinematic { get; set; }
     }
 
     public class BoxCollider : Collider
@@ -62,7 +59,7 @@ namespace UnityEngine
             {
                 if (!c.bounds.IntersectRay(ray, out var d) || d > maxDistance || d >= best) continue;
                 best = d;
-                hitInfo = new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d) };
+                hitInfo = new RaycastHit { collider = c, point = ray.GetPoint(d) };
             }
             return hitInfo.collider != null;
         }

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.UI's Button, Slider, Scrollbar, ScrollRect and the legacy InputField (Unity is
-// not available here): a click or submit on an interactable button fires onClick; setting a slider's or
+// not available here): a click on an interactable button fires onClick; setting a slider's or
 // scrollbar's value clamps it and fires onValueChanged when it changes. Nothing is drawn.
 using System;
 using UnityEngine.Events;
@@ -7,7 +7,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Button : Selectable, IPointerClickHandler
     {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
@@ -18,7 +18,6 @@ namespace UnityEngine.UI
             onClick.Invoke();
         }
         public virtual void OnPointerClick(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) Press(); }
-        public virtual void OnSubmit(BaseEventData eventData) => Press();
     }
 
     public class Slider : Selectable
