@@ -1,7 +1,7 @@
 // The solo scene, as the start builds it (no scene files): the title screen and the table where the player plays
 // against the AI Host are one scene (TutorialSequence turns the title screen into the game in place). The builder
 // creates the objects the scene holds and wires their serialized fields; art and sounds are blank placeholders
-// (Placeholders fills every serialized engine reference a component leaves empty with a named blank object).
+// (Scenes.Placeholders fills every serialized reference a component leaves empty with a named blank object).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,35 +18,12 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using XtraOps.Types;
 using ZaltaTix;
+using static Selsarex.Scenes;
 
 namespace Selsarex
 {
     public static class SoloScenes
     {
-        /// <summary>The input actions of the player's PlayerInput, each handed to NewPlayerController's handler of that name
-        /// (Move: the arrows, bound in BuildInputActions; CursorJoystick: the gamepad's stick moves the focus between targets).</summary>
-        static readonly (string action, InputActionType type, string binding)[] playerActions =
-        {
-            ("Use", InputActionType.Button, "<Mouse>/leftButton"), ("Cursor", InputActionType.Value, "<Mouse>/position"),
-            ("Move", InputActionType.Value, null), ("Start", InputActionType.Button, "<Keyboard>/escape"),
-            ("CursorJoystick", InputActionType.Value, "<Gamepad>/leftStick"),
-        };
-
-        /// <summary>The game's input actions asset (one for the game, as the project's asset is): the player's PlayerInput
-        /// uses it, and the dev console logs its actions (Scenes.BuildDebugConsole).</summary>
-        internal static readonly InputActionAsset InputActions = BuildInputActions();
-
-        static InputActionAsset BuildInputActions()
-        {
-            var asset = ScriptableObject.CreateInstance<InputActionAsset>();
-            var map = asset.AddActionMap("Player");
-            foreach (var (action, type, binding) in playerActions) map.AddAction(action, type, binding);
-            map.FindAction("Use").AddBinding("<Keyboard>/e");
-            map.FindAction("Move").AddCompositeBinding("2DVector").With("Up", "<Keyboard>/upArrow").With("Down", "<Keyboard>/downArrow")
-                .With("Left", "<Keyboard>/leftArrow").With("Right", "<Keyboard>/rightArrow");
-            return asset;
-        }
-
         /// <summary>The solo scene: the title screen over the table, the player, the Host, their shelves, the deck and the sequences.</summary>
         public static void BuildSolo()
         {
@@ -341,13 +318,7 @@ namespace Selsarex
             camera.nearClipPlane = 0.01f;   // the deck cut looks at the stacks from 0.2 away
             var input = go.AddComponent<PlayerInput>();
             var controller = go.AddComponent<NewPlayerController>();
-            input.actions = InputActions;
-            foreach (var e in input.actionEvents)
-            {
-                var handler = (Action<InputAction.CallbackContext>)Delegate.CreateDelegate(typeof(Action<InputAction.CallbackContext>), controller,
-                    "Input_" + e.actionName.Substring(e.actionName.IndexOf('/') + 1));
-                e.AddListener(new UnityAction<InputAction.CallbackContext>(handler));
-            }
+            HandInput(input, InputActions, controller);
             var navigation = Child(go, "(Canvas) Navigation").AddComponent<Canvas>();   // the on-screen arrows that turn the view, shown with the player's navigation
             controller.Set("NavigationUI", navigation).Set("UI_left", NavButton("Nav Left", navigation, controller.UI_NavLeft))
                 .Set("UI_right", NavButton("Nav Right", navigation, controller.UI_NavRight));
@@ -537,95 +508,11 @@ namespace Selsarex
             return box;
         }
 
-        static GameObject Child(GameObject _parent, string _name)
-        {
-            var child = new GameObject(_name);
-            child.transform.SetParent(_parent.transform, false);
-            return child;
-        }
-
-        #region Placeholders
-        /// <summary>Engine types that are abstract in a field's declaration, and the concrete placeholder added for them.</summary>
-        static readonly Dictionary<Type, Type> concrete = new Dictionary<Type, Type>
-        {
-            [typeof(Renderer)] = typeof(MeshRenderer), [typeof(Collider)] = typeof(BoxCollider), [typeof(TMP_Text)] = typeof(TextMeshProUGUI),
-            [typeof(Graphic)] = typeof(Image), [typeof(Behaviour)] = typeof(Light),
-        };
-
-        static bool IsProjectOrXtraOps(Type _type) => IsProject(_type) || _type.Namespace?.StartsWith("XtraOps") == true;
-
-        static bool IsProject(Type _type) => _type.Assembly == typeof(DebugConsole).Assembly || _type.Assembly == typeof(GameLogic).Assembly;
-
-        /// <summary>Fills the empty serialized references of every project component in the loaded scene (see Placeholders).</summary>
+        /// <summary>Fills the empty serialized references of every project component in the loaded scene (Scenes.Placeholders).</summary>
         static void ScenePlaceholders(HashSet<MonoBehaviour> _boot)
         {
             foreach (var component in Object.FindObjectsOfType<MonoBehaviour>(true).Where(c => IsProject(c.GetType()) && !_boot.Contains(c)).ToArray())
                 Placeholders(component, true);
         }
-
-        /// <summary>Fills each serialized reference _component leaves empty (fields of the project's classes) with a blank
-        /// placeholder: a scene object of a project type the scene holds (when _inScene), else a child object named after the
-        /// field holding the component (001's components too), a blank one-second clip, a named material, a ScriptableObject,
-        /// an empty array or list, a new UnityEvent, AudioSFX or other serializable class.</summary>
-        public static T Placeholders<T>(T _component, bool _inScene = false) where T : Component
-        {
-            for (var type = _component.GetType(); type != null && IsProject(type); type = type.BaseType)
-                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (field.IsInitOnly || field.IsNotSerialized || (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null)) continue;
-                    object current = field.GetValue(_component);
-                    if (current is AudioSFX sfx && sfx.audioClip == null) sfx.audioClip = Clip(field.Name);
-                    if (current is Object o ? o != null : current != null) continue;
-                    var value = Placeholder(_component.gameObject, field.Name, field.FieldType, _inScene);
-                    if (value != null) field.SetValue(_component, value);
-                }
-            return _component;
-        }
-
-        static AudioClip Clip(string _name) => AudioClip.Create(_name, 44100, 1, 44100, false);
-
-        static object Placeholder(GameObject _owner, string _name, Type _type, bool _inScene)
-        {
-            if (_type == typeof(GameObject)) return Child(_owner, _name);
-            if (_type == typeof(Transform)) return Child(_owner, _name).transform;
-            if (_type == typeof(RectTransform)) return Child(_owner, _name).AddComponent<RectTransform>();
-            if (typeof(Component).IsAssignableFrom(_type))
-            {
-                if (IsProject(_type))
-                {
-                    var found = _inScene ? Object.FindObjectOfType(_type, true) : null;
-                    if (found != null || _type.Assembly != typeof(DebugConsole).Assembly || _type.IsAbstract) return found;
-                    var holder = Child(_owner, _name);
-                    holder.AddComponent<RectTransform>();   // most of 001's components placed by a scene are UI
-                    return Placeholders((Component)holder.AddComponent(_type), _inScene);
-                }
-                var made = concrete.TryGetValue(_type, out var c) ? c : _type;
-                if (made.IsAbstract || made.IsInterface) return null;
-                var element = Child(Child(_owner, _name + " (parent)"), _name);   // code may switch a UI element's parent
-                if (typeof(Graphic).IsAssignableFrom(made)) element.AddComponent<RectTransform>();
-                var component = element.AddComponent(made);
-                if (component is Renderer renderer) renderer.sharedMaterials = new[] { new Material(_name) };
-                if (component is Collider collider) collider.isTrigger = true;   // a blank stand-in: clicks go through it
-                if (component is Button button)
-                {
-                    button.gameObject.AddComponent<UnityEngine.EventSystems.EventTrigger>();
-                    Child(button.gameObject, "Text").AddComponent<Text>();
-                    Child(button.gameObject, "Text (TMP)").AddComponent<TextMeshProUGUI>();
-                }
-                return component;
-            }
-            if (typeof(ScriptableObject).IsAssignableFrom(_type) && !_type.IsAbstract) return ScriptableObject.CreateInstance(_type);
-            if (_type == typeof(AudioClip)) return Clip(_name);
-            if (_type == typeof(Material)) return new Material(_name);
-            if (_type == typeof(AudioSFX)) return new AudioSFX { audioClip = Clip(_name) };
-            if (_type == typeof(string)) return "";
-            if (_type.IsArray) return _type.GetArrayRank() == 1 ? Array.CreateInstance(_type.GetElementType(), 0) : null;
-            if (_type.IsGenericType && _type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(_type);
-            if (typeof(UnityEventBase).IsAssignableFrom(_type) && !_type.IsAbstract) return Activator.CreateInstance(_type);
-            if (_type.IsClass && _type.IsSerializable && !_type.IsAbstract && !_type.IsGenericType && IsProjectOrXtraOps(_type))   // Unity never leaves one null
-                return _type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(_type) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(_type);
-            return null;
-        }
-        #endregion
     }
 }

@@ -69,8 +69,8 @@ namespace Selsarex.Tests
         {
             GameLogic logic = OnlineSceneTests.StartMatch(OnlineSceneTests.HostRoom());
             CinematicRig host = logic.GetPlayerNumberAIPlayer(1).CinematicRig, cpu = logic.GetPlayerNumberAIPlayer(2).CinematicRig;
-            GameObject Mask(CinematicRig _rig) => OnlineScenes.Get<GameObject>(_rig, "imageMaskobj");
-            var shirt = OnlineScenes.Get<UnityEngine.Rendering.Universal.DecalProjector>(cpu, "decalProjector");
+            GameObject Mask(CinematicRig _rig) => Serialized.Get<GameObject>(_rig, "imageMaskobj");
+            var shirt = Serialized.Get<UnityEngine.Rendering.Universal.DecalProjector>(cpu, "decalProjector");
             ulong user = Steamworks.SteamClient.SteamId.Value;
 
             Assert.Contains("Invalid avatar size", Boot.Type("mp_wearMaskSteamAvatar 1 huge"));
@@ -97,15 +97,15 @@ namespace Selsarex.Tests
             string usage = Boot.Type("steam_kbPos 3");
             Assert.Contains("'top' not provided", usage);
             Assert.Contains("Set Steam keyboard position.", usage);                 // the usage names the command as typed
-            Assert.Equal((0, 0), (OnlineScenes.Get<int>(keyboard, "posLeft"), OnlineScenes.Get<int>(keyboard, "posTop")));
+            Assert.Equal((0, 0), (Serialized.Get<int>(keyboard, "posLeft"), Serialized.Get<int>(keyboard, "posTop")));
             Boot.Type("steam_kbPos 3 4");
-            Assert.Equal((3, 4), (OnlineScenes.Get<int>(keyboard, "posLeft"), OnlineScenes.Get<int>(keyboard, "posTop")));
+            Assert.Equal((3, 4), (Serialized.Get<int>(keyboard, "posLeft"), Serialized.Get<int>(keyboard, "posTop")));
             Assert.Contains("False", Boot.Type("steam_isBigPictureMode"));
             string shown = Boot.Type("steam_openFloatKb");                    // outside Big Picture mode Steam shows no keyboard
             Assert.Contains("success:    " + false.Colored(), shown);
             Assert.Contains("left:       " + 3.Colored(), shown);
             Assert.Contains("ShowGamepadTextInput()", Boot.Type("steam_openKb"));
-            Assert.Equal(string.Empty, OnlineScenes.Get<TMPro.TMP_InputField>(menu, "tmpDodoCode").text);
+            Assert.Equal(string.Empty, Serialized.Get<TMPro.TMP_InputField>(menu, "tmpDodoCode").text);
 
             OnlineSceneTests.HostRoom(menu);                                                // the room has no text field, hence no keyboard
             Assert.Contains("No instance of SteamKeyboard found!", Boot.Type("steam_kbPos 1 1"));
@@ -119,8 +119,8 @@ namespace Selsarex.Tests
             AcreCard seen = logic.FieldCards.Cast<AcreCard>().First(c => !c.IsOnFire && !c.IsTowerCard && c.IsOwnedByPlayerNumber(1));
             seen.SetAcreEvent(AcreCard.AcreEvents.Redraw);
             cpu.SpyglassMemoryAdmit(seen);                                        // as the CPU's spyglass peek does
-            var labels = OnlineScenes.Get<System.Collections.IEnumerable>(LineDrawer.Instance, "guiTextStyleQueue");
-            string Shown() => string.Concat(labels.Cast<object>().Select(l => OnlineScenes.Get<string>(l, "text")));
+            var labels = Serialized.Get<System.Collections.IEnumerable>(LineDrawer.Instance, "guiTextStyleQueue");
+            string Shown() => string.Concat(labels.Cast<object>().Select(l => Serialized.Get<string>(l, "text")));
 
             Assert.Contains("Invalid playernumber", Boot.Type("mp_ai_showmemory 9 true"));
             Engine.Frames(5);
@@ -133,7 +133,7 @@ namespace Selsarex.Tests
             Assert.False(camera.SmoothCamera);
             Boot.Type("mp_smoothcam true");                                   // the 60 Hz lerp, stepped every frame
             Assert.True(camera.SmoothCamera);
-            Assert.Equal(OnlineScenes.Get<float>(camera, "lerpSpeed60Hz"), camera.LerpSpeed);
+            Assert.Equal(Serialized.Get<float>(camera, "lerpSpeed60Hz"), camera.LerpSpeed);
         }
     }
 }

@@ -40,7 +40,7 @@ namespace Selsarex.Tests
         public void Kick_TheHostKicksTheSecondPlayerFromTheRoster()
         {
             UIMenuRoomSetup room = OnlineSceneTests.HostRoom();
-            var roster = OnlineScenes.Get<UIScrollViewList>(room, "uiClientList");
+            var roster = Serialized.Get<UIScrollViewList>(room, "uiClientList");
             RemoteClient guest = JoinRoom("Guest", out SteamId steamId);
             Assert.True(Engine.RunUntil(() => roster.ListButtons.Count == 2, 100));                  // the roster lists the guest
             Assert.Equal(2, NetworkCustomUtilities.Instance.GetClientIdPlayerNumber(guest.ClientId));
@@ -53,9 +53,9 @@ namespace Selsarex.Tests
             try
             {
                 RosterKickButton(roster, 1).onClick.Invoke();                                        // the confirmation opens
-                GameObject modal = OnlineScenes.Get<GameObject>(room, "kickPlayerModal");
+                GameObject modal = Serialized.Get<GameObject>(room, "kickPlayerModal");
                 Assert.True(modal.activeSelf);
-                Assert.Contains("Guest", OnlineScenes.Get<TMPro.TextMeshProUGUI>(room, "kickPlayerText").text);
+                Assert.Contains("Guest", Serialized.Get<TMPro.TextMeshProUGUI>(room, "kickPlayerText").text);
                 modal.transform.Find("(Button) Yes").GetComponent<Button>().onClick.Invoke();
                 Assert.False(modal.activeSelf);
             }
@@ -95,7 +95,7 @@ namespace Selsarex.Tests
             RemoteClient guest = JoinRoom("Guest", out _);
             OnlineSceneTests.MatchSettings(room, "Turn Timer");                   // a turn timer: what the guest leaves undone, the CPU plays
             guest.SendServerRpc(room, "ClientIsReady_ServerRpc");                 // the guest readies up, then the host
-            OnlineScenes.Get<Button>(OnlineScenes.Get<object>(room, "uicfgRSM"), "btnStart").onClick.Invoke();
+            Serialized.Get<Button>(Serialized.Get<object>(room, "uicfgRSM"), "btnStart").onClick.Invoke();
             GameLogic logic = GameLogic.Instance;
             int frames = 0;
             while ((logic.GameSet || logic.FieldCards.Length == 0) && frames++ < 3000) { PlayGuestTurn(logic, guest); Engine.Frame(); }
@@ -123,7 +123,7 @@ namespace Selsarex.Tests
             RemoteClient guest = JoinRoom("Guest", out _);
             Engine.Frames(50);
             guest.SendServerRpc(room, "ClientIsReady_ServerRpc");
-            OnlineScenes.Get<Button>(OnlineScenes.Get<object>(room, "uicfgRSM"), "btnStart").onClick.Invoke();
+            Serialized.Get<Button>(Serialized.Get<object>(room, "uicfgRSM"), "btnStart").onClick.Invoke();
             GameLogic logic = GameLogic.Instance;
             int frames = 0;
             while (!(logic.FieldCards.Length > 0 && logic.IsPlayersTurn(1) && logic.IsClientInputAllowed(0)) && frames++ < 3000) { PlayGuestTurn(logic, guest); Engine.Frame(); }
@@ -158,7 +158,7 @@ namespace Selsarex.Tests
             UIMenuRoomSetup room = OnlineSceneTests.HostRoom();
             RemoteClient guest = JoinRoom("Guest", out _);
             guest.SendServerRpc(room, "ClientIsReady_ServerRpc");
-            OnlineScenes.Get<Button>(OnlineScenes.Get<object>(room, "uicfgRSM"), "btnStart").onClick.Invoke();
+            Serialized.Get<Button>(Serialized.Get<object>(room, "uicfgRSM"), "btnStart").onClick.Invoke();
             GameLogic logic = GameLogic.Instance;
             Assert.True(RunUntil(guest, () => !logic.GameSet && logic.IsPlayersTurn(1) && logic.IsClientInputAllowed(0), 3000));
             AcreCard blank = logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1));

@@ -64,17 +64,17 @@ namespace Selsarex.Tests
         internal static UIMenuRoomSetup HostRoom(UIMenuOnlineVS _menu = null)
         {
             UIMenuOnlineVS menu = _menu ?? OnlineMenu();
-            OnlineScenes.Get<Button>(menu, "lobbyStart").onClick.Invoke();
+            Serialized.Get<Button>(menu, "lobbyStart").onClick.Invoke();
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == OnlineScenes.Room && NetworkManager.Singleton.IsHost, 200));
             var room = Object.FindObjectOfType<UIMenuRoomSetup>();
-            Assert.True(Engine.RunUntil(() => OnlineScenes.Get<Button>(OnlineScenes.Get<object>(room, "uicfgRSM"), "btnStart").gameObject.activeInHierarchy, 1000));
+            Assert.True(Engine.RunUntil(() => Serialized.Get<Button>(Serialized.Get<object>(room, "uicfgRSM"), "btnStart").gameObject.activeInHierarchy, 1000));
             return room;
         }
 
         /// <summary>The host readies up: the countdown runs and the match is dealt; returns when it is the host's turn.</summary>
         internal static GameLogic StartMatch(UIMenuRoomSetup _room)
         {
-            OnlineScenes.Get<Button>(OnlineScenes.Get<object>(_room, "uicfgRSM"), "btnStart").onClick.Invoke();
+            Serialized.Get<Button>(Serialized.Get<object>(_room, "uicfgRSM"), "btnStart").onClick.Invoke();
             GameLogic logic = GameLogic.Instance;
             Assert.True(Engine.RunUntil(() => !logic.GameSet && logic.IsPlayersTurn(1) && logic.IsClientInputAllowed(0), 3000));
             return logic;
@@ -86,7 +86,7 @@ namespace Selsarex.Tests
         {
             if (!_logic.IsPlayersTurn(1) || !_logic.IsClientInputAllowed(0)) return;
             UtilityShelf shelf = _logic.GetPlayerNumberUtilityShelf(1);
-            Component target = _logic.OngoingDoubleDownPrompt ? OnlineScenes.Get<GenericInteractable>(_logic.MostRecentCardFlipped, "giStand")
+            Component target = _logic.OngoingDoubleDownPrompt ? Serialized.Get<GenericInteractable>(_logic.MostRecentCardFlipped, "giStand")
                 : Utility.HeldUtility != null ? shelf.Lockers.Cast<Locker>().FirstOrDefault(l => l.StoredUtility == null)
                 : (Component)shelf.UtilityLiftRef.ShelfSlot.StoredUtility
                 ?? _logic.FieldCards.Cast<AcreCard>().Where(c => c.State == UseState.Ready && c.ValidateRequest_Use(1)).OrderBy(c => c.IsTowerCard).FirstOrDefault();   // a card offered, its own tower last
@@ -120,8 +120,8 @@ namespace Selsarex.Tests
         internal static void Turn(string _station)
         {
             CameraController camera = CameraController.Instance;
-            Camera station = OnlineScenes.Get<Camera>(camera, _station);
-            GameObject navigation = OnlineScenes.Get<Canvas>(camera, "NavigationUI").gameObject;
+            Camera station = Serialized.Get<Camera>(camera, _station);
+            GameObject navigation = Serialized.Get<Canvas>(camera, "NavigationUI").gameObject;
             for (int i = 0; i < 4 && camera.CurrentRefCamera != station; i++)
             {
                 Engine.RunUntil(() => camera.InputAllowed && navigation.activeInHierarchy, 500);
@@ -146,10 +146,10 @@ namespace Selsarex.Tests
         /// menu with Done, which applies the settings.</summary>
         internal static void MatchSettings(UIMenuRoomSetup _room, params string[] _buttons)
         {
-            Press(OnlineScenes.Get<Button>(OnlineScenes.Get<object>(_room, "uicfgRSM"), "btnMatchSettings"));
-            GameObject menu = OnlineScenes.Get<GameObject>(OnlineScenes.Get<object>(_room, "cfgMSUI"), "Menu");
+            Press(Serialized.Get<Button>(Serialized.Get<object>(_room, "uicfgRSM"), "btnMatchSettings"));
+            GameObject menu = Serialized.Get<GameObject>(Serialized.Get<object>(_room, "cfgMSUI"), "Menu");
             foreach (string name in _buttons.Append("Done")) Press(MenuButton(menu, name));
-            Assert.True(Engine.RunUntil(() => OnlineScenes.Get<Button>(OnlineScenes.Get<object>(_room, "uicfgRSM"), "btnStart").gameObject.activeInHierarchy, 100));
+            Assert.True(Engine.RunUntil(() => Serialized.Get<Button>(Serialized.Get<object>(_room, "uicfgRSM"), "btnStart").gameObject.activeInHierarchy, 100));
         }
 
         [Fact]
@@ -165,11 +165,11 @@ namespace Selsarex.Tests
             Assert.Equal(lobby.Id, Assert.Single(SteamMatchmaking.LobbyList.WithKeyValue($"{SteamLobby.LobbyMetaDataKeys.Hidden}", $"{false}")   // the browser's list without a code
                 .WithKeyValue($"{SteamLobby.LobbyMetaDataKeys.GameVersion}", GameConfig.BuildVersion).RequestAsync().Result).Id);
             Assert.True(Engine.RunUntil(() => MusicManager.Instance.MusicAudioSource.clip?.name == "lobby", 300));   // the room's music
-            var buttons = OnlineScenes.Get<object>(room, "uicfgRSM");
-            OnlineScenes.Get<Button>(buttons, "btnLobbyCode").onClick.Invoke();
+            var buttons = Serialized.Get<object>(room, "uicfgRSM");
+            Serialized.Get<Button>(buttons, "btnLobbyCode").onClick.Invoke();
             Assert.Equal(SteamLobby.Instance.DodoCode, GUIUtility.systemCopyBuffer);   // the room code, copied to share
             Engine.RunFor(2.5f);                                                  // the lobby's data follows the room's visibility every 2 s once the lobby is up
-            OnlineScenes.Get<Button>(buttons, "btnVisibility").onClick.Invoke();  // public -> unlisted: the browser no longer lists it
+            Serialized.Get<Button>(buttons, "btnVisibility").onClick.Invoke();  // public -> unlisted: the browser no longer lists it
             Assert.True(Engine.RunUntil(() => lobby.GetData($"{SteamLobby.LobbyMetaDataKeys.Hidden}") == $"{true}", 150));
 
             var request = new NetworkManager.ConnectionApprovalRequest { ClientNetworkId = 5, Payload = new RequestPayloadInfo(0, 12345, GameConfig.BuildVersion).ToBytes() };
@@ -189,9 +189,9 @@ namespace Selsarex.Tests
             room.SetData($"{SteamLobby.LobbyMetaDataKeys.RoomName}", "Den");
             room.SetData($"{SteamLobby.LobbyMetaDataKeys.DodoCode}", code);
             room.SetData($"{SteamLobby.LobbyMetaDataKeys.GameVersion}", GameConfig.BuildVersion);
-            var info = OnlineScenes.Get<TMPro.TextMeshProUGUI>(menu, "lobbyInfoOut");
-            var browser = OnlineScenes.Get<UIScrollViewList>(menu, "lobbyBrowser");
-            var field = OnlineScenes.Get<TMP_InputField>(menu, "tmpDodoCode");
+            var info = Serialized.Get<TMPro.TextMeshProUGUI>(menu, "lobbyInfoOut");
+            var browser = Serialized.Get<UIScrollViewList>(menu, "lobbyBrowser");
+            var field = Serialized.Get<TMP_InputField>(menu, "tmpDodoCode");
             string[] Listed() => browser.ListButtons.Select(b => b.GetComponentInChildren<TextMeshProUGUI>().text).ToArray();
             void Search(string _typed)                                           // the clear button, then the code typed into its field
             {
@@ -211,7 +211,7 @@ namespace Selsarex.Tests
                 Search(code.ToLowerInvariant());
                 browser.ListButtons[0].onClick.Invoke();
                 _roomChanges();
-                OnlineScenes.Get<Button>(menu, "joinLobby_Start").onClick.Invoke();
+                Serialized.Get<Button>(menu, "joinLobby_Start").onClick.Invoke();
                 Engine.Frames(20);
                 return info.text.ToUpperInvariant();
             }
@@ -219,7 +219,7 @@ namespace Selsarex.Tests
             Assert.Contains("LOCKED", Join(() => room.SetJoinable_meta(false)));
             Assert.Contains("FULL", Join(() => room.SetMaxMembers(1)));
             Assert.Contains("ALREADY", Join(() => { }));                          // the stand-in's user made this room
-            Assert.Contains("Den", OnlineScenes.Get<TMPro.TextMeshProUGUI>(menu, "tmpRoomName").text);   // the picked room's name
+            Assert.Contains("Den", Serialized.Get<TMPro.TextMeshProUGUI>(menu, "tmpRoomName").text);   // the picked room's name
 
             Search("1O");                                                         // no such code
             Assert.Equal(new[] { "NOTHING HERE." }, Listed());
@@ -269,11 +269,11 @@ namespace Selsarex.Tests
 
             UIMenuOnlineVS menu = OnlineMenu();
             Control<Button>(menu, "(Button) Refresh LAN").onClick.Invoke();
-            var rooms = OnlineScenes.Get<UIScrollViewList>(menu, "_UIScrollViewList_LAN");
+            var rooms = Serialized.Get<UIScrollViewList>(menu, "_UIScrollViewList_LAN");
             Button Found() => rooms.ListButtons.FirstOrDefault(b => b.GetComponentInChildren<TextMeshProUGUI>().text.EndsWith(":27015"));   // its name: its address and port
             Assert.True(Engine.RunUntil(() => { Thread.Sleep(5); return Found() != null; }, 200));   // frames at a player's pace while the answer comes
             Found().onClick.Invoke();
-            Assert.Equal("127.0.0.1\n27015", OnlineScenes.Get<TextMeshProUGUI>(menu, "tmpServerRoomSetupInfo").text);   // where it answered from, its port
+            Assert.Equal("127.0.0.1\n27015", Serialized.Get<TextMeshProUGUI>(menu, "tmpServerRoomSetupInfo").text);   // where it answered from, its port
 
             other.StandardInput.Close();
             other.StandardOutput.ReadToEnd();
@@ -315,15 +315,15 @@ namespace Selsarex.Tests
         public void RoomSetup_TheHostsSettingsAreTheMatchsAndTheLobbysSettings()
         {
             UIMenuRoomSetup room = HostRoom();
-            object roomMenu = OnlineScenes.Get<object>(room, "uicfgRSM");
-            GameObject menu = OnlineScenes.Get<GameObject>(OnlineScenes.Get<object>(room, "cfgMSUI"), "Menu");
-            Press(OnlineScenes.Get<Button>(roomMenu, "btnMatchSettings"));
-            Assert.True(menu.activeInHierarchy && !OnlineScenes.Get<Button>(roomMenu, "btnStart").gameObject.activeInHierarchy);   // in the room menu's place
+            object roomMenu = Serialized.Get<object>(room, "uicfgRSM");
+            GameObject menu = Serialized.Get<GameObject>(Serialized.Get<object>(room, "cfgMSUI"), "Menu");
+            Press(Serialized.Get<Button>(roomMenu, "btnMatchSettings"));
+            Assert.True(menu.activeInHierarchy && !Serialized.Get<Button>(roomMenu, "btnStart").gameObject.activeInHierarchy);   // in the room menu's place
             foreach (string setting in new[] { "Players", "CPU Level", "Team Mode", "Rows -", "Columns -", "Turn Timer" })
                 Press(MenuButton(menu, setting));                                 // 4 seats, the next CPU level, 2v2, a smaller table, 15 s turns
 
-            GameObject suits = OnlineScenes.Get<GameObject>(OnlineScenes.Get<object>(room, "uicfg_ecs"), "modal");
-            int Utilities() => OnlineScenes.Get<UIMenuRoomSetup.SetupInfo>(room, "matchSettings").cardSuitCount.Utilities;
+            GameObject suits = Serialized.Get<GameObject>(Serialized.Get<object>(room, "uicfg_ecs"), "modal");
+            int Utilities() => Serialized.Get<UIMenuRoomSetup.SetupInfo>(room, "matchSettings").cardSuitCount.Utilities;
             Press(MenuButton(menu, "Card Suits"));
             Button more = MenuButton(suits, "Utilities +");
             Assert.True(Engine.RunUntil(() => more.interactable, 100));          // the tape deck has flickered in
@@ -338,7 +338,7 @@ namespace Selsarex.Tests
             Press(MenuButton(suits, "Close"));
             Assert.True(Engine.RunUntil(() => !suits.activeSelf, 300));
 
-            GameObject pool = OnlineScenes.Get<GameObject>(OnlineScenes.Get<object>(room, "uicfg_eup"), "modal");
+            GameObject pool = Serialized.Get<GameObject>(Serialized.Get<object>(room, "uicfg_eup"), "modal");
             Press(MenuButton(menu, "Utility Pool"));
             Button hatchets = MenuButton(pool, "Hatchet odds up");
             Assert.True(Engine.RunUntil(() => hatchets.interactable, 100));
@@ -368,7 +368,7 @@ namespace Selsarex.Tests
         {
             GameLogic logic = StartMatch(HostRoom());
             Assert.Equal(49, logic.FieldCards.Length);
-            var banner = OnlineScenes.Get<TMPro.TextMeshPro>(TurnIndicator.Instance, "turnIndicatorText");
+            var banner = Serialized.Get<TMPro.TextMeshPro>(TurnIndicator.Instance, "turnIndicatorText");
             Assert.True(Engine.RunUntil(() => banner.text.ToUpperInvariant().Contains("YOUR TURN"), 200), banner.text);   // the turn indicator
             AcreCard card = logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1));
             Click(card);
@@ -392,7 +392,7 @@ namespace Selsarex.Tests
             first.SetAcreEvent(AcreCard.AcreEvents.Redraw);                      // the deal's cards, as the seed laid them
             Click(first);
             Assert.True(Engine.RunUntil(() => logic.OngoingDoubleDownPrompt && logic.IsClientInputAllowed(0), 500));
-            Click(OnlineScenes.Get<GenericInteractable>(first, "giDoubleDown"));  // the prompt over the card
+            Click(Serialized.Get<GenericInteractable>(first, "giDoubleDown"));  // the prompt over the card
             Assert.True(Engine.RunUntil(() => logic.IsDoublingDown && logic.IsClientInputAllowed(0), 500));
             AcreCard second = logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1));
             second.SetAcreEvent(AcreCard.AcreEvents.FoundUtility);
@@ -470,7 +470,7 @@ namespace Selsarex.Tests
                 burnt.SetAcreEvent(AcreCard.AcreEvents.Redraw);                  // the host goes again
                 Click(burnt);
                 Assert.True(Engine.RunUntil(() => burnt.IsOnFire && logic.IsClientInputAllowed(0), 500));
-                if (logic.OngoingDoubleDownPrompt) Click(OnlineScenes.Get<GenericInteractable>(burnt, "giStand"));
+                if (logic.OngoingDoubleDownPrompt) Click(Serialized.Get<GenericInteractable>(burnt, "giStand"));
                 Assert.True(Engine.RunUntil(() => !logic.OngoingDoubleDownPrompt && logic.IsPlayersTurn(1) && logic.IsClientInputAllowed(0), 500));
             }
             Utility water = HoldGiven(logic, "Water");
@@ -505,11 +505,11 @@ namespace Selsarex.Tests
             int frames = 0;
             while (!logic.GameSet && frames++ < 5000) { PlayHostTurn(logic); Engine.Frame(); }
             Assert.True(logic.GameSet && !logic.IsLocalClientTeamAlive);
-            var banner = OnlineScenes.Get<TMPro.TextMeshPro>(TurnIndicator.Instance, "turnIndicatorText");
+            var banner = Serialized.Get<TMPro.TextMeshPro>(TurnIndicator.Instance, "turnIndicatorText");
             Assert.True(Engine.RunUntil(() => banner.text.ToUpperInvariant().Contains("GAME SET"), 3000), banner.text);   // the game set cinematic
             var message = CameraController.Instance.UIBlackout.transform.parent.Find("(TMP) Message").GetComponent<TMPro.TextMeshProUGUI>();
             Assert.True(Engine.RunUntil(() => message.text.Contains("YOU LOST"), 3000), message.text);   // the defeat's message on the blackout
-            Assert.True(Engine.RunUntil(() => OnlineScenes.Get<Button>(OnlineScenes.Get<object>(room, "uicfgRSM"), "btnStart").gameObject.activeInHierarchy, 3000));   // then the room menu again
+            Assert.True(Engine.RunUntil(() => Serialized.Get<Button>(Serialized.Get<object>(room, "uicfgRSM"), "btnStart").gameObject.activeInHierarchy, 3000));   // then the room menu again
             // A lone host (fewer than two players connected at half-time) earns no credits and takes no games, win or lose.
             Assert.False(CinematicManager.TryGetUCSPayout(out _, false));
             typeof(SaveData).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
@@ -531,14 +531,14 @@ namespace Selsarex.Tests
             GameLogic logic = StartMatch(HostRoom());
             var pause = Object.FindObjectOfType<DalmeTia.UIPauseMenu>(true);
             Assert.True(pause.AllowPauseMenu);                                    // the match intro allowed it once the cards were dealt
-            var slider = OnlineScenes.Get<Slider>(pause, "exitGameSlider");
+            var slider = Serialized.Get<Slider>(pause, "exitGameSlider");
             InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.Escape], 1f);   // Start held: the quit fills over three seconds
             Engine.RunFor(1f);
             Assert.True(slider.gameObject.activeInHierarchy && slider.value > 0.2f, $"{slider.value}");
             InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.Escape], 0f);   // let go before it is full: the match goes on
             Engine.RunFor(3f);
             Assert.Equal((0f, OnlineScenes.Room), (slider.value, SceneManager.GetActiveScene().name));
-            var exit = OnlineScenes.Get<Button>(pause, "restartGameButton");
+            var exit = Serialized.Get<Button>(pause, "restartGameButton");
             InputSystem.QueueDeltaStateEvent(Mouse.current.position, new Vector2(100f, 1000f));   // the mouse in the top left corner shows the exit button
             Assert.True(Engine.RunUntil(() => exit.gameObject.activeInHierarchy, 100));
             Press(exit);
@@ -593,7 +593,7 @@ namespace Selsarex.Tests
         public void Match_TheIntroPlaysAtTheStartAndLiftsTheCountdownsBlackout()
         {
             UIMenuRoomSetup room = HostRoom();
-            OnlineScenes.Get<Button>(OnlineScenes.Get<object>(room, "uicfgRSM"), "btnStart").onClick.Invoke();
+            Serialized.Get<Button>(Serialized.Get<object>(room, "uicfgRSM"), "btnStart").onClick.Invoke();
             GameLogic logic = GameLogic.Instance;
             GameObject blackout = CameraController.Instance.UIBlackout.transform.parent.gameObject;
             Assert.True(Engine.RunUntil(() => logic.OngoingSequence == "INTRO", 1000));   // the countdown ends on black, the intro begins
@@ -633,8 +633,8 @@ namespace Selsarex.Tests
         {
             UIMenuRoomSetup room = HostRoom();
             MatchSettings(room, "Players", "Team Mode", "Rows -", "Columns -", "Columns -", "Columns -", "Columns -", "Columns -");   // 4 seats, 2v2 (teams 1, 2, 1, 2 by turns), the smallest table: a short match
-            Assert.Equal("2v2", OnlineScenes.Get<TMPro.TextMeshProUGUI>(OnlineScenes.Get<object>(room, "cfgMSUI"), "uiTeamModeButtonText").text);
-            var roster = OnlineScenes.Get<UIScrollViewList>(room, "uiClientList");
+            Assert.Equal("2v2", Serialized.Get<TMPro.TextMeshProUGUI>(Serialized.Get<object>(room, "cfgMSUI"), "uiTeamModeButtonText").text);
+            var roster = Serialized.Get<UIScrollViewList>(room, "uiClientList");
             Assert.True(Engine.RunUntil(() => roster.ListButtons.Count == 4, 100));   // a team battle lists every seat
             Button TeamButton(int _playerNumber) => roster.ListButtons[_playerNumber - 1].transform.Find("(Button) Team").GetComponent<Button>();
             TeamButton(1).onClick.Invoke();                                       // the host's own team: 1 -> 2
