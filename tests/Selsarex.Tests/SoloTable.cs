@@ -7,51 +7,11 @@ using ZaltaTix;
 
 namespace Selsarex.Tests
 {
-    /// <summary>003 tests: the solo table's objects a job needs, wired as the solo scene holds them (the scene itself is a later issue).</summary>
+    /// <summary>003 tests: the solo table without the rest of the solo scene (its title screen, player camera and sequences would play on
+    /// their own): GameLogic with the scene builder's deck and shelves (SoloScenes), wired as the scene holds them, for the table's rules.</summary>
     static class SoloTable
     {
-        /// <summary>The deck's card: a card mesh with its two material slots, the highlight, its gamepad focus and outline.</summary>
-        public static GameObject CardPrefab() => Engine.Prefab("AcreCard", card =>
-        {
-            card.AddComponent<MeshRenderer>().sharedMaterials = new Material[2];
-            var highlight = new GameObject("Highlight");
-            highlight.transform.SetParent(card.transform);
-            highlight.AddComponent<SpriteRenderer>();
-            card.AddComponent<BoxCollider>();
-            card.AddComponent<GamepadNav>();
-            var outline = card.AddComponent<Outline>();
-            card.AddComponent<AcreCard>()
-                .Set("highlight", highlight)
-                .Set("outlineFlashing", card.AddComponent<OutlineFlashing>().Set("outlineRef", outline));
-        });
-
-        public static CardDeck Deck() => new GameObject("CardDeck").AddComponent<CardDeck>().Set("acreCardPrefab", CardPrefab());
-
-        static GameObject UtilityPrefab(UtilityType _type) => Engine.Prefab(_type.ToString(), u =>
-        {
-            u.AddComponent<BoxCollider>();
-            u.AddComponent<Utility>().Set("utilityType", _type);
-        });
-
-        /// <summary>A player's shelf of 2 x 3 lockers (spawned at Start) and the prefabs of the six utilities.</summary>
-        public static UtilityShelf Shelf(string _name, float _z)
-        {
-            var locker = Engine.Prefab("Locker", l =>
-            {
-                l.AddComponent<GamepadNav>();
-                l.AddComponent<ShelfSlot>().Set("doorModel", new GameObject("Door"));
-            });
-            var prefabs = new UtilityShelf.UtilityPrefabs
-            {
-                Barrel = UtilityPrefab(UtilityType.X_BearTrap), Chainsaw = UtilityPrefab(UtilityType.Hatchet), Spyglass = UtilityPrefab(UtilityType.Spyglass),
-                Water = UtilityPrefab(UtilityType.Water), Cuffs = UtilityPrefab(UtilityType.Crowbar), Arson = UtilityPrefab(UtilityType.Arson),
-            };
-            var shelf = new GameObject(_name).AddComponent<UtilityShelf>()
-                .Set("ShelfSlotPrefab", locker).Set("utilityPrefabs", prefabs)
-                .Set("shelfDimensions", new Vector2(3, 2)).Set("shelfSpacing", new Vector2(1, 1));
-            shelf.transform.position = new Vector3(5, 0, _z);
-            return shelf;
-        }
+        public static CardDeck Deck() => new GameObject("CardDeck").AddComponent<CardDeck>().Set("acreCardPrefab", SoloScenes.CardPrefab());
 
         static Collider Bounds(string _name, float _z)
         {
@@ -83,7 +43,7 @@ namespace Selsarex.Tests
                     .Set("victoryCardIndex", 45).Set("gameOverCardIndex", 3)
                     .Set("playerFieldBounds", new List<Collider> { playerField, hostField })
                     .Set("aIPlayers", new[] { player, host })
-                    .Set("utilityShelves", new List<UtilityShelf> { Shelf("PlayerShelf", -2), Shelf("HostShelf", 8) });
+                    .Set("utilityShelves", new List<UtilityShelf> { SoloScenes.Shelf("PlayerShelf", new Vector3(5, 0, -2)), SoloScenes.Shelf("HostShelf", new Vector3(5, 0, 8)) });
                 game.transform.position = new Vector3(0, 0, 3);
             }
             Engine.Frame();
