@@ -177,12 +177,16 @@ namespace Selsarex.Tests
 
                 input.text = "";
                 Enter("bind F1 \"echo bound\"");
-                EventSystem.current.SetSelectedGameObject(null);            // binds wait while an input field is selected
-                DebugConsole.ClearLog();
-                Press(Key.F1);
-                Assert.Contains("\nbound\n", Boot.ConsoleText());
                 Press(Key.Backquote);                                       // closed
                 Assert.False(window.activeSelf);
+                DebugConsole.ClearLog();
+                Press(Key.F1);                                              // binds wait while an input field is selected,
+                Assert.DoesNotContain("\nbound\n", Boot.ConsoleText());
+                InputSystem.QueueDeltaStateEvent(Mouse.current.leftButton, 1f);   // until a click in the game clears it
+                Engine.Frame();
+                InputSystem.QueueDeltaStateEvent(Mouse.current.leftButton, 0f);
+                Press(Key.F1);
+                Assert.Contains("\nbound\n", Boot.ConsoleText());
                 Assert.DoesNotContain(logs, l => l.Contains("Exception"));
             }
             finally { Application.logMessageReceived -= onLog; }

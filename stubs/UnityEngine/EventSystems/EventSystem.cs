@@ -1,11 +1,13 @@
 // Stand-in for UnityEngine.EventSystems (Unity is not available here): the current EventSystem keeps the
 // selected GameObject and sends OnDeselect/OnSelect to its handlers, ExecuteEvents sends an event to the
 // enabled handlers of a GameObject, and EventTrigger passes the events it receives to its entries' listeners.
-// No input module: pointer and navigation events come from code (ExecuteEvents, Selectable.Select ...).
+// No input module: pointer and navigation events come from code (ExecuteEvents, Selectable.Select ...); its one
+// rule stands here: the pointer is over no UI object, so a left mouse press clears the selection.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Events;
+using UnityEngine.InputSystem;
 
 namespace UnityEngine.EventSystems
 {
@@ -45,6 +47,11 @@ namespace UnityEngine.EventSystems
                 ExecuteEvents.Execute(selected, pointer, ExecuteEvents.selectHandler);
             }
             finally { alreadySelecting = false; }
+        }
+
+        void Update()
+        {
+            if (Mouse.current != null && Mouse.current.leftButton.wasPressedThisFrame) SetSelectedGameObject(null);
         }
 
         protected override void OnEnable() => systems.Add(this);
