@@ -129,6 +129,7 @@ namespace Selsarex
             var menu = Child(_controller.gameObject, "(Canvas) Difficulty");
             menu.AddComponent<Canvas>();
             Button("??? (1)", menu);
+            _sequence.Set("cullObjectsOnStart", new[] { Serialized.Get<Canvas>(_sequence, "titleScreenUI").gameObject, menu });   // what the title shows, hidden when the game starts
             var pity = Button("Pity", menu);
             pity.gameObject.SetActive(false);
             pity.onClick.AddListener(() => { _game.SetCurrentDifficulty((int)GameLogic.Difficulty.Pity); _host.SetDifficultyPreset((int)GameLogic.Difficulty.Pity); });
@@ -481,6 +482,7 @@ namespace Selsarex
         {
             var go = Child(_shelf.gameObject, "UtilityLift");
             var lift = go.AddComponent<UtilityLift>();
+            go.AddComponent<BoxCollider>().isTrigger = true;   // the lift's own (first in its hierarchy: a pity delivery turns it off, not its locker's)
             var locker = Child(go, "Lift Locker");
             locker.AddComponent<BoxCollider>();
             locker.AddComponent<GamepadNav>();

@@ -150,9 +150,10 @@ namespace Selsarex.Tests
         }
 
         [Fact]
-        public void StartGame_TheDeckIsThrownAway_HostDealsTheBoard()
+        public void StartGame_TheTitleGoes_TheDeckIsThrownAway_HostDealsTheBoard()
         {
             DealtRound();
+            Assert.DoesNotContain(new[] { "Start Game", "Multiplayer", "Exit Game", "??? (1)" }, b => TitleButton(b).gameObject.activeInHierarchy);   // the title's buttons gone
             Assert.True(GameLogic.Instance.FieldCards[6, 3].IsVictoryCard() && GameLogic.Instance.FieldCards[0, 3].IsGameOverCard());
         }
 
@@ -178,9 +179,36 @@ namespace Selsarex.Tests
         /// <summary>A win by play: the Host's cards burned down to its tower, the player flips a blank and stands; the Host, left with its
         /// tower alone, flips it; the victory sequence follows by itself.</summary>
         [Fact]
-        public void Victory_TheHostFlipsItsTower_TheWinIsSaved_TheKeyOpensTheExit_TheVictoryTitleShows()
+        public void Victory_TheHostFlipsItsTower_TheWinIsSaved_TheKeyOpensTheExit_TheVictoryTitleShows() => WinByPlay(DealtRound());
+
+        /// <summary>A pity game won by play after a pity delivery (the utility floats out of the lift into the player's hand): the lift's locker still gives up the key;
+        /// the pity victory card leads back to the plain title (only the normal one sets the victory ending).</summary>
+        [Fact]
+        public void Victory_OnPity_AfterAPityDelivery_TheWinIsSaved_TheKeyOpensTheExit_TheTitleComesBack()
         {
-            var game = DealtRound();
+            var game = PityRound();
+            FlipAndStand(game.GetAvailableFieldCards()[0], AcreCard.AcreEvents.FoundUtility);
+            Assert.True(Engine.RunUntil(() => Utility.HeldUtility != null && NewPlayerController.Instance.InputAllowed, 1000), RunningCoroutines());
+            Engine.Frames(game.CameraLookAwaitTicks);   // the camera at the shelf
+            var locker = game.GetPlayerNumberUtilityShelf(1).Lockers.Cast<ShelfSlot>().OrderBy(l => l.transform.position.x).Last();   // one the open lift does not hide
+            Click(locker);
+            Assert.True(Engine.RunUntil(() => locker.StoredUtility != null && Utility.HeldUtility == null, 500), RunningCoroutines());
+            WinByPlay(game, false);
+        }
+
+        /// <summary>The player flips the card, its event set to _event, and stands on it.</summary>
+        static void FlipAndStand(AcreCard _card, AcreCard.AcreEvents _event)
+        {
+            _card.SetAcreEvent(_event);
+            Click(_card);
+            var stand = _card.transform.Find("(GenericInteractable) Stand (1)").GetComponent<GenericInteractable>();
+            Assert.True(Engine.RunUntil(() => stand.State == UseState.Ready, 500), RunningCoroutines());
+            Click(stand);
+        }
+
+        /// <summary>From the player's turn of a dealt round, the win by play through to the title (with _victoryTitle, the victory title) and the saved win.</summary>
+        static void WinByPlay(GameLogic game, bool _victoryTitle = true)
+        {
             int won = SaveData.Instance.Solo_Fair_GamesTaken + SaveData.Instance.Solo_Normal_GamesTaken + SaveData.Instance.Solo_Pity_GamesTaken;
             Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
             foreach (var locker in game.GetPlayerNumberUtilityShelf(2).Lockers) locker.RemoveStoredUtility();   // the Host plays a card
@@ -190,12 +218,7 @@ namespace Selsarex.Tests
                 card.Flip();
             }
             Engine.Frames(100);
-            var mine = game.GetAvailableFieldCards()[0];
-            mine.SetAcreEvent(AcreCard.AcreEvents.Nothing);
-            Click(mine);
-            var stand = mine.transform.Find("(GenericInteractable) Stand (1)").GetComponent<GenericInteractable>();
-            Assert.True(Engine.RunUntil(() => stand.State == UseState.Ready, 500), RunningCoroutines());
-            Click(stand);
+            FlipAndStand(game.GetAvailableFieldCards()[0], AcreCard.AcreEvents.Nothing);
             Assert.True(RunPressing(() => game.GameSet, 3000), RunningCoroutines());   // the Host flips its tower
             Assert.True(game.FieldCards[6, 3].IsOnFire);
             var lift = game.GetPlayerNumberUtilityShelf(1).UtilityLiftRef;
@@ -206,7 +229,8 @@ namespace Selsarex.Tests
             Turn(Key.RightArrow, "Exit Camera");
             Click(GameObject.Find("Exit Door").transform);
             Assert.True(Engine.RunUntil(() => GameLogic.Instance != game && GameLogic.Instance != null, 5000), RunningCoroutines());   // scene 0 again
-            Assert.True(RunPressing(() => GameObject.Find("Title Screen Victory Set Piece(Clone)")?.activeInHierarchy == true && TitleButton("Start Game").gameObject.activeInHierarchy, 20000), RunningCoroutines());   // the victory title
+            Assert.True(RunPressing(() => TitleButton("Start Game").gameObject.activeInHierarchy, 20000), RunningCoroutines());   // the title again,
+            Assert.Equal(_victoryTitle, GameObject.Find("Title Screen Victory Set Piece(Clone)")?.activeInHierarchy == true);   // the victory title after a normal game
 
             typeof(SaveData).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             Assert.Equal(won + 1, SaveData.Instance.Solo_Fair_GamesTaken + SaveData.Instance.Solo_Normal_GamesTaken + SaveData.Instance.Solo_Pity_GamesTaken);   // read back from the file, as the next start does
@@ -607,6 +631,14 @@ namespace Selsarex.Tests
         public void ScriptedEvent_PityIntro_ThePityDifficultyChosenAtTheTitle_TheHostSpeaks_ThenTheGameOpens()
         {
             TutorialSequence.s_EventFlag_PityIntroDialogue = false;   // as a new process has it
+            PityRound();
+            Assert.True(TutorialSequence.s_EventFlag_PityIntroDialogue);
+            Assert.Equal((GameLogic.Difficulty.Pity, 49), (GameLogic.Instance.CurrentDifficulty, GameLogic.Instance.FieldCards.Length));
+        }
+
+        /// <summary>From a start after a normal game won: the pity difficulty chosen at the title, the game started, its shop left with Done, until the game opens.</summary>
+        static GameLogic PityRound()
+        {
             SaveData.Instance.Solo_Normal_GamesTaken = 1;
             SaveData.Instance.NotifShown_PityModeUnlocked = true;   // told at an earlier start
             SaveData.Instance.UtilityCredits = 28;
@@ -618,8 +650,8 @@ namespace Selsarex.Tests
             Assert.True(RunPressing(() => done.gameObject.activeInHierarchy && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());   // the shop opens
             Click(done);
             var opened = Object.FindObjectsOfType<TMPro.TextMeshPro>(true).Where(t => t.text == "-OPEN THE GAME-");
-            Assert.True(RunPressing(() => TutorialSequence.s_EventFlag_PityIntroDialogue && opened.Any() && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());
-            Assert.Equal((GameLogic.Difficulty.Pity, 49), (GameLogic.Instance.CurrentDifficulty, GameLogic.Instance.FieldCards.Length));
+            Assert.True(RunPressing(() => opened.Any() && GameLogic.Instance.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());
+            return GameLogic.Instance;
         }
 
         [Fact]
