@@ -238,7 +238,7 @@ namespace Selsarex.Tests
         }
 
         [Fact]
-        public void HostLan_TheRoomOpensOnTheUnityTransportAtThePortTyped()
+        public void HostLan_TheRoomOpensOnTheUnityTransportAtThePortTypedAndStaysOpen()
         {
             UIMenuOnlineVS menu = OnlineMenu();
             TypeInto(Control<TMP_InputField>(menu, "(TMP) Host Port"), "27016");
@@ -248,6 +248,8 @@ namespace Selsarex.Tests
             Assert.True(NetworkCustomUtilities.Instance.IsUsingUnityTransport);
             Assert.Equal(27016, NetworkManager.Singleton.GetComponent<Unity.Netcode.Transports.UTP.UnityTransport>().ConnectionData.Port);
             Assert.Equal(1, NetworkCustomUtilities.Instance.LocalClientPlayerNumber);
+            Engine.RunFor(5f);                                                    // past the room's setup timeout (4 s), which waits for a Steam lobby
+            Assert.Equal(OnlineScenes.Room, SceneManager.GetActiveScene().name);
         }
 
         [Fact]
@@ -361,6 +363,64 @@ namespace Selsarex.Tests
             Assert.NotEqual(0, logic.GetSetupValues.TurnTimeLimit);
             Assert.Equal(4, ConnectionApprovalHandler.Instance.PlayerLimit);
             Assert.True(ConnectionApprovalHandler.Instance.IsLocked);             // the match has started: nobody joins
+        }
+
+        [Fact]
+        public void RoomSetup_TheCardSuitsFollowTheTableSize()
+        {
+            UIMenuRoomSetup room = HostRoom();
+            Press(Serialized.Get<Button>(Serialized.Get<object>(room, "uicfgRSM"), "btnMatchSettings"));
+            GameObject menu = Serialized.Get<GameObject>(Serialized.Get<object>(room, "cfgMSUI"), "Menu");
+            foreach (string setting in new[] { "Players", "Rows -", "Columns -", "Columns -", "Columns -", "Columns -", "Columns -" })
+                Press(MenuButton(menu, setting));                                 // 4 seats on their smallest table
+            GameObject suits = Serialized.Get<GameObject>(Serialized.Get<object>(room, "uicfg_ecs"), "modal");
+            Press(MenuButton(menu, "Card Suits"));
+            Button fewer = MenuButton(suits, "Utilities -");
+            Assert.True(Engine.RunUntil(() => fewer.interactable, 100));
+            Press(fewer);
+            Press(MenuButton(suits, "Close"));                                    // applies the suits
+            GameLogic.MatchSettings settings = GameLogic.Instance.GetSetupValues;
+            Assert.True(settings.cardSuitCount.Blanks >= 0, settings.cardSuitCount.AsString());
+            Assert.Equal(new[] { false, false }, CinematicManager.CheckUCS_MatchSettings(settings.cardSuitCount,   // the win pays
+                CardSuitCount.GetDefaults(settings.fieldSize.Length, settings.PlayerCount, 5), settings.utilityPoolConfig));
+        }
+
+        [Fact]
+        public void RoomSetup_AUtilityPoolEditRefusedAtItsLimitLeavesTheEditorUsable()
+        {
+            UIMenuRoomSetup room = HostRoom();
+            Press(Serialized.Get<Button>(Serialized.Get<object>(room, "uicfgRSM"), "btnMatchSettings"));
+            GameObject menu = Serialized.Get<GameObject>(Serialized.Get<object>(room, "cfgMSUI"), "Menu");
+            object editor = Serialized.Get<object>(room, "uicfg_eup");
+            GameObject pool = Serialized.Get<GameObject>(editor, "modal"), flash = Serialized.Get<GameObject>(editor, "panel");
+            Press(MenuButton(menu, "Utility Pool"));
+            Button more = MenuButton(pool, "Hatchet player up");
+            Assert.True(Engine.RunUntil(() => more.interactable, 100));
+            for (int i = 0; i < 4; i++) Press(more);                              // up to the per-player maximum, then refused: the flash
+            Assert.True(Engine.RunUntil(() => !flash.activeSelf, 100));
+            Press(MenuButton(pool, "Hatchet player down"));
+            Press(MenuButton(pool, "Close"));
+            Assert.True(Engine.RunUntil(() => !pool.activeSelf, 300));
+            Press(MenuButton(menu, "Utility Pool"));                              // opened again: its controls are there
+            Assert.True(Engine.RunUntil(() => more.interactable, 100));
+            Press(MenuButton(pool, "Close"));
+        }
+
+        [Fact]
+        public void Match_TheHostStandsAndTheViewGoesBackToTheField()
+        {
+            GameLogic logic = StartMatch(HostRoom());
+            AcreCard opener = logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1));
+            opener.SetAcreEvent(AcreCard.AcreEvents.Redraw);                     // no bet on the opener: the host goes again
+            Click(opener);
+            Assert.True(Engine.RunUntil(() => opener.IsOnFire && logic.IsPlayersTurn(1) && logic.IsClientInputAllowed(0), 500));
+            AcreCard card = logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1) && c.IsDoubleDownAllowed());
+            card.SetAcreEvent(AcreCard.AcreEvents.Redraw);
+            Click(card);
+            Assert.True(Engine.RunUntil(() => logic.OngoingDoubleDownPrompt && logic.IsClientInputAllowed(0), 500));
+            Click(Serialized.Get<GenericInteractable>(card, "giStand"));
+            Transform view = CameraController.Instance.transform, field = CameraController.Instance.FieldCamera.transform;
+            Assert.True(Engine.RunUntil(() => (view.position - field.position).sqrMagnitude < 1e-4f, 500), $"{view.position} {field.position}");
         }
 
         [Fact]

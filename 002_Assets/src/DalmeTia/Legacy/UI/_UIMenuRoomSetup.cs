@@ -121,7 +121,7 @@ public partial class UIMenuRoomSetup : NetworkBehaviour
         float _loops = 50f * roomSetupTimeoutSec;
         for (int i = 0; i < _loops; i++)
         {
-            if (IsInSteamLobby()) { yield break; }
+            if (IsInSteamLobby() || (NetworkCustomUtilities.Instance.IsUsingUnityTransport && NetworkManager.Singleton.IsListening)) { yield break; }
 
             yield return new WaitForFixedUpdate();
         }

@@ -208,10 +208,11 @@ namespace DalmeTia
             StartCoroutine(AfterGrant_RT(() => GameLogic.Instance.ExecuteCardEffect_Server(this)));
         }
 
-        // The server goes on once it has finished granting the request (the next turn gives the input back).
+        // The view goes back to the field, as after a flip without a prompt; the server goes on once it has finished granting the request (the next turn gives the input back).
         IEnumerator AfterGrant_RT(System.Action _server)
         {
             yield return null;
+            CameraController.Instance.LookAtField();
             if (NetworkOps.IsServer()) _server();
             isFlippingCinematicComplete = true;
         }

@@ -501,6 +501,7 @@ public partial class UIMenuRoomSetup : NetworkBehaviour
         RenderTablePreview(gameLogicMatchSettings.fieldSize, gameLogicMatchSettings.towerCardPositions);
 
         matchSettings.TableSize = gameLogicMatchSettings.fieldSize;
+        matchSettings.cardSuitCount = CardSuitCount.GetDefaults(matchSettings.TableSize.Length, matchSettings.Players, 5);
     }
 
     [UnityEventCallback]
@@ -514,6 +515,7 @@ public partial class UIMenuRoomSetup : NetworkBehaviour
         RenderTablePreview(gameLogicMatchSettings.fieldSize, gameLogicMatchSettings.towerCardPositions);
 
         matchSettings.TableSize = gameLogicMatchSettings.fieldSize;
+        matchSettings.cardSuitCount = CardSuitCount.GetDefaults(matchSettings.TableSize.Length, matchSettings.Players, 5);
     }
 
     [UnusedAttribute]
