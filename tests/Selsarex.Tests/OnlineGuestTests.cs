@@ -52,11 +52,11 @@ namespace Selsarex.Tests
             SteamMatchmaking.OnChatMessage += OnChat;
             try
             {
-                RosterKickButton(roster, 1).onClick.Invoke();                                        // the confirmation opens
+                OnlineSceneTests.Press(RosterKickButton(roster, 1));                                        // the confirmation opens
                 GameObject modal = Serialized.Get<GameObject>(room, "kickPlayerModal");
                 Assert.True(modal.activeSelf);
                 Assert.Contains("Guest", Serialized.Get<TMPro.TextMeshProUGUI>(room, "kickPlayerText").text);
-                modal.transform.Find("(Button) Yes").GetComponent<Button>().onClick.Invoke();
+                OnlineSceneTests.Press(modal.transform.Find("(Button) Yes").GetComponent<Button>());
                 Assert.False(modal.activeSelf);
             }
             finally { SteamMatchmaking.OnChatMessage -= OnChat; }
@@ -95,7 +95,7 @@ namespace Selsarex.Tests
             RemoteClient guest = JoinRoom("Guest", out _);
             OnlineSceneTests.MatchSettings(room, "Turn Timer");                   // a turn timer: what the guest leaves undone, the CPU plays
             guest.SendServerRpc(room, "ClientIsReady_ServerRpc");                 // the guest readies up, then the host
-            Serialized.Get<Button>(Serialized.Get<object>(room, "uicfgRSM"), "btnStart").onClick.Invoke();
+            OnlineSceneTests.Press(Serialized.Get<Button>(Serialized.Get<object>(room, "uicfgRSM"), "btnStart"));
             GameLogic logic = GameLogic.Instance;
             int frames = 0;
             while ((logic.GameSet || logic.FieldCards.Length == 0) && frames++ < 3000) { PlayGuestTurn(logic, guest); Engine.Frame(); }
@@ -123,7 +123,7 @@ namespace Selsarex.Tests
             RemoteClient guest = JoinRoom("Guest", out _);
             Engine.Frames(50);
             guest.SendServerRpc(room, "ClientIsReady_ServerRpc");
-            Serialized.Get<Button>(Serialized.Get<object>(room, "uicfgRSM"), "btnStart").onClick.Invoke();
+            OnlineSceneTests.Press(Serialized.Get<Button>(Serialized.Get<object>(room, "uicfgRSM"), "btnStart"));
             GameLogic logic = GameLogic.Instance;
             int frames = 0;
             while (!(logic.FieldCards.Length > 0 && logic.IsPlayersTurn(1) && logic.IsClientInputAllowed(0)) && frames++ < 3000) { PlayGuestTurn(logic, guest); Engine.Frame(); }
@@ -158,7 +158,7 @@ namespace Selsarex.Tests
             UIMenuRoomSetup room = OnlineSceneTests.HostRoom();
             RemoteClient guest = JoinRoom("Guest", out _);
             guest.SendServerRpc(room, "ClientIsReady_ServerRpc");
-            Serialized.Get<Button>(Serialized.Get<object>(room, "uicfgRSM"), "btnStart").onClick.Invoke();
+            OnlineSceneTests.Press(Serialized.Get<Button>(Serialized.Get<object>(room, "uicfgRSM"), "btnStart"));
             GameLogic logic = GameLogic.Instance;
             Assert.True(RunUntil(guest, () => !logic.GameSet && logic.IsPlayersTurn(1) && logic.IsClientInputAllowed(0), 3000));
             AcreCard blank = logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1));

@@ -64,7 +64,7 @@ namespace Selsarex.Tests
         internal static UIMenuRoomSetup HostRoom(UIMenuOnlineVS _menu = null)
         {
             UIMenuOnlineVS menu = _menu ?? OnlineMenu();
-            Serialized.Get<Button>(menu, "lobbyStart").onClick.Invoke();
+            Press(Serialized.Get<Button>(menu, "lobbyStart"));
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == OnlineScenes.Room && NetworkManager.Singleton.IsHost, 200));
             var room = Object.FindObjectOfType<UIMenuRoomSetup>();
             Assert.True(Engine.RunUntil(() => Serialized.Get<Button>(Serialized.Get<object>(room, "uicfgRSM"), "btnStart").gameObject.activeInHierarchy, 1000));
@@ -74,7 +74,7 @@ namespace Selsarex.Tests
         /// <summary>The host readies up: the countdown runs and the match is dealt; returns when it is the host's turn.</summary>
         internal static GameLogic StartMatch(UIMenuRoomSetup _room)
         {
-            Serialized.Get<Button>(Serialized.Get<object>(_room, "uicfgRSM"), "btnStart").onClick.Invoke();
+            Press(Serialized.Get<Button>(Serialized.Get<object>(_room, "uicfgRSM"), "btnStart"));
             GameLogic logic = GameLogic.Instance;
             Assert.True(Engine.RunUntil(() => !logic.GameSet && logic.IsPlayersTurn(1) && logic.IsClientInputAllowed(0), 3000));
             return logic;
@@ -142,13 +142,19 @@ namespace Selsarex.Tests
         /// <summary>The button of that name ("Players", "Done" ...) in a menu or an editor.</summary>
         internal static Button MenuButton(GameObject _menu, string _name) => _menu.GetComponentsInChildren<Button>(true).First(b => b.name == $"(Button) {_name}");
 
-        /// <summary>The host opens the match settings with the room menu's button, presses the named settings' buttons and closes the
-        /// menu with Done, which applies the settings.</summary>
-        internal static void MatchSettings(UIMenuRoomSetup _room, params string[] _buttons)
+        /// <summary>The host opens the match settings with the room menu's button and presses the named settings' buttons; the menu.</summary>
+        static GameObject MatchSettingsMenu(UIMenuRoomSetup _room, params string[] _buttons)
         {
             Press(Serialized.Get<Button>(Serialized.Get<object>(_room, "uicfgRSM"), "btnMatchSettings"));
             GameObject menu = Serialized.Get<GameObject>(Serialized.Get<object>(_room, "cfgMSUI"), "Menu");
-            foreach (string name in _buttons.Append("Done")) Press(MenuButton(menu, name));
+            foreach (string name in _buttons) Press(MenuButton(menu, name));
+            return menu;
+        }
+
+        /// <summary>The match settings as above, closed with Done, which applies the settings.</summary>
+        internal static void MatchSettings(UIMenuRoomSetup _room, params string[] _buttons)
+        {
+            Press(MenuButton(MatchSettingsMenu(_room, _buttons), "Done"));
             Assert.True(Engine.RunUntil(() => Serialized.Get<Button>(Serialized.Get<object>(_room, "uicfgRSM"), "btnStart").gameObject.activeInHierarchy, 100));
         }
 
@@ -166,10 +172,10 @@ namespace Selsarex.Tests
                 .WithKeyValue($"{SteamLobby.LobbyMetaDataKeys.GameVersion}", GameConfig.BuildVersion).RequestAsync().Result).Id);
             Assert.True(Engine.RunUntil(() => MusicManager.Instance.MusicAudioSource.clip?.name == "lobby", 300));   // the room's music
             var buttons = Serialized.Get<object>(room, "uicfgRSM");
-            Serialized.Get<Button>(buttons, "btnLobbyCode").onClick.Invoke();
+            Press(Serialized.Get<Button>(buttons, "btnLobbyCode"));
             Assert.Equal(SteamLobby.Instance.DodoCode, GUIUtility.systemCopyBuffer);   // the room code, copied to share
             Engine.RunFor(2.5f);                                                  // the lobby's data follows the room's visibility every 2 s once the lobby is up
-            Serialized.Get<Button>(buttons, "btnVisibility").onClick.Invoke();  // public -> unlisted: the browser no longer lists it
+            Press(Serialized.Get<Button>(buttons, "btnVisibility"));  // public -> unlisted: the browser no longer lists it
             Assert.True(Engine.RunUntil(() => lobby.GetData($"{SteamLobby.LobbyMetaDataKeys.Hidden}") == $"{true}", 150));
 
             var request = new NetworkManager.ConnectionApprovalRequest { ClientNetworkId = 5, Payload = new RequestPayloadInfo(0, 12345, GameConfig.BuildVersion).ToBytes() };
@@ -195,7 +201,7 @@ namespace Selsarex.Tests
             string[] Listed() => browser.ListButtons.Select(b => b.GetComponentInChildren<TextMeshProUGUI>().text).ToArray();
             void Search(string _typed)                                           // the clear button, then the code typed into its field
             {
-                Control<Button>(menu, "(Button) Clear Code").onClick.Invoke();
+                Press(Control<Button>(menu, "(Button) Clear Code"));
                 Engine.Frames(5);
                 TypeInto(field, _typed);
                 Engine.Frames(5);
@@ -209,9 +215,9 @@ namespace Selsarex.Tests
                 room.SetMaxMembers(4);
                 room.SetData($"{SteamLobby.LobbyMetaDataKeys.GameVersion}", GameConfig.BuildVersion);
                 Search(code.ToLowerInvariant());
-                browser.ListButtons[0].onClick.Invoke();
+                Press(browser.ListButtons[0]);
                 _roomChanges();
-                Serialized.Get<Button>(menu, "joinLobby_Start").onClick.Invoke();
+                Press(Serialized.Get<Button>(menu, "joinLobby_Start"));
                 Engine.Frames(20);
                 return info.text.ToUpperInvariant();
             }
@@ -227,7 +233,7 @@ namespace Selsarex.Tests
             GUIUtility.systemCopyBuffer = $" {code}\n";                           // a code copied from a message: the field fills itself in when clicked
             var clear = Control<Button>(menu, "(Button) Clear Code");
             EventSystem.current.SetSelectedGameObject(clear.gameObject);        // the player clicks the clear button, then the field
-            clear.onClick.Invoke();
+            Press(clear);
             Engine.Frames(5);
             Assert.Equal("", field.text);
             EventSystem.current.SetSelectedGameObject(field.gameObject);
@@ -242,8 +248,8 @@ namespace Selsarex.Tests
         {
             UIMenuOnlineVS menu = OnlineMenu();
             TypeInto(Control<TMP_InputField>(menu, "(TMP) Host Port"), "27016");
-            Control<Button>(menu, "(Button) LAN").onClick.Invoke();
-            Control<Button>(menu, "(Button) Host LAN").onClick.Invoke();
+            Press(Control<Button>(menu, "(Button) LAN"));
+            Press(Control<Button>(menu, "(Button) Host LAN"));
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == OnlineScenes.Room && NetworkManager.Singleton.IsHost, 200));
             Assert.True(NetworkCustomUtilities.Instance.IsUsingUnityTransport);
             Assert.Equal(27016, NetworkManager.Singleton.GetComponent<Unity.Netcode.Transports.UTP.UnityTransport>().ConnectionData.Port);
@@ -270,11 +276,11 @@ namespace Selsarex.Tests
             Assert.True(hosting.Wait(60000) && hosting.Result);
 
             UIMenuOnlineVS menu = OnlineMenu();
-            Control<Button>(menu, "(Button) Refresh LAN").onClick.Invoke();
+            Press(Control<Button>(menu, "(Button) Refresh LAN"));
             var rooms = Serialized.Get<UIScrollViewList>(menu, "_UIScrollViewList_LAN");
             Button Found() => rooms.ListButtons.FirstOrDefault(b => b.GetComponentInChildren<TextMeshProUGUI>().text.EndsWith(":27015"));   // its name: its address and port
             Assert.True(Engine.RunUntil(() => { Thread.Sleep(5); return Found() != null; }, 200));   // frames at a player's pace while the answer comes
-            Found().onClick.Invoke();
+            Press(Found());
             Assert.Equal("127.0.0.1\n27015", Serialized.Get<TextMeshProUGUI>(menu, "tmpServerRoomSetupInfo").text);   // where it answered from, its port
 
             other.StandardInput.Close();
@@ -298,7 +304,7 @@ namespace Selsarex.Tests
             Assert.Equal("27015", port.text);                                     // no such port: the default
             var join = Control<Button>(menu, "(Button) Join Address");
             Assert.Same(join.gameObject, EventSystem.current.currentSelectedGameObject);
-            join.onClick.Invoke();
+            Press(join);
             Assert.Equal(27015, NetworkManager.Singleton.GetComponent<Unity.Netcode.Transports.UTP.UnityTransport>().ConnectionData.Port);
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == OnlineScenes.Error, 200));   // no server in this process: the error screen
         }
@@ -307,7 +313,7 @@ namespace Selsarex.Tests
         public void HostSteamLobby_AnUnlistedLobbyIsLeftOutOfTheBrowsersList()
         {
             UIMenuOnlineVS menu = OnlineMenu();
-            Control<Button>(menu, "(Button) Unlisted").onClick.Invoke();
+            Press(Control<Button>(menu, "(Button) Unlisted"));
             HostRoom(menu);
             var lobby = SteamLobby.Instance.currentLobby.Value;
             Assert.True(Engine.RunUntil(() => lobby.GetData($"{SteamLobby.LobbyMetaDataKeys.Hidden}") == $"{true}", 150));
@@ -369,10 +375,7 @@ namespace Selsarex.Tests
         public void RoomSetup_TheCardSuitsFollowTheTableSize()
         {
             UIMenuRoomSetup room = HostRoom();
-            Press(Serialized.Get<Button>(Serialized.Get<object>(room, "uicfgRSM"), "btnMatchSettings"));
-            GameObject menu = Serialized.Get<GameObject>(Serialized.Get<object>(room, "cfgMSUI"), "Menu");
-            foreach (string setting in new[] { "Players", "Rows -", "Columns -", "Columns -", "Columns -", "Columns -", "Columns -" })
-                Press(MenuButton(menu, setting));                                 // 4 seats on their smallest table
+            GameObject menu = MatchSettingsMenu(room, "Players", "Rows -", "Columns -", "Columns -", "Columns -", "Columns -", "Columns -");   // 4 seats on their smallest table
             GameObject suits = Serialized.Get<GameObject>(Serialized.Get<object>(room, "uicfg_ecs"), "modal");
             Press(MenuButton(menu, "Card Suits"));
             Button fewer = MenuButton(suits, "Utilities -");
@@ -389,8 +392,7 @@ namespace Selsarex.Tests
         public void RoomSetup_AUtilityPoolEditRefusedAtItsLimitLeavesTheEditorUsable()
         {
             UIMenuRoomSetup room = HostRoom();
-            Press(Serialized.Get<Button>(Serialized.Get<object>(room, "uicfgRSM"), "btnMatchSettings"));
-            GameObject menu = Serialized.Get<GameObject>(Serialized.Get<object>(room, "cfgMSUI"), "Menu");
+            GameObject menu = MatchSettingsMenu(room);
             object editor = Serialized.Get<object>(room, "uicfg_eup");
             GameObject pool = Serialized.Get<GameObject>(editor, "modal"), flash = Serialized.Get<GameObject>(editor, "panel");
             Press(MenuButton(menu, "Utility Pool"));
@@ -406,18 +408,25 @@ namespace Selsarex.Tests
             Press(MenuButton(pool, "Close"));
         }
 
+        /// <summary>The host opens on a shared card (a redraw: no bet, the host goes again), then flips a redraw that may be
+        /// doubled down on; the card, its prompt shown.</summary>
+        static AcreCard DoubleDownPrompt(GameLogic _logic)
+        {
+            AcreCard opener = _logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1));
+            opener.SetAcreEvent(AcreCard.AcreEvents.Redraw);
+            Click(opener);
+            Assert.True(Engine.RunUntil(() => opener.IsOnFire && _logic.IsPlayersTurn(1) && _logic.IsClientInputAllowed(0), 500));
+            AcreCard card = _logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1) && c.IsDoubleDownAllowed());
+            card.SetAcreEvent(AcreCard.AcreEvents.Redraw);                       // the deal's cards, as the seed laid them
+            Click(card);
+            Assert.True(Engine.RunUntil(() => _logic.OngoingDoubleDownPrompt && _logic.IsClientInputAllowed(0), 500));
+            return card;
+        }
+
         [Fact]
         public void Match_TheHostStandsAndTheViewGoesBackToTheField()
         {
-            GameLogic logic = StartMatch(HostRoom());
-            AcreCard opener = logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1));
-            opener.SetAcreEvent(AcreCard.AcreEvents.Redraw);                     // no bet on the opener: the host goes again
-            Click(opener);
-            Assert.True(Engine.RunUntil(() => opener.IsOnFire && logic.IsPlayersTurn(1) && logic.IsClientInputAllowed(0), 500));
-            AcreCard card = logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1) && c.IsDoubleDownAllowed());
-            card.SetAcreEvent(AcreCard.AcreEvents.Redraw);
-            Click(card);
-            Assert.True(Engine.RunUntil(() => logic.OngoingDoubleDownPrompt && logic.IsClientInputAllowed(0), 500));
+            AcreCard card = DoubleDownPrompt(StartMatch(HostRoom()));
             Click(Serialized.Get<GenericInteractable>(card, "giStand"));
             Transform view = CameraController.Instance.transform, field = CameraController.Instance.FieldCamera.transform;
             Assert.True(Engine.RunUntil(() => (view.position - field.position).sqrMagnitude < 1e-4f, 500), $"{view.position} {field.position}");
@@ -444,14 +453,7 @@ namespace Selsarex.Tests
         public void Match_TheHostDoublesDownOnARedrawAndIsPaidInUtilities()
         {
             GameLogic logic = StartMatch(HostRoom());
-            AcreCard opener = logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1));
-            opener.SetAcreEvent(AcreCard.AcreEvents.Redraw);                     // a shared card: no bet, the host goes again
-            Click(opener);
-            Assert.True(Engine.RunUntil(() => opener.IsOnFire && logic.IsPlayersTurn(1) && logic.IsClientInputAllowed(0), 500));
-            AcreCard first = logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1) && c.IsDoubleDownAllowed());
-            first.SetAcreEvent(AcreCard.AcreEvents.Redraw);                      // the deal's cards, as the seed laid them
-            Click(first);
-            Assert.True(Engine.RunUntil(() => logic.OngoingDoubleDownPrompt && logic.IsClientInputAllowed(0), 500));
+            AcreCard first = DoubleDownPrompt(logic);
             Click(Serialized.Get<GenericInteractable>(first, "giDoubleDown"));  // the prompt over the card
             Assert.True(Engine.RunUntil(() => logic.IsDoublingDown && logic.IsClientInputAllowed(0), 500));
             AcreCard second = logic.FieldCards.Cast<AcreCard>().First(c => c.ValidateRequest_Use(1));
@@ -653,7 +655,7 @@ namespace Selsarex.Tests
         public void Match_TheIntroPlaysAtTheStartAndLiftsTheCountdownsBlackout()
         {
             UIMenuRoomSetup room = HostRoom();
-            Serialized.Get<Button>(Serialized.Get<object>(room, "uicfgRSM"), "btnStart").onClick.Invoke();
+            Press(Serialized.Get<Button>(Serialized.Get<object>(room, "uicfgRSM"), "btnStart"));
             GameLogic logic = GameLogic.Instance;
             GameObject blackout = CameraController.Instance.UIBlackout.transform.parent.gameObject;
             Assert.True(Engine.RunUntil(() => logic.OngoingSequence == "INTRO", 1000));   // the countdown ends on black, the intro begins
@@ -697,9 +699,9 @@ namespace Selsarex.Tests
             var roster = Serialized.Get<UIScrollViewList>(room, "uiClientList");
             Assert.True(Engine.RunUntil(() => roster.ListButtons.Count == 4, 100));   // a team battle lists every seat
             Button TeamButton(int _playerNumber) => roster.ListButtons[_playerNumber - 1].transform.Find("(Button) Team").GetComponent<Button>();
-            TeamButton(1).onClick.Invoke();                                       // the host's own team: 1 -> 2
-            TeamButton(2).onClick.Invoke();                                       // a CPU seat's, as the host may: 2 -> random -> 1
-            TeamButton(2).onClick.Invoke();
+            Press(TeamButton(1));                                       // the host's own team: 1 -> 2
+            Press(TeamButton(2));                                       // a CPU seat's, as the host may: 2 -> random -> 1
+            Press(TeamButton(2));
             Color Flag(int _playerNumber) => TeamButton(_playerNumber).transform.GetChild(0).GetComponent<Image>().color;
             Assert.True(Engine.RunUntil(() => Flag(1) == Flag(4) && Flag(2) == Flag(3) && Flag(1) != Flag(2), 50));   // the roster's flags show the teams
             GameLogic logic = StartMatch(room);

@@ -94,7 +94,8 @@ namespace Selsarex.Tests
         static GameLogic DealtRound()
         {
             Title();
-            TitleButton("Start Game").onClick.Invoke();
+            Random.InitState(0);   // the same deal every run (the title's notice waits on the wall clock, so the frames before it vary)
+            OnlineSceneTests.Press(TitleButton("Start Game"));
             var lift = GameLogic.Instance.GetPlayerNumberUtilityShelf(1).UtilityLiftRef;
             Assert.True(RunPressing(() => lift.ShelfSlot.StoredUtility != null && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());
             Click(lift.ShelfSlot.StoredUtility);
@@ -112,7 +113,7 @@ namespace Selsarex.Tests
         public void TitleScreen_Multiplayer_FadesOut_ThenTheNextSceneLoads()
         {
             Title();
-            TitleButton("Multiplayer").onClick.Invoke();
+            OnlineSceneTests.Press(TitleButton("Multiplayer"));
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 1, 1000), RunningCoroutines());   // where the online scenes begin
         }
 
@@ -121,7 +122,7 @@ namespace Selsarex.Tests
         {
             Title();
             Assert.NotNull(GameLogic.Instance.GetPlayerNumberUtilityShelf(2).Lockers[0, 0]);   // the table behind the title is set
-            TitleButton("Exit Game").onClick.Invoke();
+            OnlineSceneTests.Press(TitleButton("Exit Game"));
             Engine.Frame();
             Assert.True(Engine.QuitRequested);
         }
@@ -282,7 +283,7 @@ namespace Selsarex.Tests
             foreach (var (arrow, station) in new[] { ("Nav Left", "Utility Shelf Camera"), ("Nav Right", "Field Camera"), ("Nav Right", "Exit Camera") })
             {
                 Assert.True(Engine.RunUntil(() => TitleButton(arrow).gameObject.activeInHierarchy, 100), "no navigation");   // shown again after the turn
-                TitleButton(arrow).onClick.Invoke();
+                OnlineSceneTests.Press(TitleButton(arrow));
                 Assert.Equal(station, NewPlayerController.Instance.CurrentRefCamera.name);
             }
             Engine.Frames(game.CameraLookAwaitTicks);
@@ -507,7 +508,7 @@ namespace Selsarex.Tests
         public void DeckCut_TheDeckPutOnTheTable_ItsStacksReordered_TheHostCollectsThemAndDeals(int _reorders)
         {
             Title();
-            TitleButton("Start Game").onClick.Invoke();
+            OnlineSceneTests.Press(TitleButton("Start Game"));
             var lift = GameLogic.Instance.GetPlayerNumberUtilityShelf(1).UtilityLiftRef;
             Assert.True(RunPressing(() => lift.ShelfSlot.StoredUtility != null && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());
             Click(lift.ShelfSlot.StoredUtility);
@@ -530,7 +531,7 @@ namespace Selsarex.Tests
                 Assert.Equal(cut >= 2, done.gameObject.activeInHierarchy);   // Done is offered after the third reorder
             }
             Assert.NotEqual(order, stacks.OrderBy(s => s.transform.position.x));
-            done.onClick.Invoke();
+            OnlineSceneTests.Press(done);
             Assert.True(Engine.RunUntil(() => stacks.All(s => !s.activeInHierarchy), 500), RunningCoroutines());   // the Host collects them
             Assert.True(RunPressing(() => GameLogic.Instance.FieldCards.Length == 49, 5000), RunningCoroutines());
             var opened = Object.FindObjectsOfType<TMPro.TextMeshPro>(true).Where(t => t.text == "-OPEN THE GAME-");
@@ -644,8 +645,8 @@ namespace Selsarex.Tests
             SaveData.Instance.UtilityCredits = 28;
             Title();
             Assert.False(TitleButton("??? (1)").gameObject.activeInHierarchy);
-            TitleButton("Pity").onClick.Invoke();
-            TitleButton("Start Game").onClick.Invoke();
+            OnlineSceneTests.Press(TitleButton("Pity"));
+            OnlineSceneTests.Press(TitleButton("Start Game"));
             var done = Object.FindObjectsOfType<GenericInteractable>(true).First(g => g.name == "Shop Done");
             Assert.True(RunPressing(() => done.gameObject.activeInHierarchy && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());   // the shop opens
             Click(done);
@@ -661,7 +662,7 @@ namespace Selsarex.Tests
             SaveData.Instance.NotifShown_PityModeUnlocked = SaveData.Instance.NotifShown_PityModeLevelIncrease = true;   // told at an earlier start
             SaveData.Instance.Solo_Pity_GamesTaken = 3;
             var sequence = Title();
-            TitleButton("Reset Pity").onClick.Invoke();   // shown with Pity
+            OnlineSceneTests.Press(TitleButton("Reset Pity"));   // shown with Pity
             Assert.True(Engine.RunUntil(() => TutorialSequence.Instance != sequence && TutorialSequence.Instance != null, 100));   // the title again
             Assert.Equal(0, SaveData.Instance.Solo_Pity_GamesTaken);
         }

@@ -195,14 +195,14 @@ namespace Selsarex.Tests
             Assert.Equal(new[] { "alpha", "beta", "gamma" }, view.ListButtons.Select(b => b.GetComponentInChildren<TextMeshProUGUI>().text));
             Assert.Same(view.ListButtons[1], view.ListButtons[0].navigation.selectOnDown);
             Assert.Same(view.ListButtons[1], view.ListButtons[2].navigation.selectOnUp);
-            view.ListButtons[1].onClick.Invoke();
+            OnlineSceneTests.Press(view.ListButtons[1]);
             var bar = list.GetComponentInChildren<Scrollbar>();
             bar.value = 0.5f;
             ExecuteEvents.Execute(list.gameObject, new PointerEventData(events) { scrollDelta = new Vector2(0, 10) }, ExecuteEvents.scrollHandler);
             Assert.Equal(0.6f, bar.value, 3);                                  // the wheel scrolls by delta / height (100)
             view.PopulateScrollViewList(new string[0], clicked.Add);             // empty: one localized "nothing here" item
             Assert.Equal("NOTHING HERE.", view.ListButtons.Single().GetComponentInChildren<TextMeshProUGUI>().text);
-            view.ListButtons[0].onClick.Invoke();
+            OnlineSceneTests.Press(view.ListButtons[0]);
             Assert.Equal(new[] { 1, -1 }, clicked);
         }
 
