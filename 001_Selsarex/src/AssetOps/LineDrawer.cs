@@ -97,9 +97,7 @@ public class LineDrawer : MonoBehaviour {
     
     public void DrawLineGL_ScreenPoint(Vector2 _point1, Vector2 _point2, Color _color) {
         // Same as DrawLineGL but it expects points to be screen points.
-        // Screen points are flipped through Y.
-        _point1 = _point1.YFlip() + Vector2.up * Screen.height;
-        _point2 = _point2.YFlip() + Vector2.up * Screen.height;
+        // Screen points share the pixel matrix's bottom-left origin, so no Y flip is needed.
 
         DrawLineGL(_point1, _point2, _color);
     }
@@ -222,6 +220,17 @@ public class LineDrawer : MonoBehaviour {
                 guiTextStyleQueue.Enqueue(guiTextStyle);
             }
             guiTextStyle.timeSec += onGUI_deltaTime;
+        }
+
+        // Draw/Dequeue Contents
+        count = guiContentRectQueue.Count;
+        for (int i = 0; i < count; ++i) {
+            guiContentRect = guiContentRectQueue.Dequeue();
+            GUI.Label(guiContentRect.rect, guiContentRect.content);
+
+            if (Event.current.type != EventType.Repaint) {
+                guiContentRectQueue.Enqueue(guiContentRect);
+            }
         }
 
         onGUI_lastTime = Time.timeSinceLevelLoad;
