@@ -28,16 +28,17 @@ namespace Selsarex.Tests
             using var process = Process.Start(start);
             process.StandardInput.Write(input);
             process.StandardInput.Close();
-            string output = process.StandardOutput.ReadToEnd();
+            var output = process.StandardOutput.ReadToEndAsync();
+            if (!process.WaitForExit(120000)) process.Kill();   // a start that hangs fails its test
             process.WaitForExit();
             Directory.Delete(data, true);
-            return output;
+            return output.Result;
         }
 
         [Fact]
         public void Start_TypesEachInputLineIntoTheDevConsole()
         {
-            string output = Run("help\necho hi\ntimescale 2\ntimescale abc\nq\necho never\n", "-devconsole", "1");
+            string output = Run("help\ndc_logInputActions true +freq 0\necho hi\ntimescale 2\ntimescale abc\nq\necho never\n", "-devconsole", "1");   // a rate of 0 fails each frame, the game goes on
             Assert.Matches(@"-<color=#FFFFFF>prefs_gamesTaken +</color>: \[DEPRICATED\] Get/Set PlayerPrefs.GamesTaken", output);   // padded to the longest name
             Assert.Contains("<color=#FFFFFF>> echo hi</color>\nhi\n", output);
             Assert.Contains("Time.timeScale set to <color=#B5CEA8>2</color>", output);
@@ -163,6 +164,10 @@ namespace Selsarex.Tests
                 Assert.Equal(new[] { cameras[1] }, Camera.allCameras);     // that camera alone, the main one
                 Assert.Same(cameras[1], Camera.main);
                 Assert.Contains("ERROR: Invalid camera index!", Enter("camera 99"));
+                Assert.Same(cameras[1], Camera.main);
+                Enter("camera 0");                                          // another after the first switch, then back
+                Assert.Same(cameras[0], Camera.main);
+                Enter("camera 1");
                 Assert.Same(cameras[1], Camera.main);
 
                 Enter("dc_logInputActions true");                           // the game's actions, as the player presses them

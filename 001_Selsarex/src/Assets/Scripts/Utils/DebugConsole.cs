@@ -900,11 +900,11 @@ public class DebugConsole : MonoBehaviour, IForceInitialize
                     listenForInputLoop_cts?.Cancel();
                     break;
                 }
-
-                var yield = await UniTaskOps.Yield_SCT(_token, PlayerLoopTiming.PostLateUpdate, false);
-                if (yield) break;
             }
             catch (Exception _ex) { Debug.LogError($"{_ex}"); }
+
+            var yield = await UniTaskOps.Yield_SCT(_token, PlayerLoopTiming.PostLateUpdate, false);
+            if (yield) break;
         }
     }
 
@@ -1220,11 +1220,11 @@ public class DebugConsole : MonoBehaviour, IForceInitialize
 
 
                 OnGeeUI();
-
-                var yield = await UniTaskOps.Yield_SCT(_token, PlayerLoopTiming.PostLateUpdate, false);
-                if (yield) break;
             }
             catch (Exception _ex) { Debug.LogError($"{_ex}"); }
+
+            var yield = await UniTaskOps.Yield_SCT(_token, PlayerLoopTiming.PostLateUpdate, false);
+            if (yield) break;
         }
     }
 
@@ -2006,29 +2006,32 @@ Application:
         if (!CommandManager.AnyArgumentProvided())
         {
             Log(CommandInfo_Camera());
-            PrintStringList(Camera.allCameras.Select(cam => cam.gameObject.name).ToArray(), "Available Cameras");
+            PrintStringList(SwitchableCameras().Select(cam => cam.gameObject.name).ToArray(), "Available Cameras");
             return;
         }
 
-        var cameras = Camera.allCameras;
+        var cameras = SwitchableCameras();
         if (!(CommandManager.TryParseNextArg_Int(out var camIndex) && camIndex != -1 && cameras.IsIndexValid(camIndex))) 
         { 
             LogError($"\nERROR: Invalid camera index!\n");
             Log(CommandInfo_Camera());
-            PrintStringList(Camera.allCameras.Select(cam => cam.gameObject.name).ToArray(), "Available Cameras");
+            PrintStringList(SwitchableCameras().Select(cam => cam.gameObject.name).ToArray(), "Available Cameras");
             return;
         }
 
         SetCamera(camIndex).Forget();
     }
 
+    static readonly HashSet<Camera> switchedOffCameras = new HashSet<Camera>();
+    static Camera[] SwitchableCameras() => FindObjectsOfType<Camera>().Where(cam => cam.enabled || switchedOffCameras.Contains(cam)).ToArray();
+
     static async UniTaskVoid SetCamera(int _index)
     {
         try
         {
-            var cameras     = Camera.allCameras;
+            var cameras     = SwitchableCameras();
             foreach (var otherCam in cameras)
-                otherCam.enabled = false;
+            { if (otherCam.enabled) switchedOffCameras.Add(otherCam); otherCam.enabled = false; }
 
             var cam         = cameras[_index];
             cam.enabled     = true;
