@@ -46,9 +46,9 @@ public class IdleDance : MonoBehaviour
         {
             float t = MathOps.SineCurve(1, curve.Frequency, Time.timeSinceLevelLoad + curve.TimeOffset);
             t = NormalizeValue(t, -1, 1);
-            rotationOffset += Vector3.right * Mathf.LerpAngle(transform.eulerAngles.x, curve.Amplitude.x, t);
-            rotationOffset += Vector3.up * Mathf.LerpAngle(transform.eulerAngles.y, curve.Amplitude.y, t);
-            rotationOffset += Vector3.forward * Mathf.LerpAngle(transform.eulerAngles.z, curve.Amplitude.z, t);
+            rotationOffset += Vector3.right * Mathf.LerpAngle(0f, curve.Amplitude.x, t);
+            rotationOffset += Vector3.up * Mathf.LerpAngle(0f, curve.Amplitude.y, t);
+            rotationOffset += Vector3.forward * Mathf.LerpAngle(0f, curve.Amplitude.z, t);
         }
 
         transform.eulerAngles += rotationOffset;
