@@ -86,7 +86,7 @@ public class AudioSFXSource : MonoBehaviour, IForceInitialize
 
         if (followGameObject && TryGetAudioSource(out AudioSource _spawnedSource))
         {
-            AnimatorOps.AddParentConstraint(_spawnedSource.gameObject, gameObject, transform.TransformPoint(_spawnedSource.gameObject.transform.position), Vector3.zero);
+            AnimatorOps.AddParentConstraint(_spawnedSource.gameObject, gameObject, transform.InverseTransformPoint(_spawnedSource.gameObject.transform.position), Vector3.zero);
         }
     }
 
