@@ -75,7 +75,7 @@ namespace Selsarex.Tests
             Assert.InRange(music.MusicAudioSource.time, 2f, 2.1f);                 // played on, not restarted
             Assert.Equal(5, music.GetCurrentTrackBeat());                          // 120 bpm: a beat every 0.5 s
             Assert.Equal(2, music.GetCurrentTrackMeasure());
-            Assert.Equal(3f, music.GetCurrentTrackNextBeatTimeSec());
+            Assert.Equal(2.5f, music.GetCurrentTrackNextBeatTimeSec());
             Assert.Equal(1, music.GetQueueLength());
 
             Engine.RunFor(1f);

@@ -182,12 +182,12 @@ public class MusicManager : MonoBehaviour
     /// <returns></returns>
     public int GetCurrentTrackMeasure(int _beatsPerMeasure = 4)
     {
-        return GetCurrentTrackBeat() / _beatsPerMeasure + 1;
+        return (GetCurrentTrackBeat() - 1) / _beatsPerMeasure + 1;
     }
 
     public float GetCurrentTrackNextBeatTimeSec()
     {
-        return (GetCurrentTrackBeat() + 1) * (60f / currentTrackInfo.BPM);
+        return GetCurrentTrackBeat() * (60f / currentTrackInfo.BPM);
     }
     public float GetCurrentTrackNextMeasureTimeSec(int _beatsPerMeasure)
     {
@@ -317,7 +317,8 @@ public class MusicManager : MonoBehaviour
 
             var startSample = (int)(currentTrackInfo.StartAtSec * musicAudioSource.clip.frequency);
             var time = (int)(currentTrackInfo.EndAtSec * musicAudioSource.clip.frequency) - startSample;
-            musicAudioSource.timeSamples = Math.Max(musicAudioSource.timeSamples - time, 0);
+            if (!currentTrackInfo.LoopOverlap)
+                musicAudioSource.timeSamples = Math.Max(musicAudioSource.timeSamples - time, 0);
         }
     }
     private void HandleNextTrackPlay(TrackQueueEntry _trackQueueEntry)
