@@ -363,6 +363,12 @@ public static partial class GameConfigUtils
 
     public static int GetActiveDisplayIndex()
     {
+        Camera _mainCamera = Camera.main;
+        if (_mainCamera != null && _mainCamera.targetDisplay >= 0 && _mainCamera.targetDisplay < Display.displays.Length)
+        {
+            return _mainCamera.targetDisplay;
+        }
+
         for (int i = 0; i < Display.displays.Length; i++)
         {
             if (Display.displays[i].active)
