@@ -219,7 +219,7 @@ namespace BraleDor
 				screenSpaceDirection = screenSpaceTarget - screenSpaceOrigin;
 				normalizedScreenSpaceDirection = screenSpaceDirection.normalized;
 
-				if ((Mathf.Acos(Vector2.Dot(comparedDirection, normalizedScreenSpaceDirection)) * Mathf.Rad2Deg) > halfTheAngleThreshold)
+				if (comparedDirection != Vector2.zero && (Mathf.Acos(Vector2.Dot(comparedDirection, normalizedScreenSpaceDirection)) * Mathf.Rad2Deg) > halfTheAngleThreshold)
 				{ continue; }
 
 
@@ -329,7 +329,7 @@ namespace BraleDor
 				screenSpaceDirection = screenSpaceTarget - screenSpaceOrigin;
 				normalizedScreenSpaceDirection = screenSpaceDirection.normalized;
 
-				if ((Mathf.Acos(Vector2.Dot(comparedDirection, normalizedScreenSpaceDirection)) * Mathf.Rad2Deg) > halfTheAngleThreshold)
+				if (comparedDirection != Vector2.zero && (Mathf.Acos(Vector2.Dot(comparedDirection, normalizedScreenSpaceDirection)) * Mathf.Rad2Deg) > halfTheAngleThreshold)
 				{ continue; }
 
 
@@ -399,7 +399,7 @@ namespace BraleDor
 		/// </summary>
 		private void DeflectNavigation()
 		{
-			if (fallbackTarget != null) { fallbackTarget.Select(); return; }
+			if (fallbackTarget != null) { BullyEventSystem(fallbackTarget).Forget(); return; }
 			TryFallbackToParent(nameof(DeflectNavigation));
 		}
 
@@ -423,7 +423,7 @@ namespace BraleDor
 		public void OnSelect(BaseEventData _data)
 		{
 			if (enabled && deflectNavigationIfUninteractable && !thisSelectable.interactable)
-				DeflectNavigation();
+			{ DeflectNavigation(); return; }
 
 			AutoFocusNearestSelectable();
 		}
