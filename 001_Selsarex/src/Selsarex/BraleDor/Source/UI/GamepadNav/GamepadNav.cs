@@ -93,7 +93,7 @@ public class GamepadNav : MonoBehaviour, IForceInitialize
     }
     public void SetControllerFocusToSelf ()
     {
-        SetControllerFocus(this, true);
+        SetControllerFocus(this, mustBeOnScreen);
     }
 
     public bool IsCurrentlyFocused => currentFocus == this;
@@ -763,7 +763,7 @@ public class GamepadNav : MonoBehaviour, IForceInitialize
     {
         for ( int i = 0 ; i < 25 ; i++ )
         {
-            if ( gameObject.activeInHierarchy || !mustBeActiveInHierarchy )
+            if ( ( gameObject.activeInHierarchy || !mustBeActiveInHierarchy ) && enabled )
                 break;
 
             if ( IsCurrentlyFocused )
