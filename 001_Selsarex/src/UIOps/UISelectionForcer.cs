@@ -127,6 +127,7 @@ public class UISelectionForcer : MonoBehaviour
         if (Instance != null)
         {
             previousInstance = Instance;
+            Instance = this;
             previousInstance.gameObject.SetActive(false);
         }
         Instance = this;
@@ -137,6 +138,9 @@ public class UISelectionForcer : MonoBehaviour
             return;
 
         if (previousInstance == this)
+            return;
+
+        if (Instance != this)
             return;
 
         Instance = previousInstance;
@@ -165,6 +169,12 @@ public class UISelectionForcer : MonoBehaviour
 
         if (EventSystem.current == null)
             return false;
+
+        if (EventSystem.current.currentSelectedGameObject == null)
+        {
+            selected = null;
+            return false;
+        }
 
         selected = EventSystem.current.currentSelectedGameObject.GetComponent<Selectable>();
         _selectable = selected;
