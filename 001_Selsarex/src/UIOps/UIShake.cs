@@ -192,11 +192,11 @@ public class UIShake : MonoBehaviour
     private void ApplyColor(Color _color)
     {
         if (gameObject.GetComponent<Image>() != null)
-            SetImageColor("#" + ColorUtility.ToHtmlStringRGB(_color));
+            SetImageColor("#" + ColorUtility.ToHtmlStringRGBA(_color));
         if (gameObject.GetComponent<TextMeshPro>() != null)
-            SetTextColor("#" + ColorUtility.ToHtmlStringRGB(_color));
+            SetTextColor("#" + ColorUtility.ToHtmlStringRGBA(_color));
         if (gameObject.GetComponent<TextMeshProUGUI>() != null)
-            SetTMProUGUIColor("#" + ColorUtility.ToHtmlStringRGB(_color));
+            SetTMProUGUIColor("#" + ColorUtility.ToHtmlStringRGBA(_color));
     }
     public void SetImageColor(string _hexColor)
     {
