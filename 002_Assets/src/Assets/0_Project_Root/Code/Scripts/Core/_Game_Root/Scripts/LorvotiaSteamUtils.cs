@@ -44,11 +44,20 @@ public static class LorvotiaSteamUtils
         if (image.HasValue)
         {
             texture = new Texture2D((int)image.Value.Width, (int)image.Value.Height, TextureFormat.RGBA32, false);
-            texture.LoadRawTextureData(image.Value.Data);
+            texture.LoadRawTextureData(FlipRows(image.Value.Data, (int)image.Value.Width, (int)image.Value.Height));
             texture.Apply();
         }
         avatarCache[(_steamId.Value, _avatarSize)] = texture;
         return texture;
+    }
+    /// <summary>Reverses the row order of RGBA32 pixel data (top-down to bottom-up).</summary>
+    static byte[] FlipRows(byte[] _data, int _width, int _height)
+    {
+        int rowBytes = _width * 4;
+        byte[] flipped = new byte[_data.Length];
+        for (int y = 0; y < _height; y++)
+            Buffer.BlockCopy(_data, y * rowBytes, flipped, (_height - 1 - y) * rowBytes, rowBytes);
+        return flipped;
     }
     #endregion
 
