@@ -533,6 +533,7 @@ public class SteamLobby : MonoBehaviour
         }
         _lobby.SetGameServer(_lobby.Owner.Id);
 
+        currentLobby = _lobby;
         SetVisibilityOnBackend(visibility);
         UpdateMetaDataOnBackend_Start();
 
