@@ -42,6 +42,7 @@ namespace DalmeTia
         private Coroutine cameraTrackingCoroutine;
         private bool lookUninterruptable; // set by LookAtPoint(uninterruptable: true): the player's view navigation waits until the next look
         private bool includeShakeOffset = false;
+        private Vector3 smoothDampRotationVelocity = Vector3.zero;
 
         [SerializeField] private Camera currentRefCamera;
 
@@ -290,6 +291,7 @@ namespace DalmeTia
         {
             includeShakeOffset = _includeShakeOffset;
             Vector3 velocity = Vector3.zero;
+            smoothDampRotationVelocity = Vector3.zero;
             while (true)
             {
                 LerpToPointSmoothDamp(_lookAtPoint, _lookFromPoint, ref velocity, _smoothTime, _fov, _cameraLightFollowCamera);
@@ -313,7 +315,7 @@ namespace DalmeTia
 
             Vector3 lookAtRef = (_lookAtPoint - transform.position) + (includeShakeOffset ? shakeOffset : Vector3.zero);
             transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.LookRotation(lookAtRef, Vector3.up), lerpSpeed);
-            transform.rotation = Ops.SmoothDampQuaternion(transform.rotation, Quaternion.LookRotation(lookAtRef, Vector3.up), ref _velocity, _smoothTime);
+            transform.rotation = Ops.SmoothDampQuaternion(transform.rotation, Quaternion.LookRotation(lookAtRef, Vector3.up), ref smoothDampRotationVelocity, _smoothTime);
             SetFieldOfView(Mathf.Lerp(thisCamera.fieldOfView, CameraOps.GetCorrectedVFOV(_fov, thisCamera.aspect, baseAspect), lerpSpeed));
         }
 
