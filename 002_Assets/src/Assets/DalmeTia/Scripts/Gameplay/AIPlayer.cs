@@ -247,8 +247,9 @@ namespace DalmeTia
             }
             catch (Exception e)
             {
-                LogError($"{e}");
+                DebugConsole.LogError<AIPlayer>($"{e}", gameObject);
                 LogError("BREAK!");
+                isTurnInProgress = false;
             }
         }
         #endregion
@@ -1751,7 +1752,7 @@ namespace DalmeTia
                 bool cardInGraveyard            = card.IsInGraveyard;
                 bool cardOnCurrentlyAvailable   = availableCards.Contains(card);
 
-                if (!card.IsOnFire || card.AcreEvent != (AcreCard.AcreEvents)_acreEvent) continue;
+                if (card.IsOnFire || card.AcreEvent != (AcreCard.AcreEvents)_acreEvent) continue;
 
                 if (_ruleOutMutualCards         &&                  cardMutual)  { eliminatedCards++; continue; }
                 if (_ruleOutKnownGraveyardCards &&               cardInGraveyard){ eliminatedCards++; continue; }
@@ -1816,8 +1817,6 @@ namespace DalmeTia
                 remain *= 1.0f - prob;
 
                 _totalCount--;
-
-                if (prob > 0) { _desiredValuesCount--; };
             }
 
             return probability;
@@ -1958,7 +1957,7 @@ namespace DalmeTia
             int eliminatedSpyglasses = CountOfEliminatedCardsFromMemory(AcreEvent.FoundUtility, ac => true);
             remainingDeckCount -= eliminatedSpyglasses;
             remainingVisions -= eliminatedSpyglasses;
-            float probability = GetProbabilityOfDrawingFromDecayingSet(remainingVisions, remainingDeckCount, PlayerUtilityShelf.CountOfUtilityType(UtilityType.Spyglass, GameLogic.Instance.Rule_AllowTeamUtilityShare));
+            float probability = GetProbabilityOfDrawingFromDecayingSet(remainingVisions, remainingDeckCount, Math.Min(PlayerUtilityShelf.CountOfUtilityType(UtilityType.Spyglass, GameLogic.Instance.Rule_AllowTeamUtilityShare), remainingDeckCount));
             float ListedProbability = MathOps.RandomFloat(0, 1);
 
             if (ListedProbability < probability)
