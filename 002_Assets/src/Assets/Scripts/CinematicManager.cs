@@ -2356,6 +2356,7 @@ public class CinematicManager : MonoBehaviour
         if (!TryGetUCSPayout(out int ucsPayout, false))
         {
             // TryGetUCSPayout() will log what denied the payout
+            s_NotifUtilityCreditsScoreDepositBuffer.Clear();
             yield break;
         }
 
