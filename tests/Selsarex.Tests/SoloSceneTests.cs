@@ -419,15 +419,12 @@ namespace Selsarex.Tests
         }
 
         [Fact]
-        public void Player_SetsTheBearTrapOnTheHostsBurningCard_PeeksAtIt()
+        public void Player_SetsTheBearTrapOnACardNotYetBurnt_PeeksAtIt()
         {
             var game = DealtRound();
             Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
-            var before = game.MostRecentCardFlipped;
-            game.NextTurn();   // the player passes: the Host flips a card, which burns
-            Assert.True(RunPressing(() => game.MostRecentCardFlipped != before && game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed && !game.OngoingDelivery && !game.IsUtilityLiftPresent, 5000), RunningCoroutines());
-            var card = game.MostRecentCardFlipped;
-            Assert.True(card.IsOnFire && !card.IsTowerCard);
+            var card = game.GetAvailableFieldCards()[0];
+            Assert.True(!card.IsOnFire && !card.IsTowerCard);
             Boot.Type("hold x_beartrap");
             Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.X_BearTrap, 200));
             Turn(Key.RightArrow, "Field Camera");   // from wherever the Host's turn left the camera

@@ -581,7 +581,7 @@ public partial class Utility : MonoBehaviour, BraleDor.IInteractable
             return false;
         }
         
-        if (!_acreCard.IsOnFire) return false;
+        if (_acreCard.IsOnFire) return false;
         if (_acreCard.IsTowerCard) return false;
         
         return true;

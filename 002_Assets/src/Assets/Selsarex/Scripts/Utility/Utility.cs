@@ -317,7 +317,7 @@ namespace DalmeTia {
             // Don't allow Items to be used if GameLogic is in a state that does not allow retardery.
             if (GameLogic.Instance.OngoingDelivery) {
                 if (_log) Log("DENIED: Items cannot be used during delivery!"); return false; }
-            if (!_acreCard.IsOnFire) { 
+            if (_acreCard.IsOnFire) { 
                 if (_log) Log("DENIED: Card is already on fire!"); return false; }
             if (_acreCard.IsTowerCard) { 
                 if (_log) Log("DENIED: Cannot use on Tower Card!"); return false; }
