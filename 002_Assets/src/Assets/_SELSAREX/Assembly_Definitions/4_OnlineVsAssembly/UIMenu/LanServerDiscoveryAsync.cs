@@ -14,7 +14,7 @@ using DalmeTia;
 /// Finds the rooms hosted on the local network (it sits on the NetworkManager): sends one discovery request
 /// by UDP to the discovery port, as a broadcast or to this machine, and collects the answers that come back
 /// within <c>listenSeconds</c>. An answer is "name\nport"; the address is the one it came from.
-/// While the NetworkManager hosts, it answers each request that reaches the broadcast address with its room's name and port.
+/// While the NetworkManager hosts, it answers each request that reaches the discovery port with its room's name and port.
 /// </summary>
 public class LanServerDiscoveryAsync : MonoBehaviour
 {
@@ -22,7 +22,7 @@ public class LanServerDiscoveryAsync : MonoBehaviour
 
     [SerializeField] int discoveryPort = 47777;
     [SerializeField] float listenSeconds = 1f;
-    // Where a broadcast request goes (and where a hosted room listens for one): a setting, this machine's loopback range unless a scene points it at a LAN's broadcast address.
+    // Where a broadcast request goes: a setting, this machine's loopback range unless a scene points it at a LAN's broadcast address.
     [SerializeField] string broadcastAddress = "127.255.255.255";
 
     readonly List<ServerInfo> discoveredServerInfos = new();
@@ -44,14 +44,14 @@ public class LanServerDiscoveryAsync : MonoBehaviour
         {
             answerer = new UdpClient(AddressFamily.InterNetwork);
             answerer.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);     // other rooms hosted on this machine listen too
-            answerer.Client.Bind(new IPEndPoint(IPAddress.Parse(broadcastAddress), discoveryPort));
+            answerer.Client.Bind(new IPEndPoint(IPAddress.Any, discoveryPort));
         }
         catch (SocketException e)
         {
             DebugConsole.LogWarning<LanServerDiscoveryAsync>($"Cannot answer discovery requests: {e.Message}");
             return;
         }
-        DebugConsole.Log<LanServerDiscoveryAsync>($"Answering LAN discovery requests on {broadcastAddress}:{discoveryPort}");
+        DebugConsole.Log<LanServerDiscoveryAsync>($"Answering LAN discovery requests on port {discoveryPort}");
         Answer(answerer, answer);
     }
 
