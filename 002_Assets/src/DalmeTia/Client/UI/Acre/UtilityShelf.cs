@@ -297,8 +297,7 @@ namespace DalmeTia
 			var locker = shelfSlots[row,col];
 			if (locker.StoredUtility != null)
 				return false;
-			locker.TryStoreUtility(_utility, _ignoreLock);
-			return true;
+			return locker.TryStoreUtility(_utility, _ignoreLock);
 		}
 
 		public bool TryAddUtilityToFirstEmptyLocker(Utility _utility, bool _ignoreLock)
