@@ -30,16 +30,16 @@ namespace DalmeTia
                 metaData.RebuildCache_EDITOR();
 
                 Vector3 e_crowbarLocalPosition = new Vector3(-0.965557098f, 0.124084531f, 0f);
-                TryGetMetaData_Vector3("e_crowbarLocalPosition", out e_crowbarLocalPosition);
+                if (TryGetMetaData_Vector3("e_crowbarLocalPosition", out Vector3 l_crowbarLocalPosition)) e_crowbarLocalPosition = l_crowbarLocalPosition;
 
                 Vector3 e_crowbarEulerAngles_Start = new Vector3(-179.291992f, 44.9959946f, 0.707992614f);
-                TryGetMetaData_Vector3("e_crowbarEulerAngles_Start", out e_crowbarEulerAngles_Start);
+                if (TryGetMetaData_Vector3("e_crowbarEulerAngles_Start", out Vector3 l_crowbarEulerAngles_Start)) e_crowbarEulerAngles_Start = l_crowbarEulerAngles_Start;
 
                 Vector3 e_pivotPosition = new Vector3(-0.5f, 0.438f, 0.04f);
-                TryGetMetaData_Vector3("e_pivotPosition", out e_pivotPosition);
+                if (TryGetMetaData_Vector3("e_pivotPosition", out Vector3 l_pivotPosition)) e_pivotPosition = l_pivotPosition;
 
                 Vector3 e_localPivotAxis = Vector3.forward;
-                TryGetMetaData_Vector3("e_localPivotAxis", out e_localPivotAxis);
+                if (TryGetMetaData_Vector3("e_localPivotAxis", out Vector3 l_localPivotAxis)) e_localPivotAxis = l_localPivotAxis;
 
                 mainModel.SetActive(true);
                 burnawayModel.SetActive(false);
@@ -332,14 +332,6 @@ namespace DalmeTia
                 if (targetUtility == null)
                 {
                     _shelfSlot.Close();
-
-                    if (IsServer)
-                    {
-                        if (GameLogic.Instance.IsCurrentPlayerAIPlayer())
-                        {
-                            AI_UtilityFunctionRoutineComplete(false);
-                        }
-                    }
 
                     return;
                 }
