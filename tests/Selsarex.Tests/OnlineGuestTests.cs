@@ -68,6 +68,21 @@ namespace Selsarex.Tests
             Assert.Equal("CPU2", NetworkCustomUtilities.Instance.GetPlayerNumberPlayerName(2));
             Assert.True(Engine.RunUntil(() => roster.ListButtons.Count == 1, 100));
         }
+
+        [Fact]
+        public void Kick_InATeamRoster_TheSeatsOwnPlayerIsKicked_AfterAnEarlierSeatLeft()
+        {
+            UIMenuRoomSetup room = OnlineSceneTests.HostRoom();
+            OnlineSceneTests.MatchSettings(room, "Players", "Team Mode");                             // 2v2: the roster lists every seat
+            var roster = Serialized.Get<UIScrollViewList>(room, "uiClientList");
+            RemoteClient first = JoinRoom("First", out _), second = JoinRoom("Second", out _);
+            first.Shutdown();                                                                         // seat 2 is a CPU's again, not the roster's 2nd client
+            Assert.True(Engine.RunUntil(() => roster.ListButtons.Count == 4 && !RosterKickButton(roster, 1).gameObject.activeSelf, 100));
+            OnlineSceneTests.Press(RosterKickButton(roster, 2));
+            Assert.Contains("Second", Serialized.Get<TMPro.TextMeshProUGUI>(room, "kickPlayerText").text);
+            OnlineSceneTests.Press(Serialized.Get<GameObject>(room, "kickPlayerModal").transform.Find("(Button) Yes").GetComponent<Button>());
+            Assert.False(second.IsConnectedClient);
+        }
     
         /// <summary>The guest's game: ready whenever the server waits for it; on its turn, with input allowed, it stands on a
         /// double-down prompt or flips a card it may flip, its own tower last until half the field is burnt, then first (it gives

@@ -35,7 +35,7 @@ public partial class UIMenuRoomSetup : NetworkBehaviour
         selectionForcer_LobbyMenu.SetActive(false);
         kickPlayerModal.gameObject.SetActive(true);
 
-        var _clientId = NetworkCustomUtilities.Instance.ConnectedClientIds.ToArray().ElementAt_Catch(_playerIndex);
+        var _clientId = IsTeamBattle ? NetworkCustomUtilities.Instance.GetPlayerNumberClientId(_playerIndex + 1) : NetworkCustomUtilities.Instance.ConnectedClientIds.ToArray().ElementAt_Catch(_playerIndex);
         var _playerName = NetworkCustomUtilities.Instance.GetClientIdPlayerName(_clientId);
 
         var _body = RSM_LKs.LK_OnlineVs_RoomMenuKickConfirmBody.GetLocalizedString();
