@@ -102,7 +102,7 @@ public class ControllerNav : MonoBehaviour
     }
     public void SetControllerFocusToSelf()
     {
-        SetControllerFocus(this);
+        SetControllerFocus(this, mustBeOnScreen);
     }
     public bool IsCurrentlyFocused => currentFocus == this;
 
@@ -309,6 +309,7 @@ public class ControllerNav : MonoBehaviour
         if (TryFindClosestValidControlNavInScreenSpace(_camera, start, direction2D, Mathf.Infinity, 180, s_controlNavs, out target))
         {
             target.SetControllerFocusToSelf();
+            return true;
         }
 
         return false;
@@ -639,7 +640,7 @@ public class ControllerNav : MonoBehaviour
     {
         for (int i = 0; i < 25; i++)
         {
-            if (gameObject.activeInHierarchy || !mustBeActiveInHierarchy)
+            if ((gameObject.activeInHierarchy || !mustBeActiveInHierarchy) && enabled)
                 return;
             
             if (!IsCurrentlyFocused)
