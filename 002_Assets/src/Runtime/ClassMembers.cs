@@ -75,14 +75,13 @@ namespace DalmeTia
         [ClientRpc, ReadyUp]
         private void GiveUtilityToPlayer_ListenForNetworkObjectSpawn_ClientRpc(byte _playerNumber)
         {
-            giveUtilityToPlayer_handler = (_networkObjectId) => GiveUtilityToPlayer_OnNetworkObjectSpawned(_networkObjectId, _playerNumber);
-            NetworkCustomUtilities.OnNetworkObjectSpawned_Id += giveUtilityToPlayer_handler;
+            Action<ulong> handler = null;
+            handler = (_networkObjectId) => { NetworkCustomUtilities.OnNetworkObjectSpawned_Id -= handler; GiveUtilityToPlayer_OnNetworkObjectSpawned(_networkObjectId, _playerNumber); };
+            NetworkCustomUtilities.OnNetworkObjectSpawned_Id += handler;
             NetworkCustomUtilities.Instance.ClientIsReady_NTSRpg();
         }
         private void GiveUtilityToPlayer_OnNetworkObjectSpawned(ulong _networkObjectId, byte _playerNumber)
         {
-            NetworkCustomUtilities.OnNetworkObjectSpawned_Id -= giveUtilityToPlayer_handler;
-
             Utility utility = NetworkCustomUtilities.GetSpawnedNetObj<Utility>(_networkObjectId);
 
             // Store utility to be given, pass targetPlayerNumber with it.
