@@ -156,6 +156,9 @@ namespace Selsarex.Tests
             DealtRound();
             Assert.DoesNotContain(new[] { "Start Game", "Multiplayer", "Exit Game", "??? (1)" }, b => TitleButton(b).gameObject.activeInHierarchy);   // the title's buttons gone
             Assert.True(GameLogic.Instance.FieldCards[6, 3].IsVictoryCard() && GameLogic.Instance.FieldCards[0, 3].IsGameOverCard());
+            var lift = GameLogic.Instance.GetPlayerNumberUtilityShelf(1).UtilityLiftRef;
+            Assert.True(Engine.RunUntil(() => !lift.IsPresent, 1000), RunningCoroutines());
+            Assert.Equal(lift.GetPositionClosed(), lift.transform.localPosition);   // the emptied lift went back down its own shaft
         }
 
         [Fact]

@@ -68,11 +68,13 @@ namespace DalmeTia
             CallBounce_RT( _allowAutoDismiss, _disableInputAfterDismissal, moveRoutineCts.Token ).Forget();
         }
 		System.Threading.CancellationTokenSource moveRoutineCts;
+		bool isCalling;
         async UniTaskVoid CallBounce_RT( bool _allowAutoDismiss, bool _disableInputAfterDismissal, System.Threading.CancellationToken _token )
         {
 			try
 			{
 				GameLogic.Instance.OngoingDelivery = true;
+				isCalling = true;
 				//! Start.
 				float duration = travelSec / 2;
 				float elapsed = 0;
@@ -102,6 +104,7 @@ namespace DalmeTia
 				}
 				transform.localPosition = positionOpen;
 				isPresent = true;
+				isCalling = false;
 				//! Static.
 				if ( _allowAutoDismiss ) AwaitAutoDismiss( _disableInputAfterDismissal );
 			}
@@ -117,8 +120,9 @@ namespace DalmeTia
         {
 			try
 			{
-				//! Skip if lift is not already opened.
-				if ( !isPresent ) return;
+				//! Skip if lift is neither opened nor on its way.
+				if ( !isPresent && !isCalling ) return;
+				isCalling = false;
 				//! SFX.
 				SFXSourcePool.Instance.SpawnSFX( transform.position, sfxCall );
 				//! Start.
@@ -199,10 +203,10 @@ namespace DalmeTia
 				//! Start.
 				for ( int i = 0; i < GameLogic.ScaledTime( dismissTicks ); i++ )
 				{
-					transform.position = Vector3.Lerp( transform.position, positionClosed, speed );
+					transform.localPosition = Vector3.Lerp( transform.localPosition, positionClosed, speed );
 					if ( await UniTaskOps.Yield_SCT( _token, PlayerLoopTiming.FixedUpdate ) ) return;
 				}
-				transform.position = positionClosed;
+				transform.localPosition = positionClosed;
 				//! Wait until Utility is destroyed.
 				while ( Utility.HeldUtility != null )
 				{

@@ -36,6 +36,7 @@ namespace ZaltaTix
 #nullable enable
         private System.Threading.CancellationTokenSource? moveRoutineCts;
 #nullable disable
+        private bool isCalling;
 
         //Floats
         [SerializeField] float speed = 0.125f;
@@ -128,6 +129,7 @@ namespace ZaltaTix
             try
             {
                 GameLogic.Instance.OngoingDelivery = true;
+                isCalling = true;
 
                 float duration = travelSec / 2f;
 
@@ -152,6 +154,7 @@ namespace ZaltaTix
 
                 transform.localPosition = positionOpen;
                 isPresent = true;
+                isCalling = false;
 
                 if (_allowAutoDismiss) AwaitAutoDismiss(_disableInputAfterDismissal);
             }
@@ -171,7 +174,8 @@ namespace ZaltaTix
         {
             try
             {
-                if (!isPresent) return;
+                if (!isPresent && !isCalling) return;
+                isCalling = false;
 
                 //Shutoff input so the player can't interact with anything while we dismiss the lift.
                 NewPlayerController.Instance.SetInputState_None();
@@ -258,10 +262,10 @@ namespace ZaltaTix
             shelfSlot.TryDestroyStoredUtility();
             for (int i = 0; i < travelSec; i++)
             {
-                transform.position = Vector3.Lerp(transform.position, positionClosed, speed);
+                transform.localPosition = Vector3.Lerp(transform.localPosition, positionClosed, speed);
                 yield return YieldOps.FixedUpdate;
             }
-            transform.position = positionClosed;
+            transform.localPosition = positionClosed;
 
             //Wait for the player to grab the utility before locking controls.
             while (Utility.HeldUtility != null) yield return YieldOps.FixedUpdate;
