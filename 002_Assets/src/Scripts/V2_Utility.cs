@@ -70,11 +70,11 @@ namespace DalmeTia
 
                 // Locate [buriedLocalPosition]; default:
                 Vector3 WATER_BURIED_LOCAL_POSITION = new Vector3(-0.1f, 0.1f, -0.125f);
-                TryGetMetaData_Vector3("buriedLocalPosition", out WATER_BURIED_LOCAL_POSITION);
+                if (TryGetMetaData_Vector3("buriedLocalPosition", out Vector3 buriedLocalPosition)) WATER_BURIED_LOCAL_POSITION = buriedLocalPosition;
 
                 // Locate [buriedRotation]; default:
                 Vector3 WATER_BURIED_ROTATION = new Vector3(135f, 90f, 0);
-                TryGetMetaData_Vector3("buriedRotation", out WATER_BURIED_ROTATION);
+                if (TryGetMetaData_Vector3("buriedRotation", out Vector3 buriedRotation)) WATER_BURIED_ROTATION = buriedRotation;
 
                 // Preload SFX:
                 foreach (AudioSFX sfx in audioSFXes)

@@ -43,9 +43,9 @@ public partial class Utility : MonoBehaviour, IInteractable
         // Leave these be. The default value resembles what it was originally, when Water didn't have so many metadata fields.
         // @ ONLY CHANGE THEM IF ABSOLUTELY NEEDED.
         Vector3 WATER_BURIED_LOCAL_POSITION = new Vector3(-0.1f, 0.1f, -0.125f);
-        TryGetMetaData_Vector3("buriedLocalPosition", out WATER_BURIED_LOCAL_POSITION);
+        if (TryGetMetaData_Vector3("buriedLocalPosition", out Vector3 buriedLocalPosition)) WATER_BURIED_LOCAL_POSITION = buriedLocalPosition;
         Vector3 WATER_BURIED_ROTATION = new(135, 90, 0);
-        TryGetMetaData_Vector3("buriedRotation", out WATER_BURIED_ROTATION);
+        if (TryGetMetaData_Vector3("buriedRotation", out Vector3 buriedRotation)) WATER_BURIED_ROTATION = buriedRotation;
 
         // Preload water SFX.
         foreach (AudioSFX audioSFX in audioSFXes)
@@ -177,9 +177,9 @@ public partial class Utility : MonoBehaviour, IInteractable
         metaData.RebuildCache_EDITOR();
 
         Vector3 WATER_BURIED_LOCAL_POSITION = new Vector3(-0.1f, 0.1f, -0.125f);
-        TryGetMetaData_Vector3("buriedLocalPosition", out WATER_BURIED_LOCAL_POSITION);
+        if (TryGetMetaData_Vector3("buriedLocalPosition", out Vector3 buriedLocalPosition)) WATER_BURIED_LOCAL_POSITION = buriedLocalPosition;
         Vector3 WATER_BURIED_ROTATION = new(135, 90, 0);
-        TryGetMetaData_Vector3("buriedRotation", out WATER_BURIED_ROTATION);
+        if (TryGetMetaData_Vector3("buriedRotation", out Vector3 buriedRotation)) WATER_BURIED_ROTATION = buriedRotation;
 
         // Preload water SFX.
         foreach (AudioSFX audioSFX in audioSFXes)
