@@ -788,6 +788,12 @@ namespace DalmeTia
             {
                 parentConstraint.RemoveSource(i);
             }
+
+            // Deactivate the constraint so the object stays where it currently is
+            if (_keepTransform)
+            {
+                parentConstraint.constraintActive = false;
+            }
         }
         #endregion
         #region Console_Commands

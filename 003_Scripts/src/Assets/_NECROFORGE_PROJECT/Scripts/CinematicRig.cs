@@ -505,6 +505,12 @@ namespace ZaltaTix
             {
                 parentConstraint.RemoveSource(i);
             }
+
+            // Deactivate the constraint so the object stays where it currently is
+            if (_keepTransform)
+            {
+                parentConstraint.constraintActive = false;
+            }
         }
 
         #endregion
