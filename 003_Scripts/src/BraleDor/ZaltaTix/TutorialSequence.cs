@@ -414,16 +414,16 @@ namespace ZaltaTix
                     }
 
                     SFXSourcePool.Instance.TryGetAmgMusicVolume_Linear(out var v1_i);
-                    SFXSourcePool.Instance.TryGetAmgSfxDiegeticBoostedVolume_Linear(out var v2_i);
+                    SFXSourcePool.Instance.TryGetAmgSfxDiegeticVolume_Linear(out var v2_i);
 
-                    if (v1_i < -79f)
+                    if (20f * Mathf.Log10(v1_i) < -79f)
                     {
                         SFXSourcePool.Instance.SetAmgMusicVolume_Linear(musicVol_i);
                     }
 
-                    if (v2_i < -79f)
+                    if (20f * Mathf.Log10(v2_i) < -79f)
                     {
-                        SFXSourcePool.Instance.SetAmgMusicVolume_Linear(sfxDVol_i);
+                        SFXSourcePool.Instance.SetAmgSfxDiegeticVolume_dB(20f * Mathf.Log10(sfxDVol_i));
                     }
                 }
                 catch (Exception e)
