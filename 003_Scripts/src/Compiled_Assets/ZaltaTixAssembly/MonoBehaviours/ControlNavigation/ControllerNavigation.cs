@@ -283,7 +283,7 @@ public class ControllerNavigation : MonoBehaviour {
         AdmitToFocusHistory(_currentFocus);
     }
 
-    public void SetControllerFocusToSelf() => SetControllerFocus(this);
+    public void SetControllerFocusToSelf() => SetControllerFocus(this, mustBeOnScreen);
 
     public bool IsCurrentlyFocused => currentFocus == this;
 
@@ -577,6 +577,7 @@ public class ControllerNavigation : MonoBehaviour {
             out ControllerNavigation result
             )) {
             result.SetControllerFocusToSelf();
+            return true;
         }
 
         return false;
@@ -809,7 +810,7 @@ public class ControllerNavigation : MonoBehaviour {
 
     private async UniTaskVoid TryRetarget() {
         for (int i = 0; i < 25; i++) {
-            if (gameObject.activeInHierarchy || !mustBeActiveInHierarchy) {
+            if ((gameObject.activeInHierarchy || !mustBeActiveInHierarchy) && enabled) {
                 return;
             }
             if (IsCurrentlyFocused) {
