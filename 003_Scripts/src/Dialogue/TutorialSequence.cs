@@ -234,6 +234,7 @@ namespace ZaltaTix
             SFXSourcePool.Instance.TryGetAmgMusicVolume_dB(out float m_InitialMusic);
             SFXSourcePool.Instance.TryGetAmgSfxDiegeticVolume_dB(out float m_InitialDiegetic);
             SFXSourcePool.Instance.TryGetAmgSfxNondiegeticVolume_Linear(out float m_InitialNondiegetic);
+            m_InitialNondiegetic = SFXSourcePool.LinearToDecibel(m_InitialNondiegetic);
 
             //FADE OUT SFX
             for (int i = 0; i < 50; i++) //FOR [x] SECONDS...
