@@ -469,6 +469,7 @@ namespace Selsarex.Tests
             var host = GameObject.Find("(GenericInteractable) Attack The Host").GetComponent<GenericInteractable>();
             Boot.Type("hold spyglass");
             Assert.True(Engine.RunUntil(() => host.Desc == "InspectText.Utility.SpyglassOnHost", 50));
+            var voice = Dialogue.Instance.SpeechSFX.volume;
             Click(host);
             Assert.True(Engine.RunUntil(() => TutorialSequence.Instance.AnyOngoingSequence && !host.gameObject.activeSelf, 300), RunningCoroutines());   // the Host's warning
             Assert.True(RunPressing(() => !TutorialSequence.Instance.AnyOngoingSequence && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
@@ -485,6 +486,7 @@ namespace Selsarex.Tests
             Assert.True(Engine.RunUntil(() => Utility.HeldUtility == null && !NewPlayerController.Instance.InputAllowed, 300), RunningCoroutines());   // thrown at the Host
             Assert.True(RunPressing(() => hatchet == null && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());   // the Host's lines, the hatchet burnt away
             Assert.Contains("EventFlag_HatchetOnHost: <color=#569CD6>True", Boot.Type("cutscn_flags"));
+            Assert.Equal(voice, Dialogue.Instance.SpeechSFX.volume);   // the Host's louder lines leave its voice as it was
         }
 
         /// <summary>With Use held on _stack, the player drags it along the table to _to and lets go.</summary>

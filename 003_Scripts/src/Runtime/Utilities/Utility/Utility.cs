@@ -245,6 +245,7 @@ public partial class Utility : MonoBehaviour, IInteractable
         NPC_Speech.SetPlaneDistance(0.25f);
         NPC_Speech.SpeechSFX.outputAudioMixerGroup = SFXSourcePool.Instance.AMG_SFXIsolated;
         NPC_Speech.SpeechSFX.pitch -= 0.05f;
+        float speechStartVolume = NPC_Speech.SpeechSFX.volume;
         NPC_Speech.SpeechSFX.volume += 0.5f;
         NPC_Speech.AppendHashed(Dialogue.DialogueHash._C43742DF);
         while(NPC_Speech.IsSpeaking) {
@@ -256,7 +257,7 @@ public partial class Utility : MonoBehaviour, IInteractable
         NPC_Speech.SetPlaneDistance(0.05f);
         NPC_Speech.SpeechSFX.outputAudioMixerGroup = SFXSourcePool.Instance.AMG_SFXDiegetic;
         NPC_Speech.SpeechSFX.pitch += 0.05f;
-        NPC_Speech.SpeechSFX.volume -= 0.5f;
+        NPC_Speech.SpeechSFX.volume = speechStartVolume;
 
         yield return YieldOps.FixedUpdate;
 
@@ -297,6 +298,7 @@ public partial class Utility : MonoBehaviour, IInteractable
         Dialogue.Instance.SetBoxColor(Color.red);
         Dialogue.Instance.SpeechSFX.outputAudioMixerGroup = SFXSourcePool.Instance.AMG_SFXIsolated;
         Dialogue.Instance.SpeechSFX.pitch -= 0.05f;
+        speechStartVolume = Dialogue.Instance.SpeechSFX.volume;
         Dialogue.Instance.SpeechSFX.volume += 0.5f;
         Dialogue.Instance.AppendHashed(Dialogue.DialogueHash._CBD2062B);
         while(Dialogue.Instance.IsSpeaking) {
@@ -307,7 +309,7 @@ public partial class Utility : MonoBehaviour, IInteractable
         Dialogue.Instance.SetBoxColor(Color.white);
         Dialogue.Instance.SpeechSFX.outputAudioMixerGroup = SFXSourcePool.Instance.AMG_SFXDiegetic;
         Dialogue.Instance.SpeechSFX.pitch += 0.05f;
-        Dialogue.Instance.SpeechSFX.volume -= 0.5f;
+        Dialogue.Instance.SpeechSFX.volume = speechStartVolume;
 
         yield return YieldOps.FixedUpdate;
 
