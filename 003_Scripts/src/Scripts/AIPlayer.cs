@@ -1586,7 +1586,7 @@ namespace ZaltaTix {
             if (_desiredValuesCount <= 0) { return 0; }
             // Prompt to check inputs
             if (_desiredValuesCount > _totalCount) { throw new ArgumentException($"Invalid input values.\nEnsure counts and attempts are positive and logical.\n{nameof(_desiredValuesCount)}({_desiredValuesCount}) > {nameof(_totalCount)}({_totalCount})"); }
-            if (_attempts > _totalCount) { throw new ArgumentException($"Invalid input values.\nEnsure counts and attempts are positive and logical.\n{nameof(_attempts)}({_attempts}) > {nameof(_totalCount)}({_totalCount})"); }
+            if (_attempts > _totalCount) { _attempts = _totalCount; }
             float probability = 0; // Total probability of drawing an event type
             float reverseProbability = 1; // Product of probabilities of failures
             // Iterate through all turns
@@ -1598,8 +1598,7 @@ namespace ZaltaTix {
                 reverseProbability *= 1 - reversedCoinFlip;
                 // Reduce totalValues since a turn ticked by
                 _totalCount--;
-                // If probability is zero, there are no more event types in the set and we may skip calculating them
-                if (reversedCoinFlip > 0) { _desiredValuesCount--; }
+                // Desired count stays the same, since each later draw assumes all earlier draws failed
             }
             return probability;
         }
