@@ -620,12 +620,14 @@ namespace Selsarex.Tests
             }
             Engine.Frames(100);
             NewPlayerController.Instance.SetCursorToWorldPoint(new Vector3(6, 0, 3));   // off the table: the presses only answer the Host
+            Dialogue.Instance.SpeechSFX.volume = 0.8f;   // each of the Host's lines below is louder, then the voice is as it was
             game.NextTurn();   // the player passes
             Assert.True(RunPressing(() => TutorialSequence.s_EventFlag_SirenDialogue && !sequence.AnyOngoingSequence, 3000), RunningCoroutines());
             Assert.True(RunPressing(() => TutorialSequence.s_EventFlag_FinalGambitDialogue && game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());
             Engine.SetFocus(false);   // the player switches to another window
             Assert.True(RunPressing(() => TutorialSequence.s_EventFlag_LostFocusDialogue && !sequence.AnyOngoingSequence && NewPlayerController.Instance.InputAllowed, 1500), RunningCoroutines());
             Assert.Equal(1, game.CurrentTurnPlayerNumber);
+            Assert.Equal(0.8f, Dialogue.Instance.SpeechSFX.volume);
         }
 
         /// <summary>Once a normal game is won the title offers the pity difficulty; chosen, the game starts with the Host's pity intro,

@@ -156,6 +156,7 @@ namespace ZaltaTix
             while (!asyncTaskLoadSFX.Status.IsCompleted()) { yield return YieldOps.FixedUpdate; }
             AudioSource as_voices = SFXSourcePool.Instance.SpawnSFX(transform.position, voicesSFX , false, false, false, false, false, 128, 0f, 0.3333333f, 0f, AudioRolloffMode.Logarithmic, 1f, 500f);
             Instance.SirenMusic.outputAudioMixerGroup = SFXSourcePool.Instance.AMG_SFXIsolated; // Siren Music must be isolated because Music mixer is getting cut
+            float speechInitialVol = Dialogue.Instance.SpeechSFX.volume;
 
             float musicInitialVol = 0f;
             float sfxDiegeticInitialVol = 0f;
@@ -223,7 +224,7 @@ namespace ZaltaTix
             Dialogue.Instance.SetBoxColor(Color.white);
             Dialogue.Instance.SpeechSFX.outputAudioMixerGroup = SFXSourcePool.Instance.AMG_SFXDiegetic; // Return host music filter to normal.
             Dialogue.Instance.SpeechSFX.pitch += 0.05f; // Revert pitch drop.
-            Dialogue.Instance.SpeechSFX.volume -= 0.5f;
+            Dialogue.Instance.SpeechSFX.volume = speechInitialVol;
             
             // Wait for a moment
             yield return YieldOps.FixedUpdate;
@@ -367,6 +368,7 @@ namespace ZaltaTix
             Dialogue.Instance.SetBoxColor(Color.red);
             Dialogue.Instance.SpeechSFX.outputAudioMixerGroup = SFXSourcePool.Instance.AMG_SFXIsolated; // Eliminate Music Diegetic filter for the Host line.
             Dialogue.Instance.SpeechSFX.pitch -= 0.05f; // Small pitch drop for ??? effect
+            float speechInitialVol = Dialogue.Instance.SpeechSFX.volume;
             Dialogue.Instance.SpeechSFX.volume += 0.5f;
             
             // Warn the player about using the spyglass on the host
@@ -386,7 +388,7 @@ namespace ZaltaTix
             Dialogue.Instance.SetBoxColor(Color.white);
             Dialogue.Instance.SpeechSFX.outputAudioMixerGroup = SFXSourcePool.Instance.AMG_SFXDiegetic; // Return host music filter to normal.
             Dialogue.Instance.SpeechSFX.pitch += 0.05f; // Revert pitch drop.
-            Dialogue.Instance.SpeechSFX.volume -= 0.5f;
+            Dialogue.Instance.SpeechSFX.volume = speechInitialVol;
             Dialogue.Instance.SetPlaneDistance(0.05f);
             
             // Wait for a moment

@@ -147,6 +147,7 @@ namespace ZaltaTix
             Dialogue.Instance.SetCurrentTextColor(Color.red);
             Dialogue.Instance.SetBoxColor(Color.red);
             Dialogue.Instance.SpeechSFX.pitch -= 0.05f;
+            float speechInitialVol = Dialogue.Instance.SpeechSFX.volume;
             Dialogue.Instance.SpeechSFX.volume += 0.5f;
 
             //Say final dialogue.
@@ -159,7 +160,7 @@ namespace ZaltaTix
 
             Dialogue.Instance.SetBoxColor(Color.white);
             Dialogue.Instance.SpeechSFX.pitch += 0.05f;
-            Dialogue.Instance.SpeechSFX.volume -= 0.5f;
+            Dialogue.Instance.SpeechSFX.volume = speechInitialVol;
             Dialogue.Instance.SetPlaneDistance(0.05f);
 
             yield return YieldOps.FixedUpdate;
