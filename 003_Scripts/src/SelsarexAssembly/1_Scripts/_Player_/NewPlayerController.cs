@@ -105,6 +105,7 @@ namespace ZaltaTix
         Camera thisCamera;                  //* Reference: this (player camera).
         public Camera ThisCamera  => thisCamera;
         Coroutine cameraTrackingCoroutine;
+        Vector3 smoothDampRotationVelocity = Vector3.zero;
 
         bool includeShakeOffset = false;
         public bool IncludeShakeOffset
@@ -243,6 +244,7 @@ namespace ZaltaTix
         {
             includeShakeOffset = _includeShakeOffset;
             Vector3 velocity = Vector3.zero;
+            smoothDampRotationVelocity = Vector3.zero;
             while (true)
             {
                 LerpToPointSmoothDamp(_lookAtPoint, _lookFromPoint, ref velocity, _smoothTime, _fov, _cameraLightFollowCamera);
@@ -261,7 +263,7 @@ namespace ZaltaTix
             Vector3 _rotationVec = _lookAtPoint - transform.position + (includeShakeOffset ? shakeOffset : Vector3.zero);
             transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.LookRotation(_rotationVec, Vector3.up), lerpSpeed);
 
-            transform.rotation = XtraOps.Ops.SmoothDampQuaternion(transform.rotation, Quaternion.LookRotation(_rotationVec, Vector3.up), ref _velocity, _smoothTime);
+            transform.rotation = XtraOps.Ops.SmoothDampQuaternion(transform.rotation, Quaternion.LookRotation(_rotationVec, Vector3.up), ref smoothDampRotationVelocity, _smoothTime);
 
             SetFieldOfView(Mathf.Lerp(thisCamera.fieldOfView, CameraOps.GetCorrectedVFOV(_fov, thisCamera.aspect, baseAspect), lerpSpeed));
         }
