@@ -54,8 +54,10 @@ namespace Selsarex.Tests
             float Error() => nn.GetDecision(inputs).Zip(target, (o, t) => (o - t) * (o - t)).Sum();
 
             float before = Error();
+            var firstLayer = (float[,])nn.Layers[0].weightsArray.Clone();
             for (int i = 0; i < 200; i++) nn.Backpropagate(inputs, target, 0.01f);
             Assert.True(Error() < before * 0.1f, $"error {before} -> {Error()}");
+            Assert.NotEqual(firstLayer, nn.Layers[0].weightsArray);                 // the first layer learns too
         }
 
         [Fact]

@@ -181,7 +181,7 @@ namespace MachineLearning {
                 
                 layers[layers.Length - 1].biasesArray[i] -= _learningRate * d;
             }
-            for (int i = (this.layers.Length - 2); i > 0; i--)
+            for (int i = (this.layers.Length - 2); i >= 0; i--)
             {
                 for (int j = 0; j < layers[i].nodeArray.Length; j++)
                 {
@@ -195,12 +195,12 @@ namespace MachineLearning {
                     float c = this.LeakyReLUActivationDerivative(a, 0.1f);
                     layers[i].nodeArray[j] = e * c;
                     
-                    for (int w = 0; w < layers[i - 1].nodeArray.Length; w++)
+                    for (int w = 0; w < layers[i].n_inputs; w++)
                     {
-                        layers[i].weightsArray[j, w] -= _learningRate * e * layers[i - 1].nodeArray[w];
+                        layers[i].weightsArray[j, w] -= _learningRate * e * c * (i > 0 ? layers[i - 1].nodeArray[w] : _inputs[w]);
                     }
                     
-                    layers[i].biasesArray[j] -= _learningRate * e;
+                    layers[i].biasesArray[j] -= _learningRate * e * c;
                 }
             }
         }
