@@ -176,6 +176,12 @@ namespace LocalizationManagerRuntime
             
             Locale systemLocale = systemLocaleSelector.GetStartupLocale(LocalizationSettings.AvailableLocales);
 
+            if (systemLocale == null)
+            {
+                DebugOps.LogError($"[{GetType().Colored()}] {nameof(ResetLocale)}(): System locale is not among the available locales!");
+                return;
+            }
+
             if (Instance == null)
             {
                 DebugOps.LogError($"[{GetType().Colored()}] {nameof(ResetLocale)}(): {nameof(LocalizationManager)}.Instance is null! (Needed to start Coroutine)");
