@@ -40,7 +40,7 @@ namespace XtraOps {
             where T : struct, Enum
         {
             result = default;
-            if (Enum.IsDefined(typeof(T), _value))
+            if (Enum.IsDefined(typeof(T), Enum.ToObject(typeof(T), _value)))
             {
                 result = (T)Enum.ToObject(typeof(T), _value);
                 return true;
