@@ -34,6 +34,7 @@ namespace XtraOps
         {
             god_cts?.Cancel();
             god_cts?.Dispose();
+            god_cts = null;
         }
         
         public static void ReplaceGodCTS()
