@@ -248,9 +248,10 @@ namespace XtraOps
         /// <summary>Turns _transform about _pivot from _from towards _to by _t (its position swings round the pivot).</summary>
         public static void InterpolateAroundPoint(Transform _transform, Vector3 _pivot, Quaternion _from, Quaternion _to, float _t)
         {
-            Quaternion step = Quaternion.Slerp(_from, _to, _t) * Quaternion.Inverse(_from);
+            Quaternion target = Quaternion.Slerp(_from, _to, _t);
+            Quaternion step = target * Quaternion.Inverse(_transform.rotation);
             _transform.position = _pivot + step * (_transform.position - _pivot);
-            _transform.rotation = step * _from;
+            _transform.rotation = target;
         }
 
         /// <summary>Damps _current towards _target over about _smoothTime, angle by angle; _velocity holds the angular speeds.</summary>
