@@ -42,9 +42,9 @@ namespace XtraOps
         public static void Warning<T>(string _log, UnityEngine.Object _context = null) => SlicedColorLog($"[{StrOps.Colored(typeof(T))}] {_log}", Color.yellow, _context);
         
         public static void LogError(string _log, GameObject _context = null) => Debug.LogError(StrOps.ColorizeLines(_log, Color.red), _context);
-        public static void LogError(this GameObject _context, string _log, Type _type = null) => SlicedColorLog($"[{StrOps.Colored(_type)}] {_log}", Color.red, _context);
-        public static void LogError(this Type _type, string _log, GameObject _context = null) => SlicedColorLog($"[{StrOps.Colored(_type)}] {_log}", Color.red, _context);
-        public static void LogError<T>(string _log, UnityEngine.Object _context = null) => SlicedColorLog($"[{StrOps.Colored(typeof(T))}] {_log}", Color.red, _context);
+        public static void LogError(this GameObject _context, string _log, Type _type = null) => Debug.LogError(StrOps.ColorizeLines($"[{StrOps.Colored(_type)}] {_log}", Color.red), _context);
+        public static void LogError(this Type _type, string _log, GameObject _context = null) => Debug.LogError(StrOps.ColorizeLines($"[{StrOps.Colored(_type)}] {_log}", Color.red), _context);
+        public static void LogError<T>(string _log, UnityEngine.Object _context = null) => Debug.LogError(StrOps.ColorizeLines($"[{StrOps.Colored(typeof(T))}] {_log}", Color.red), _context);
 
         #endregion
 
