@@ -156,6 +156,9 @@ namespace Selsarex.Tests
             DealtRound();
             Assert.DoesNotContain(new[] { "Start Game", "Multiplayer", "Exit Game", "??? (1)" }, b => TitleButton(b).gameObject.activeInHierarchy);   // the title's buttons gone
             Assert.True(GameLogic.Instance.FieldCards[6, 3].IsVictoryCard() && GameLogic.Instance.FieldCards[0, 3].IsGameOverCard());
+            var lift = GameLogic.Instance.GetPlayerNumberUtilityShelf(1).UtilityLiftRef;
+            Assert.True(Engine.RunUntil(() => !lift.IsPresent, 1000), RunningCoroutines());
+            Assert.Equal(lift.GetPositionClosed(), lift.transform.localPosition);   // the emptied lift went back down its own shaft
         }
 
         [Fact]
@@ -419,15 +422,12 @@ namespace Selsarex.Tests
         }
 
         [Fact]
-        public void Player_SetsTheBearTrapOnTheHostsBurningCard_PeeksAtIt()
+        public void Player_SetsTheBearTrapOnACardNotYetBurnt_PeeksAtIt()
         {
             var game = DealtRound();
             Assert.True(RunPressing(() => game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
-            var before = game.MostRecentCardFlipped;
-            game.NextTurn();   // the player passes: the Host flips a card, which burns
-            Assert.True(RunPressing(() => game.MostRecentCardFlipped != before && game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed && !game.OngoingDelivery && !game.IsUtilityLiftPresent, 5000), RunningCoroutines());
-            var card = game.MostRecentCardFlipped;
-            Assert.True(card.IsOnFire && !card.IsTowerCard);
+            var card = game.GetAvailableFieldCards()[0];
+            Assert.True(!card.IsOnFire && !card.IsTowerCard);
             Boot.Type("hold x_beartrap");
             Assert.True(Engine.RunUntil(() => Utility.HeldUtility?.UtilityType == UtilityType.X_BearTrap, 200));
             Turn(Key.RightArrow, "Field Camera");   // from wherever the Host's turn left the camera
@@ -469,6 +469,7 @@ namespace Selsarex.Tests
             var host = GameObject.Find("(GenericInteractable) Attack The Host").GetComponent<GenericInteractable>();
             Boot.Type("hold spyglass");
             Assert.True(Engine.RunUntil(() => host.Desc == "InspectText.Utility.SpyglassOnHost", 50));
+            var voice = Dialogue.Instance.SpeechSFX.volume;
             Click(host);
             Assert.True(Engine.RunUntil(() => TutorialSequence.Instance.AnyOngoingSequence && !host.gameObject.activeSelf, 300), RunningCoroutines());   // the Host's warning
             Assert.True(RunPressing(() => !TutorialSequence.Instance.AnyOngoingSequence && NewPlayerController.Instance.InputAllowed, 3000), RunningCoroutines());
@@ -485,6 +486,7 @@ namespace Selsarex.Tests
             Assert.True(Engine.RunUntil(() => Utility.HeldUtility == null && !NewPlayerController.Instance.InputAllowed, 300), RunningCoroutines());   // thrown at the Host
             Assert.True(RunPressing(() => hatchet == null && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());   // the Host's lines, the hatchet burnt away
             Assert.Contains("EventFlag_HatchetOnHost: <color=#569CD6>True", Boot.Type("cutscn_flags"));
+            Assert.Equal(voice, Dialogue.Instance.SpeechSFX.volume);   // the Host's louder lines leave its voice as it was
         }
 
         /// <summary>With Use held on _stack, the player drags it along the table to _to and lets go.</summary>
@@ -618,12 +620,14 @@ namespace Selsarex.Tests
             }
             Engine.Frames(100);
             NewPlayerController.Instance.SetCursorToWorldPoint(new Vector3(6, 0, 3));   // off the table: the presses only answer the Host
+            Dialogue.Instance.SpeechSFX.volume = 0.8f;   // each of the Host's lines below is louder, then the voice is as it was
             game.NextTurn();   // the player passes
             Assert.True(RunPressing(() => TutorialSequence.s_EventFlag_SirenDialogue && !sequence.AnyOngoingSequence, 3000), RunningCoroutines());
             Assert.True(RunPressing(() => TutorialSequence.s_EventFlag_FinalGambitDialogue && game.CurrentTurnPlayerNumber == 1 && NewPlayerController.Instance.InputAllowed, 5000), RunningCoroutines());
             Engine.SetFocus(false);   // the player switches to another window
             Assert.True(RunPressing(() => TutorialSequence.s_EventFlag_LostFocusDialogue && !sequence.AnyOngoingSequence && NewPlayerController.Instance.InputAllowed, 1500), RunningCoroutines());
             Assert.Equal(1, game.CurrentTurnPlayerNumber);
+            Assert.Equal(0.8f, Dialogue.Instance.SpeechSFX.volume);
         }
 
         /// <summary>Once a normal game is won the title offers the pity difficulty; chosen, the game starts with the Host's pity intro,
