@@ -470,7 +470,7 @@ namespace BraleDor
                 return 1f;
             }
 
-            return (float)_activeFires / (float)_unmutedFires;
+            return (float)_activeFires / _unmutedFires;
         }
 
         public float FireCurrentAudioVolume => GetFireAudioCompensation(activeFireCount, GetUnmutedFireCount());

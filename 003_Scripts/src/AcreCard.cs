@@ -466,7 +466,7 @@ public class AcreCard : MonoBehaviour, IInteractable
         transform.rotation = transform.rotation * Quaternion.Euler(animAddRotation);
         SFXSourcePool.Instance.SpawnSFX(transform.position, sfxBurnaway).pitch = sfxBurnaway.pitch + UnityEngine.Random.Range(-0.05f, 0.05f);
         Material[] rendererMats = burnerCard.GetComponent<Renderer>().materials;
-        for (int i = Mathf.RoundToInt((float)burnFrames * 0.33333333f); i < burnFrames; i++)
+        for (int i = Mathf.RoundToInt(burnFrames * 0.33333333f); i < burnFrames; i++)
         {
             foreach (var mat in rendererMats)
             {
@@ -767,7 +767,7 @@ public class AcreCard : MonoBehaviour, IInteractable
             yield return YieldOps.FixedUpdate;
         }
         BurnFlip();
-        for (int i = Mathf.RoundToInt((float)burnFrames * 0.33333333f); i < burnFrames; i++)
+        for (int i = Mathf.RoundToInt(burnFrames * 0.33333333f); i < burnFrames; i++)
         {
             yield return YieldOps.FixedUpdate;
         }

@@ -130,14 +130,14 @@ public partial class Utility : MonoBehaviour, IInteractable
         Vector3 previousPosition = matchStickStartPosition;
         for (int i = 0; i <= _matchstickToss_duration; i++)
         {
-            Vector3 newPosition = Ops.GetPointInBallisticPath(matchStickStartPosition, _cp, matchstickEndPosition, (float)i / (float)_matchstickToss_duration);
+            Vector3 newPosition = Ops.GetPointInBallisticPath(matchStickStartPosition, _cp, matchstickEndPosition, (float)i / _matchstickToss_duration);
             Debug.DrawLine(previousPosition, newPosition, Color.magenta, 5.0f);
             previousPosition = newPosition;
         }
 
         for (int i = 0; i <= _matchstickToss_duration; i++)
         {
-            Vector3 newPosition = Ops.GetPointInBallisticPath(matchStickStartPosition, _cp, matchstickEndPosition, (float)i / (float)_matchstickToss_duration);
+            Vector3 newPosition = Ops.GetPointInBallisticPath(matchStickStartPosition, _cp, matchstickEndPosition, (float)i / _matchstickToss_duration);
             _matchstick.transform.position = newPosition;
             _matchstick.transform.Rotate(Vector3.right * (-365f / _matchstickToss_duration));
             yield return YieldOps.FixedUpdate;
@@ -155,7 +155,7 @@ public partial class Utility : MonoBehaviour, IInteractable
         
         for (int i = 0; i < 25; i++)
         {
-            HandleModelFading(_mesh, (1 - ((float)i / 24f)));
+            HandleModelFading(_mesh, (1 - (i / 24f)));
             
             _particleSystems[1].gameObject.transform.localScale = Vector3.Lerp(_fireStartScale, Vector3.zero, i / (24f));
             yield return YieldOps.FixedUpdate;
@@ -298,14 +298,14 @@ public partial class Utility : MonoBehaviour, IInteractable
         Vector3 previousPosition = matchStickStartPosition;
         for (int i = 0; i <= _matchstickToss_duration; i++)
         {
-            Vector3 newPosition = Ops.GetPointInBallisticPath(matchStickStartPosition, _cp, matchstickEndPosition, (float)i / (float)_matchstickToss_duration);
+            Vector3 newPosition = Ops.GetPointInBallisticPath(matchStickStartPosition, _cp, matchstickEndPosition, (float)i / _matchstickToss_duration);
             Debug.DrawLine(previousPosition, newPosition, Color.magenta, 5.0f);
             previousPosition = newPosition;
         }
 
         for (int i = 0; i <= _matchstickToss_duration; i++)
         {
-            Vector3 newPosition = Ops.GetPointInBallisticPath(matchStickStartPosition, _cp, matchstickEndPosition, (float)i / (float)_matchstickToss_duration);
+            Vector3 newPosition = Ops.GetPointInBallisticPath(matchStickStartPosition, _cp, matchstickEndPosition, (float)i / _matchstickToss_duration);
             _matchstick.transform.position = newPosition;
             _matchstick.transform.Rotate(Vector3.right * (365f / _matchstickToss_duration));
             yield return YieldOps.FixedUpdate;
@@ -319,7 +319,7 @@ public partial class Utility : MonoBehaviour, IInteractable
         
         for (int i = 0; i < 25; i++)
         {
-            HandleModelFading(_mesh, (1 - ((float)i / 24f)));
+            HandleModelFading(_mesh, (1 - (i / 24f)));
             
             _particleSystems[1].gameObject.transform.localScale = Vector3.Lerp(_fireStartScale, Vector3.zero, i / (24f));
             yield return YieldOps.FixedUpdate;

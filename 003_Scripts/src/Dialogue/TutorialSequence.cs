@@ -226,7 +226,7 @@ namespace ZaltaTix
             //SHOW ALIGNED FAKED SCREEN UI
             for (int i = 0; i < 50; i++) //FOR A BIT
             {
-                NewPlayerController.Instance.ImgBlackout.color = Color.Lerp(Color.clear, Color.black, (float)i / (49f)); //FANCY
+                NewPlayerController.Instance.ImgBlackout.color = Color.Lerp(Color.clear, Color.black, i / (49f)); //FANCY
                 yield return XtraOps.YieldOps.FixedUpdate;
             }
 
@@ -239,9 +239,9 @@ namespace ZaltaTix
             //FADE OUT SFX
             for (int i = 0; i < 50; i++) //FOR [x] SECONDS...
             {
-                SFXSourcePool.Instance.SetAmgMusicVolume_dB(Mathf.Lerp(m_InitialMusic, -80f, (float)i / (49f)));
-                SFXSourcePool.Instance.SetAmgSfxDiegeticVolume_dB(Mathf.Lerp(m_InitialDiegetic, -80f, (float)i / (49f)));
-                SFXSourcePool.Instance.SetAmgSfxNondiegeticVolume_dB(Mathf.Lerp(m_InitialNondiegetic, -80f, (float)i / (49f)));
+                SFXSourcePool.Instance.SetAmgMusicVolume_dB(Mathf.Lerp(m_InitialMusic, -80f, i / (49f)));
+                SFXSourcePool.Instance.SetAmgSfxDiegeticVolume_dB(Mathf.Lerp(m_InitialDiegetic, -80f, i / (49f)));
+                SFXSourcePool.Instance.SetAmgSfxNondiegeticVolume_dB(Mathf.Lerp(m_InitialNondiegetic, -80f, i / (49f)));
 
                 yield return XtraOps.YieldOps.FixedUpdate;
             }
@@ -264,7 +264,7 @@ namespace ZaltaTix
 
             for (int i = 0; i < 100; i++)
             {
-                m_SFXWindDrone.volume = Mathf.Lerp(0f, m_DroneVolume, (float)i / (99f));
+                m_SFXWindDrone.volume = Mathf.Lerp(0f, m_DroneVolume, i / (99f));
 
                 yield return XtraOps.YieldOps.FixedUpdate;
             }
@@ -291,7 +291,7 @@ namespace ZaltaTix
             //the sequence is now visually over...
             for (int i = 0; i < 100; i++)
             {
-                m_SFXWindDrone.volume = Mathf.Lerp(m_DroneVolume, 0f, (float)i / (99f));
+                m_SFXWindDrone.volume = Mathf.Lerp(m_DroneVolume, 0f, i / (99f));
 
                 yield return XtraOps.YieldOps.FixedUpdate;
             }

@@ -1493,7 +1493,7 @@ namespace ZaltaTix {
             var weight = 
                 (float)applicableCards
                     .Where(x => x.AcreEvent == _acreEvent).Count() /
-                (float)applicableCards.Count();
+                applicableCards.Count();
             return weight;
         }
         private  int CardCount(BraleDor.AcreEvent _acreEvent, bool _ruleOutKnownGraveyardCards, bool _ruleOutMutualCards, bool _ruleOutKnownUnavailableCards, bool _ruleOutKnownEnemyCards, bool _ruleOutKnownAllyCards) {
@@ -1512,7 +1512,7 @@ namespace ZaltaTix {
             desiredCardsCount -= removedDecoys;
             remainingCardTotal -= removedDecoys;
             if (remainingCardTotal < 1) { return 0; }
-            var weight = (float)desiredCardsCount / (float)remainingCardTotal;
+            var weight = (float)desiredCardsCount / remainingCardTotal;
             return weight;
         }
         private bool ConfidenceCheck(BraleDor.AcreEvent _type, bool _ruleOutKnownGraveyardCards, bool _ruleOutMutualCards, bool _ruleOutKnownUnavailableCards, bool _ruleOutKnownEnemyCards, bool _ruleOutKnownAllyCards, out string _reason) {
@@ -1591,7 +1591,7 @@ namespace ZaltaTix {
             float reverseProbability = 1; // Product of probabilities of failures
             // Iterate through all turns
             for (int i = 0; i < _attempts; i++) {
-                float reversedCoinFlip = ((float)_desiredValuesCount / (float)_totalCount);
+                float reversedCoinFlip = ((float)_desiredValuesCount / _totalCount);
                 // Add the probability of drawing this turn times the probability we failed until now
                 probability += (reverseProbability * reversedCoinFlip);
                 // Calculate probability of failure this turn and append it to the accumulated value. If probability is zero, no event type exists in the set

@@ -615,7 +615,7 @@ namespace ZaltaTix
             NewPlayerController.Instance.ImgBlackout.transform.parent.gameObject.SetActive(true);
             for (int i = 0; i < 60; i++)
             {
-                NewPlayerController.Instance.ImgBlackout.color = Color.Lerp(Color.black, Color.clear, (float) i / 60f);
+                NewPlayerController.Instance.ImgBlackout.color = Color.Lerp(Color.black, Color.clear, i / 60f);
                 yield return YieldOps.FixedUpdate;
             }
             for (int i = 0; i < 30; i++) yield return YieldOps.FixedUpdate;

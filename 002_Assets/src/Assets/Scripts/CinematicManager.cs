@@ -2031,7 +2031,7 @@ public class CinematicManager : MonoBehaviour
         {
             for (int i = 0; i < 60; i++)
             {
-                MusicManager.Instance.MusicAudioSource.volume = Mathf.Lerp(initialMusicVol, 0f, ((float)i) / 59f);
+                MusicManager.Instance.MusicAudioSource.volume = Mathf.Lerp(initialMusicVol, 0f, i / 59f);
                 GameLogic.Instance.SetClientInputState(GameLogic.Instance.LocalClientId, false);
                 yield return YieldOps.FixedUpdate;
             }
@@ -2324,7 +2324,7 @@ public class CinematicManager : MonoBehaviour
             }
             else
             {
-                int rankPenaltyValue = ((float)ucsPayout / (float)rankLocal).RoundToInt();
+                int rankPenaltyValue = ((float)ucsPayout / rankLocal).RoundToInt();
                 if (_additionalDeposits)
                 {
                     Notif_UCS_BufferDepositInfo(
@@ -2733,7 +2733,7 @@ public class CinematicManager : MonoBehaviour
         {
             for (int i = 0; i < 60; i++)
             {
-                MusicManager.Instance.MusicAudioSource.volume = Mathf.Lerp(initialMusicVol, 0f, ((float)i) / 59f); 
+                MusicManager.Instance.MusicAudioSource.volume = Mathf.Lerp(initialMusicVol, 0f, i / 59f); 
                 GameLogic.Instance.SetClientInputState(GameLogic.Instance.LocalClientId, false);
                 yield return YieldOps.FixedUpdate;
             }
@@ -2779,8 +2779,8 @@ public class CinematicManager : MonoBehaviour
         for (int i = 0; i < 120; i++)
         {
             CameraController.Instance.SetTurbulence(
-                1026f * ((float)i / 119f),
-                1f * ((float)i / 119f)
+                1026f * (i / 119f),
+                1f * (i / 119f)
             );
             yield return new WaitForSeconds(0.0166666666666667f);
         }
@@ -2790,7 +2790,7 @@ public class CinematicManager : MonoBehaviour
         for (int i = 0; i < 60; i++)
         {
             CameraController.Instance.SetTurbulence(1026f, 1f);
-            CameraController.Instance.UIBlackout.color = Color.Lerp(Color.clear, Color.black, ((float)i) / 59f);
+            CameraController.Instance.UIBlackout.color = Color.Lerp(Color.clear, Color.black, i / 59f);
             yield return new WaitForSeconds(0.0166666666666667f);
         }
 

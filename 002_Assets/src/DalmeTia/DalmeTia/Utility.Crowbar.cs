@@ -152,7 +152,7 @@ namespace DalmeTia
 
                 while (l_aiCinematicRig.Animator.GetCurrentFrame(0) - CROWBAR_RELEASE_FRAME - 1 < CROWBAR_TRAVEL_FRAMES)
                 {
-                    float l_progress = (((float)l_aiCinematicRig.Animator.GetCurrentFrame(0) - (float)CROWBAR_RELEASE_FRAME - 1f) / (float)CROWBAR_TRAVEL_FRAMES);
+                    float l_progress = (((float)l_aiCinematicRig.Animator.GetCurrentFrame(0) - CROWBAR_RELEASE_FRAME - 1f) / CROWBAR_TRAVEL_FRAMES);
                     transform.position = XtraOps.Ops.ELerpVector3(iPosition, fPosition, l_progress, 1 / 2f);
                     transform.eulerAngles = XtraOps.OpsVector3.LerpAngles(iRotation, fRotation, XtraOps.Ops.ELerp(0f, 1f, l_progress, 1 / 2f));
 
@@ -220,7 +220,7 @@ namespace DalmeTia
                         pivotPosition, transform.rotation, finalRotation,
                         0.25f);
 
-                    l_vignette.intensity.value = Mathf.Lerp(0.25f, 0.0f, (float)i / 49f);
+                    l_vignette.intensity.value = Mathf.Lerp(0.25f, 0.0f, i / 49f);
                     await UniTask.Yield(PlayerLoopTiming.FixedUpdate);
                 }
 

@@ -37,7 +37,7 @@ public partial class UIMenuRoomSetup : NetworkBehaviour
     [SerializeField][ReadOnly] ushort countdownTimeRemaining = UInt16.MaxValue;
     [SerializeField][ReadOnly] string kickPlayerName = string.Empty;
 
-    [SerializeField] float roomSetupTimeoutSec = (float)4;
+    [SerializeField] float roomSetupTimeoutSec = 4;
 
 
     [SeparatorAttribute("Match Settings UI Refs", false)]

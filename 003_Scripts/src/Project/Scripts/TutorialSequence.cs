@@ -73,7 +73,7 @@ namespace ZaltaTix
       int i = 0;
       while (i < k_NumFrames)
       {
-        NewPlayerController.Instance.ImgBlackout.color = Color.Lerp(Color.black, Color.clear, (float)i / (float)k_NumFrames);
+        NewPlayerController.Instance.ImgBlackout.color = Color.Lerp(Color.black, Color.clear, (float)i / k_NumFrames);
         yield return YieldOps.FixedUpdate;
         i++;
       }
@@ -216,7 +216,7 @@ namespace ZaltaTix
           int i = 0;
           while (i < k_NumFrames)
           {
-            NewPlayerController.Instance.ImgBlackout.color = Color.Lerp(Color.black, Color.clear, (float)i / (float)(k_NumFrames - 1));
+            NewPlayerController.Instance.ImgBlackout.color = Color.Lerp(Color.black, Color.clear, (float)i / (k_NumFrames - 1));
             yield return YieldOps.FixedUpdate;
             i++;
           }
@@ -237,7 +237,7 @@ namespace ZaltaTix
           int i = 0;
           while (i < k_NumFrames)
           {
-            intro_promptContinue.color = Color.Lerp(Color.black, Color.white, (float)i / (float)(k_NumFrames - 1));
+            intro_promptContinue.color = Color.Lerp(Color.black, Color.white, (float)i / (k_NumFrames - 1));
             if (NewPlayerController.Instance.IsInputtingClick()) { break; }
             yield return YieldOps.FixedUpdate;
             string txt = LocalizationManager.GetLocalizedString("UI Text", promptContinueText);
@@ -259,7 +259,7 @@ namespace ZaltaTix
           i = 0;
           while (i < k_NumFrames)
           {
-            NewPlayerController.Instance.ImgBlackout.color = Color.Lerp(Color.clear, Color.black, (float)i / (float)(k_NumFrames - 1));
+            NewPlayerController.Instance.ImgBlackout.color = Color.Lerp(Color.clear, Color.black, (float)i / (k_NumFrames - 1));
             yield return YieldOps.FixedUpdate;
             string txt = LocalizationManager.GetLocalizedString("UI Text", promptContinueText);
             intro_promptContinue.text = InputActionDeviceGlyphs.InjectInputDeviceGlyph(txt, inputActionGlyphsTable);
@@ -286,7 +286,7 @@ namespace ZaltaTix
         while (i < k_FadeFrames)
         {
           if (showExposition == false) { i++; }
-          NewPlayerController.Instance.ImgBlackout.color = Color.Lerp(Color.black, Color.clear, (float)i / (float)(k_FadeFrames - 1));
+          NewPlayerController.Instance.ImgBlackout.color = Color.Lerp(Color.black, Color.clear, (float)i / (k_FadeFrames - 1));
           yield return YieldOps.FixedUpdate;
           i++;
         }
@@ -399,9 +399,9 @@ namespace ZaltaTix
         int i = 0;
         while (i < k_NumFrames)
         {
-          mouseTutorial.color = Color.Lerp(Color.clear, Color.white, (float)i / (float)(k_NumFrames - 1));
-          mouseTutorialTMP.color = Color.Lerp(Color.clear, Color.white, (float)i / (float)(k_NumFrames - 1));
-          restartGameUI.SetUIAlpha((float)i / (float)(k_NumFrames - 1));
+          mouseTutorial.color = Color.Lerp(Color.clear, Color.white, (float)i / (k_NumFrames - 1));
+          mouseTutorialTMP.color = Color.Lerp(Color.clear, Color.white, (float)i / (k_NumFrames - 1));
+          restartGameUI.SetUIAlpha((float)i / (k_NumFrames - 1));
           yield return YieldOps.FixedUpdate;
 
           string txt = LocalizationManager.GetLocalizedString("UI Text", mouseTutorialTextContent);
@@ -427,9 +427,9 @@ namespace ZaltaTix
         i = 0;
         while (i < k_NumFrames)
         {
-          mouseTutorial.color = Color.Lerp(Color.white, Color.clear, (float)i / (float)(k_NumFrames - 1));
-          mouseTutorialTMP.color = Color.Lerp(Color.white, Color.clear, (float)i / (float)(k_NumFrames - 1));
-          restartGameUI.SetUIAlpha(1.0f - (float)i / (float)(k_NumFrames - 1));
+          mouseTutorial.color = Color.Lerp(Color.white, Color.clear, (float)i / (k_NumFrames - 1));
+          mouseTutorialTMP.color = Color.Lerp(Color.white, Color.clear, (float)i / (k_NumFrames - 1));
+          restartGameUI.SetUIAlpha(1.0f - (float)i / (k_NumFrames - 1));
           yield return YieldOps.FixedUpdate;
 
           string txt = LocalizationManager.GetLocalizedString("UI Text", mouseTutorialTextContent);

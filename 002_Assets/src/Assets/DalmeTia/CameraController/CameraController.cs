@@ -737,12 +737,12 @@ namespace DalmeTia
 
             EventTrigger _util_red_1_Trigger = UI_left.GetComponent<EventTrigger>();
             _util_red_1_Trigger.OnDeselect(baseEventData);
-            Selectable _util_red_1_Selectable = UI_left as Selectable;
+            Selectable _util_red_1_Selectable = UI_left;
             _util_red_1_Selectable.OnDeselect(baseEventData);
 
             EventTrigger _util_red_2_Trigger = UI_right.GetComponent<EventTrigger>();
             _util_red_2_Trigger.OnDeselect(baseEventData);
-            Selectable _util_red_2_Selectable = UI_right as Selectable;
+            Selectable _util_red_2_Selectable = UI_right;
             _util_red_2_Selectable.OnDeselect(baseEventData);
         }
 

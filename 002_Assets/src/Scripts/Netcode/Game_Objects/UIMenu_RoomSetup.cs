@@ -311,7 +311,7 @@ public partial class UIMenuRoomSetup : NetworkBehaviour
 
         int targetIndex = cfgMSUI.allPlayerCounts.IndexOf(matchSettings.Players) + 1;
         targetIndex = targetIndex.WrapIntValue_(0, cfgMSUI.allPlayerCounts.Length - 1);
-        matchSettings.Players = cfgMSUI.allPlayerCounts[(int)targetIndex];
+        matchSettings.Players = cfgMSUI.allPlayerCounts[targetIndex];
         cfgMSUI.uiPlayersButtonText.text = $"{matchSettings.Players}";
         GameLogic.Instance.SetPlayerCount(matchSettings.Players);
 
@@ -410,7 +410,7 @@ public partial class UIMenuRoomSetup : NetworkBehaviour
         List<AIDifficultyPreset> allPresets = Enum.GetValues(typeof(AIDifficultyPreset)).Cast<AIDifficultyPreset>().ToList();
         int targetIndex = allPresets.IndexOf(matchSettings.CPULevel) + 1;
         targetIndex = targetIndex.WrapIntValue_(0, allPresets.Count - 1);
-        matchSettings.CPULevel = allPresets[(int)targetIndex];
+        matchSettings.CPULevel = allPresets[targetIndex];
         GameLogic.Instance.SetCPULevel(matchSettings.CPULevel);
 
         cfgMSUI.uiCpuLevelButtonText.text = GetLocalizedCPULevelName(matchSettings.CPULevel);
@@ -457,7 +457,7 @@ public partial class UIMenuRoomSetup : NetworkBehaviour
 
         int targetIndex = currentIndex + 1;
         targetIndex = targetIndex.WrapIntValue_(0, allTeamModes.Length - 1);
-        matchSettings.TeamCount = (byte)allTeamModes[(int)targetIndex];
+        matchSettings.TeamCount = (byte)allTeamModes[targetIndex];
         TeamCount_Sync();
 
         cfgMSUI.uiTeamModeButtonText.text = matchSettings.GetTeamMode(true);

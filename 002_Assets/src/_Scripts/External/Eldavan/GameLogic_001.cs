@@ -63,7 +63,7 @@ namespace DalmeTia
             }
             else
             {
-                locker = container.Lockers.GetElementAtFlatIndex((int)_lockerIndex);
+                locker = container.Lockers.GetElementAtFlatIndex(_lockerIndex);
             }
 
             int authorPlayerNumber = GetClientPlayerNumber(_authorId);
@@ -103,7 +103,7 @@ namespace DalmeTia
                 }
                 else
                 {
-                    locker = container.Lockers.GetElementAtFlatIndex((int)_lockerIndex);
+                    locker = container.Lockers.GetElementAtFlatIndex(_lockerIndex);
                 }
 
                 locker.RequestGranted_Grab();
@@ -126,7 +126,7 @@ namespace DalmeTia
         public void LockerStore_ActionRequest_NTCRpc(byte _targetPlayerNumber, sbyte _lockerIndex, ulong _utilityNetworkObjectId)
         {
             var flattenLockers = Instance.GetPlayerNumberUtilityShelf(_targetPlayerNumber).Lockers.FlattenArray();
-            if (_lockerIndex > -1 && !flattenLockers.IsIndexValid((int)_lockerIndex))
+            if (_lockerIndex > -1 && !flattenLockers.IsIndexValid(_lockerIndex))
             {
                 LogError($"\nERROR: Locker index was out of range!");
                 return;
@@ -187,7 +187,7 @@ namespace DalmeTia
             }
             else
             {
-                locker = container.Lockers.GetElementAtFlatIndex((int)_lockerIndex);
+                locker = container.Lockers.GetElementAtFlatIndex(_lockerIndex);
             }
 
             int authorPlayerNumber = GetClientPlayerNumber(_authorId);
@@ -227,7 +227,7 @@ namespace DalmeTia
                 }
                 else
                 {
-                    locker = container.Lockers.GetElementAtFlatIndex((int)_lockerIndex);
+                    locker = container.Lockers.GetElementAtFlatIndex(_lockerIndex);
                 }
 
                 locker.RequestGranted_Store(_utilityNetworkObjectId);

@@ -67,8 +67,8 @@ namespace ZaltaTix
 			float originalSirenVolume = Instance.SirenMusic.volume;
 			for (int i = 0; i < 60; i++)
 			{
-				SFXSourcePool.Instance.SetAmgMusicVolume_Linear(Mathf.Lerp(originalVolume, 0f, (float)i / 59f));
-				Instance.SirenMusic.volume = Mathf.Lerp(originalSirenVolume, 0f, (float)i / 59f);
+				SFXSourcePool.Instance.SetAmgMusicVolume_Linear(Mathf.Lerp(originalVolume, 0f, i / 59f));
+				Instance.SirenMusic.volume = Mathf.Lerp(originalSirenVolume, 0f, i / 59f);
 				yield return YieldOps.FixedUpdate;
 			}
 			MusicManager.Instance.ActuallyStopHolyShit();
@@ -260,8 +260,8 @@ namespace ZaltaTix
 			float originalSirenVolume = Instance.SirenMusic.volume;
 			for (int i = 0; i < 60; i++)
 			{
-				SFXSourcePool.Instance.SetAmgMusicVolume_Linear(Mathf.Lerp(originalVolume, 0f, (float)i / 59f));
-				Instance.SirenMusic.volume = Mathf.Lerp(originalSirenVolume, 0f, (float)i / 59f);
+				SFXSourcePool.Instance.SetAmgMusicVolume_Linear(Mathf.Lerp(originalVolume, 0f, i / 59f));
+				Instance.SirenMusic.volume = Mathf.Lerp(originalSirenVolume, 0f, i / 59f);
 				yield return YieldOps.FixedUpdate;
 			}
 			MusicManager.Instance.ActuallyStopHolyShit();

@@ -49,7 +49,7 @@ namespace LocalizationManagerRuntime
         {
             if (strTable == null || string.IsNullOrEmpty(_keyName)) { return null; }
 
-            var entry = strTable.SharedData.GetEntry(_keyName) as SharedTableData.SharedTableEntry;
+            var entry = strTable.SharedData.GetEntry(_keyName);
             if (entry == null)
             {
                 throw new NullReferenceException("Failed to fetch TableEntry(Name:" + StrOps.Qt(_keyName).Clrd() + ") from StringTable: " + StrOps.Qt(strTable.TableCollectionName).Clrd());
@@ -65,7 +65,7 @@ namespace LocalizationManagerRuntime
         {
             if (strTable == null || _keyId == 0) { return null; }
 
-            var entry = strTable.SharedData.GetEntry(_keyId) as SharedTableData.SharedTableEntry;
+            var entry = strTable.SharedData.GetEntry(_keyId);
             if (entry == null) { return null; }
 
             var result = new LocalizedString();
@@ -77,7 +77,7 @@ namespace LocalizationManagerRuntime
         public static long GetKeyIdFromKeyName(TableReference _tableRef, string _keyName)
         {
             var choicesTable = GetStringTableByTableRef(_tableRef, true);
-            var entry = (SharedTableData.SharedTableEntry) choicesTable.SharedData.GetEntry(_keyName);
+            var entry = choicesTable.SharedData.GetEntry(_keyName);
             if (entry == null)
             {
                 throw new NullReferenceException(
@@ -135,7 +135,7 @@ namespace LocalizationManagerRuntime
         public static long GetKeyIdFromKeyName(string _tableName, string _keyName)
         {
             var tableInstance = GetStringTableByName(_tableName, true);
-            var entry = (SharedTableData.SharedTableEntry) tableInstance.SharedData.GetEntry(_keyName);
+            var entry = tableInstance.SharedData.GetEntry(_keyName);
             if (entry == null)
             {
                 throw new NullReferenceException(
@@ -192,7 +192,7 @@ namespace LocalizationManagerRuntime
         public static string GetKeyNameFromKeyId(TableReference _tableRef, long _keyId)
         {
             var table = GetStringTableByTableRef(_tableRef, true);
-            var sharedEntry = (SharedTableData.SharedTableEntry) table.SharedData.GetEntry(_keyId);
+            var sharedEntry = table.SharedData.GetEntry(_keyId);
             try
             {
                 if (sharedEntry == null)
@@ -231,7 +231,7 @@ namespace LocalizationManagerRuntime
         public static string GetKeyNameFromKeyId(string _tableName, long _keyId)
         {
             var tableInstance = GetStringTableByName(_tableName, true);
-            var sharedEntry = (SharedTableData.SharedTableEntry) tableInstance.SharedData.GetEntry(_keyId);
+            var sharedEntry = tableInstance.SharedData.GetEntry(_keyId);
             try
             {
                 if (sharedEntry == null)

@@ -199,7 +199,7 @@ namespace XtraOps
         [NonDef]
         public static int RoundToNearestMultipleOf(float _value, int _factor)
         {
-            return (int)Math.Round((double)_value / (double)_factor, MidpointRounding.AwayFromZero) * _factor;
+            return (int)Math.Round((double)_value / _factor, MidpointRounding.AwayFromZero) * _factor;
         }
 
         [NonDef]

@@ -141,7 +141,7 @@ namespace ZaltaTix
             // Rotate handle.
             for (int i = 0; i < t_duration; i++)
             {
-                float result = Ops.ELerpN(t_startValue, t_endValue, (float)i / Mathf.Clamp((float)t_duration - 1, 1, t_duration), t_steepness);
+                float result = Ops.ELerpN(t_startValue, t_endValue, i / Mathf.Clamp(t_duration - 1, 1, t_duration), t_steepness);
                 
                 doorHandleRef.transform.eulerAngles = handleInitialRot + (transform.TransformDirection(axisInfluence) * result);
                 

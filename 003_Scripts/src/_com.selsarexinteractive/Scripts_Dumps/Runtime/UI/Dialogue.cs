@@ -707,12 +707,12 @@ public class Dialogue : MonoBehaviour, IForceInitialize
     {
         if (phase == Vector3.zero)
         {
-            phase = new Vector3((float)UnityEngine.Random.Range(1, 32767), (float)UnityEngine.Random.Range(1, 32767), (float)UnityEngine.Random.Range(1, 32767));
+            phase = new Vector3(UnityEngine.Random.Range(1, 32767), UnityEngine.Random.Range(1, 32767), UnityEngine.Random.Range(1, 32767));
         }
 
         if (offset == Vector3.zero)
         {
-            offset = new Vector3((float)UnityEngine.Random.Range(1, 32767), (float)UnityEngine.Random.Range(1, 32767), (float)UnityEngine.Random.Range(1, 32767));
+            offset = new Vector3(UnityEngine.Random.Range(1, 32767), UnityEngine.Random.Range(1, 32767), UnityEngine.Random.Range(1, 32767));
         }
 
         float x = Ops.GetNoiseWaveY(Time.timeSinceLevelLoad, scale, amplitude.x, offset.x, phase.x);

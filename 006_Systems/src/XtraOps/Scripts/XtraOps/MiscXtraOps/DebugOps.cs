@@ -182,7 +182,7 @@ namespace XtraOps
             var v = new Vector4[len * 3];
             for (int i = 0; i < len; i++)
             {
-                float f = (float)i / (float)len;
+                float f = (float)i / len;
                 float c = Mathf.Cos(f * 6.28318548f);
                 float s = Mathf.Sin(f * 6.28318548f);
                 v[i + len * 0] = new Vector4(c, s, 0, 1);
