@@ -69,7 +69,7 @@ namespace XtraOps
         public static Vector3 LerpAngles(Vector3 _from, Vector3 _to, float _t) =>
             new Vector3(Mathf.LerpAngle(_from.x, _to.x, _t), Mathf.LerpAngle(_from.y, _to.y, _t), Mathf.LerpAngle(_from.z, _to.z, _t));
 
-        /// <summary>LerpAngles done _shift degrees round, so the way taken avoids the wrap at _shift.</summary>
+        /// <summary>The same as LerpAngles: both angles are turned _shift degrees round and back, and the short way round does not change with that turn.</summary>
         public static Vector3 LerpAngles_Shifted(Vector3 _from, Vector3 _to, float _t, float _shift) =>
             LerpAngles(_from + Vector3.one * _shift, _to + Vector3.one * _shift, _t) - Vector3.one * _shift;
 
