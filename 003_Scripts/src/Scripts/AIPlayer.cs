@@ -1490,11 +1490,10 @@ namespace ZaltaTix {
                 applicableCards = applicableCards.Where(card => !SpyglassMemory.Contains(card) || !ownFieldCards.Contains(card) || (!_ruleOutMutualCards && card.IsMutualCard)); 
             }
 
-            var weight = 
+            return
                 (float)applicableCards
                     .Where(x => x.AcreEvent == _acreEvent).Count() /
                 applicableCards.Count();
-            return weight;
         }
         private  int CardCount(BraleDor.AcreEvent _acreEvent, bool _ruleOutKnownGraveyardCards, bool _ruleOutMutualCards, bool _ruleOutKnownUnavailableCards, bool _ruleOutKnownEnemyCards, bool _ruleOutKnownAllyCards) {
             var count = CountRemainingCardsOfType(_acreEvent);
@@ -1512,8 +1511,7 @@ namespace ZaltaTix {
             desiredCardsCount -= removedDecoys;
             remainingCardTotal -= removedDecoys;
             if (remainingCardTotal < 1) { return 0; }
-            var weight = (float)desiredCardsCount / remainingCardTotal;
-            return weight;
+            return (float)desiredCardsCount / remainingCardTotal;
         }
         private bool ConfidenceCheck(BraleDor.AcreEvent _type, bool _ruleOutKnownGraveyardCards, bool _ruleOutMutualCards, bool _ruleOutKnownUnavailableCards, bool _ruleOutKnownEnemyCards, bool _ruleOutKnownAllyCards, out string _reason) {
             _reason = $"{nameof(ConfidenceCheck)}({_type.ToString()})" + " => ";

@@ -131,8 +131,7 @@ namespace ZaltaTix
                 if (utilityCardInfos[utilityType].Cost < minCost)
                     minCost = utilityCardInfos[utilityType].Cost;
             }
-            bool res = CheckBalance(minCost);
-            return res;
+            return CheckBalance(minCost);
         }
 
         public bool IsShopOpen => isShopOpen;

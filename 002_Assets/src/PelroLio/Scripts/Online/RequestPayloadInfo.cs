@@ -77,8 +77,7 @@ namespace DalmeTia
             }
 
             string str = string.Join(infoSeparator, strings);
-            var bytes = Encoding.UTF8.GetBytes(str);
-            return bytes;
+            return Encoding.UTF8.GetBytes(str);
         }
 
         public static string StringFromBytes(byte[] _payload)

@@ -13,8 +13,7 @@ namespace XtraOps
         {
             if (File.Exists(_logFilePath))
             {
-                string content = File.ReadAllText(_logFilePath);
-                return content;
+                return File.ReadAllText(_logFilePath);
             }
             else
             {
