@@ -298,7 +298,7 @@ public class SFXSourcePool : MonoBehaviour
     {
         bool success = Instance.AMG_SFXDiegeticBoosted.audioMixer.GetFloat(amgSfxDiegeticBoostedParameter, out float volumeDb);
 
-        _volumeLinear = DecibelToLinear(volumeDb, -80f, 20f);
+        _volumeLinear = DecibelToLinear(volumeDb, audiomixerUnityEditorMinDb, 20f);
 
         return success;
     }
@@ -379,7 +379,7 @@ public class SFXSourcePool : MonoBehaviour
     {
         bool success = MasterAudioMixerGroup.audioMixer.GetFloat(amgSfxNondiegeticParameter, out float volumeDb);
 
-        _volumeLinear = DecibelToLinear(volumeDb, -80f, 0f);
+        _volumeLinear = DecibelToLinear(volumeDb, audiomixerUnityEditorMinDb, audiomixerUnityEditorMaxDb);
         return success;
     }
     public void SetAmgSfxNondiegeticVolume_dB(float _dB)
@@ -400,7 +400,7 @@ public class SFXSourcePool : MonoBehaviour
     {
         bool success = MasterAudioMixerGroup.audioMixer.GetFloat(amgSfxIsolatedParameter, out float volumeDb);
 
-        _volumeLinear = DecibelToLinear(volumeDb, -80f, 0f);
+        _volumeLinear = DecibelToLinear(volumeDb, audiomixerUnityEditorMinDb, audiomixerUnityEditorMaxDb);
         return success;
     }
     public void SetAmgSfxIsolatedVolume(float _linearVolume)
