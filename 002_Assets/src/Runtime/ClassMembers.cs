@@ -269,9 +269,9 @@ namespace DalmeTia
         public void UpdateGraveyardPositions(float _lerpSpeed = 0.25f, bool _affectRotation = false, bool _keepFaceDown = true)
         {
             Vector3[] graveyardPositions = GetGraveyardPositions(graveyard.Count);
-            Vector3 ronin = graveyardPhysicalCfg.CardRotation;
+            Vector3 graveyardRotation = graveyardPhysicalCfg.CardRotation;
             if (_keepFaceDown)
-                ronin += new Vector3(0, 0, cardRot_tb);
+                graveyardRotation += new Vector3(0, 0, cardRot_tb);
 
             for (int i = 0; i < graveyard.Count; i++)
             {
@@ -279,7 +279,7 @@ namespace DalmeTia
 
                 acreCard.transform.position = Vector3.Lerp(acreCard.transform.position, graveyardPositions[i], _lerpSpeed);
                 if (_affectRotation)
-                    acreCard.transform.eulerAngles = OpsVector3.LerpAngles_Shifted(acreCard.transform.eulerAngles, ronin, _lerpSpeed, cardRot_tl);
+                    acreCard.transform.eulerAngles = OpsVector3.LerpAngles_Shifted(acreCard.transform.eulerAngles, graveyardRotation, _lerpSpeed, cardRot_tl);
             }
         }
         #endregion GRAVEYARD_OPERATIONS
