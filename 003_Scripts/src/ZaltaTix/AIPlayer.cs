@@ -1490,11 +1490,10 @@ namespace ZaltaTix {
                 applicableCards = applicableCards.Where(card => !SpyglassMemory.Contains(card) || !ownFieldCards.Contains(card) || (!_ruleOutMutualCards && card.IsMutualCard)); 
             }
 
-            var weight = 
+            return
                 (float)applicableCards
                     .Where(x => x.AcreEvent == _acreEvent).Count() /
-                (float)applicableCards.Count();
-            return weight;
+                applicableCards.Count();
         }
         private  int CardCount(BraleDor.AcreEvent _acreEvent, bool _ruleOutKnownGraveyardCards, bool _ruleOutMutualCards, bool _ruleOutKnownUnavailableCards, bool _ruleOutKnownEnemyCards, bool _ruleOutKnownAllyCards) {
             var count = CountRemainingCardsOfType(_acreEvent);
@@ -1512,8 +1511,7 @@ namespace ZaltaTix {
             desiredCardsCount -= removedDecoys;
             remainingCardTotal -= removedDecoys;
             if (remainingCardTotal < 1) { return 0; }
-            var weight = (float)desiredCardsCount / (float)remainingCardTotal;
-            return weight;
+            return (float)desiredCardsCount / remainingCardTotal;
         }
         private bool ConfidenceCheck(BraleDor.AcreEvent _type, bool _ruleOutKnownGraveyardCards, bool _ruleOutMutualCards, bool _ruleOutKnownUnavailableCards, bool _ruleOutKnownEnemyCards, bool _ruleOutKnownAllyCards, out string _reason) {
             _reason = $"{nameof(ConfidenceCheck)}({_type.ToString()})" + " => ";
@@ -1591,7 +1589,7 @@ namespace ZaltaTix {
             float reverseProbability = 1; // Product of probabilities of failures
             // Iterate through all turns
             for (int i = 0; i < _attempts; i++) {
-                float reversedCoinFlip = ((float)_desiredValuesCount / (float)_totalCount);
+                float reversedCoinFlip = ((float)_desiredValuesCount / _totalCount);
                 // Add the probability of drawing this turn times the probability we failed until now
                 probability += (reverseProbability * reversedCoinFlip);
                 // Calculate probability of failure this turn and append it to the accumulated value. If probability is zero, no event type exists in the set
