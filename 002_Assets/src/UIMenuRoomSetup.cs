@@ -643,7 +643,7 @@ public partial class UIMenuRoomSetup : NetworkBehaviour
     [MustBeAssigned, SerializeField] Texture2D spriteFlag;
     [MustBeAssigned, SerializeField] Texture2D spriteFlagRandom;
 
-#if DUPLICATE_MEMBER // Left out: UIMenuRoomSetup declares clientsReady and countdownTimeRemaining in another part (Scripts/UIManager).
+#if DUPLICATE_MEMBER // Left out: UIMenuRoomSetup declares clientsReady and countdownTimeRemaining in another part (UIMenuRoomSetup.TeamsAndLifecycle.cs).
     [ReadOnly, SerializeField]
     [NetworkSynced]
     private List<ulong> clientsReady;

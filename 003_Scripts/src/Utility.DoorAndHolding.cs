@@ -183,7 +183,7 @@ public partial class Utility : MonoBehaviour, IInteractable
         additionalObjects[2].GetComponent<Renderer>().materials = COLORED_MATERIALS;
     }
 
-#if DUPLICATE_MEMBER // Left out: Utility declares UtilityFunction_Arson in another part (src/Utility.cs), the coroutine its callers start.
+#if DUPLICATE_MEMBER // Left out: Utility declares UtilityFunction_Arson in another part (Utility.Arson.cs), the coroutine its callers start.
     private void UtilityFunction_Arson(AcreCard _acreCard)
     {
         StartCoroutine(UtilityFunction_Arson_RT(_acreCard));
@@ -258,7 +258,7 @@ public partial class Utility : MonoBehaviour, IInteractable
     }
 
 
-#if DUPLICATE_MEMBER // Left out: Utility declares AI_UtilityFunction_Arson_RT in another part (src/Utility.cs); Fireman_FieldCardMatchAction_FireMatchUsed_RT below took this copy's place.
+#if DUPLICATE_MEMBER // Left out: Utility declares AI_UtilityFunction_Arson_RT in another part (Utility.Arson.cs); Fireman_FieldCardMatchAction_FireMatchUsed_RT below took this copy's place.
     private IEnumerator AI_UtilityFunction_Arson_RT(AcreCard _acreCard)
     {
         Log("AI_UtilityFunction_Arson_RT()");

@@ -80,7 +80,7 @@ namespace DalmeTia {
             }
         }
 
-#if DUPLICATE_MEMBER // Left out: Utility declares goAhead in another part (src/Utility.cs).
+#if DUPLICATE_MEMBER // Left out: Utility declares goAhead in another part (Utility.cs).
         bool goAhead = false;
 #endif
         [ClientRpc]
@@ -92,7 +92,7 @@ namespace DalmeTia {
             get { return utilityType; }
         }
 
-#if DUPLICATE_MEMBER // Left out: Utility declares legalUtilityTypes_c in another part (src/Utility.cs).
+#if DUPLICATE_MEMBER // Left out: Utility declares legalUtilityTypes_c in another part (Utility.cs).
         static UtilityType[] legalUtilityTypes_c = null;
 #endif
         public static UtilityType[] LegalUtilityTypes {

@@ -627,7 +627,7 @@ namespace ZaltaTix
         }
 
         #region Dialogue
-#if DUPLICATE_MEMBER // Left out: lesser copies of members TutorialSequence declares twice; the built ones stand in SelsarexDriver_RT (PlayerDefeat_Sequence_RT; this one is mostly another game's board and portrait code) and BraleDor/ZaltaTix (PlayerDefeat_Sequence_Quick_RT).
+#if DUPLICATE_MEMBER // Left out: lesser copies of members TutorialSequence declares twice; the built ones stand in TutorialSequence.PlayerDefeat.cs (PlayerDefeat_Sequence_RT; this one is mostly another game's board and portrait code) and TutorialSequence.PlayerDefeatAccept.cs (PlayerDefeat_Sequence_Quick_RT).
         IEnumerator PlayerDefeat_Sequence_RT()
         {
             CinematicRig otherCinematicRig = GameLogic.Instance.GetNextAIPlayer().CinematicRig;
@@ -1025,7 +1025,7 @@ namespace ZaltaTix
             StartCoroutine(PlayerDefeatAccept_Sequence_RT());
         }
 
-#if DUPLICATE_MEMBER // Left out: the lesser copy, mostly another game's board code; the built PlayerDefeatAccept_Sequence_RT stands in BraleDor/ZaltaTix.
+#if DUPLICATE_MEMBER // Left out: the lesser copy, mostly another game's board code; the built PlayerDefeatAccept_Sequence_RT stands in TutorialSequence.PlayerDefeatAccept.cs.
         IEnumerator PlayerDefeatAccept_Sequence_RT()
         {
             //Let other code finish processsing.
