@@ -14,7 +14,7 @@ namespace UnityEngine
     }
     public class GUIContent { }
     public static class GUI { public static void Label(Rect position, string text, GUIStyle style) { } public static void Label(Rect position, string text) { } public static void Label(Rect position, GUIContent content) { } }
-    public enum EventType { Layout, Repaint }
+    public enum EventType { Repaint }
     public class Event { public static Event current { get; } = new Event(); public EventType type => EventType.Repaint; }   // the GUI pass here is one repaint a frame
     public static class GUILayout { public static void Label(string text) { } }
     public static class GUIUtility { public static string systemCopyBuffer { get; set; } = ""; }
