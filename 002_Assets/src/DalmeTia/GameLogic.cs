@@ -275,7 +275,6 @@ namespace DalmeTia
                     NetworkCustomUtilities.Instance.ClearClientPendingRequest_ServerToClientRpg(_senderId);
                 return false;
             }
-            NetworkCustomUtilities.Instance.SetClientPendingRequest(_senderId);
 
             // If client input isn't allowed -> return false & clear pendingRequest flag in server
             if (IsClientInputAllowed(_senderId) == false)
@@ -288,6 +287,7 @@ namespace DalmeTia
                     NetworkCustomUtilities.Instance.ClearClientPendingRequest_ServerToClientRpg(_senderId);
                 return false;
             }
+            NetworkCustomUtilities.Instance.SetClientPendingRequest(_senderId);
 
             return true;
         }
