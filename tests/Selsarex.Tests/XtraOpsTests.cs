@@ -94,6 +94,16 @@ namespace Selsarex.Tests
         }
 
         [Fact]
+        public void UniTaskOps_StoppingAllCancelsTheGodTokenAndANewGodSourceTakesItsPlace()
+        {
+            CancellationToken god = UniTaskOps.GodToken;
+            UniTaskOps.StopAllUniTasks();
+            Assert.True(god.IsCancellationRequested);
+            UniTaskOps.ReplaceGodCTS();
+            Assert.False(UniTaskOps.GodToken.IsCancellationRequested);
+        }
+
+        [Fact]
         public void UniTaskOps_FixedRateLoopTicksAtItsRate()
         {
             int ticks = 0;
