@@ -29,7 +29,9 @@ namespace Selsarex.Tests
             GameLogic.Ending = GameLogic.Endings.None;   // as a new process starts
             Boot.Load();
             SceneManager.LoadScene(0);
-            Assert.True(RunPressing(() => TitleButton("Start Game")?.gameObject.activeInHierarchy == true, 3000), RunningCoroutines());
+            var wallClock = System.Diagnostics.Stopwatch.StartNew();   // the first start's notification waits on the wall clock (UINotification's bufferSec)
+            Assert.True(RunPressing(() => TitleButton("Start Game")?.gameObject.activeInHierarchy == true || wallClock.Elapsed.TotalSeconds > 30, int.MaxValue)
+                && TitleButton("Start Game")?.gameObject.activeInHierarchy == true, RunningCoroutines());
             return TutorialSequence.Instance;
         }
 
