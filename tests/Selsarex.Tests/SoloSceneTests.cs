@@ -29,9 +29,8 @@ namespace Selsarex.Tests
             GameLogic.Ending = GameLogic.Endings.None;   // as a new process starts
             Boot.Load();
             SceneManager.LoadScene(0);
-            var wallClock = System.Diagnostics.Stopwatch.StartNew();   // the first start's notification waits on the wall clock (UINotification's bufferSec)
-            Assert.True(RunPressing(() => TitleButton("Start Game")?.gameObject.activeInHierarchy == true || wallClock.Elapsed.TotalSeconds > 30, int.MaxValue)
-                && TitleButton("Start Game")?.gameObject.activeInHierarchy == true, RunningCoroutines());
+            Assert.True(RunPressing(() => { System.Threading.Thread.Sleep(2); return TitleButton("Start Game")?.gameObject.activeInHierarchy == true; }, 3000),
+                RunningCoroutines());   // frames at a player's pace: the first start's notification waits on the wall clock (UINotification's bufferSec)
             return TutorialSequence.Instance;
         }
 
